@@ -1,0 +1,192 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Novacode;
+using PelnoDor.DAL;
+using System.Linq;
+
+namespace PelnoDor.Models
+{
+    internal partial class DocXGenerator
+    {
+        private void InsertFinalTable(DocX document, System.Collections.ObjectModel.ObservableCollection<MeasurePointROA> list)
+        {
+            bool flag = false;
+            Paragraph pStart = document.Paragraphs.Last();
+            int errors;
+            foreach (Paragraph paragraph in document.Paragraphs)
+            {
+                if (paragraph.Text.Contains("FinalTable"))
+                {
+                    conclusionsToAdd = false;
+                    flag = true;
+                    pStart = paragraph;
+                }
+            }
+
+            if (!flag)
+            {
+                return;
+            }
+
+            errors = 0;
+
+            foreach (MeasurePointROA dr in list)
+            {
+                if (dr.DescList.Any(x => x.List.Any(y => !y.Outcome && !y.CountsValue)))
+                {
+                    errors++;
+                }
+            }
+
+            if (errors > 0)
+            {
+                Paragraph par = pStart.InsertParagraphBeforeSelf(string.Empty);
+                par.Append("Considerato che i valori limite di esposizione alle radiazioni ottiche dipendono dalla durata di ogni singola esposizione, è possibile stabilire per ognuna un tempo limite che consente di non superare il rispettivo limite. Si riportano di seguito tali tempi considerando il tempo più restrittivo per ogni punto per il quale è stato riscontrato un superamento insieme al grado di protezione del dpi corretto da adottare. Si riportano inoltre gli adeguamenti necessari, qualora non siano già disponibili e conformi i DPI:\n");
+                par.Font(ff);
+                par.FontSize(11);
+
+                Table t = document.AddTable(1, 2);
+                t.SetColumnWidth(0, 2300f);
+                t.SetColumnWidth(1, 2300f);
+                t.Alignment = Alignment.both;
+                t.Design = TableDesign.TableGrid;
+                t.Rows[0].Cells[0].Paragraphs.First().Append("✔ Nessuna ulteriore misura da applicare").Bold().Color(Color.Green);
+                t.Rows[0].Cells[0].Paragraphs.First().Font(ff1);
+                t.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+                t.Rows[0].Cells[0].Paragraphs.Last().Alignment = Alignment.left;
+                t.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                t.Rows[0].Cells[1].Paragraphs.First().Append("✘ Misure attuali non sufficienti o da implementare").Bold().Color(Color.Red);
+                t.Rows[0].Cells[1].Paragraphs.First().Font(ff1);
+                t.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
+                t.Rows[0].Cells[1].Paragraphs.Last().Alignment = Alignment.left;
+                t.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                // Hide Table Border
+                t.Rows[0].Cells[0].SetBorder(TableCellBorderType.Left, blank);
+                t.Rows[0].Cells[0].SetBorder(TableCellBorderType.Top, blank);
+                t.Rows[0].Cells[0].SetBorder(TableCellBorderType.Right, blank);
+                t.Rows[0].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
+                t.Rows[0].Cells[1].SetBorder(TableCellBorderType.Left, blank);
+                t.Rows[0].Cells[1].SetBorder(TableCellBorderType.Top, blank);
+                t.Rows[0].Cells[1].SetBorder(TableCellBorderType.Right, blank);
+                t.Rows[0].Cells[1].SetBorder(TableCellBorderType.Bottom, blank);
+
+                t.Alignment = Alignment.center;
+                pStart.InsertTableBeforeSelf(t).AutoFit = AutoFit.Window;
+                pStart.InsertParagraphBeforeSelf(string.Empty);
+                par.Font(ff);
+                par.FontSize(11);
+
+                Table t2 = document.AddTable(errors + 1, 6);
+                t2.SetColumnWidth(0, 1250f);
+                t2.SetColumnWidth(1, 760f);
+                t2.SetColumnWidth(2, 800f);
+                t2.SetColumnWidth(3, 800f);
+                t2.SetColumnWidth(4, 1270f);
+                t2.SetColumnWidth(5, 400f);
+                t2.Alignment = Alignment.both;
+                t2.Design = TableDesign.TableGrid;
+                t2.Rows[0].Cells[0].Paragraphs.First().Append("DESCRIZIONE PUNTO\nRif.Tabelle Dettagliate").Bold();
+                t2.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[0].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[0].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                t2.Rows[0].Cells[1].Paragraphs.First().Append("Punti con superamento del limite").Bold();
+                t2.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[1].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[1].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                t2.Rows[0].Cells[2].Paragraphs.First().Append("Tempo Max di esposizione\nSENZA DPI").Bold();
+                t2.Rows[0].Cells[2].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[2].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                t2.Rows[0].Cells[3].Paragraphs.First().Append("GRADO DI PROTEZIONE DPI/DPC").Bold();
+                t2.Rows[0].Cells[3].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[3].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                t2.Rows[0].Cells[4].Paragraphs.First().Append("NOTE RELATIVE AL PUNTO DI MISURA RILEVATO SUL CAMPO").Bold();
+                t2.Rows[0].Cells[4].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[4].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                t2.Rows[0].Cells[5].Paragraphs.First().Append("Esito").Bold();
+                t2.Rows[0].Cells[5].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[5].Paragraphs.First().FontSize(10);
+                t2.Rows[0].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
+                t2.Rows[0].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+
+                int i = 0;
+                errors = 0;
+                foreach (MeasurePointROA dr in list)
+                {
+                    i++;
+                    if (dr.DescList.Any(x => x.List.Any(y => !y.Outcome && !y.CountsValue)))
+                    {
+                        errors++;
+                        int j = 0;
+                        string sPt = string.Empty;
+                        string desc = string.Empty;
+                        string code = string.Empty;
+                        string tMax = string.Empty;
+                        foreach (MeasureDescriptor md in dr.DescList)
+                        {
+                            Dictionary<int, string> dict = new Dictionary<int, string>();
+                            foreach (Measure m in md.List)
+                            {
+                                j++;
+                                if (!m.Outcome && !m.CountsValue)
+                                {
+                                    dict.Add(j, m.TimeLimit);
+                                }
+                            }
+                            if (dict.Any())
+                            {
+                                if (string.IsNullOrEmpty(sPt))
+                                {
+                                    sPt = "Punto di misura " + i + "\n";
+                                }
+                                if (string.IsNullOrEmpty(desc))
+                                {
+                                    desc = dr.Place + "\n" + dr.Type + "\n" + dr.BrandModel + " (" + md.Description + ")";
+                                }
+                                code = "Pt " + string.Join(",", dict.Keys.ToArray());
+                                if (string.IsNullOrEmpty(tMax))
+                                {
+                                    tMax = GetMinValueFromTimeStrings(dict.Values.ToArray());
+                                }
+                                else
+                                {
+                                    tMax = GetMinValueFromTimeStrings(new string[] { tMax, GetMinValueFromTimeStrings(dict.Values.ToArray()) });
+                                }
+                            }
+                        }
+                        t2.Rows[errors].Cells[0].Paragraphs.First().Append(sPt).Bold();
+                        t2.Rows[errors].Cells[0].Paragraphs.First().Append(desc);
+                        t2.Rows[errors].Cells[0].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[0].Paragraphs.First().FontSize(9);
+                        t2.Rows[errors].Cells[0].Paragraphs.Last().Alignment = Alignment.center;
+                        t2.Rows[errors].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                        t2.Rows[errors].Cells[1].Paragraphs.First().Append(code).Bold();
+                        t2.Rows[errors].Cells[1].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[1].Paragraphs.First().FontSize(9);
+                        t2.Rows[errors].Cells[1].Paragraphs.Last().Alignment = Alignment.center;
+                        t2.Rows[errors].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                        t2.Rows[errors].Cells[2].Paragraphs.First().Append(tMax);
+                        t2.Rows[errors].Cells[2].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[2].Paragraphs.First().FontSize(9);
+                        t2.Rows[errors].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
+                        t2.Rows[errors].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                    }
+                }
+                t2.Rows[0].TableHeader = true;
+                t2.Alignment = Alignment.center;
+                pStart.InsertTableBeforeSelf(t2).AutoFit = AutoFit.Window;
+                Paragraph par2 = pStart.InsertParagraphBeforeSelf(string.Empty);
+                par2.Font(ff);
+                par2.FontSize(10);
+            }
+            document.ReplaceText("FinalTable", "");
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace PelnoDor.Models
+{
+    public enum UnitTimeEnum
+    {
+        ore,
+
+        min,
+
+        s
+    }
+
+}

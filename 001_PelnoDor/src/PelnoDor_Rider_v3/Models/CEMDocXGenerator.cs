@@ -1,0 +1,1874 @@
+using System;
+using System.Collections.Generic;
+using Novacode;
+using System.Drawing;
+using System.Linq;
+using PelnoDor.Shared;
+using System.Collections.ObjectModel;
+using PelnoDor.DAL.Enums;
+using MahApps.Metro.Controls.Dialogs;
+
+namespace PelnoDor.Models
+{
+ internal partial class CEMDocXGenerator
+ {
+  private void InsertMeasures(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, ProgressDialogController pdc, Paragraph par, List<string> warningMessages)
+  {
+   Color d = Color.FromArgb(192, 0, 0);
+   Color c = Color.FromArgb(0, 32, 96);
+   Paragraph paragraph;
+
+   paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
+   paragraph.Bold();
+   paragraph.Font(ff);
+   paragraph.FontSize(16);
+   for(int mpc = 0; mpc < mpcoll.Count; mpc++)
+   {
+    bool F3 = false;
+    bool F4 = true;
+    bool F5 = true;
+    bool F6 = true;
+    bool F7 = true;
+    bool F8 = true;
+    bool F9 = true;
+    Paragraph mp1;
+    string[] title = new string[7];
+
+    title[0] = "Punto ";
+
+    int numberIndex = 1;
+
+    title[numberIndex] = (mpc + 1).ToString();
+    title[2] = " - ";
+    title[3] = mpcoll[mpc].Place;
+    title[4] = " - ";
+    title[5] = mpcoll[mpc].Type;
+    title[6] = "\n";
+    mp1 = par.InsertParagraphBeforeSelf(String.Concat(title));
+    mp1.Bold();
+    mp1.Font(ff);
+    mp1.FontSize(12);
+
+    Table t0;
+
+    t0 = document.AddTable(7, 12);
+    t0.SetColumnWidth(0, 400);
+    t0.SetColumnWidth(1, 400);
+    t0.SetColumnWidth(2, 400);
+    t0.SetColumnWidth(3, 420);
+    t0.SetColumnWidth(4, 410);
+    t0.SetColumnWidth(5, 410);
+    t0.SetColumnWidth(6, 430);
+    t0.SetColumnWidth(7, 430);
+    t0.SetColumnWidth(8, 430);
+    t0.SetColumnWidth(9, 410);
+    t0.SetColumnWidth(10, 410);
+    t0.SetColumnWidth(11, 410);
+    t0.Alignment = Alignment.both;
+    t0.Design = TableDesign.TableGrid;
+    MergeAndFormatCells(t0.Rows[0], 0, 11);
+    MergeAndFormatCells(t0.Rows[1], 0, 2);
+    MergeAndFormatCells(t0.Rows[1], 1, 3);
+    MergeAndFormatCells(t0.Rows[1], 2, 4);
+    MergeAndFormatCells(t0.Rows[1], 3, 5);
+    MergeAndFormatCells(t0.Rows[2], 0, 2);
+    MergeAndFormatCells(t0.Rows[2], 1, 3);
+    MergeAndFormatCells(t0.Rows[2], 2, 4);
+    MergeAndFormatCells(t0.Rows[2], 3, 5);
+    MergeAndFormatCells(t0.Rows[3], 0, 2);
+    MergeAndFormatCells(t0.Rows[3], 1, 3);
+    MergeAndFormatCells(t0.Rows[3], 2, 4);
+    MergeAndFormatCells(t0.Rows[3], 3, 5);
+    MergeAndFormatCells(t0.Rows[4], 0, 2);
+    MergeAndFormatCells(t0.Rows[4], 1, 3);
+    MergeAndFormatCells(t0.Rows[4], 2, 4);
+    MergeAndFormatCells(t0.Rows[4], 3, 5);
+    MergeAndFormatCells(t0.Rows[5], 0, 2);
+    MergeAndFormatCells(t0.Rows[5], 1, 3);
+    MergeAndFormatCells(t0.Rows[5], 2, 4);
+    MergeAndFormatCells(t0.Rows[5], 3, 5);
+    MergeAndFormatCells(t0.Rows[6], 0, 2);
+    MergeAndFormatCells(t0.Rows[6], 1, 3);
+    MergeAndFormatCells(t0.Rows[6], 2, 4);
+    MergeAndFormatCells(t0.Rows[6], 3, 5);
+    t0.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
+    t0.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+    t0.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
+    t0.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
+    t0.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
+    t0.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    if(useDistance)
+    {
+     List<string> rowOneHFive;
+
+     rowOneHFive = new List<string>();
+     foreach(MeasureDescriptorCEM z in mpcoll[mpc].DescList)
+     {
+      double c5v;
+
+      if(z.Distance >= 0)
+      {
+       c5v = z.Distance;
+       rowOneHFive.Add(c5v.ToString() + " " + z.UnitDistance.EnumDescription() + "; ");
+      }
+     }
+     rowOneHFive = rowOneHFive.Distinct().ToList();
+     foreach(string str in rowOneHFive)
+      t0.Rows[1].Cells[3].Paragraphs.First().Append(str).Bold();
+    }
+    else
+    {
+     t0.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
+    }
+    t0.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
+    t0.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
+    t0.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
+    t0.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
+    t0.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
+    t0.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
+    t0.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
+    t0.Rows[3].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
+    t0.Rows[3].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
+    t0.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
+    t0.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
+    t0.Rows[4].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
+    t0.Rows[4].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
+    t0.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
+    t0.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
+    t0.Rows[5].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
+    t0.Rows[5].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
+    t0.Rows[6].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
+    t0.Rows[6].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
+    t0.Rows[6].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
+    t0.Rows[6].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t0).AutoFit = AutoFit.Window;
+    String txt = mpcoll[mpc].Note;
+
+    if(mpcoll[mpc].DescList.Any(md => md.MethodsList.Where(me => me.Name == "Picco ponderato").Any(me => me.MeasuresList.Any(m => m.IsUsed && m.IsResultOfAverageMeasure))))
+    {
+     if(mpcoll[mpc].Note == "n.d.")
+     {
+      txt = "*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.";
+     }
+     else
+     {
+      txt = $"*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.\n{mpcoll[mpc].Note}";
+     }
+    }
+    par.InsertParagraphBeforeSelf("").FontSize(1);
+    Table t1;
+
+    t1 = document.AddTable(1, 10);
+    t1.SetColumnWidth(0, 388);
+    t1.SetColumnWidth(1, 508);
+    t1.SetColumnWidth(2, 508);
+    t1.SetColumnWidth(3, 508);
+    t1.SetColumnWidth(4, 508);
+    t1.SetColumnWidth(5, 508);
+    t1.SetColumnWidth(6, 508);
+    t1.SetColumnWidth(7, 508);
+    t1.SetColumnWidth(8, 508);
+    t1.SetColumnWidth(9, 508);
+    MergeAndFormatCells(t1.Rows[0], 1, 9);
+    t1.Alignment = Alignment.both;
+    t1.Design = TableDesign.TableGrid;
+    t1.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t1.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t1.Rows[0].Cells[0].Paragraphs.First().Append("Note");
+    t1.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    t1.Rows[0].Cells[1].Paragraphs.First().Append(txt).Bold();
+    t1.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
+    t1.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t1).AutoFit = AutoFit.Window;
+    par.InsertParagraphBeforeSelf("").FontSize(1);
+
+    int tipo1 = 0;
+    int count1 = 0;
+    int count2 = 0;
+    int count3 = 0;
+    int c24hrs = 0;
+
+    foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
+    {
+     foreach(MethodCEM me in md.MethodsList)
+     {
+      if(me.Name == "Picco ponderato")
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed) tipo1++;
+       }
+      }
+      if(me.Name == "Analisi in frequenza o Wideband")
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed) count1++;
+        if(m.OutComes.Count > 1) count1++;
+       }
+      }
+      if(me.Name == "Campo statico")
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed) count2++;
+       }
+      }
+      if(me.Name == "Alta frequenza")
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed) count3++;
+       }
+      }
+      if(me.Name == "24 ore")
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed)
+        {
+         if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
+         {
+          c24hrs += 3;
+         }
+         else
+         {
+          c24hrs++;
+         }
+        }
+       }
+      }
+     }
+    }
+
+    Table t2, table;
+
+    if(c24hrs == 0)
+    {
+     t2 = document.AddTable(3 + tipo1 + count1 + count2 + count3, 10);
+     t2.Rows[0].TableHeader = true;
+     t2.Rows[1].TableHeader = true;
+     t2.Rows[2].TableHeader = true;
+     t2.SetColumnWidth(0, 590);
+     t2.SetColumnWidth(1, 465);
+     t2.SetColumnWidth(2, 465);
+     t2.SetColumnWidth(3, 465);
+     t2.SetColumnWidth(4, 465);
+     t2.SetColumnWidth(5, 465);
+     t2.SetColumnWidth(6, 485);
+     t2.SetColumnWidth(7, 550);
+     t2.SetColumnWidth(8, 510);
+     t2.SetColumnWidth(9, 500);
+     t2.Alignment = Alignment.both;
+     t2.Design = TableDesign.TableGrid;
+     t2.MergeCellsInColumn(0, 0, 2);
+     t2.MergeCellsInColumn(7, 0, 2);
+     t2.MergeCellsInColumn(8, 0, 2);
+     t2.MergeCellsInColumn(9, 0, 2);
+     t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     t2.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     t2.Rows[0].Cells[7].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     t2.Rows[0].Cells[8].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     t2.Rows[0].Cells[9].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+     MergeAndFormatCells(t2.Rows[0], 1, 6);
+     t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     t2.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
+     t2.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
+     t2.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
+     t2.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
+     t2.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     t2.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
+     t2.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     t2.Rows[2].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
+     t2.Rows[2].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
+     t2.Rows[2].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     int r = 0;
+     int tps = 1;
+     int g =  0;
+
+     for(int md = 0; md < mpcoll[mpc].DescList.Count; md++)
+     {
+      string desc = mpcoll[mpc].DescList[md].Description;
+      double dist = mpcoll[mpc].DescList[md].Distance;
+      UnitDistanceEnum udist = mpcoll[mpc].DescList[md].UnitDistance;
+
+      foreach(MethodCEM me in mpcoll[mpc].DescList[md].MethodsList)
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed)
+        {
+         if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+         {
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+         }
+         g = 0;
+         if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+         {
+          t2.Rows[r + 3].Cells[9].InsertParagraph();
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+         }
+         foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+         {
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+         }
+         if(m.ParentMethod == "Picco ponderato")
+         {
+          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          if(dist >= 0)
+          {
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+          }
+          else
+          {
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+          }
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          if(m.Type == "Magnetico")
+          {
+           t2.Rows[r + 3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+           if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
+           {
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(implicitPercentage).Bold();
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           }
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
+           if(m.IsResultOfAverageMeasure)
+           {
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append("*");
+           }
+           if(m.OutComes[0])
+           {
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(c);
+            if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
+             t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
+            {
+             F3 = true;
+            }
+           }
+           else
+           {
+            if(m.Limit == "2013/35 LOW")
+            {
+             F5 = false;
+            }
+            else if(m.Limit == "2013/35 HIGH")
+            {
+             F6 = false;
+            }
+            else if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
+            {
+             F3 = true;
+             F4 = false;
+            }
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(d);
+           }
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          }
+          else if(m.Type == "Elettrico")
+          {
+           t2.Rows[r + 3].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+           if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
+           {
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           }
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
+           if(m.IsResultOfAverageMeasure)
+           {
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append("*");
+           }
+           if(m.OutComes[0])
+           {
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(c);
+            if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
+             t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
+            {
+             F3 = true;
+            }
+           }
+           else
+           {
+            if(m.Limit == "2013/35 LOW")
+            {
+             F5 = false;
+            }
+            else if(m.Limit == "2013/35 HIGH")
+            {
+             F6 = false;
+            }
+            else if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
+            {
+             F3 = true;
+             F4 = false;
+            }
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(d);
+           }
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          }
+          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+         }
+         else if(m.ParentMethod == "Analisi in frequenza o Wideband")
+         {
+          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          if(dist >= 0)
+          {
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+          }
+          else
+          {
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+          }
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          if(m.Type == "Magnetico")
+          {
+           t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+           if(m.OutComes[0])
+           {
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+            {
+             F3 = true;
+            }
+           }
+           else
+           {
+            if(m.Limit == "Lavoratori 2013/35")
+            {
+             F5 = false;
+            }
+            else if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+            {
+             F3 = true;
+             F4 = false;
+            }
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+           }
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+
+           if(m.Limit == "Lavoratori 2013/35")
+           {
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           }
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          }
+          else if(m.Type == "Elettrico")
+          {
+           t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+           if(m.OutComes[0])
+           {
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(c);
+            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+            {
+             F3 = true;
+            }
+           }
+           else
+           {
+            if(m.Limit == "Lavoratori 2013/35")
+            {
+             F5 = false;
+            }
+            else if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+            {
+             F3 = true;
+             F4 = false;
+            }
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(d);
+           }
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           if(m.Limit == "Lavoratori 2013/35")
+           {
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           }
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          }
+          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          if(m.OutComes.Count > 1)
+          {
+           r++;
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           if(dist >= 0)
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           }
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           if(m.Type == "Magnetico")
+           {
+            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            if(m.OutComes[1])
+            {
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+            }
+            else
+            {
+             if(m.Limit == "Lavoratori 2013/35")
+             {
+              F6 = false;
+             }
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+            }
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           }
+           else if(m.Type == "Elettrico")
+           {
+            t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+            if(m.OutComes[1])
+            {
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(c);
+            }
+            else
+            {
+             if(m.Limit == "Lavoratori 2013/35")
+             {
+              F6 = false;
+             }
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(d);
+            }
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           }
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+           {
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+           }
+           g = 0;
+           if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+           {
+            t2.Rows[r + 3].Cells[9].InsertParagraph();
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+           }
+           foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+           {
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+           }
+          }
+         }
+         else if(m.ParentMethod == "Alta frequenza")
+         {
+          if(m.IsUsed)
+          {
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           if(dist >= 0)
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           }
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           if(m.Type == "Magnetico")
+           {
+            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            if(m.OutComes[0])
+            {
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+            }
+            else
+            {
+             F9 = false;
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+            }
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           }
+           else if(m.Type == "Elettrico")
+           {
+            t2.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
+
+            if(m.OutComes[0])
+            {
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(c);
+            }
+            else
+            {
+             F9 = false;
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(d);
+            }
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           }
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          }
+         }
+         else if(m.ParentMethod == "Campo statico")
+         {
+          if(m.IsUsed)
+          {
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+
+           if(dist >= 0)
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           }
+           else
+           {
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           }
+
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           if(m.Type == "Magnetico")
+           {
+            t2.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
+            if(m.OutComes[0])
+            {
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(c);
+            }
+            else
+            {
+             F7 = false;
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(d);
+             if(m.Limit == "2013/35 LA AP (3 mT)") F8 = false;
+            }
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           }
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          }
+         }
+         r++;
+        }
+       }
+      }
+      tps += g;
+     }
+     for(int rr = 0; rr < t2.Rows.Count; rr++)
+     {
+      bool exitloop = false;
+      if(rr + 1 >= t2.Rows.Count) break;
+      if(t2.Rows[rr].Cells[0].Paragraphs.First().Text == t2.Rows[rr + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells[0].Paragraphs.First().Text))
+      {
+       int stealrow = rr;
+
+        while(t2.Rows[stealrow].Cells[0].Paragraphs.First().Text == t2.Rows[stealrow + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells[0].Paragraphs.First().Text))
+        {
+         stealrow++;
+         if(stealrow + 1 >= t2.Rows.Count)
+         {
+          exitloop = true;
+          break;
+         }
+        }
+        t2.MergeCellsInColumn(0, rr, stealrow);
+        rr = stealrow - 1;
+      }
+      if(exitloop) break;
+     }
+     for(int rr = 0; rr < t2.Rows.Count; rr++)
+     {
+      bool exitloop = false;
+      if(rr + 1 >= t2.Rows.Count) break;
+      if(t2.Rows[rr].Cells.Last().Paragraphs.First().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.First().Text) && t2.Rows[rr].Cells.Last().Paragraphs.Last().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.Last().Text))
+      {
+       int stealrow = rr;
+       int stealColumn = t2.Rows[stealrow].Cells.Count - 1;
+       while(t2.Rows[stealrow].Cells.Last().Paragraphs.First().Text == t2.Rows[stealrow + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells.Last().Paragraphs.First().Text) && t2.Rows[stealrow].Cells.Last().Paragraphs.Last().Text == t2.Rows[stealrow + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells.Last().Paragraphs.Last().Text))
+       {
+        stealrow++;
+        if(stealrow + 1 >= t2.Rows.Count)
+        {
+         exitloop = true;
+         break;
+        }
+       }
+       t2.MergeCellsInColumn(stealColumn, rr, stealrow);
+       rr = stealrow - 1;
+      }
+      if(exitloop) break;
+     }
+     t2.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(t2).AutoFit = AutoFit.Window;
+    }
+    else
+    {
+     table = document.AddTable(2 + c24hrs, 8);
+     table.Rows[0].TableHeader = true;
+     table.Rows[1].TableHeader = true;
+     table.SetColumnWidth(0, 590);
+     table.SetColumnWidth(1, 700);
+     table.SetColumnWidth(2, 700);
+     table.SetColumnWidth(3, 700);
+     table.SetColumnWidth(4, 700);
+     table.SetColumnWidth(5, 500);
+     table.SetColumnWidth(6, 480);
+     table.SetColumnWidth(7, 590);
+     table.Alignment = Alignment.both;
+     table.Design = TableDesign.TableGrid;
+     table.MergeCellsInColumn(0, 0, 1);
+     table.MergeCellsInColumn(5, 0, 1);
+     table.MergeCellsInColumn(6, 0, 1);
+     table.MergeCellsInColumn(7, 0, 1);
+     MergeAndFormatCells(table.Rows[0], 1, 4);
+     table.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     table.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     table.Rows[0].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     table.Rows[0].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     table.Rows[0].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     table.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
+     table.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
+     table.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
+     table.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
+     table.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     int r = 0;
+     int tps = 1;
+     int g = 0;
+
+     for(int md = 0; md < mpcoll[mpc].DescList.Count; md++)
+     {
+      string desc = mpcoll[mpc].DescList[md].Description;
+      double dist = mpcoll[mpc].DescList[md].Distance;
+      UnitDistanceEnum udist = mpcoll[mpc].DescList[md].UnitDistance;
+
+      foreach(MethodCEM me in mpcoll[mpc].DescList[md].MethodsList)
+      {
+       foreach(MeasureCEM m in me.MeasuresList)
+       {
+        if(m.IsUsed && m.ParentMethod == "24 ore")
+        {
+         table.Rows[r + 2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+         if(dist >= 0)
+         {
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc + "\n");
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+         }
+         else
+         {
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
+         }
+         table.Rows[r + 2].Cells[0].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
+         if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
+         {
+          table.MergeCellsInColumn(0, r + 2, r + 4);
+          table.MergeCellsInColumn(7, r + 2, r + 4);
+          table.MergeCellsInColumn(1, r + 2, r + 4);
+          table.MergeCellsInColumn(2, r + 2, r + 4);
+          table.MergeCellsInColumn(3, r + 2, r + 4);
+          table.MergeCellsInColumn(4, r + 2, r + 4);
+         }
+         if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+         {
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+         }
+         g = 0;
+         if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+         {
+          table.Rows[r + 2].Cells[7].InsertParagraph();
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+         }
+         foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+         {
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append((tps + g++) + " ").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+         }
+         if(m.Type == "Magnetico")
+         {
+          if(!string.IsNullOrEmpty(m.TypeSecondValue))
+          {
+           table.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+          }
+          table.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
+          if(m.OutComes[0])
+          {
+           if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+           {
+            F3 = true;
+            F4 = true;
+           }
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(c);
+          }
+          else
+          {
+           if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
+           {
+            F3 = true;
+            F4 = false;
+           }
+           else if(m.Limit == "Lavoratori 2013/35")
+           {
+            F4 = false;
+           }
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(d);
+          }
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+         }
+         else
+         {
+          if(!string.IsNullOrEmpty(m.TypeSecondValue))
+          {
+           table.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+          }
+          table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
+
+          if(m.OutComes[0])
+          {
+           if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200" || m.Limit == "DPCM 08/07/03 n. 199" || m.Limit == "Legge 30 Dicembre 2023 n. 214")
+           {
+            F3 = true;
+            F4 = true;
+           }
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(c);
+          }
+          else
+          {
+           if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200" || m.Limit == "DPCM 08/07/03 n. 199" || m.Limit == "Legge 30 Dicembre 2023 n. 214")
+           {
+            F3 = true;
+            F4 = false;
+           }
+           else if(m.Limit == "Lavoratori 2013/35")
+           {
+            F4 = false;
+           }
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(d);
+          }
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+         }
+         table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+         if(m.LawLimits[0] != "Single") table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+         table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+         if(m.LawLimits.Count > 1)
+         {
+          r++;
+          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+         }
+         if(m.LawLimits.Count > 2)
+         {
+          r++;
+          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+         }
+         r++;
+        }
+       }
+      }
+      tps += g;
+     }
+
+     table.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(table).AutoFit = AutoFit.Window;
+    }
+    pdc.SetProgress(0.5);
+
+    List<Graph> graphs = new List<Graph>();
+
+    foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
+    {
+     foreach(Graph gr in md.GraphsList)
+     {
+      if(!gr.GraphType.Contains("Campo statico") || gr.Status)
+      {
+       if(!gr.GraphType.Contains("24 ore") || gr.Status)
+       {
+        graphs.Add(gr);
+       }
+      }
+     }
+    }
+
+    int numberOfGraphs = graphs.Count;
+    if(numberOfGraphs > 0)
+    {
+     par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+
+     int test1 = numberOfGraphs % 3;
+     int test2 = 0;
+
+     if(test1 > 0)
+      test2 = 1;
+
+     int numberOfTables = numberOfGraphs / 3 + test2;
+     int countGraphs = 0;
+
+     for(int tables = 0; tables < numberOfTables; tables++)
+     {
+      Table grTable = document.AddTable(3, 1);
+
+      grTable.SetColumnWidth(0, 5320);
+      grTable.Alignment = Alignment.both;
+      grTable.Design = TableDesign.TableGrid;
+
+      do
+      {
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Append(graphs[countGraphs].Parent + " - " + graphs[countGraphs].GraphType + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(ff);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().FontSize(10);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(c);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+       Picture gr1;
+
+       try
+       {
+        gr1 = PicFromFile2(graphs[countGraphs].Location, document, 12);
+       }
+       catch(Exception)
+       {
+        throw new Exception($"Si è verificato un problema con l'inserimento del grafico a livello del punto di misura {mpc + 1}; controllare la lista dei grafici e verificare che i file associati siano aggiornati.");
+       }
+       gr1.Height = 230;
+       gr1.Width = 610;
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().AppendPicture(gr1);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+       foreach(Novacode.Row rw in grTable.Rows)
+        ReformatBorders(rw, blank);
+       countGraphs++;
+      }
+      while(countGraphs % 3 != 0 && countGraphs < numberOfGraphs);
+      grTable.Alignment = Alignment.center;
+      par.InsertTableBeforeSelf(grTable).AutoFit = AutoFit.Window;
+      if(tables != numberOfTables - 1) par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+      GC.Collect();
+      GC.WaitForPendingFinalizers();
+     }
+    }
+    int numberOfPhotos = 0;
+
+    foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
+    {
+     numberOfPhotos += md.PhotosList.Count;
+    }
+
+    if(numberOfPhotos > 0)
+    {
+     par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+     int test4 = numberOfPhotos / 2;
+     int test3 = numberOfPhotos % 2;
+     numberOfPhotos = test4 + test3;
+
+     Table grTable = document.AddTable(numberOfPhotos, 2);
+
+     grTable.SetColumnWidth(0, 2660);
+     grTable.SetColumnWidth(1, 2660);
+     grTable.Alignment = Alignment.both;
+     grTable.Design = TableDesign.TableGrid;
+     foreach(Novacode.Row rw in grTable.Rows)
+      ReformatBorders(rw, blank);
+
+     int it1 = 0;
+
+     foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
+     {
+      foreach(Photo ph in md.PhotosList)
+      {
+       int row = it1 / 2;
+       int column = it1 % 2;
+
+       grTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (it1 + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Font(ff);
+       grTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Color(c);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
+       Picture gr1;
+
+       try
+       {
+        gr1 = PicFromFile2(ph.Location, document, 2);
+       }
+       catch(Exception)
+       {
+        throw new Exception($"Si è verificato un problema con l'inserimento di una foto a livello del punto di misura {mpc + 1}; controllare la lista delle foto e verificare che i file associati siano inseriti e aggiornati.");
+       }
+       grTable.Rows[row].Cells[column].Paragraphs.First().AppendPicture(gr1);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
+       it1++;
+       GC.Collect();
+       GC.WaitForPendingFinalizers();
+      }
+     }
+     grTable.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(grTable).AutoFit = AutoFit.Window;
+    }
+    par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+    pdc.SetProgress(0.7);
+
+    Paragraph mp1mr3;
+
+    mp1mr3 = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
+    mp1mr3.Bold().UnderlineStyle(UnderlineStyle.singleLine);
+    mp1mr3.Font(ff);
+    mp1mr3.FontSize(12);
+
+    Table t3;
+
+    t3 = document.AddTable(6, 2);
+    t3.SetColumnWidth(0, 1330);
+    t3.SetColumnWidth(1, 3990);
+    t3.Alignment = Alignment.both;
+    t3.Design = TableDesign.TableGrid;
+    t3.Rows[0].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[0].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[1].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[1].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[2].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[2].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[3].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[3].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[4].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[4].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[5].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[5].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[0].Cells[0].MarginTop = 10;
+    t3.Rows[0].Cells[0].MarginBottom = 10;
+    t3.Rows[0].Cells[1].MarginTop = 10;
+    t3.Rows[0].Cells[1].MarginBottom = 10;
+    t3.Rows[1].Cells[0].MarginTop = 10;
+    t3.Rows[1].Cells[0].MarginBottom = 10;
+    t3.Rows[1].Cells[1].MarginTop = 10;
+    t3.Rows[1].Cells[1].MarginBottom = 10;
+    t3.Rows[2].Cells[0].MarginTop = 10;
+    t3.Rows[2].Cells[0].MarginBottom = 10;
+    t3.Rows[2].Cells[1].MarginTop = 10;
+    t3.Rows[2].Cells[1].MarginBottom = 10;
+    t3.Rows[3].Cells[0].MarginTop = 10;
+    t3.Rows[3].Cells[0].MarginBottom = 10;
+    t3.Rows[3].Cells[1].MarginTop = 10;
+    t3.Rows[3].Cells[1].MarginBottom = 10;
+    t3.Rows[4].Cells[0].MarginTop = 10;
+    t3.Rows[4].Cells[0].MarginBottom = 10;
+    t3.Rows[4].Cells[1].MarginTop = 10;
+    t3.Rows[4].Cells[1].MarginBottom = 10;
+    t3.Rows[5].Cells[0].MarginTop = 10;
+    t3.Rows[5].Cells[0].MarginBottom = 10;
+    t3.Rows[5].Cells[1].MarginTop = 10;
+    t3.Rows[5].Cells[1].MarginBottom = 10;
+    t3.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
+    t3.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
+    t3.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
+    t3.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
+    t3.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
+    t3.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
+    t3.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    bool skipMeasureDivieti = false;
+
+    if(F3 && !F4)
+    {
+     if(!F5)
+     {
+      if(!F6)
+      {
+       skipMeasureDivieti = true;
+       List L02N12;
+
+       L02N12 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(L02N12, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+       document.AddListItem(L02N12, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       foreach(Paragraph l in L02N12.Items)
+       { 
+        l.Font(ff);
+        l.FontSize(11);
+       }
+       t3.Rows[0].Cells[1].InsertList(L02N12);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+      else
+      {
+       skipMeasureDivieti = true;
+       List L11N06;
+
+       L11N06 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(L11N06, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+       document.AddListItem(L11N06, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       foreach(Paragraph l in L11N06.Items)
+       { 
+        l.Font(ff);
+        l.FontSize(11);
+       }
+       t3.Rows[0].Cells[1].InsertList(L11N06);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+     }
+     else if(!F6)
+     {
+      skipMeasureDivieti = true;
+      List L97N74;
+
+      L97N74 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      document.AddListItem(L97N74, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      document.AddListItem(L97N74, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+      foreach(Paragraph l in L97N74.Items)
+      { 
+       l.Font(ff);
+       l.FontSize(11);
+      }
+      t3.Rows[0].Cells[1].InsertList(L97N74);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     else if(skipMeasureDivieti)
+     {
+      List L97N74_2;
+
+      L97N74_2 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      document.AddListItem(L97N74_2, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      foreach(Paragraph l in L97N74_2.Items)
+      { 
+       l.Font(ff);
+       l.FontSize(11);
+      }
+      t3.Rows[0].Cells[1].InsertList(L97N74_2);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     else
+     {
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     if(!F7)
+     {
+      if(skipMeasureDivieti)
+      {
+       List L10N87;
+
+       L10N87 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(L10N87, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
+       foreach(Paragraph l in L10N87.Items)
+       {
+        l.Font(ff);
+        l.FontSize(11);
+       }
+       t3.Rows[0].Cells[1].InsertList(L10N87);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+      else
+      {
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+     }
+    }
+    else
+    {
+     if(!F7)
+     {
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     if(!F5)
+     {
+      if(!F6)
+      {
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+      else
+      {
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+     }
+     else if(!F6)
+     {
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     else if(F7)
+     {
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+    }
+    if(F3 && !F4)
+    {
+     if(!F5)
+     {
+      if(!F6)
+      {
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+      else
+      {
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+     }
+     else if(!F6)
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     else
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     if(!F7)
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+    }
+    else
+    {
+     if(!F7)
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     if(!F5)
+     {
+      if(!F6)
+      {
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+      else
+      {
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      }
+     }
+     else if(!F6)
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+     else if(F7)
+     {
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     }
+    }
+    if(!F4 || !F5 || !F6)
+    {
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     Picture imgF;
+
+     imgF = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     imgF.Width = imgF.Width * 52 / 100;
+     imgF.Height = imgF.Height * 52 / 100;
+     Picture imgG;
+
+     imgG = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     imgG.Width = imgG.Width * 52 / 100;
+     imgG.Height = imgG.Height * 52 / 100;
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
+     if(!F9)
+     {
+      Picture imgH;
+
+      imgH = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      imgH.Width = imgH.Width * 52 / 100;
+      imgH.Height = imgH.Height * 52 / 100;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
+     }
+     if(!F7)
+     {
+      Picture img4;
+
+      img4 = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      img4.Width = img4.Width * 52 / 100;
+      img4.Height = img4.Height * 52 / 100;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(img4);
+     }
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    }
+    else if(!F9 || !F7)
+    {
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     Picture imgF;
+
+     imgF = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     imgF.Width = imgF.Width * 52 / 100;
+     imgF.Height = imgF.Height * 52 / 100;
+     Picture imgG;
+
+     imgG = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     imgG.Width = imgG.Width * 52 / 100;
+     imgG.Height = imgG.Height * 52 / 100;
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
+     if(!F9)
+     {
+      Picture imgH;
+
+      imgH = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      imgH.Width = imgH.Width * 52 / 100;
+      imgH.Height = imgH.Height * 52 / 100;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
+      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     }
+     if(!F7)
+     {
+      Picture img4;
+
+      img4 = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      img4.Width = img4.Width * 52 / 100;
+      img4.Height = img4.Height * 52 / 100;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(img4);
+      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     }
+    }
+    else
+    {
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    }
+    t3.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
+    t3.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
+    t3.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    if(!F8)
+    {
+     t3.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    }
+    else
+    {
+     t3.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    }
+    t3.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
+    t3.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
+    t3.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    t3.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t3).AutoFit = AutoFit.Window;
+    if(mpc < mpcoll.Count - 1)
+    {
+     par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+    }
+    pdc.SetProgress(0.8);
+   }
+   if(Cache.GetInstance().GetConstant<int>(Constant.UseZeroAreaColumns) > 0)
+   {
+    bool isThereAreaZeroWarning = false;
+
+    foreach(MeasurePointCEM mp in mpcoll)
+    {
+     foreach(IGrouping<string, MeasureDescriptorCEM> mdg in mp.DescList.GroupBy(x => x.Description).Where(g => g.Count() > 1))
+     {
+      if(mdg.Any(item => item.MethodsList.Where(me => me.Name == "Picco ponderato" && me.MeasuresList.Where(m => m.IsUsed).Any() || me.Name == "Analisi in frequenza o Wideband" && me.MeasuresList.Where(m => m.IsUsed).Any()).Any()))
+      {
+       isThereAreaZeroWarning = true;
+       if(mdg.Any(item => item.MethodsList.Where(me => me.MeasuresList.Where(m => m.Limit == "GENERAL PUBLIC '98" && m.IsUsed && m.OutCome || m.Limit == "Popolazione Racc. '99/519" && m.IsUsed && m.OutCome).Any()).Any()))
+       {
+        isThereAreaZeroWarning = false;
+       }
+      }
+     }
+    }
+    if(isThereAreaZeroWarning)
+    {
+     warningMessages.Add("Attenzione, all'interno di alcuni punti di misura che prevedono distanze di sicurezza non è stato possibile determinare la zona 0. Verrà assegnata di default la zona definita dai limiti analizzati in ciascun punto.");
+    }
+   }
+   if(!string.IsNullOrEmpty(_planimetryImagePath))
+   {
+    InsertPlanimetry(document);
+   }
+  }
+ }
+}

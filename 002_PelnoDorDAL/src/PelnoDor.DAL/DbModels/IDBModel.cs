@@ -1,0 +1,7 @@
+namespace PelnoDor.DAL.DbModels
+{
+    internal interface IDBModel
+    {
+        void MapObj();
+    }
+}

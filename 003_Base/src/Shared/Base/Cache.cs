@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+using PelnoDor.DAL;
+using PelnoDor.DAL.Enums;
+
+namespace PelnoDor.Shared
+{
+    public sealed class Cache : IDisposable
+    {
+        private static Cache _cache;
+        private static Dictionary<string, string> _constants;
+
+        public static Cache GetInstance()
+        {
+            if (_cache == null)
+            {
+                _cache = new Cache();
+                try
+                {
+                    _cache.Init();
+                }
+                catch (Exception)
+                {
+                    _cache = null;
+                }
+            }
+
+            return _cache;
+        }
+
+        public void Dispose()
+        {
+            _constants = null;
+            _cache = null;
+        }
+
+        private void Init()
+        {
+            SetupCostants();
+        }
+
+        private void SetupCostants()
+        {
+            _constants = new Dictionary<string, string>(SqliteManager.ExecuteConfigurationQuery(SqliteQueries.QueryGlobalConfiguration));
+        }
+
+        public T GetConstant<T>(Constant constant)
+        {
+            if (_constants is null)
+                return default;
+
+            var retVal = string.Empty;
+            if (!_constants.TryGetValue(constant.ToString(), out retVal) || string.IsNullOrEmpty(retVal) || DBNull.Value.Equals(retVal))
+                return default;
+
+            return (T)Convert.ChangeType(retVal, typeof(T));
+        }
+
+        public void UpdateConstant<T>(Constant key, T value)
+        {
+            SqliteManager.ExecuteCommand(
+                SqliteCommands.UpdateConfigurationValue,
+                new string[] {
+                    key.ToString(),
+                    value is null || DBNull.Value.Equals(value) ? string.Empty : value.ToString()
+                }
+            );
+            SetupCostants();
+        }
+    }
+}
