@@ -51,6 +51,7 @@ namespace PelnoDor.DAL
             CemAverageFeature,
             CemZonizationThresholdLevel,
             CemWarningThresholdHighlight,
+            UseZeroAreaColumns,
         }
     }
 }

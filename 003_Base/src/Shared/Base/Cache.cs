@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 
 using PelnoDor.DAL;
-using PelnoDor.DAL.Enums;
+using static PelnoDor.DAL.Enums;
 
 namespace PelnoDor.Shared
 {
@@ -43,7 +43,7 @@ namespace PelnoDor.Shared
 
         private void SetupCostants()
         {
-            _constants = new Dictionary<string, string>(SqliteManager.ExecuteConfigurationQuery(SqliteQueries.QueryGlobalConfiguration));
+            _constants = new Dictionary<string, string>(SqliteManager.ExecuteConfigurationQuery(SqliteQueries.GetConstants));
         }
 
         public T GetConstant<T>(Constant constant)
@@ -61,7 +61,7 @@ namespace PelnoDor.Shared
         public void UpdateConstant<T>(Constant key, T value)
         {
             SqliteManager.ExecuteCommand(
-                SqliteCommands.UpdateConfigurationValue,
+                SqliteCommands.UpdateConstant,
                 new string[] {
                     key.ToString(),
                     value is null || DBNull.Value.Equals(value) ? string.Empty : value.ToString()

@@ -1,0 +1,2 @@
+DELETE FROM JobDescriptionCompany WHERE JobDescriptionID = {0};
+DELETE FROM JobDescriptions WHERE ID = {0};

@@ -1,0 +1,1 @@
+DELETE FROM JobDescriptionCompany WHERE ID = {0};

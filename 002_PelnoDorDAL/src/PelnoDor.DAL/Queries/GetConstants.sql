@@ -1,0 +1,1 @@
+SELECT Key, Value FROM Constants;

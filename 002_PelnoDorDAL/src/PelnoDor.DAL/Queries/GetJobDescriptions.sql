@@ -1,0 +1,1 @@
+SELECT ID, Name, Description FROM JobDescriptions ORDER BY Name;

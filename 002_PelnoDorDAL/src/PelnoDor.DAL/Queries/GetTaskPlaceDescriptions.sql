@@ -1,0 +1,1 @@
+SELECT ID, Name, Module FROM TaskPlaceDescriptions ORDER BY Name;

@@ -1,0 +1,1 @@
+INSERT INTO Company (Name) VALUES ('{0}');

@@ -1,0 +1,1 @@
+INSERT INTO JobDescriptionCompany (JobDescriptionID, CompanyID) VALUES ({0}, {1});

@@ -1,0 +1,1 @@
+INSERT OR IGNORE INTO TaskPlaceDescriptions (Name, Module) VALUES ('{0}', '{1}');

@@ -1,0 +1,1 @@
+UPDATE Company SET Name = '{0}' WHERE ID = {1};

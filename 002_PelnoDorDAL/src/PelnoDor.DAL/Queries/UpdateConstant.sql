@@ -1,0 +1,1 @@
+UPDATE Constants SET Value = '{1}' WHERE Key = '{0}';
