@@ -392,7 +392,7 @@ namespace PelnoDor.Models
                         _type = "Elettrico";
                         if (IsStringInFile("V/m", _filePath))
                         {
-                            _unitValue = UnitValueEnumCEM.VoltPerMeter;
+                            _unitValue = IsStringInFile("kV/m", _filePath) ? UnitValueEnumCEM.KiloVoltPerMeter : UnitValueEnumCEM.VoltPerMeter;
                         }
                         _value = GetValue24Hours(_filePath);
                         return;
@@ -436,7 +436,7 @@ namespace PelnoDor.Models
                     _type = "Elettrico";
                     if (IsStringInFile("V/m", _filePath))
                     {
-                        _unitValue = UnitValueEnumCEM.VoltPerMeter;
+                        _unitValue = IsStringInFile("kV/m", _filePath) ? UnitValueEnumCEM.KiloVoltPerMeter : UnitValueEnumCEM.VoltPerMeter;
                     }
                     if (IsStringInFile("RMS WX", _filePath))
                     {
@@ -938,8 +938,8 @@ namespace PelnoDor.Models
             lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             Regex rx = new Regex("[^\\d,.]+");
-            lines[0] = rx.Replace(lines[0], "");
-            lines[3] = rx.Replace(lines[3], "");
+            lines[0] = rx.Replace(lines[0], "").Replace(",", ".");
+            lines[3] = rx.Replace(lines[3], "").Replace(",", ".");
             double retVal = double.Parse(lines[0], c);
             double retVal2 = double.Parse(lines[3], c);
             _typeValue = "Mediana H";

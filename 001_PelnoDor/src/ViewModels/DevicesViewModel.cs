@@ -786,8 +786,8 @@ namespace PelnoDor.ViewModels
                     {
                         new CommonApplicationData("ALRARO", "Dev", true);
                     }
-                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
-                    string destination = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\ROA" + SelectedROADevice.SerialNumber + docExt;
+                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
+                    string destination = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\ROA" + SelectedROADevice.SerialNumber + docExt;
 
 
                     if (formPath != "")
@@ -857,7 +857,7 @@ namespace PelnoDor.ViewModels
                     {
                         new CommonApplicationData("ALRARO", "Dev", true);
                     }
-                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
+                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
 
                     //Remove precedent attached document (Ugly code design)
                     FileInfo[] oldAttachDocumentList = destDir.GetFiles("ROA" + SelectedROADevice.SerialNumber + ".*");
@@ -912,8 +912,8 @@ namespace PelnoDor.ViewModels
                     {
                         new CommonApplicationData("ALRARO", "Dev", true);
                     }
-                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
-                    string destination = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\CEM" + SelectedCEMDevice.SerialNumber + docExt;
+                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
+                    string destination = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\CEM" + SelectedCEMDevice.SerialNumber + docExt;
 
 
                     if (formPath != "")
@@ -984,7 +984,7 @@ namespace PelnoDor.ViewModels
                     {
                         new CommonApplicationData("ALRARO", "Dev", true);
                     }
-                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
+                    DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
 
                     //Remove precedent attached document (Ugly code design)
                     FileInfo[] oldAttachDocumentList = destDir.GetFiles("CEM" + SelectedCEMDevice.SerialNumber + ".*");
@@ -1118,7 +1118,7 @@ namespace PelnoDor.ViewModels
             if (SelectedROADevice != null)
             {
                 //Remove precedent attached document (Ugly code design)
-                DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
+                DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
                 FileInfo[] oldAttachDocumentList = destDir.GetFiles("ROA" + SelectedROADevice.SerialNumber + ".*");
                 if (oldAttachDocumentList.Length != 0)
                 {
@@ -1148,7 +1148,7 @@ namespace PelnoDor.ViewModels
             if (SelectedCEMDevice != null)
             {
                 //Remove precedent attached document (Ugly code design)
-                DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
+                DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
                 FileInfo[] oldAttachDocumentList = destDir.GetFiles("CEM" + SelectedCEMDevice.SerialNumber + ".*");
                 if (oldAttachDocumentList.Length != 0)
                 {
@@ -1281,7 +1281,7 @@ namespace PelnoDor.ViewModels
         private void SaveAndExitCommandAction()
         {
             //Save in Devices XML file
-            using (StreamWriter wr = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\dev.xml"))
+            using (StreamWriter wr = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\dev.xml"))
             {
                 XmlSerializer s = new XmlSerializer(typeof(DocDevice));
                 DocDevice d = new DocDevice
@@ -1364,7 +1364,7 @@ namespace PelnoDor.ViewModels
             }
 
             string filePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-                          @"\WBS\Dev\dev.xml";
+                          @"\ALRARO\Dev\dev.xml";
             FileStream fs = null;
             if (!File.Exists(filePath))
             {
@@ -1450,7 +1450,7 @@ namespace PelnoDor.ViewModels
         private void CheckIfDeviceHasLoadedAttachDevicesCalibration()
         {
             //If exists display a link for the calibration file
-            DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\WBS\Dev\");
+            DirectoryInfo destDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ALRARO\Dev\");
 
             //Iterate all devices
             foreach (Device roadev in ROADevicesList)

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Microsoft.Practices.Prism.Mvvm;
 using OxyPlot;
-using OxyPlot.Wpf;
 using OxyPlot.Series;
 using OxyPlot.Axes;
 using OxyPlot.Annotations;

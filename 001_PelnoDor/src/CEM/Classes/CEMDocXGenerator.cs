@@ -11,10 +11,6 @@ using System.Threading;
 using MahApps.Metro.Controls.Dialogs;
 using Novacode;
 using PelnoDor.Models;
-using PelnoDor.Models.BandStrategy;
-using PelnoDor.Models.MessageBoxes;
-using PelnoDor.Models.ToolTip;
-using PelnoDor.Properties;
 using PelnoDor.ViewModels;
 using Color = System.Drawing.Color;
 using Path = System.IO.Path;
@@ -47,7 +43,7 @@ namespace PelnoDor.Models
 
             DocX document;
 
-            if (File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMPDK.docx")) && File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMfinalBRIVOVO.docx")))
+            if (File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMPDK.docx")) && File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMfinalPDK.docx")))
             {
                 if (draft)
                 {
@@ -55,7 +51,7 @@ namespace PelnoDor.Models
                 }
                 else
                 {
-                    document = DocX.Load(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMfinalBRIVOVO.docx"));
+                    document = DocX.Load(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"ALRARO\Models\relazioneCEMfinalPDK.docx"));
                 }
             }
             else

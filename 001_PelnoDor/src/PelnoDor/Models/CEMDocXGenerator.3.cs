@@ -1,9 +1,9 @@
 using Novacode;
 using PelnoDor;
-using PelnoDor.DAL.Enums;
+using static PelnoDor.DAL.Enums;
 using PelnoDor.Models;
 using PelnoDor.Shared;
-using PelnoDor.Shared.Enums;
+using static PelnoDor.Shared.Enums;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,7 +21,7 @@ namespace PelnoDor.Models
             Color cell_orange = Color.FromArgb(255, 192, 000);
             Color cell_red = Color.FromArgb(192, 0, 0);
 
-            int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.GESTIONE_PERCENTUALE_CONFIDENZA_ZONIZZAZIONE);
+            int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.CemZonizationThresholdLevel);
             #region ZonizationConfidenceLevel
             if (zonConfLvl > 0)
             {
@@ -472,7 +472,7 @@ namespace PelnoDor.Models
                                         Zones zone = method.CalculateZonization(zonConfLvl);
                                         switch (zone)
                                         {
-                                            case Zones.NONE:
+                                            case Zones.NoZone:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "",
                                                     11,
@@ -484,7 +484,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE0:
+                                            case Zones.Zone0:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 0",
                                                     11,
@@ -496,7 +496,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1a:
+                                            case Zones.Zone1a:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1a",
                                                     11,
@@ -508,7 +508,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1b:
+                                            case Zones.Zone1b:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1b",
                                                     11,
@@ -520,7 +520,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE2:
+                                            case Zones.Zone2:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 2",
                                                     11,
@@ -532,7 +532,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.CONFLICTED:
+                                            case Zones.Conflicted:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "**",
                                                     11,
@@ -779,15 +779,15 @@ namespace PelnoDor.Models
                                                 {
                                                     case "Lavoratori 2013/35":
                                                         if (m.OutComes.Count > 1)
-                                                            LV = m.OutComes[1];
+                                                            LV = (LV ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            LV = m.OutComes[0];
+                                                            LV = (LV ?? true) && m.OutComes[0];
                                                         break;
                                                     case "Popolazione Racc. '99/519":
                                                         if (m.OutComes.Count > 1)
-                                                            RCC = m.OutComes[1];
+                                                            RCC = (RCC ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            RCC = m.OutComes[0];
+                                                            RCC = (RCC ?? true) && m.OutComes[0];
                                                         break;
                                                 }
                                             }
@@ -841,7 +841,7 @@ namespace PelnoDor.Models
                                         Zones zone = method.CalculateZonization(zonConfLvl);
                                         switch (zone)
                                         {
-                                            case Zones.NONE:
+                                            case Zones.NoZone:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "",
                                                     11,
@@ -853,7 +853,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE0:
+                                            case Zones.Zone0:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 0",
                                                     11,
@@ -865,7 +865,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1a:
+                                            case Zones.Zone1a:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1a",
                                                     11,
@@ -877,7 +877,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1b:
+                                            case Zones.Zone1b:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1b",
                                                     11,
@@ -889,7 +889,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE2:
+                                            case Zones.Zone2:
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 2",
                                                     11,
@@ -1163,7 +1163,7 @@ namespace PelnoDor.Models
                                         Zones zone = method.CalculateZonization(zonConfLvl);
                                         switch (zone)
                                         {
-                                            case Zones.NONE:
+                                            case Zones.NoZone:
                                                 SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
                                                     "",
                                                     11,
@@ -1175,7 +1175,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE0:
+                                            case Zones.Zone0:
                                                 SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
                                                     "ZONA 0",
                                                     11,
@@ -1187,7 +1187,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1a:
+                                            case Zones.Zone1a:
                                                 SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
                                                     "ZONA 1a",
                                                     11,
@@ -1199,7 +1199,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE1b:
+                                            case Zones.Zone1b:
                                                 SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
                                                     "ZONA 1b",
                                                     11,
@@ -1211,7 +1211,7 @@ namespace PelnoDor.Models
                                                     false,
                                                     false);
                                                 break;
-                                            case Zones.ZONE2:
+                                            case Zones.Zone2:
                                                 SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
                                                     "ZONA 2",
                                                     11,

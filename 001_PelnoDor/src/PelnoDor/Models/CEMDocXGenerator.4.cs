@@ -1,8 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
 using Novacode;
-using PelnoDor.Messages;
-using PelnoDor.Models.DBModels;
-using PelnoDor.Persistence;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

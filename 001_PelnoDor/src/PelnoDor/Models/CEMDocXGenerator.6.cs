@@ -12,10 +12,7 @@ namespace PelnoDor.Models
 {
     partial class CEMDocXGenerator
     {
-        bool useDistance;
-        bool warningThresholdHighlight;
 
-        string _planimetryImagePath;
 
         private void InsertPreference(DocX doc)
         {

@@ -12,6 +12,9 @@ namespace PelnoDor.Models
             _measureToBeAnalyzed = m;
             _measureToBeAnalyzed.OutCome = false;
             _measureToBeAnalyzed.OutComes = new List<bool>();
+            _measureToBeAnalyzed.LawLimits.Clear();
+            _measureToBeAnalyzed.LawLimitsValues.Clear();
+            _measureToBeAnalyzed.LawLimitsUM.Clear();
             SetAndEvaluateLimits();
             CalculateOutcome(0);
             CalculateGlobalOutcome();
@@ -194,21 +197,21 @@ namespace PelnoDor.Models
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 25 && valForGraph < 300000)
+                        else if (valForGraph >= 25 && valForGraph < 300)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 300000 && valForGraph < 3000000)
+                        else if (valForGraph >= 300 && valForGraph < 3000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 3000000 && valForGraph <= 1e7)
+                        else if (valForGraph >= 3000 && valForGraph <= 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(300);

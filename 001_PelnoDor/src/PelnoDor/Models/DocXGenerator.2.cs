@@ -1,16 +1,7 @@
 using FastExcel;
-using NReco.PdfRenderer;
 using Novacode;
 using OxyPlot;
 using OxyPlot.Axes;
-using OxyPlot.Wpf;
-using PelnoDor.DAL.DataContext;
-using PelnoDor.DAL.Entity;
-using PelnoDor.DAL.Repository;
-using PelnoDor.Shared.Localization;
-using PelnoDor.Shared.Utility;
-using PelnoDor.Utilities;
-using PelnoDor.ViewModel;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Drawing;

@@ -1,5 +1,4 @@
 using Novacode;
-using PelnoDor.Properties;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -335,7 +335,7 @@ namespace PelnoDor.Models
                                         }
                                         else if(mea.IsResultOfAverageMeasure)
                                         {
-                                            mea.Graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value,
+                                            graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value,
                                                 $"{mea.AverageMeasures[0].DistanceForAverageMeasure} {mea.AverageMeasures[0].UnitDistanceForAverageMeasure}",
                                                 $"{mea.AverageMeasures[1].DistanceForAverageMeasure} {mea.AverageMeasures[1].UnitDistanceForAverageMeasure}");
                                         }

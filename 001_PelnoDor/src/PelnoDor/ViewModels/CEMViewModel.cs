@@ -4,7 +4,6 @@ using PelnoDor.DAL.DbModels;
 using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism.Commands;
 using OxyPlot;
-using OxyPlot.Wpf;
 using OxyPlot.Series;
 using PelnoDor.Models;
 using GalaSoft.MvvmLight.Messaging;

@@ -278,7 +278,7 @@ namespace PelnoDor.ViewModels
         {
             JobDescriptionCompanyList.Where(jdc => jdc.Company.ID == companyID)
                                      .ToList()
-                                     .ForEach(record => { JDH.DeleteJobDescription(new JobDescriptionDBModel() { ID = record.ID }); });
+                                     .ForEach(record => { JDH.DeleteJobDescription(new JobDescriptionDBModel() { ID = record.JobDescription.ID }); });
         }
 
         #endregion

@@ -19,7 +19,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Messaging;
 using System.Xml;
 using PelnoDor.DAL;
-using PelnoDor.DAL.Enums;
+using static PelnoDor.DAL.Enums;
 
 namespace PelnoDor.ViewModels
 {
@@ -549,19 +549,19 @@ namespace PelnoDor.ViewModels
         /// </summary>
         private void SaveAndExitCommandAction()
         {
-            this._cache.UpdateConstant(Constant.logoImageStr, LogoImageStr);
-            this._cache.UpdateConstant(Constant.header, Header);
-            this._cache.UpdateConstant(Constant.footer, Footer);
-            this._cache.UpdateConstant(Constant.roaUseDistance, RoaUseDistance);
-            this._cache.UpdateConstant(Constant.cemImplicitPercentage, CemImplicitPercentage);
-            this._cache.UpdateConstant(Constant.cemAutoGraph, CemAutoGraph);
-            this._cache.UpdateConstant(Constant.cemUseDistance, CemUseDistance);
-            this._cache.UpdateConstant(Constant.cemDoubleClickOnLimitToSelectFile, CemDoubleClickOnLimitToSelectFile);
-            this._cache.UpdateConstant(Constant.cemGraphWithoutZoom, CemGraphWithoutZoom);
-            this._cache.UpdateConstant(Constant.cemNewLawE2023, CemNewLawE2023);
-            this._cache.UpdateConstant(Constant.cemAverageFeature, CemAverageFeature);
-            this._cache.UpdateConstant(Constant.cemZonizationThresholdLevel, CemZonizationThresholdLevel);
-            this._cache.UpdateConstant(Constant.cemWarningThresholdHighlight, CemWarningThresholdHighlight);
+            this._cache.UpdateConstant(Constant.LogoImageStr, LogoImageStr);
+            this._cache.UpdateConstant(Constant.Header, Header);
+            this._cache.UpdateConstant(Constant.Footer, Footer);
+            this._cache.UpdateConstant(Constant.RoaUseDistance, RoaUseDistance);
+            this._cache.UpdateConstant(Constant.CemImplicitPercentage, CemImplicitPercentage);
+            this._cache.UpdateConstant(Constant.CemAutoGraph, CemAutoGraph);
+            this._cache.UpdateConstant(Constant.CemUseDistance, CemUseDistance);
+            this._cache.UpdateConstant(Constant.CemDoubleClickOnLimitToSelectFile, CemDoubleClickOnLimitToSelectFile);
+            this._cache.UpdateConstant(Constant.CemGraphWithoutZoom, CemGraphWithoutZoom);
+            this._cache.UpdateConstant(Constant.CemUseNew2023ELaw, CemNewLawE2023);
+            this._cache.UpdateConstant(Constant.CemAverageFeature, CemAverageFeature);
+            this._cache.UpdateConstant(Constant.CemZonizationThresholdLevel, CemZonizationThresholdLevel);
+            this._cache.UpdateConstant(Constant.CemWarningThresholdHighlight, CemWarningThresholdHighlight);
 
             NotificationMessage message = new NotificationMessage(this, "ClosePreferenceWindow");
             Messenger.Default.Send(message);
@@ -737,7 +737,7 @@ namespace PelnoDor.ViewModels
                
                 string companyDump = SqliteManager.DumpDBOrTable(SqliteTables.Company.ToString());
                 string jobDescriptionDump = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptions.ToString());
-                string jobDescriptionCompanyDump = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptionsCompany.ToString());
+                string jobDescriptionCompanyDump = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptionCompany.ToString());
 
                 string companyEncrypt = this._encryptionHandler.Encrypt(companyDump);
                 string jobDescriptionEncrypt = this._encryptionHandler.Encrypt(jobDescriptionDump);
@@ -781,9 +781,9 @@ namespace PelnoDor.ViewModels
                         {
                             string companyBAK = SqliteManager.DumpDBOrTable(SqliteTables.Company.ToString());
                             string jobDescriptionBAK = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptions.ToString());
-                            string jobDescriptionCompanyBAK = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptionsCompany.ToString());
+                            string jobDescriptionCompanyBAK = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptionCompany.ToString());
 
-                            SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.JobDescriptionsCompany.ToString());
+                            SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.JobDescriptionCompany.ToString());
                             SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.JobDescriptions.ToString());
                             SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.Company.ToString());
 
@@ -895,21 +895,21 @@ namespace PelnoDor.ViewModels
         private void RetrievePrefFromDB()
         {
             //----------Common Preferences------------
-            LogoImageStr = this._cache.GetConstant<string>(Constant.logoImageStr);
-            Header = this._cache.GetConstant<string>(Constant.header);
-            Footer = this._cache.GetConstant<string>(Constant.footer);
+            LogoImageStr = this._cache.GetConstant<string>(Constant.LogoImageStr);
+            Header = this._cache.GetConstant<string>(Constant.Header);
+            Footer = this._cache.GetConstant<string>(Constant.Footer);
             //----------ROA Preferences------------
-            RoaUseDistance = this._cache.GetConstant<bool>(Constant.roaUseDistance);
+            RoaUseDistance = this._cache.GetConstant<bool>(Constant.RoaUseDistance);
             //----------CEM Preferences------------
-            CemImplicitPercentage = this._cache.GetConstant<bool>(Constant.cemImplicitPercentage);
-            CemAutoGraph = this._cache.GetConstant<bool>(Constant.cemAutoGraph);
-            CemUseDistance = this._cache.GetConstant<bool>(Constant.cemUseDistance);
-            CemDoubleClickOnLimitToSelectFile = this._cache.GetConstant<bool>(Constant.cemDoubleClickOnLimitToSelectFile);
-            CemGraphWithoutZoom = this._cache.GetConstant<bool>(Constant.cemGraphWithoutZoom);
-            CemNewLawE2023 = this._cache.GetConstant<bool>(Constant.cemNewLawE2023);
-            CemAverageFeature = this._cache.GetConstant<bool>(Constant.cemAverageFeature);
-            CemZonizationThresholdLevel = this._cache.GetConstant<int>(Constant.cemZonizationThresholdLevel);
-            CemWarningThresholdHighlight = this._cache.GetConstant<bool>(Constant.cemWarningThresholdHighlight);
+            CemImplicitPercentage = this._cache.GetConstant<bool>(Constant.CemImplicitPercentage);
+            CemAutoGraph = this._cache.GetConstant<bool>(Constant.CemAutoGraph);
+            CemUseDistance = this._cache.GetConstant<bool>(Constant.CemUseDistance);
+            CemDoubleClickOnLimitToSelectFile = this._cache.GetConstant<bool>(Constant.CemDoubleClickOnLimitToSelectFile);
+            CemGraphWithoutZoom = this._cache.GetConstant<bool>(Constant.CemGraphWithoutZoom);
+            CemNewLawE2023 = this._cache.GetConstant<bool>(Constant.CemUseNew2023ELaw);
+            CemAverageFeature = this._cache.GetConstant<bool>(Constant.CemAverageFeature);
+            CemZonizationThresholdLevel = this._cache.GetConstant<int>(Constant.CemZonizationThresholdLevel);
+            CemWarningThresholdHighlight = this._cache.GetConstant<bool>(Constant.CemWarningThresholdHighlight);
 
             ZonizationEnable = CemZonizationThresholdLevel > 0;
 

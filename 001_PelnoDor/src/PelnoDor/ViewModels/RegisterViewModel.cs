@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Practices.Prism.Commands;
-using PelnoDor.DAL.Repositories;
 using PelnoDor.Models;
 using System;
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using PelnoDor.Shared;
 using System.Collections.ObjectModel;
-using PelnoDor.DAL.Enums;
+using static PelnoDor.DAL.Enums;
 using MahApps.Metro.Controls.Dialogs;
 
 namespace PelnoDor.Models
@@ -280,7 +280,7 @@ namespace PelnoDor.Models
        foreach(MeasureCEM m in me.MeasuresList)
        {
         if(m.IsUsed) count1++;
-        if(m.OutComes.Count > 1) count1++;
+        if(m.IsUsed && m.OutComes.Count > 1) count1++;
        }
       }
       if(me.Name == "Campo statico")

@@ -1,6 +1,6 @@
 using PelnoDor.DAL;
 using PelnoDor.DAL.DbModels;
-using PelnoDor.DAL.Enums;
+using static PelnoDor.DAL.Enums;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,7 +10,7 @@ namespace PelnoDor.ViewModels.Handlers
     {
         public void UpdateTaskPlaceDescription(TaskPlaceDescriptionDBModel item) 
         {
-            SqliteManager.ExecuteCommand(SqliteCommands.UpdateTaskPlaceDescription, item.Name, item.Module);
+            SqliteManager.ExecuteCommand(SqliteCommands.InsertOrUpdateTaskPlaceDescription, item.Name, item.Module);
         }
 
         public List<TaskPlaceDescriptionDBModel> GetTaskPlaceDescriptions(string module) 
@@ -24,7 +24,7 @@ namespace PelnoDor.ViewModels.Handlers
         public int InsertJobDescription(JobDescriptionDBModel item) 
         {
 
-            var results = SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByNameAndDesc, item.Name, item.Description);
+            var results = SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.InsertJobDescription, item.Name, item.Description);
             var result = results.FirstOrDefault();
             return result.ID;
         }
@@ -45,7 +45,7 @@ namespace PelnoDor.ViewModels.Handlers
         {
             List<JobDescriptionDBModel> results = new List<JobDescriptionDBModel>();
 
-            return SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByCompany, item.ID.ToString());
+            return SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByCompanyID, item.ID.ToString());
         }
 
         public void DeleteJobDescription(JobDescriptionDBModel item) 
@@ -65,12 +65,12 @@ namespace PelnoDor.ViewModels.Handlers
 
         public List<CompanyDBModel> GetCompany() 
         {
-            return SqliteManager.ExecuteQuery<CompanyDBModel>(SqliteQueries.GetCompanies);
+            return SqliteManager.ExecuteQuery<CompanyDBModel>(SqliteQueries.GetCompany);
         }
 
         public void DeleteCompany(CompanyDBModel item) 
         {
-            SqliteManager.ExecuteCommand(SqliteCommands.DeleteCompanies, item.ID.ToString());
+            SqliteManager.ExecuteCommand(SqliteCommands.DeleteCompany, item.ID.ToString());
         }
 
         public void InsertJobDescriptionCompany(JobDescriptionDBModel jobDescription, CompanyDBModel company) 
@@ -82,7 +82,7 @@ namespace PelnoDor.ViewModels.Handlers
         {
             List<JobDescriptionCompanyDBModel> results = new List<JobDescriptionCompanyDBModel> ();
 
-            List<JobDescriptionCompanyDBModel> jdcList = SqliteManager.ExecuteQuery<JobDescriptionCompanyDBModel>(SqliteQueries.GetJobDescriptionCompanies);
+            List<JobDescriptionCompanyDBModel> jdcList = SqliteManager.ExecuteQuery<JobDescriptionCompanyDBModel>(SqliteQueries.GetJobDescriptionCompany);
 
             return jdcList.Where(jdc => jdc.Company.ID == company.ID).ToList();
         }

@@ -9,7 +9,8 @@ namespace PelnoDor.Shared
             Zone1a,
             Zone1b,
             Zone2,
-            Limbs
+            Limbs,
+            Conflicted
         }
     }
 

@@ -15,8 +15,6 @@ namespace PelnoDor.Models
 {
     partial class DocXGenerator
     {
-        private bool useDistance;
-        private string _planimetryImagePath;
 
         private void SetDevices(DocX doc)
         {

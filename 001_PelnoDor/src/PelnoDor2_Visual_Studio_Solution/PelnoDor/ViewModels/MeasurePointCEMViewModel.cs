@@ -32,7 +32,7 @@ namespace PelnoDor.ViewModels
         private Photo _photoSelected;
         private string _indexAndPlace;
         private string _descriptionToModify;
-        private List<string> _outputMessages;
+        private List<string> _outputMessages = new List<string>();
         private bool _autoGraph = false;
         private bool _doubleClickOnLimitToSelectFile = false;
         private bool _averageFeature = false;
@@ -130,7 +130,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 this._mDSelected = value;
-                this.IsMeasureDescriptorSelected = true;
+                this.IsMeasureDescriptorSelected = value != null;
 
                 if (value != null)
                 {
@@ -159,7 +159,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 this._methodSelected = value;
-                this.IsMethodSelected = true;
+                this.IsMethodSelected = value != null;
                 if (this.MethodSelected != null)
                 {
                     this.IsAverageMeasurePresent = this.MethodSelected.MeasuresList.Any(m => m.IsResultOfAverageMeasure);
@@ -181,7 +181,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 this._mSelected = value;
-                this.IsMeasureSelected = true;
+                this.IsMeasureSelected = value != null;
                 OnPropertyChanged("MSelected");
                 OnPropertyChanged("IsMeasureSelected");
             }
@@ -196,7 +196,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 this._graphSelected = value;
-                this.IsGraphSelected = true;
+                this.IsGraphSelected = value != null;
                 OnPropertyChanged("GraphSelected");
                 OnPropertyChanged("IsGraphSelected");
             }
@@ -211,7 +211,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 this._photoSelected = value;
-                this.IsPhotoSelected = true;
+                this.IsPhotoSelected = value != null;
                 OnPropertyChanged("PhotoSelected");
                 OnPropertyChanged("IsPhotoSelected");
             }
