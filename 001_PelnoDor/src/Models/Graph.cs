@@ -78,12 +78,16 @@ namespace PelnoDor.Models
 
         public void ExportPlotToPng(string path)
         {
-            OxyPlot.SkiaSharp.PngExporter.Export(PlotModel, path, 1200, 450, 96);
+            using (FileStream stream = File.Create(path))
+            {
+                new OxyPlot.SkiaSharp.PngExporter { Width = 1200, Height = 450, UseTextShaping = false }.Export(PlotModel, stream);
+            }
         }
 
         private static PlotModel NewPlotModel(string xAxisTitle, string yAxisTitle)
         {
             PlotModel model = new PlotModel { Background = OxyColors.White };
+            model.Legends.Add(new OxyPlot.Legends.Legend { LegendPosition = OxyPlot.Legends.LegendPosition.TopRight });
             model.Axes.Add(new LinearAxis { Position = AxisPosition.Bottom, Title = xAxisTitle, MajorGridlineStyle = LineStyle.Dot });
             model.Axes.Add(new LinearAxis { Position = AxisPosition.Left, Title = yAxisTitle, MajorGridlineStyle = LineStyle.Dot });
             return model;

@@ -150,7 +150,7 @@ namespace PelnoDor.Models
                                 {
                                     desc = dr.Place + "\n" + dr.Type + "\n" + dr.BrandModel + " (" + md.Description + ")";
                                 }
-                                code = "Pt " + string.Join(",", dict.Keys.ToArray());
+                                code += (string.IsNullOrEmpty(code) ? "Pt " : ",") + string.Join(",", dict.Keys.ToArray());
                                 if (string.IsNullOrEmpty(tMax))
                                 {
                                     tMax = GetMinValueFromTimeStrings(dict.Values.ToArray());

@@ -1465,7 +1465,7 @@ namespace PelnoDor.Models
 
         }
 
-        private double ConvertUMValue(double value, UnitValueEnumCEM input, UnitValueEnumCEM output)
+        internal static double ConvertUMValue(double value, UnitValueEnumCEM input, UnitValueEnumCEM output)
         {
             double val = value;
             if (output == UnitValueEnumCEM.Percentage)

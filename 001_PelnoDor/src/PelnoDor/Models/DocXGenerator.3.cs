@@ -246,8 +246,8 @@ namespace PelnoDor.Models
 
 
         #region Personal Methods
-        private void SetCellProperties(Cell cell, string text, float fontsize, string color, string backgroundColor, bool isBold, int[] margin,
-            string horizontalAlignment, bool underlined = false)
+        internal static void SetCellProperties(Cell cell, string text, float fontsize, string color, string backgroundColor, bool isBold, int[] margin,
+            string horizontalAlignment, bool underlined = false, bool italic = false)
         {
             if (isBold)
             {
@@ -261,7 +261,11 @@ namespace PelnoDor.Models
             {
                 cell.Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             }
-            cell.Paragraphs.First().Font(ff);
+            if (italic)
+            {
+                cell.Paragraphs.First().Italic();
+            }
+            cell.Paragraphs.First().Font(new FontFamily("Arial"));
             cell.Paragraphs.First().Alignment = horizontalAlignment == "center" ? Alignment.center : horizontalAlignment == "right" ? Alignment.right : Alignment.left;
 
             if (!string.IsNullOrEmpty(backgroundColor))
@@ -364,7 +368,7 @@ namespace PelnoDor.Models
             }
             return null;
         }
-        private void MergeAndFormatCells(Row r, int from, int to)
+        internal static void MergeAndFormatCells(Row r, int from, int to)
         {
             int n = to - from;
             r.MergeCells(from, to);
@@ -416,7 +420,7 @@ namespace PelnoDor.Models
             }
 
         }
-        private Picture PicFromFile(string path, DocX document)
+        internal static Picture PicFromFile(string path, DocX document)
         {
             byte[] ss = File.ReadAllBytes(path);
             MemoryStream moria = new MemoryStream(ss);
@@ -479,7 +483,7 @@ namespace PelnoDor.Models
             }
 
         }
-        private Picture PicFromFile2(string path, DocX document, double maxWidthInches)
+        internal static Picture PicFromFile2(string path, DocX document, double maxWidthInches)
         {
             using (MemoryStream ms = new MemoryStream())
             {
@@ -499,7 +503,7 @@ namespace PelnoDor.Models
             }
 
         }
-        private void AdjustImage(string imgloc, Picture img, double maxWidthInches)
+        private static void AdjustImage(string imgloc, Picture img, double maxWidthInches)
         {
             System.Drawing.Image thumbnail = new Bitmap(imgloc);
             int width = (int)(maxWidthInches * 100);
@@ -543,7 +547,7 @@ namespace PelnoDor.Models
 
         }
         #region String Methods
-        private int CalculateDifferenceBetweenTwoString(string s1, string s2)
+        internal static int CalculateDifferenceBetweenTwoString(string s1, string s2)
         {
             List<string> diff;
             IEnumerable<string> x1cars = s1.Split(' ').Distinct();

@@ -303,6 +303,7 @@ namespace PelnoDor.ViewModels
                     _selectedMeasurePoint = value;
                     OnPropertyChanged("SelectedMeasurePoint");
                     OnPropertyChanged("CanChangeVirtual");
+                    OpenMeasurePoint.RaiseCanExecuteChanged();
                 }
             }
         }

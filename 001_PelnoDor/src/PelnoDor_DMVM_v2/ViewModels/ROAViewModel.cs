@@ -418,6 +418,7 @@ namespace PelnoDor.ViewModels
                     _selectedMeasurePoint = value;
                     OnPropertyChanged("SelectedMeasurePoint");
                     OnPropertyChanged("CanChangeVirtual");
+                    OpenMeasurePoint.RaiseCanExecuteChanged();
                 }
             }
         }

@@ -21,7 +21,7 @@ namespace PelnoDor.Models
             float topMargin = 38f;
             float dxMargin = 47f;
 
-            double spaceAvail = Convert.ToDouble(document.PageWidth - sxMargin - dxMargin);
+            double spaceAvail = System.Convert.ToDouble(document.PageWidth - sxMargin - dxMargin);
 
             var list = vm.List; // Prendo la lista direttamente dal ViewModel iniziale.
             var mpcount = list.Count;
@@ -409,7 +409,7 @@ namespace PelnoDor.Models
                         var posPlace = document.AddTable(1, 1);
                         posPlace.Alignment = Novacode.Alignment.center;
                         posPlace.SetColumnWidth(0, 5500);
-                        SetCellProperties(posPlace.Rows[0].Cells[0], $"SCHEDA {i + 1}{(char)('a' + k)} - {descPost} - {distance} {unitDis}", 11, "#ffcc66", "#7F7F7F", true, margins, "center");
+                        SetCellProperties(posPlace.Rows[0].Cells[0], $"SCHEDA {i + 1}{(char)('a' + k)} - {descPost}" + (distance >= 0 ? $" - {distance} {unitDis}" : ""), 11, "#ffcc66", "#7F7F7F", true, margins, "center");
                         lastMP.InsertTableBeforeSelf(posPlace).AutoFit = Novacode.AutoFit.Window;
 
 
@@ -477,7 +477,7 @@ namespace PelnoDor.Models
                                     SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
                                 }
                                 SetCellProperties(t4.Rows[lastRow1Table].Cells[5], lawLimitList[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], (lawLimit == "o" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], (lawLimit == "m" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
                                 
                                 string outcome = "";
                                 string outcomeColor = "";

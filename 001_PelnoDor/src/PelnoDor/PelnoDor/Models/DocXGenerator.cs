@@ -81,7 +81,8 @@ namespace PelnoDor.Models
 
                           tab.Alignment = Novacode.Alignment.center;
 
-                          p.InsertTableAfterSelf(tab).AutoFit = Novacode.AutoFit.Window;
+                          p.InsertTableBeforeSelf(tab).AutoFit = Novacode.AutoFit.Window;
+                          p.InsertParagraphBeforeSelf(string.Empty);
 
                           doc.ReplaceText("DevicesTable"+i, "", false, RegexOptions.None);
                           i++;
@@ -99,7 +100,7 @@ namespace PelnoDor.Models
 
         private void InsertPreference(DocX doc)
         {
-            PreferencesViewModel preferenceManager = new PreferencesViewModel();
+            PreferencesViewModel preferenceManager = new PreferencesViewModel(null);
 
             //Header first page
             if (String.IsNullOrEmpty(preferenceManager.Header))

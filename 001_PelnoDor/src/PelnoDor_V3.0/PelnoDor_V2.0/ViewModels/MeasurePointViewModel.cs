@@ -226,7 +226,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 _mDSelected = value;
-                IsMeasureDescriptorSelected = true;
+                IsMeasureDescriptorSelected = value != null;
                 if(value != null) MeasureDescription = value.Description;
                 OnPropertyChanged("MDSelected");
             }
@@ -238,7 +238,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 _mSelected = value;
-                IsMeasureSelected = true;
+                IsMeasureSelected = value != null;
                 OnPropertyChanged("MSelected");
             }
         }
@@ -248,7 +248,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 _graphSelected = value;
-                IsGraphSelected = true;
+                IsGraphSelected = value != null;
                 OnPropertyChanged("GraphSelected");
             }
         }
@@ -258,7 +258,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 _photoSelected = value;
-                IsPhotoSelected = true;
+                IsPhotoSelected = value != null;
                 OnPropertyChanged("PhotoSelected");
             }
         }
@@ -727,6 +727,7 @@ namespace PelnoDor.ViewModels
                         }
                     }
                     GraphSelected.Location = fullPath;
+                    GraphSelected.Status = true;
                 }
             }
         }
@@ -772,6 +773,7 @@ namespace PelnoDor.ViewModels
                             }
                         }
                         GraphSelected.Location = fullPath;
+                        GraphSelected.Status = true;
                     }
                 }
             }
@@ -785,6 +787,7 @@ namespace PelnoDor.ViewModels
             if (IsGraphSelected)
             {
                 GraphSelected.Location = "";
+                GraphSelected.Status = false;
             }
         }
         private bool CanViewGraph()

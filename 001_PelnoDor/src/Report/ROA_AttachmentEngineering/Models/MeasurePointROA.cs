@@ -11,6 +11,7 @@ namespace PelnoDor.Models
         public MeasurePointROA() : base()
         {
             _descList = new ObservableCollection<MeasureDescriptor>();
+            _selectedJobDescription = new SerializableDictionary<string, JobDescription>();
 
         }
 

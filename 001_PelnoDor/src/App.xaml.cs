@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Windows;
+using PelnoDor.DAL;
+using PelnoDor.Helpers;
+using PelnoDor.ViewModels;
+
+namespace PelnoDor
+{
+    public partial class App : Application
+    {
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            PrepareDatabase();
+
+            var window = new MainWindow();
+            MainWindow = window;
+            window.Show();
+
+            // Un file .rsf passato sulla riga di comando (doppio clic sul file) viene aperto subito.
+            if (e.Args.Length > 0 && File.Exists(e.Args[0]))
+            {
+                ((AllViewModels)window.DataContext).OpenFromStart(e.Args[0]);
+            }
+        }
+
+        // Crea %ProgramData%\ALRARO e lancia lo script del database (CREATE TABLE IF NOT EXISTS, INSERT OR IGNORE):
+        // su una macchina pulita crea il database, altrimenti non cambia nulla.
+        private static void PrepareDatabase()
+        {
+            try
+            {
+                try
+                {
+                    new CommonApplicationData("ALRARO", "", true);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // La cartella esiste ma l'utente non può cambiarne i permessi.
+                    Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ALRARO"));
+                }
+
+                if (!SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase")))
+                {
+                    MessageBox.Show("Impossibile creare o aggiornare il database dell'applicazione.", "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Impossibile preparare il database dell'applicazione:\n" + ex.Message, "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+    }
+}
