@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Windows;
 using PelnoDor.DAL;
@@ -28,27 +27,8 @@ namespace PelnoDor
         // su una macchina pulita crea il database, altrimenti non cambia nulla.
         private static void PrepareDatabase()
         {
-            try
-            {
-                try
-                {
-                    new CommonApplicationData("ALRARO", "", true);
-                }
-                catch (UnauthorizedAccessException)
-                {
-                    // La cartella esiste ma l'utente non può cambiarne i permessi.
-                    Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ALRARO"));
-                }
-
-                if (!SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase")))
-                {
-                    MessageBox.Show("Impossibile creare o aggiornare il database dell'applicazione.", "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
-                }
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("Impossibile preparare il database dell'applicazione:\n" + ex.Message, "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
+            new CommonApplicationData("ALRARO", "", true);
+            SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase"));
         }
     }
 }

@@ -1041,7 +1041,7 @@ namespace PelnoDor.ViewModels
                     if (CommonPath.Length == 0 && Paths.All(str => str.StartsWith(PathSegment)))
                         CommonPath = PathSegment;
 
-                    else if (Paths.All(str => str.StartsWith(CommonPath + Separator + PathSegment)))
+                    else if (Paths.All(str => str.StartsWith(CommonPath + Separator + PathSegment + Separator)))
                         CommonPath += Separator + PathSegment;
 
                     else break;
