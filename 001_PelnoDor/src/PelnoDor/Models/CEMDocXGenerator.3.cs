@@ -761,16 +761,16 @@ namespace PelnoDor.Models
                                         {
                                             if (m.ParentMethod == "Analisi in frequenza o Wideband")
                                             {
-                                                if (m.Type == "Magnetico")
+                                                if (m.Type == "Magnetico" && contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{m.Value}");
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                 }
-                                                if (m.Type == "Elettrico")
+                                                if (m.Type == "Elettrico" && contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Text == "")
                                                 {
-                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
+                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter)}");
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;

@@ -660,7 +660,7 @@ namespace PelnoDor.Models
           else if(m.Type == "Elettrico")
           {
            t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
@@ -751,7 +751,7 @@ namespace PelnoDor.Models
            else if(m.Type == "Elettrico")
            {
             t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
             t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
             t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
@@ -852,7 +852,7 @@ namespace PelnoDor.Models
            else if(m.Type == "Elettrico")
            {
             t2.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
             t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(ff);
             t2.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
 
@@ -1160,14 +1160,14 @@ namespace PelnoDor.Models
           if(!string.IsNullOrEmpty(m.TypeSecondValue))
           {
            table.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
            table.Rows[r + 2].Cells[3].Paragraphs.First().Font(ff);
            table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
            table.Rows[r + 2].Cells[3].Paragraphs.First().Color(c);
            table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
           }
           table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
           table.Rows[r + 2].Cells[4].Paragraphs.First().Font(ff);
           table.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
 

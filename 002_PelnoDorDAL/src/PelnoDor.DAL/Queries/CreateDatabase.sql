@@ -17,5 +17,5 @@ INSERT OR IGNORE INTO Constants (Key, Value) VALUES
 ('CemUseNew2023ELaw', 'False'),
 ('CemAverageFeature', 'False'),
 ('CemZonizationThresholdLevel', '0'),
-('CemWarningThresholdHighlight', '0'),
-('UseZeroAreaColumns', 'False');
+('CemWarningThresholdHighlight', 'False'),
+('UseZeroAreaColumns', '0');
