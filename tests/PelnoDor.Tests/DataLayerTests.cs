@@ -19,6 +19,10 @@ namespace PelnoDor.Tests
         {
             Cache cache = Cache.GetInstance();
             Assert.Equal("pack://application:,,,/logo.png", cache.GetConstant<string>(Constant.LogoImageStr));
+            // the defaults have the types that Preferences and the CEM report read them with
+            Assert.False(cache.GetConstant<bool>(Constant.CemWarningThresholdHighlight));
+            Assert.Equal(0, cache.GetConstant<int>(Constant.UseZeroAreaColumns));
+            Assert.Equal(0, cache.GetConstant<int>(Constant.CemZonizationThresholdLevel));
             cache.UpdateConstant(Constant.CemAutoGraph, true);
             Assert.True(cache.GetConstant<bool>(Constant.CemAutoGraph));
             cache.UpdateConstant(Constant.CemAutoGraph, false);
