@@ -265,7 +265,7 @@ namespace PelnoDor.Models
             {
                 cell.Paragraphs.First().Italic();
             }
-            cell.Paragraphs.First().Font(new FontFamily("Arial"));
+            cell.Paragraphs.First().Font(ff);
             cell.Paragraphs.First().Alignment = horizontalAlignment == "center" ? Alignment.center : horizontalAlignment == "right" ? Alignment.right : Alignment.left;
 
             if (!string.IsNullOrEmpty(backgroundColor))
