@@ -82,6 +82,43 @@ namespace PelnoDor.Tests
         }
 
         [Fact]
+        public void ImportOfExposureOfSecondsComputesLimitsGAndJ()
+        {
+            MeasureDescriptor md = Import("5", UnitTimeEnum.s, 0.002, 1.0, 50);
+
+            Assert.Equal(new[] { LawLimitEnum.a, LawLimitEnum.b, LawLimitEnum.c, LawLimitEnum.g, LawLimitEnum.j, LawLimitEnum.m, LawLimitEnum.o }, md.List.Select(m => m.LawLimit).ToArray());
+        }
+
+        [Fact]
+        public void CountsGraphIsOneForDescriptorWithDistanceAndGoesWithItsMeasures()
+        {
+            var point = new MeasurePointROA();
+            var vm = new MeasurePointViewModel(point, 1) { MeasureDescription = "Banco saldatura", Distance = "1,2", UnitDistanceSelected = UnitDistanceEnum.m };
+            Execute(vm.AddMeasureDescriptor);
+            vm.LawLimitSelected = LawLimitEnum.n;
+            vm.UnitTimeSelected = UnitTimeEnum.ore;
+            vm.Time = "2";
+            vm.Value = "50";
+            Execute(vm.AddMeasure);
+            MeasureDescriptor md = point.DescList[0];
+
+            vm.MSelected = md.List[0];
+            Execute(vm.SetNoise);
+            vm.Distance = "1,5";
+            Execute(vm.UpdateDistance);
+            vm.MDSelected = md;
+            vm.MSelected = md.List[1];
+            Execute(vm.SetNoise);
+            Assert.Single(md.GraphsList, g => g.GraphType == "Conteggi");
+
+            vm.MSelected = md.List[1];
+            Execute(vm.DeleteSelectedMeasure);
+            vm.MSelected = md.List[0];
+            Execute(vm.DeleteSelectedMeasure);
+            Assert.DoesNotContain(md.GraphsList, g => g.GraphType == "Conteggi");
+        }
+
+        [Fact]
         public void ImportIsRefusedWithoutTimeOrOnDescriptorWithMeasures()
         {
             Assert.Empty(Import("", UnitTimeEnum.ore, 0.002, 1.0, 50).List);
@@ -123,13 +160,10 @@ namespace PelnoDor.Tests
             var vm = new MeasurePointViewModel(point, 1) { MeasureDescription = "Banco 2" };
             Execute(vm.AddMeasureDescriptor);
 
-            vm.LawLimitSelected = LawLimitEnum.g;
-            vm.UnitTimeSelected = UnitTimeEnum.s;
-            vm.Time = "5";
-            vm.Value = "10";
-            Execute(vm.AddMeasure);
             vm.LawLimitSelected = LawLimitEnum.m;
+            vm.UnitTimeSelected = UnitTimeEnum.s;
             vm.Time = "1001";
+            vm.Value = "10";
             Execute(vm.AddMeasure);
 
             Assert.Empty(point.DescList[0].List);

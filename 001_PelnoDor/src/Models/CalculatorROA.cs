@@ -76,7 +76,6 @@ namespace PelnoDor.Models
                     break;
                 case LawLimitEnum.g:
                 case LawLimitEnum.j:
-                    if (t <= 10) throw new Exception("I limiti g e j si applicano solo a tempi di esposizione superiori a 10 s!");
                     m.WaveLenght = m.LawLimit == LawLimitEnum.g ? "380-1400 nm" : "780-1400 nm";
                     m.FinalValue = m.Value;
                     m.LimitValue = (m.LawLimit == LawLimitEnum.g ? 28000000 : 6000000) / CAlpha;

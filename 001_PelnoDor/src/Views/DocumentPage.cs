@@ -225,6 +225,14 @@ namespace PelnoDor.Views
         private void PointsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var point = ((DataGrid)sender).SelectedItem as TPoint;
+            if (_vm != null && point == null && Vm.SelectedMeasurePoint != null
+                && !((IEnumerable<TPoint>)Vm.List).Contains((TPoint)Vm.SelectedMeasurePoint)
+                && !((IEnumerable<TPoint>)Vm.VirtualPointsList).Contains((TPoint)Vm.SelectedMeasurePoint))
+            {
+                // Il punto selezionato è stato eliminato: il view model perde la selezione, come con "Deseleziona".
+                Vm.SelectedMeasurePoint = null;
+            }
+
             if (_vm == null || point == null || point == (TPoint)Vm.SelectedMeasurePoint)
             {
                 return;

@@ -311,7 +311,7 @@ namespace PelnoDor.Models
             //adeguato, altrimenti aggiunge una nuova misurazione ai grafici con valori di default
             if (foundCounts)
             {
-                if (!GraphsList.Where(g => g.GraphType == "Conteggi" && g.Parent == Description).Any())
+                if (!GraphsList.Where(g => g.GraphType == "Conteggi" && (g.Parent == Description || g.Parent == Description + " - " + Distance + " " + UnitDistance)).Any())
                 {
                     GraphsList.Add(new Graph() { GraphType = "Conteggi", Parent = Description, IsMain = false });
                 }
@@ -341,7 +341,8 @@ namespace PelnoDor.Models
                         continue;
                     }
                 }
-                if (GraphsList[i].GraphType == "Conteggi" && GraphsList[i].Parent == Description)
+                if ((GraphsList[i].GraphType == "Conteggi" && GraphsList[i].Parent == Description)
+                    || (GraphsList[i].GraphType == "Conteggi" && GraphsList[i].Parent == Description + " - " + Distance + " " + UnitDistance))
                 {
                     if (!List.Any(p => p.CountsValue))
                     {
