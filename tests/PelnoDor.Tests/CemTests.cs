@@ -44,6 +44,7 @@ namespace PelnoDor.Tests
         [InlineData("cem_wp.xlsx", "Picco ponderato", "2013/35 LOW", "Magnetico", 23.4, "Percentage", true)]
         [InlineData("cem_spectrum.txt", "Analisi in frequenza o Wideband", "Lavoratori 2013/35", "Magnetico", 12.5, "MicroTesla", true)]
         [InlineData("cem_freq.r53", "Analisi in frequenza o Wideband", "DPCM 08/07/03 n. 200", "Magnetico", 0.125, "MicroTesla", true)]
+        [InlineData("cem_static.txt", "Campo statico", "2013/35 LA DMIA (0.5 mT)", "Magnetico", 12.3, "MilliTesla", false)]
         [InlineData("cem_hf.r53", "Alta frequenza", "DPCM 08/07/03 n. 199", "Elettrico", 7.5, "VoltPerMeter", false)]
         [InlineData("cem_24h.txt", "24 ore", "DPCM 08/07/03 n. 200", "Magnetico", 0.045, "MicroTesla", true)]
         [InlineData("cem_24h_new.txt", "24 ore", "DPCM 08/07/03 n. 200", "Magnetico", 0.034, "MicroTesla", true)]

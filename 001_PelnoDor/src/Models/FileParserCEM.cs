@@ -311,6 +311,7 @@ namespace PelnoDor.Models
                     }
                     else
                         _unitValue = UnitValueEnumCEM.Tesla;
+                    _value = GetValueStaticField(_filePath);
 
                     return;
                 }
@@ -510,6 +511,15 @@ namespace PelnoDor.Models
 
             //RETURN MAX VALUE FOR THE VALUES IN LINES
             return lines.Select(x => { return double.Parse(x, c); }).ToList().Max();
+        }
+
+        //GET VALUE STATIC FIELD TXT: il primo numero scritto con l'unità rilevata (es. "12.3 mT")
+
+        private double GetValueStaticField(string filepath)
+        {
+            string unit = _unitValue == UnitValueEnumCEM.MicroTesla ? "µT" : _unitValue == UnitValueEnumCEM.MilliTesla ? "mT" : "T";
+            Match match = Regex.Match(File.ReadAllText(filepath), @"(\d+(?:[.,]\d+)?)\s*" + unit + @"\b");
+            return double.Parse(match.Groups[1].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
         }
 
         //GET VALUE FREQ ANALYSIS FROM R53

@@ -14,6 +14,8 @@ namespace PelnoDor.Models
         private string _hzStr = "---";
         private double _value;
         private string _valueStr = "---";
+        private UnitValueEnumCEM _unitValue;
+        private UnitFreqEnumCEM _unitFreq;
         private bool _outCome = true;
         private string _averageMeasuresSummary;
 
@@ -39,8 +41,6 @@ namespace PelnoDor.Models
         public bool IsResultOfRMSThreeHighgCalculation { get; set; }
         public bool IsResultOfAverageMeasure { get; set; }
         public bool IsAverageMeasure { get; set; }
-        public UnitValueEnumCEM UnitValue { get; set; }
-        public UnitFreqEnumCEM UnitFreq { get; set; }
         public string TypeValue { get; set; }
         public double SecondValue { get; set; }
         public string TypeSecondValue { get; set; }
@@ -64,6 +64,26 @@ namespace PelnoDor.Models
             {
                 _isUsed = value;
                 OnPropertyChanged("IsUsed");
+            }
+        }
+
+        public UnitValueEnumCEM UnitValue
+        {
+            get { return _unitValue; }
+            set
+            {
+                _unitValue = value;
+                OnPropertyChanged("UnitValue");
+            }
+        }
+
+        public UnitFreqEnumCEM UnitFreq
+        {
+            get { return _unitFreq; }
+            set
+            {
+                _unitFreq = value;
+                OnPropertyChanged("UnitFreq");
             }
         }
 
