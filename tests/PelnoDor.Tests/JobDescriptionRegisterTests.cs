@@ -24,6 +24,7 @@ namespace PelnoDor.Tests
             register.AddCompany.Execute();
             register.CompanySelected = register.CompanyList.Single(c => c.Name == "Officine Rossi");
             Assert.Contains(page.CompanyTemplateList, c => c.Name == "Officine Rossi");
+            page.CompanySelected = page.CompanyTemplateList.Single(c => c.Name == "Officine Rossi");
 
             register.JobDescription = "Saldatore";
             register.JobDescriptionDescription = "Saldatura ad arco";
@@ -38,6 +39,9 @@ namespace PelnoDor.Tests
             register.UpdateSelectedJobDescription.Execute();
             register.Company = "Officine Rossi Spa";
             register.UpdateSelectedCompany.Execute();
+            // The refreshed lists still hold the selections that the views bind two-way.
+            Assert.Contains(page.CompanySelected, page.CompanyTemplateList);
+            Assert.Contains(register.CompanySelected, register.CompanyList);
             int companyId = register.CompanySelected.ID;
             Assert.Contains(SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByCompanyID, companyId.ToString()), jd => jd.Name == "Saldatore TIG");
             Assert.Contains(SqliteManager.ExecuteQuery<CompanyDBModel>(SqliteQueries.GetCompany), c => c.ID == companyId && c.Name == "Officine Rossi Spa");

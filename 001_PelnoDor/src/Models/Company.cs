@@ -17,5 +17,16 @@ namespace PelnoDor.Models
         public int ID { get; set; }
 
         public string Name { get; set; }
+
+        //Sono lo stesso elemento quando hanno lo stesso ID: le selezioni restano valide quando le liste vengono rilette dal database
+        public override bool Equals(object obj)
+        {
+            return obj is Company other && other.ID == ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID;
+        }
     }
 }

@@ -16,5 +16,16 @@ namespace PelnoDor.Models
         public Company Company { get; set; }
 
         public JobDescription JobDescription { get; set; }
+
+        //Sono lo stesso elemento quando hanno lo stesso ID: le selezioni restano valide quando le liste vengono rilette dal database
+        public override bool Equals(object obj)
+        {
+            return obj is JobDescriptionCompany other && other.ID == ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID;
+        }
     }
 }
