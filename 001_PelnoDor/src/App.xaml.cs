@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows;
 using PelnoDor.DAL;
@@ -25,9 +26,16 @@ namespace PelnoDor
 
         // Crea %ProgramData%\ALRARO e lancia lo script del database (CREATE TABLE IF NOT EXISTS, INSERT OR IGNORE):
         // su una macchina pulita crea il database, altrimenti non cambia nulla.
+        // Vi copia anche sqlite3.exe con le sue librerie, se mancano: SqliteManager.DumpDBOrTable lo lancia da lì.
         private static void PrepareDatabase()
         {
             new CommonApplicationData("ALRARO", "", true);
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ALRARO");
+            foreach (string file in new[] { "sqlite3.exe", "System.Data.SQLite.dll", "e_sqlite3.dll" })
+            {
+                string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+                if (File.Exists(source) && !File.Exists(Path.Combine(folder, file))) File.Copy(source, Path.Combine(folder, file));
+            }
             SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase"));
         }
     }
