@@ -225,15 +225,21 @@ namespace PelnoDor.Views
         private void PointsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var point = ((DataGrid)sender).SelectedItem as TPoint;
-            if (_vm != null && point == null && Vm.SelectedMeasurePoint != null
-                && !((IEnumerable<TPoint>)Vm.List).Contains((TPoint)Vm.SelectedMeasurePoint)
-                && !((IEnumerable<TPoint>)Vm.VirtualPointsList).Contains((TPoint)Vm.SelectedMeasurePoint))
+            if (_vm == null)
+            {
+                return;
+            }
+
+            var selected = (TPoint)Vm.SelectedMeasurePoint;
+            if (point == null && selected != null
+                && !((IEnumerable<TPoint>)Vm.List).Contains(selected)
+                && !((IEnumerable<TPoint>)Vm.VirtualPointsList).Contains(selected))
             {
                 // Il punto selezionato è stato eliminato: il view model perde la selezione, come con "Deseleziona".
                 Vm.SelectedMeasurePoint = null;
             }
 
-            if (_vm == null || point == null || point == (TPoint)Vm.SelectedMeasurePoint)
+            if (point == null || point == selected)
             {
                 return;
             }
