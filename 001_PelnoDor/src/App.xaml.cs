@@ -34,7 +34,8 @@ namespace PelnoDor
             foreach (string file in new[] { "sqlite3.exe", "System.Data.SQLite.dll", "e_sqlite3.dll" })
             {
                 string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
-                if (File.Exists(source) && !File.Exists(Path.Combine(folder, file))) File.Copy(source, Path.Combine(folder, file));
+                string target = Path.Combine(folder, file);
+                if (File.Exists(source) && !File.Exists(target)) File.Copy(source, target);
             }
             SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase"));
         }
