@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using PelnoDor.DAL;
 using PelnoDor.DAL.DbModels;
@@ -48,9 +49,19 @@ namespace PelnoDor.Tests
         }
 
         [Fact]
-        public void FailingCommandReportsFalse()
+        public void FailingCommandReportsFalseAndFailingQueryThrows()
         {
             Assert.False(SqliteManager.ExecuteCommand("INSERT INTO MissingTable VALUES (1);"));
+
+            Assert.True(SqliteManager.ExecuteCommand("ALTER TABLE TaskPlaceDescriptions RENAME TO TaskPlaceDescriptionsAside;"));
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => SqliteManager.ExecuteQuery<TaskPlaceDescriptionDBModel>(SqliteQueries.GetTaskPlaceDescriptions));
+            }
+            finally
+            {
+                SqliteManager.ExecuteCommand("ALTER TABLE TaskPlaceDescriptionsAside RENAME TO TaskPlaceDescriptions;");
+            }
         }
     }
 }

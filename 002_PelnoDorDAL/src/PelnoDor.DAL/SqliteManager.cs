@@ -130,6 +130,8 @@ namespace PelnoDor.DAL
             }
             catch (Exception)
             {
+                // una lista vuota o parziale non è il risultato della query: l'errore arriva al chiamante
+                throw;
             }
             return results;
         }
