@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Windows;
 using PelnoDor.DAL;
@@ -26,17 +25,10 @@ namespace PelnoDor
 
         // Crea %ProgramData%\ALRARO e lancia lo script del database (CREATE TABLE IF NOT EXISTS, INSERT OR IGNORE):
         // su una macchina pulita crea il database, altrimenti non cambia nulla.
-        // Vi copia anche sqlite3.exe con le sue librerie, se mancano: SqliteManager.DumpDBOrTable lo lancia da lì.
+        // sqlite3.exe resta nella cartella del programma: SqliteManager.DumpDBOrTable lo lancia da lì, non dalla cartella condivisa.
         private static void PrepareDatabase()
         {
             new CommonApplicationData("ALRARO", "", true);
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ALRARO");
-            foreach (string file in new[] { "sqlite3.exe", "System.Data.SQLite.dll", "e_sqlite3.dll" })
-            {
-                string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
-                string target = Path.Combine(folder, file);
-                if (File.Exists(source) && !File.Exists(target)) File.Copy(source, target);
-            }
             SqliteManager.ExecuteCommand(SqliteManager.GetQuery("CreateDatabase"));
         }
     }

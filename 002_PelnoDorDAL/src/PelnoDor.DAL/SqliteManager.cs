@@ -177,7 +177,7 @@ namespace PelnoDor.DAL
             string alraroFolderData = string.Join(string.Empty, new string[] { commonApplicationData, "/ALRARO/" }).Replace("\\", "/");
             var script = string.Format(".open {0}PelnoDor.sqlite\n.cd {0}\n.output bck.sql\n.dump {1}{2}{3}\n.quit", alraroFolderData, tableName != null ? "'" : string.Empty, tableName ?? string.Empty, tableName != null ? "'" : string.Empty);
             File.WriteAllText(string.Format("{0}executeBck.sql", alraroFolderData), script);
-            ExecuteBatchCommand(string.Format("{0}sqlite3.exe < {0}executeBck.sql", alraroFolderData), true);
+            ExecuteBatchCommand(string.Format("\"{1}sqlite3.exe\" < {0}executeBck.sql", alraroFolderData, AppDomain.CurrentDomain.BaseDirectory), true);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             string bckPath = string.Join(string.Empty, new string[] { alraroFolderData, "bck.sql" });
