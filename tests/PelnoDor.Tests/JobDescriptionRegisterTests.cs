@@ -46,6 +46,11 @@ namespace PelnoDor.Tests
             Assert.Contains(SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByCompanyID, companyId.ToString()), jd => jd.Name == "Saldatore TIG");
             Assert.Contains(SqliteManager.ExecuteQuery<CompanyDBModel>(SqliteQueries.GetCompany), c => c.ID == companyId && c.Name == "Officine Rossi Spa");
 
+            // the list controls write null when their lists are rebuilt: nothing is selected then
+            register.JobDescriptionCompanySelected = null;
+            register.CompanySelected = null;
+            Assert.False(register.IsCompanySelected || register.IsJobDescriptionCompanySelected);
+
             register.CompanySelected = register.CompanyList.Single(c => c.ID == companyId);
             register.DeleteSelectedCompany.Execute();
 

@@ -90,6 +90,14 @@ namespace PelnoDor.Tests
         }
 
         [Fact]
+        public void ImportWithExposureTimeNotAWholeNumberAddsNoMeasure()
+        {
+            MeasureDescriptor md = Import("1,5", UnitTimeEnum.min, 0.002, 1.0, 50);
+
+            Assert.Empty(md.List);
+        }
+
+        [Fact]
         public void CountsGraphIsOneForDescriptorWithDistanceAndGoesWithItsMeasures()
         {
             var point = new MeasurePointROA();

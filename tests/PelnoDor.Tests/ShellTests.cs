@@ -64,7 +64,11 @@ namespace PelnoDor.Tests
             }
             var shell = new AllViewModels();
 
-            shell.OpenFromStart(path);
+            // another program has the document open for reading
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                shell.OpenFromStart(path);
+            }
 
             Assert.Same(shell, shell.CurrentPageViewModel);
             Assert.True(shell.IsMain);

@@ -1184,7 +1184,7 @@ namespace PelnoDor.ViewModels
 
             if (formPath != "")
             {
-                using (Stream fileStream = new FileStream(formPath, FileMode.Open))
+                using (Stream fileStream = new FileStream(formPath, FileMode.Open, FileAccess.Read))
                 using (var reader = new XmlTextReader(fileStream))
                 {
                     reader.DtdProcessing = DtdProcessing.Prohibit;
@@ -1237,7 +1237,7 @@ namespace PelnoDor.ViewModels
 
             if (formPath != "")
             {
-                using (Stream fileStream = new FileStream(formPath, FileMode.Open))
+                using (Stream fileStream = new FileStream(formPath, FileMode.Open, FileAccess.Read))
                 using (var reader = new XmlTextReader(fileStream))
                 {
                     reader.DtdProcessing = DtdProcessing.Prohibit;

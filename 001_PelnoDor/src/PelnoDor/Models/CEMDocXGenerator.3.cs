@@ -100,9 +100,9 @@ namespace PelnoDor.Models
                 }
             }
             #region Picco ponderato
-            if (pwMeasureQty > 0 || hfMHasData == 1)
+            if (pwMeasureQty > 0)
             {
-                Table contentTable = document.AddTable(3 + pwMeasureQty + hfMHasData + hfMMeasureQty, 17);
+                Table contentTable = document.AddTable(3 + pwMeasureQty, 17);
                 contentTable.Design = TableDesign.TableGrid;
                 #region Set width
                 contentTable.SetColumnWidth(0, 350);
@@ -1145,6 +1145,22 @@ namespace PelnoDor.Models
                                                     case "Popolazione Racc. '99/519":
                                                         if (m.Type == "Elettrico")
                                                         {
+                                                            if (m.OutComes[0])
+                                                            {
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                            }
+                                                            else
+                                                            {
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                            }
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
@@ -1576,6 +1592,25 @@ namespace PelnoDor.Models
                                             }
                                             #endregion
 
+                                        }
+                                    }
+                                    if (zonConfLvl > 0)
+                                    {
+                                        int[] margins = new int[] { 5, 5 };
+                                        switch (method.CalculateZonization(zonConfLvl))
+                                        {
+                                            case Zones.Zone0:
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 0", 11, "#4EA72E", "#F2F2F2", true, margins, "center", false, false);
+                                                break;
+                                            case Zones.Zone1a:
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1a", 11, "#FFC000", "#F2F2F2", true, margins, "center", false, false);
+                                                break;
+                                            case Zones.Zone1b:
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1b", 11, "#C00000", "#F2F2F2", true, margins, "center", false, false);
+                                                break;
+                                            case Zones.Zone2:
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 2", 11, "#7030A0", "#F2F2F2", true, margins, "center", false, false);
+                                                break;
                                         }
                                     }
                                     rIndx++;

@@ -681,19 +681,26 @@ namespace PelnoDor.Models
             object oOutput = output;
             object oFormat = format;
 
-            oDoc = oWord.Documents.Open(ref oInput,
-                ref oMissing, ref readOnly, ref oMissing, ref oMissing,
-                ref oMissing, ref oMissing, ref oMissing, ref oMissing,
-                ref oMissing, ref oMissing, ref isVisible, ref oMissing,
-                ref oMissing, ref oMissing, ref oMissing);
+            try
+            {
+                oDoc = oWord.Documents.Open(ref oInput,
+                    ref oMissing, ref readOnly, ref oMissing, ref oMissing,
+                    ref oMissing, ref oMissing, ref oMissing, ref oMissing,
+                    ref oMissing, ref oMissing, ref isVisible, ref oMissing,
+                    ref oMissing, ref oMissing, ref oMissing);
 
-            oDoc.Activate();
-            oDoc.SaveAs(ref oOutput, ref oFormat, ref oMissing, ref oMissing,
-                ref oMissing, ref oMissing, ref oMissing, ref oMissing,
-                ref oMissing, ref oMissing, ref oMissing, ref oMissing,
-                ref oMissing, ref oMissing, ref oMissing, ref oMissing);
-            object saveChanges = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
-            oWord.Quit(ref saveChanges, ref oMissing, ref oMissing);
+                oDoc.Activate();
+                oDoc.SaveAs(ref oOutput, ref oFormat, ref oMissing, ref oMissing,
+                    ref oMissing, ref oMissing, ref oMissing, ref oMissing,
+                    ref oMissing, ref oMissing, ref oMissing, ref oMissing,
+                    ref oMissing, ref oMissing, ref oMissing, ref oMissing);
+            }
+            finally
+            {
+                // Word nascosto si chiude anche quando l'apertura o il salvataggio falliscono
+                object saveChanges = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
+                oWord.Quit(ref saveChanges, ref oMissing, ref oMissing);
+            }
         }
         protected virtual bool IsFileLocked(FileInfo file)
         {

@@ -674,7 +674,7 @@ namespace PelnoDor.ViewModels
 
                     if (fullPath != "")
                     {
-                        System.IO.Stream fs = new FileStream(fullPath, FileMode.Open);
+                        System.IO.Stream fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read);
                         XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
                         try
@@ -893,7 +893,7 @@ namespace PelnoDor.ViewModels
 
                 if (fullPath != "")
                 {
-                    System.IO.Stream fs = new FileStream(fullPath, FileMode.Open);
+                    System.IO.Stream fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read);
                     XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
                     try
@@ -1262,7 +1262,7 @@ namespace PelnoDor.ViewModels
 
         public async void OpenFromStart(string path)
         {
-            System.IO.Stream fs = new FileStream(path, FileMode.Open);
+            System.IO.Stream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }; //create file reader
 
             try
@@ -1455,7 +1455,7 @@ namespace PelnoDor.ViewModels
 
                 if (await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Confermando verrà chiuso il documento corrente e caricato un documento precedentemente salvato.", MessageDialogStyle.AffirmativeAndNegative, mds) == MessageDialogResult.Affirmative)
                 {
-                    System.IO.Stream fs = new FileStream(path, FileMode.Open);
+                    System.IO.Stream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                     XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
                     try
@@ -1664,7 +1664,7 @@ namespace PelnoDor.ViewModels
             }
             else
             {
-                System.IO.Stream fs = new FileStream(path, FileMode.Open);
+                System.IO.Stream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
                 try

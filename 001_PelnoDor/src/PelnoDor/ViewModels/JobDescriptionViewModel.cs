@@ -131,7 +131,7 @@ namespace PelnoDor.ViewModels
             set
             {
                 _companySelected = value;
-                IsCompanySelected = true;
+                IsCompanySelected = value != null;
                 OnPropertyChanged("CompanySelected");
                 if (value != null)
                 {
@@ -200,7 +200,7 @@ namespace PelnoDor.ViewModels
                     OnPropertyChanged("CompanySelected");
                     JobDescriptionSelected = value.JobDescription;
                 }
-                IsJobDescriptionCompanySelected = true;
+                IsJobDescriptionCompanySelected = value != null;
                 OnPropertyChanged("JobDescriptionCompanySelected");
             }
         }

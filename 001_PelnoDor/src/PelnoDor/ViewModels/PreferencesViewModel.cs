@@ -769,7 +769,7 @@ namespace PelnoDor.ViewModels
             string path = dlg.FileName;
             if (path != "")
             {
-                System.IO.Stream fs = new FileStream(path, FileMode.Open);
+                System.IO.Stream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 XmlReader reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit };
                 try
                 {
@@ -779,6 +779,11 @@ namespace PelnoDor.ViewModels
                         DocJobDescriptionDB objDS = serializer.Deserialize(reader) as DocJobDescriptionDB;
                         if (objDS != null)
                         {
+                            // gli script si decifrano prima di toccare le tabelle: un file corrotto non cancella il mansionario
+                            string companyScript = _encryptionHandler.Decrypt(objDS.CompanyScript);
+                            string jobDescriptionsScript = _encryptionHandler.Decrypt(objDS.JobDescriptionsScript);
+                            string jobDescriptionCompanyScript = _encryptionHandler.Decrypt(objDS.JobDescriptionCompanyScript);
+
                             string companyBAK = SqliteManager.DumpDBOrTable(SqliteTables.Company.ToString());
                             string jobDescriptionBAK = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptions.ToString());
                             string jobDescriptionCompanyBAK = SqliteManager.DumpDBOrTable(SqliteTables.JobDescriptionCompany.ToString());
@@ -788,12 +793,16 @@ namespace PelnoDor.ViewModels
                             SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.Company.ToString());
 
                             bool outcome = true;
-                            outcome = outcome && SqliteManager.ExecuteCommand(_encryptionHandler.Decrypt(objDS.CompanyScript));
-                            outcome = outcome && SqliteManager.ExecuteCommand(_encryptionHandler.Decrypt(objDS.JobDescriptionsScript));
-                            outcome = outcome && SqliteManager.ExecuteCommand(_encryptionHandler.Decrypt(objDS.JobDescriptionCompanyScript));
+                            outcome = outcome && SqliteManager.ExecuteCommand(companyScript);
+                            outcome = outcome && SqliteManager.ExecuteCommand(jobDescriptionsScript);
+                            outcome = outcome && SqliteManager.ExecuteCommand(jobDescriptionCompanyScript);
 
                             if (!outcome)
                             {
+                                // via le tabelle già ricreate dal file, altrimenti il backup non si può rieseguire
+                                SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.JobDescriptionCompany.ToString());
+                                SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.JobDescriptions.ToString());
+                                SqliteManager.ExecuteCommand(SqliteCommands.DropTable, SqliteTables.Company.ToString());
                                 SqliteManager.ExecuteCommand(companyBAK);
                                 SqliteManager.ExecuteCommand(jobDescriptionBAK);
                                 SqliteManager.ExecuteCommand(jobDescriptionCompanyBAK);
@@ -801,7 +810,10 @@ namespace PelnoDor.ViewModels
 
                             if (this._currentDocument != null) this._currentDocument.UpdateJobDescription();
 
-                            await this._dialCoord.ShowMessageAsync(this, "Complimenti", "Mansionario importato con successo!");
+                            if (outcome)
+                                await this._dialCoord.ShowMessageAsync(this, "Complimenti", "Mansionario importato con successo!");
+                            else
+                                await this._dialCoord.ShowMessageAsync(this, "Errore", "File corrotto o formato non supportato.");
                         }
                         else
                         {
@@ -926,7 +938,7 @@ namespace PelnoDor.ViewModels
             SevenZipExtractor ex = null;
             try
             {
-                fs = new FileStream(inFile, FileMode.Open);
+                fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
                 ex = new SevenZipExtractor(fs, password);
                 foreach (var item in ex.ArchiveFileNames)
@@ -959,7 +971,7 @@ namespace PelnoDor.ViewModels
             SevenZipExtractor ex = null;
             try
             {
-                fs = new FileStream(inFile, FileMode.Open);
+                fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
                 ex = new SevenZipExtractor(fs, password);
                 foreach (var item in ex.ArchiveFileNames)

@@ -392,6 +392,12 @@ namespace PelnoDor.ViewModels
             {
                 if (!string.IsNullOrWhiteSpace(Time))
                 {
+                    if (!int.TryParse(Time, out _))
+                    {
+                        _dialCoord.ShowMessageAsync(this, "Errore", "Si sta tentando di inserire valori non ammessi.", MessageDialogStyle.Affirmative);
+                        return;
+                    }
+
                     Measure measureA = new Measure()
                     {
                         LawLimit = LawLimitEnum.a,

@@ -1136,7 +1136,6 @@ namespace PelnoDor.Models
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
            {
             F3 = true;
-            F4 = true;
            }
            table.Rows[r + 2].Cells[2].Paragraphs.First().Color(c);
           }
@@ -1176,7 +1175,6 @@ namespace PelnoDor.Models
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200" || m.Limit == "DPCM 08/07/03 n. 199" || m.Limit == "Legge 30 Dicembre 2023 n. 214")
            {
             F3 = true;
-            F4 = true;
            }
            table.Rows[r + 2].Cells[4].Paragraphs.First().Color(c);
           }

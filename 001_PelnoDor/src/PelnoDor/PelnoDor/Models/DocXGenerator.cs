@@ -740,13 +740,20 @@ namespace PelnoDor.Models
 			object OUT_WORD_DOC1 = output;
 			object oFormat = format;
 
-			Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref INP_WORD_DOC1, ref missing, ref readOnly, ref missing, ref missing, ref missing,
-					ref missing, ref missing, ref missing, ref missing, ref missing, ref isVisible, ref missing, ref missing, ref missing, ref missing);
-			wordDoc.Activate();
-			wordDoc.SaveAs(ref OUT_WORD_DOC1, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
-				ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
-			object doNotSaveChanges = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
-			oWord.Quit(ref doNotSaveChanges, ref missing, ref missing);
+			try
+			{
+				Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref INP_WORD_DOC1, ref missing, ref readOnly, ref missing, ref missing, ref missing,
+						ref missing, ref missing, ref missing, ref missing, ref missing, ref isVisible, ref missing, ref missing, ref missing, ref missing);
+				wordDoc.Activate();
+				wordDoc.SaveAs(ref OUT_WORD_DOC1, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
+					ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+			}
+			finally
+			{
+				// Word nascosto si chiude anche quando l'apertura o il salvataggio falliscono
+				object doNotSaveChanges = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
+				oWord.Quit(ref doNotSaveChanges, ref missing, ref missing);
+			}
 		}
 
         protected virtual bool IsFileLocked(FileInfo file)

@@ -1934,7 +1934,18 @@ namespace PelnoDor.ViewModels
             {
                 if (files.Any(x => new DirectoryInfo(x).Extension.ToUpper() == ".XLSX") == false || files.Any(x => new DirectoryInfo(x).Extension.ToUpper() == ".TXT") == false)
                 {
-                    files = await this.ManagePossibleAverageMeasures(files);
+                    try
+                    {
+                        files = await this.ManagePossibleAverageMeasures(files);
+                    }
+                    catch (Exception)
+                    {
+                        await this._dialCoord.ShowMessageAsync(this,
+                                                               "Errore",
+                                                               "Uno o più file selezionati non sono validi o non possono essere letti!");
+                        await load.CloseAsync();
+                        return;
+                    }
                 }
             }
 
