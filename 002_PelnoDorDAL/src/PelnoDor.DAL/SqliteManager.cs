@@ -8,7 +8,6 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using System.Security.Principal;
 
@@ -65,9 +64,8 @@ namespace PelnoDor.DAL
 
         public static Dictionary<string, string> ExecuteConfigurationQuery(SqliteQueries query)
         {
-            string queryName = query.ToString();
             var keyValuePairs = new Dictionary<string, string>();
-            string queryText = GetQuery(queryName);
+            string queryText = GetQuery(query.ToString());
             try
             {
                 SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
@@ -165,24 +163,22 @@ namespace PelnoDor.DAL
         {
             string file = fileName + ".sql";
             var folderPath = AppDomain.CurrentDomain.BaseDirectory;
-            string path = "Queries";
-            path = Path.Combine(folderPath, path, file);
+            string path = Path.Combine(folderPath, "Queries", file);
             return File.ReadAllText(path);
         }
 
         public static string DumpDBOrTable(string tableName = null)
         {
-            string bck = string.Empty;
             string commonApplicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            string alraroFolderData = string.Join(string.Empty, new string[] { commonApplicationData, "/ALRARO/" }).Replace("\\", "/");
+            string alraroFolderData = (commonApplicationData + "/ALRARO/").Replace("\\", "/");
             var script = string.Format(".open {0}PelnoDor.sqlite\n.cd {0}\n.output bck.sql\n.dump {1}{2}{3}\n.quit", alraroFolderData, tableName != null ? "'" : string.Empty, tableName ?? string.Empty, tableName != null ? "'" : string.Empty);
             File.WriteAllText(string.Format("{0}executeBck.sql", alraroFolderData), script);
             ExecuteBatchCommand(string.Format("\"{1}sqlite3.exe\" < {0}executeBck.sql", alraroFolderData, AppDomain.CurrentDomain.BaseDirectory), true);
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            string bckPath = string.Join(string.Empty, new string[] { alraroFolderData, "bck.sql" });
-            string batchBckPath = string.Join(string.Empty, new string[] { alraroFolderData, "executeBck.sql" });
-            bck = File.ReadAllText(bckPath);
+            string bckPath = alraroFolderData + "bck.sql";
+            string batchBckPath = alraroFolderData + "executeBck.sql";
+            string bck = File.ReadAllText(bckPath);
             File.Delete(bckPath);
             File.Delete(batchBckPath);
             return bck;
