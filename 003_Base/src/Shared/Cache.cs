@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 
 using PelnoDor.DAL;
 using static PelnoDor.DAL.Enums;
@@ -38,10 +37,10 @@ namespace PelnoDor.Shared
 
         private void Init()
         {
-            SetupCostants();
+            SetupConstants();
         }
 
-        private void SetupCostants()
+        private void SetupConstants()
         {
             _constants = new Dictionary<string, string>(SqliteManager.ExecuteConfigurationQuery(SqliteQueries.GetConstants));
         }
@@ -51,8 +50,7 @@ namespace PelnoDor.Shared
             if (_constants is null)
                 return default;
 
-            var retVal = string.Empty;
-            if (!_constants.TryGetValue(constant.ToString(), out retVal) || string.IsNullOrEmpty(retVal) || DBNull.Value.Equals(retVal))
+            if (!_constants.TryGetValue(constant.ToString(), out string retVal) || string.IsNullOrEmpty(retVal) || DBNull.Value.Equals(retVal))
                 return default;
 
             return (T)Convert.ChangeType(retVal, typeof(T));
@@ -67,7 +65,7 @@ namespace PelnoDor.Shared
                     value is null || DBNull.Value.Equals(value) ? string.Empty : value.ToString()
                 }
             );
-            SetupCostants();
+            SetupConstants();
         }
     }
 }
