@@ -663,14 +663,14 @@ namespace PelnoDor.ViewModels
                 {
                     
                     //filtro
-                    OpenFileDialog saveFileDialog = new OpenFileDialog()
+                    OpenFileDialog openFileDialog = new OpenFileDialog()
                     {                       
                         Filter = "RSF-File | *.rsf"
                     };
 
-                    saveFileDialog.ShowDialog();
+                    openFileDialog.ShowDialog();
 
-                    string fullPath = saveFileDialog.FileName;
+                    string fullPath = openFileDialog.FileName;
 
                     if (fullPath != "")
                     {
@@ -882,14 +882,14 @@ namespace PelnoDor.ViewModels
             else
             {
                 //filtro
-                OpenFileDialog saveFileDialog = new OpenFileDialog()
+                OpenFileDialog openFileDialog = new OpenFileDialog()
                 {
                     Filter = "RSF-File | *.rsf"
                 };
 
-                saveFileDialog.ShowDialog();
+                openFileDialog.ShowDialog();
 
-                string fullPath = saveFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (fullPath != "")
                 {
