@@ -689,53 +689,53 @@ namespace PelnoDor.ViewModels
 
                                     rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
-                                    var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                    var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                    rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                    rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                    rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                    rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                    rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                    rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                    rorp.Customer = impiantiNeriObj.Customer;
-                                    rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                    rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                    rorp.Customer = docRoa.Customer;
+                                    rorp.CustomerAddress = docRoa.CustomerAddress;
+                                    rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                    rorp.Responsible = impiantiNeriObj.Responsible;
+                                    rorp.Responsible = docRoa.Responsible;
 
-                                    rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                    rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                    rorp.Place = impiantiNeriObj.Place;
-                                    rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                    rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                    rorp.Place = docRoa.Place;
+                                    rorp.PlaceAddress = docRoa.PlaceAddress;
+                                    rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                    rorp.Date = impiantiNeriObj.Date;
+                                    rorp.Date = docRoa.Date;
 
-                                    rorp.List = impiantiNeriObj.DocList;
+                                    rorp.List = docRoa.DocList;
 
-                                    rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                    rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                    rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                    rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                    rorp.Name = impiantiNeriObj.Name;
-                                    rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                    rorp.Name = docRoa.Name;
+                                    rorp.Headquarter = docRoa.Headquarter;
 
-                                    rorp.Boss = impiantiNeriObj.Boss;
-                                    rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                    rorp.Boss = docRoa.Boss;
+                                    rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                    rorp.RSPP = impiantiNeriObj.RSPP;
+                                    rorp.RSPP = docRoa.RSPP;
 
-                                    rorp.RLS = impiantiNeriObj.RLS;
+                                    rorp.RLS = docRoa.RLS;
 
-                                    rorp.Doctor = impiantiNeriObj.Doctor;
+                                    rorp.Doctor = docRoa.Doctor;
 
-                                    rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                    rorp.GeneralField = docRoa.GeneralField;
 
-                                    rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                    rorp.ProductiveField = docRoa.ProductiveField;
 
-                                    if(impiantiNeriObj.CompanySelected != null)
+                                    if(docRoa.CompanySelected != null)
                                     {
-                                        rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                        rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                     }
 
                                     if (!rorp.CheckIfGraphsAndPhotoAreOk())
@@ -780,53 +780,53 @@ namespace PelnoDor.ViewModels
 
                                     cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                    var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                    var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                    cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                    cem.PlanImageStr = docCem.PlanImageStr;
 
-                                    cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                    cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                    cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                    cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                    cem.Customer = dryOdtWetObj.Customer;
-                                    cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                    cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                    cem.Customer = docCem.Customer;
+                                    cem.CustomerAddress = docCem.CustomerAddress;
+                                    cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                    cem.Responsible = dryOdtWetObj.Responsible;
+                                    cem.Responsible = docCem.Responsible;
 
-                                    cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                    cem.DocumentNumber = docCem.DocumentNumber;
 
-                                    cem.Place = dryOdtWetObj.Place;
-                                    cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                    cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                    cem.Place = docCem.Place;
+                                    cem.PlaceAddress = docCem.PlaceAddress;
+                                    cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                    cem.Date = dryOdtWetObj.Date;
+                                    cem.Date = docCem.Date;
 
-                                    cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                    cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                    cem.Name = dryOdtWetObj.Name;
-                                    cem.Headquarter = dryOdtWetObj.Headquarter;
+                                    cem.Name = docCem.Name;
+                                    cem.Headquarter = docCem.Headquarter;
 
-                                    cem.Boss = dryOdtWetObj.Boss;
-                                    cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                    cem.Boss = docCem.Boss;
+                                    cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                    cem.RSPP = dryOdtWetObj.RSPP;
+                                    cem.RSPP = docCem.RSPP;
 
-                                    cem.RLS = dryOdtWetObj.RLS;
+                                    cem.RLS = docCem.RLS;
 
-                                    cem.Doctor = dryOdtWetObj.Doctor;
+                                    cem.Doctor = docCem.Doctor;
 
-                                    cem.GeneralField = dryOdtWetObj.GeneralField;
+                                    cem.GeneralField = docCem.GeneralField;
 
-                                    cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                    cem.ProductiveField = docCem.ProductiveField;
 
-                                    cem.List = dryOdtWetObj.DocList;
+                                    cem.List = docCem.DocList;
 
-                                    cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                    cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                    if (dryOdtWetObj.CompanySelected != null)
+                                    if (docCem.CompanySelected != null)
                                     {
-                                        cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                        cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                     }
 
                                     if (!cem.CheckIfGraphsAndPhotoAreOk())
@@ -908,55 +908,55 @@ namespace PelnoDor.ViewModels
 
                                 rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
-                                var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = impiantiNeriObj.Customer;
-                                rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                rorp.Customer = docRoa.Customer;
+                                rorp.CustomerAddress = docRoa.CustomerAddress;
+                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = impiantiNeriObj.Responsible;
+                                rorp.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = impiantiNeriObj.Place;
-                                rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                rorp.Place = docRoa.Place;
+                                rorp.PlaceAddress = docRoa.PlaceAddress;
+                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = impiantiNeriObj.Date;
+                                rorp.Date = docRoa.Date;
 
-                                rorp.List = impiantiNeriObj.DocList;
+                                rorp.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = impiantiNeriObj.Name;
-                                rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                rorp.Name = docRoa.Name;
+                                rorp.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = impiantiNeriObj.Boss;
-                                rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                rorp.Boss = docRoa.Boss;
+                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = impiantiNeriObj.RSPP;
+                                rorp.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = impiantiNeriObj.RLS;
+                                rorp.RLS = docRoa.RLS;
 
-                                rorp.Doctor = impiantiNeriObj.Doctor;
+                                rorp.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                rorp.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                rorp.ProductiveField = docRoa.ProductiveField;
 
-                                if (impiantiNeriObj.CompanySelected != null)
+                                if (docRoa.CompanySelected != null)
                                 {
                                     // se la companyselezionata è nullo faccio il default, altrimenti
                                     //imposto quella del file
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 CurrentPageViewModel = rorp;
@@ -992,53 +992,53 @@ namespace PelnoDor.ViewModels
 
                                 cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                cem.PlanImageStr = docCem.PlanImageStr;
 
-                                cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                cem.Customer = dryOdtWetObj.Customer;
-                                cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                cem.Customer = docCem.Customer;
+                                cem.CustomerAddress = docCem.CustomerAddress;
+                                cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                cem.Responsible = dryOdtWetObj.Responsible;
+                                cem.Responsible = docCem.Responsible;
 
-                                cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                cem.DocumentNumber = docCem.DocumentNumber;
 
-                                cem.Place = dryOdtWetObj.Place;
-                                cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                cem.Place = docCem.Place;
+                                cem.PlaceAddress = docCem.PlaceAddress;
+                                cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                cem.Date = dryOdtWetObj.Date;
+                                cem.Date = docCem.Date;
 
-                                cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                cem.Name = dryOdtWetObj.Name;
-                                cem.Headquarter = dryOdtWetObj.Headquarter;
+                                cem.Name = docCem.Name;
+                                cem.Headquarter = docCem.Headquarter;
 
-                                cem.Boss = dryOdtWetObj.Boss;
-                                cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                cem.Boss = docCem.Boss;
+                                cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                cem.RSPP = dryOdtWetObj.RSPP;
+                                cem.RSPP = docCem.RSPP;
 
-                                cem.RLS = dryOdtWetObj.RLS;
+                                cem.RLS = docCem.RLS;
 
-                                cem.Doctor = dryOdtWetObj.Doctor;
+                                cem.Doctor = docCem.Doctor;
 
-                                cem.GeneralField = dryOdtWetObj.GeneralField;
+                                cem.GeneralField = docCem.GeneralField;
 
-                                cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                cem.ProductiveField = docCem.ProductiveField;
 
-                                cem.List = dryOdtWetObj.DocList;
+                                cem.List = docCem.DocList;
 
-                                cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                if (dryOdtWetObj.CompanySelected != null)
+                                if (docCem.CompanySelected != null)
                                 {
-                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 CurrentPageViewModel = cem;
@@ -1277,53 +1277,53 @@ namespace PelnoDor.ViewModels
 
                         rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
-                        var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                        var docRoa = (DocROA)ser.Deserialize(reader);
 
-                        rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                        rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                        rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                        rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                        rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                        rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                        rorp.Customer = impiantiNeriObj.Customer;
-                        rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                        rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                        rorp.Customer = docRoa.Customer;
+                        rorp.CustomerAddress = docRoa.CustomerAddress;
+                        rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                        rorp.Responsible = impiantiNeriObj.Responsible;
+                        rorp.Responsible = docRoa.Responsible;
 
-                        rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                        rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                        rorp.Place = impiantiNeriObj.Place;
-                        rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                        rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                        rorp.Place = docRoa.Place;
+                        rorp.PlaceAddress = docRoa.PlaceAddress;
+                        rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                        rorp.Date = impiantiNeriObj.Date;
+                        rorp.Date = docRoa.Date;
 
-                        rorp.List = impiantiNeriObj.DocList;
+                        rorp.List = docRoa.DocList;
 
-                        rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                        rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                        rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                        rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                        rorp.Name = impiantiNeriObj.Name;
-                        rorp.Headquarter = impiantiNeriObj.Headquarter;
+                        rorp.Name = docRoa.Name;
+                        rorp.Headquarter = docRoa.Headquarter;
 
-                        rorp.Boss = impiantiNeriObj.Boss;
-                        rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                        rorp.Boss = docRoa.Boss;
+                        rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                        rorp.RSPP = impiantiNeriObj.RSPP;
+                        rorp.RSPP = docRoa.RSPP;
 
-                        rorp.RLS = impiantiNeriObj.RLS;
+                        rorp.RLS = docRoa.RLS;
 
-                        rorp.Doctor = impiantiNeriObj.Doctor;
+                        rorp.Doctor = docRoa.Doctor;
 
-                        rorp.GeneralField = impiantiNeriObj.GeneralField;
+                        rorp.GeneralField = docRoa.GeneralField;
 
-                        rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                        rorp.ProductiveField = docRoa.ProductiveField;
 
-                        if (impiantiNeriObj.CompanySelected != null)
+                        if (docRoa.CompanySelected != null)
                         {
-                            rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                            rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                         }
 
                         CurrentPageViewModel = rorp;
@@ -1359,53 +1359,53 @@ namespace PelnoDor.ViewModels
 
                         cem1.CompanySelected = cem1.CompanyTemplateList.FirstOrDefault();       // default
 
-                        var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                        var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                        cem1.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                        cem1.PlanImageStr = docCem.PlanImageStr;
 
-                        cem1.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                        cem1.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                        cem1.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                        cem1.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                        cem1.Customer = dryOdtWetObj.Customer;
-                        cem1.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                        cem1.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                        cem1.Customer = docCem.Customer;
+                        cem1.CustomerAddress = docCem.CustomerAddress;
+                        cem1.CustomerAddress1 = docCem.CustomerAddress1;
 
-                        cem1.Responsible = dryOdtWetObj.Responsible;
+                        cem1.Responsible = docCem.Responsible;
 
-                        cem1.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                        cem1.DocumentNumber = docCem.DocumentNumber;
 
-                        cem1.Place = dryOdtWetObj.Place;
-                        cem1.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                        cem1.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                        cem1.Place = docCem.Place;
+                        cem1.PlaceAddress = docCem.PlaceAddress;
+                        cem1.PlaceAddress1 = docCem.PlaceAddress1;
 
-                        cem1.Date = dryOdtWetObj.Date;
+                        cem1.Date = docCem.Date;
 
-                        cem1.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                        cem1.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                        cem1.Name = dryOdtWetObj.Name;
-                        cem1.Headquarter = dryOdtWetObj.Headquarter;
+                        cem1.Name = docCem.Name;
+                        cem1.Headquarter = docCem.Headquarter;
 
-                        cem1.Boss = dryOdtWetObj.Boss;
-                        cem1.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                        cem1.Boss = docCem.Boss;
+                        cem1.SafetyDelegate = docCem.SafetyDelegate;
 
-                        cem1.RSPP = dryOdtWetObj.RSPP;
+                        cem1.RSPP = docCem.RSPP;
 
-                        cem1.RLS = dryOdtWetObj.RLS;
+                        cem1.RLS = docCem.RLS;
 
-                        cem1.Doctor = dryOdtWetObj.Doctor;
+                        cem1.Doctor = docCem.Doctor;
 
-                        cem1.GeneralField = dryOdtWetObj.GeneralField;
+                        cem1.GeneralField = docCem.GeneralField;
 
-                        cem1.ProductiveField = dryOdtWetObj.ProductiveField;
+                        cem1.ProductiveField = docCem.ProductiveField;
 
-                        cem1.List = dryOdtWetObj.DocList;
+                        cem1.List = docCem.DocList;
 
-                        cem1.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                        cem1.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                        if(dryOdtWetObj.CompanySelected != null)
+                        if(docCem.CompanySelected != null)
                         {
-                            cem1.CompanySelected = cem1.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                            cem1.CompanySelected = cem1.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                         }
 
                         CurrentPageViewModel = cem1;
@@ -1470,53 +1470,53 @@ namespace PelnoDor.ViewModels
 
                                 rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
-                                var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = impiantiNeriObj.Customer;
-                                rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                rorp.Customer = docRoa.Customer;
+                                rorp.CustomerAddress = docRoa.CustomerAddress;
+                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = impiantiNeriObj.Responsible;
+                                rorp.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = impiantiNeriObj.Place;
-                                rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                rorp.Place = docRoa.Place;
+                                rorp.PlaceAddress = docRoa.PlaceAddress;
+                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = impiantiNeriObj.Date;
+                                rorp.Date = docRoa.Date;
 
-                                rorp.List = impiantiNeriObj.DocList;
+                                rorp.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = impiantiNeriObj.Name;
-                                rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                rorp.Name = docRoa.Name;
+                                rorp.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = impiantiNeriObj.Boss;
-                                rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                rorp.Boss = docRoa.Boss;
+                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = impiantiNeriObj.RSPP;
+                                rorp.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = impiantiNeriObj.RLS;
+                                rorp.RLS = docRoa.RLS;
 
-                                rorp.Doctor = impiantiNeriObj.Doctor;
+                                rorp.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                rorp.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                rorp.ProductiveField = docRoa.ProductiveField;
 
-                                if (impiantiNeriObj.CompanySelected != null)
+                                if (docRoa.CompanySelected != null)
                                 {
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 if (!rorp.CheckIfGraphsAndPhotoAreOk())
@@ -1561,53 +1561,53 @@ namespace PelnoDor.ViewModels
 
                                 cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                cem.PlanImageStr = docCem.PlanImageStr;
 
-                                cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                cem.Customer = dryOdtWetObj.Customer;
-                                cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                cem.Customer = docCem.Customer;
+                                cem.CustomerAddress = docCem.CustomerAddress;
+                                cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                cem.Responsible = dryOdtWetObj.Responsible;
+                                cem.Responsible = docCem.Responsible;
 
-                                cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                cem.DocumentNumber = docCem.DocumentNumber;
 
-                                cem.Place = dryOdtWetObj.Place;
-                                cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                cem.Place = docCem.Place;
+                                cem.PlaceAddress = docCem.PlaceAddress;
+                                cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                cem.Date = dryOdtWetObj.Date;
+                                cem.Date = docCem.Date;
 
-                                cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                cem.Name = dryOdtWetObj.Name;
-                                cem.Headquarter = dryOdtWetObj.Headquarter;
+                                cem.Name = docCem.Name;
+                                cem.Headquarter = docCem.Headquarter;
 
-                                cem.Boss = dryOdtWetObj.Boss;
-                                cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                cem.Boss = docCem.Boss;
+                                cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                cem.RSPP = dryOdtWetObj.RSPP;
+                                cem.RSPP = docCem.RSPP;
 
-                                cem.RLS = dryOdtWetObj.RLS;
+                                cem.RLS = docCem.RLS;
 
-                                cem.Doctor = dryOdtWetObj.Doctor;
+                                cem.Doctor = docCem.Doctor;
 
-                                cem.GeneralField = dryOdtWetObj.GeneralField;
+                                cem.GeneralField = docCem.GeneralField;
 
-                                cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                cem.ProductiveField = docCem.ProductiveField;
 
-                                cem.List = dryOdtWetObj.DocList;
+                                cem.List = docCem.DocList;
 
-                                cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                if (dryOdtWetObj.CompanySelected != null)
+                                if (docCem.CompanySelected != null)
                                 {
-                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 if (!cem.CheckIfGraphsAndPhotoAreOk())
@@ -1679,53 +1679,53 @@ namespace PelnoDor.ViewModels
 
                             rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
-                            var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                            var docRoa = (DocROA)ser.Deserialize(reader);
 
-                            rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                            rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                            rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                            rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                            rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                            rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                            rorp.Customer = impiantiNeriObj.Customer;
-                            rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                            rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                            rorp.Customer = docRoa.Customer;
+                            rorp.CustomerAddress = docRoa.CustomerAddress;
+                            rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                            rorp.Responsible = impiantiNeriObj.Responsible;
+                            rorp.Responsible = docRoa.Responsible;
 
-                            rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                            rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                            rorp.Place = impiantiNeriObj.Place;
-                            rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                            rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                            rorp.Place = docRoa.Place;
+                            rorp.PlaceAddress = docRoa.PlaceAddress;
+                            rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                            rorp.Date = impiantiNeriObj.Date;
+                            rorp.Date = docRoa.Date;
 
-                            rorp.List = impiantiNeriObj.DocList;
+                            rorp.List = docRoa.DocList;
 
-                            rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                            rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                            rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                            rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                            rorp.Name = impiantiNeriObj.Name;
-                            rorp.Headquarter = impiantiNeriObj.Headquarter;
+                            rorp.Name = docRoa.Name;
+                            rorp.Headquarter = docRoa.Headquarter;
 
-                            rorp.Boss = impiantiNeriObj.Boss;
-                            rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                            rorp.Boss = docRoa.Boss;
+                            rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                            rorp.RSPP = impiantiNeriObj.RSPP;
+                            rorp.RSPP = docRoa.RSPP;
 
-                            rorp.RLS = impiantiNeriObj.RLS;
+                            rorp.RLS = docRoa.RLS;
 
-                            rorp.Doctor = impiantiNeriObj.Doctor;
+                            rorp.Doctor = docRoa.Doctor;
 
-                            rorp.GeneralField = impiantiNeriObj.GeneralField;
+                            rorp.GeneralField = docRoa.GeneralField;
 
-                            rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                            rorp.ProductiveField = docRoa.ProductiveField;
 
-                            if (impiantiNeriObj.CompanySelected != null)
+                            if (docRoa.CompanySelected != null)
                             {
-                                rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                             }
 
                             CurrentPageViewModel = rorp;
@@ -1761,53 +1761,53 @@ namespace PelnoDor.ViewModels
 
                             cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                            var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                            var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                            cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                            cem.PlanImageStr = docCem.PlanImageStr;
 
-                            cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                            cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                            cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                            cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                            cem.Customer = dryOdtWetObj.Customer;
-                            cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                            cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                            cem.Customer = docCem.Customer;
+                            cem.CustomerAddress = docCem.CustomerAddress;
+                            cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                            cem.Responsible = dryOdtWetObj.Responsible;
+                            cem.Responsible = docCem.Responsible;
 
-                            cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                            cem.DocumentNumber = docCem.DocumentNumber;
 
-                            cem.Place = dryOdtWetObj.Place;
-                            cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                            cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                            cem.Place = docCem.Place;
+                            cem.PlaceAddress = docCem.PlaceAddress;
+                            cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                            cem.Date = dryOdtWetObj.Date;
+                            cem.Date = docCem.Date;
 
-                            cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                            cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                            cem.Name = dryOdtWetObj.Name;
-                            cem.Headquarter = dryOdtWetObj.Headquarter;
+                            cem.Name = docCem.Name;
+                            cem.Headquarter = docCem.Headquarter;
 
-                            cem.Boss = dryOdtWetObj.Boss;
-                            cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                            cem.Boss = docCem.Boss;
+                            cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                            cem.RSPP = dryOdtWetObj.RSPP;
+                            cem.RSPP = docCem.RSPP;
 
-                            cem.RLS = dryOdtWetObj.RLS;
+                            cem.RLS = docCem.RLS;
 
-                            cem.Doctor = dryOdtWetObj.Doctor;
+                            cem.Doctor = docCem.Doctor;
 
-                            cem.GeneralField = dryOdtWetObj.GeneralField;
+                            cem.GeneralField = docCem.GeneralField;
 
-                            cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                            cem.ProductiveField = docCem.ProductiveField;
 
-                            cem.List = dryOdtWetObj.DocList;
+                            cem.List = docCem.DocList;
 
-                            cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                            cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                            if (dryOdtWetObj.CompanySelected != null)
+                            if (docCem.CompanySelected != null)
                             {
-                                cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                             }
 
                             CurrentPageViewModel = cem;
