@@ -453,37 +453,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var rorp = (ROAViewModel)CurrentPageViewModel;
+                            var roa = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = rorp.PlanImageStr,
-                                FinalPlanImageStr = rorp.FinalPlanImageStr,
-                                IsPlanImageActive = rorp.IsPlanImageActive,
-                                Customer = rorp.Customer,
-                                CustomerAddress = rorp.CustomerAddress,
-                                CustomerAddress1 = rorp.CustomerAddress1,
-                                Responsible = rorp.Responsible,
-                                DocumentNumber = rorp.DocumentNumber,
-                                Place = rorp.Place,
-                                PlaceAddress = rorp.PlaceAddress,
-                                PlaceAddress1 = rorp.PlaceAddress1,
-                                Date = rorp.Date,
-                                DocList = rorp.List,
-                                DocVirtualPointsList = rorp.VirtualPointsList,
-                                MeasuresResponsible = rorp.MeasuresResponsible,
-                                Name = rorp.Name,
-                                Headquarter = rorp.Headquarter,
-                                Boss = rorp.Boss,
-                                SafetyDelegate = rorp.SafetyDelegate,
-                                RSPP = rorp.RSPP,
-                                RLS = rorp.RLS,
-                                Doctor = rorp.Doctor,
-                                GeneralField = rorp.GeneralField,
-                                ProductiveField = rorp.ProductiveField,
-                                CompanySelected = rorp.CompanySelected
+                                PlanImageStr = roa.PlanImageStr,
+                                FinalPlanImageStr = roa.FinalPlanImageStr,
+                                IsPlanImageActive = roa.IsPlanImageActive,
+                                Customer = roa.Customer,
+                                CustomerAddress = roa.CustomerAddress,
+                                CustomerAddress1 = roa.CustomerAddress1,
+                                Responsible = roa.Responsible,
+                                DocumentNumber = roa.DocumentNumber,
+                                Place = roa.Place,
+                                PlaceAddress = roa.PlaceAddress,
+                                PlaceAddress1 = roa.PlaceAddress1,
+                                Date = roa.Date,
+                                DocList = roa.List,
+                                DocVirtualPointsList = roa.VirtualPointsList,
+                                MeasuresResponsible = roa.MeasuresResponsible,
+                                Name = roa.Name,
+                                Headquarter = roa.Headquarter,
+                                Boss = roa.Boss,
+                                SafetyDelegate = roa.SafetyDelegate,
+                                RSPP = roa.RSPP,
+                                RLS = roa.RLS,
+                                Doctor = roa.Doctor,
+                                GeneralField = roa.GeneralField,
+                                ProductiveField = roa.ProductiveField,
+                                CompanySelected = roa.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -563,37 +563,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var rorp = (ROAViewModel)CurrentPageViewModel;
+                            var roa = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = rorp.PlanImageStr,
-                                FinalPlanImageStr = rorp.FinalPlanImageStr,
-                                IsPlanImageActive = rorp.IsPlanImageActive,
-                                Customer = rorp.Customer,
-                                CustomerAddress = rorp.CustomerAddress,
-                                CustomerAddress1 = rorp.CustomerAddress1,
-                                Responsible = rorp.Responsible,
-                                DocumentNumber = rorp.DocumentNumber,
-                                Place = rorp.Place,
-                                PlaceAddress = rorp.PlaceAddress,
-                                PlaceAddress1 = rorp.PlaceAddress1,
-                                Date = rorp.Date,
-                                DocList = rorp.List,
-                                DocVirtualPointsList = rorp.VirtualPointsList,
-                                MeasuresResponsible = rorp.MeasuresResponsible,
-                                Name = rorp.Name,
-                                Headquarter = rorp.Headquarter,
-                                Boss = rorp.Boss,
-                                SafetyDelegate = rorp.SafetyDelegate,
-                                RSPP = rorp.RSPP,
-                                RLS = rorp.RLS,
-                                Doctor = rorp.Doctor,
-                                GeneralField = rorp.GeneralField,
-                                ProductiveField = rorp.ProductiveField,
-                                CompanySelected = rorp.CompanySelected
+                                PlanImageStr = roa.PlanImageStr,
+                                FinalPlanImageStr = roa.FinalPlanImageStr,
+                                IsPlanImageActive = roa.IsPlanImageActive,
+                                Customer = roa.Customer,
+                                CustomerAddress = roa.CustomerAddress,
+                                CustomerAddress1 = roa.CustomerAddress1,
+                                Responsible = roa.Responsible,
+                                DocumentNumber = roa.DocumentNumber,
+                                Place = roa.Place,
+                                PlaceAddress = roa.PlaceAddress,
+                                PlaceAddress1 = roa.PlaceAddress1,
+                                Date = roa.Date,
+                                DocList = roa.List,
+                                DocVirtualPointsList = roa.VirtualPointsList,
+                                MeasuresResponsible = roa.MeasuresResponsible,
+                                Name = roa.Name,
+                                Headquarter = roa.Headquarter,
+                                Boss = roa.Boss,
+                                SafetyDelegate = roa.SafetyDelegate,
+                                RSPP = roa.RSPP,
+                                RLS = roa.RLS,
+                                Doctor = roa.Doctor,
+                                GeneralField = roa.GeneralField,
+                                ProductiveField = roa.ProductiveField,
+                                CompanySelected = roa.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -685,64 +685,64 @@ namespace PelnoDor.ViewModels
                             {
                                 if(Modules[0])
                                 {
-                                    var rorp = new ROAViewModel();
+                                    var roa = new ROAViewModel();
 
-                                    rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                    roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
                                     var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                    rorp.PlanImageStr = docRoa.PlanImageStr;
+                                    roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                    rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                    roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                    rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                    roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                    rorp.Customer = docRoa.Customer;
-                                    rorp.CustomerAddress = docRoa.CustomerAddress;
-                                    rorp.CustomerAddress1 = docRoa.CustomerAddress1;
+                                    roa.Customer = docRoa.Customer;
+                                    roa.CustomerAddress = docRoa.CustomerAddress;
+                                    roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                    rorp.Responsible = docRoa.Responsible;
+                                    roa.Responsible = docRoa.Responsible;
 
-                                    rorp.DocumentNumber = docRoa.DocumentNumber;
+                                    roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                    rorp.Place = docRoa.Place;
-                                    rorp.PlaceAddress = docRoa.PlaceAddress;
-                                    rorp.PlaceAddress1 = docRoa.PlaceAddress1;
+                                    roa.Place = docRoa.Place;
+                                    roa.PlaceAddress = docRoa.PlaceAddress;
+                                    roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                    rorp.Date = docRoa.Date;
+                                    roa.Date = docRoa.Date;
 
-                                    rorp.List = docRoa.DocList;
+                                    roa.List = docRoa.DocList;
 
-                                    rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                    roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                    rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                    roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                    rorp.Name = docRoa.Name;
-                                    rorp.Headquarter = docRoa.Headquarter;
+                                    roa.Name = docRoa.Name;
+                                    roa.Headquarter = docRoa.Headquarter;
 
-                                    rorp.Boss = docRoa.Boss;
-                                    rorp.SafetyDelegate = docRoa.SafetyDelegate;
+                                    roa.Boss = docRoa.Boss;
+                                    roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                    rorp.RSPP = docRoa.RSPP;
+                                    roa.RSPP = docRoa.RSPP;
 
-                                    rorp.RLS = docRoa.RLS;
+                                    roa.RLS = docRoa.RLS;
 
-                                    rorp.Doctor = docRoa.Doctor;
+                                    roa.Doctor = docRoa.Doctor;
 
-                                    rorp.GeneralField = docRoa.GeneralField;
+                                    roa.GeneralField = docRoa.GeneralField;
 
-                                    rorp.ProductiveField = docRoa.ProductiveField;
+                                    roa.ProductiveField = docRoa.ProductiveField;
 
                                     if(docRoa.CompanySelected != null)
                                     {
-                                        rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                        roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                     }
 
-                                    if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                    if (!roa.CheckIfGraphsAndPhotoAreOk())
                                     {
                                         await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                        CurrentPageViewModel = rorp;
+                                        CurrentPageViewModel = roa;
 
                                         IsMain = false;
 
@@ -755,7 +755,7 @@ namespace PelnoDor.ViewModels
                                     }
                                     else
                                     {
-                                        CurrentPageViewModel = rorp;
+                                        CurrentPageViewModel = roa;
 
                                         IsMain = false;
 
@@ -763,7 +763,7 @@ namespace PelnoDor.ViewModels
                                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                     }
 
-                                    rorp.SetupCalendar();
+                                    roa.SetupCalendar();
                                 }
                                 else
                                 {
@@ -904,69 +904,69 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var rorp = new ROAViewModel();
+                                var roa = new ROAViewModel();
 
-                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
                                 var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = docRoa.PlanImageStr;
+                                roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = docRoa.Customer;
-                                rorp.CustomerAddress = docRoa.CustomerAddress;
-                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
+                                roa.Customer = docRoa.Customer;
+                                roa.CustomerAddress = docRoa.CustomerAddress;
+                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = docRoa.Responsible;
+                                roa.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = docRoa.DocumentNumber;
+                                roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = docRoa.Place;
-                                rorp.PlaceAddress = docRoa.PlaceAddress;
-                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
+                                roa.Place = docRoa.Place;
+                                roa.PlaceAddress = docRoa.PlaceAddress;
+                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = docRoa.Date;
+                                roa.Date = docRoa.Date;
 
-                                rorp.List = docRoa.DocList;
+                                roa.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = docRoa.Name;
-                                rorp.Headquarter = docRoa.Headquarter;
+                                roa.Name = docRoa.Name;
+                                roa.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = docRoa.Boss;
-                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
+                                roa.Boss = docRoa.Boss;
+                                roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = docRoa.RSPP;
+                                roa.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = docRoa.RLS;
+                                roa.RLS = docRoa.RLS;
 
-                                rorp.Doctor = docRoa.Doctor;
+                                roa.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = docRoa.GeneralField;
+                                roa.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = docRoa.ProductiveField;
+                                roa.ProductiveField = docRoa.ProductiveField;
 
                                 if (docRoa.CompanySelected != null)
                                 {
                                     // se la companyselezionata è nullo faccio il default, altrimenti
                                     //imposto quella del file
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                CurrentPageViewModel = rorp;
+                                CurrentPageViewModel = roa;
 
                                 IsMain = false;
 
                                 _filePath = fullPath;
                                 Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                if (!roa.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -975,7 +975,7 @@ namespace PelnoDor.ViewModels
                                     Messenger.Default.Send(msg);
                                 }
 
-                                rorp.SetupCalendar();
+                                roa.SetupCalendar();
                             }
                             else
                             {
@@ -1273,67 +1273,67 @@ namespace PelnoDor.ViewModels
                 {
                     if(Modules[0])
                     {
-                        var rorp = new ROAViewModel();
+                        var roa = new ROAViewModel();
 
-                        rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                        roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
                         var docRoa = (DocROA)ser.Deserialize(reader);
 
-                        rorp.PlanImageStr = docRoa.PlanImageStr;
+                        roa.PlanImageStr = docRoa.PlanImageStr;
 
-                        rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                        roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                        rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
+                        roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                        rorp.Customer = docRoa.Customer;
-                        rorp.CustomerAddress = docRoa.CustomerAddress;
-                        rorp.CustomerAddress1 = docRoa.CustomerAddress1;
+                        roa.Customer = docRoa.Customer;
+                        roa.CustomerAddress = docRoa.CustomerAddress;
+                        roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                        rorp.Responsible = docRoa.Responsible;
+                        roa.Responsible = docRoa.Responsible;
 
-                        rorp.DocumentNumber = docRoa.DocumentNumber;
+                        roa.DocumentNumber = docRoa.DocumentNumber;
 
-                        rorp.Place = docRoa.Place;
-                        rorp.PlaceAddress = docRoa.PlaceAddress;
-                        rorp.PlaceAddress1 = docRoa.PlaceAddress1;
+                        roa.Place = docRoa.Place;
+                        roa.PlaceAddress = docRoa.PlaceAddress;
+                        roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                        rorp.Date = docRoa.Date;
+                        roa.Date = docRoa.Date;
 
-                        rorp.List = docRoa.DocList;
+                        roa.List = docRoa.DocList;
 
-                        rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
+                        roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                        rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
+                        roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                        rorp.Name = docRoa.Name;
-                        rorp.Headquarter = docRoa.Headquarter;
+                        roa.Name = docRoa.Name;
+                        roa.Headquarter = docRoa.Headquarter;
 
-                        rorp.Boss = docRoa.Boss;
-                        rorp.SafetyDelegate = docRoa.SafetyDelegate;
+                        roa.Boss = docRoa.Boss;
+                        roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                        rorp.RSPP = docRoa.RSPP;
+                        roa.RSPP = docRoa.RSPP;
 
-                        rorp.RLS = docRoa.RLS;
+                        roa.RLS = docRoa.RLS;
 
-                        rorp.Doctor = docRoa.Doctor;
+                        roa.Doctor = docRoa.Doctor;
 
-                        rorp.GeneralField = docRoa.GeneralField;
+                        roa.GeneralField = docRoa.GeneralField;
 
-                        rorp.ProductiveField = docRoa.ProductiveField;
+                        roa.ProductiveField = docRoa.ProductiveField;
 
                         if (docRoa.CompanySelected != null)
                         {
-                            rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                            roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = rorp;
+                        CurrentPageViewModel = roa;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                        if (!roa.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1342,7 +1342,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        rorp.SetupCalendar();
+                        roa.SetupCalendar();
                     }
                     else
                     {
@@ -1355,67 +1355,67 @@ namespace PelnoDor.ViewModels
                     {
                         var ser1 = new XmlSerializer(typeof(DocCEM));
 
-                        var cem1 = new CEMViewModel();
+                        var cem = new CEMViewModel();
 
-                        cem1.CompanySelected = cem1.CompanyTemplateList.FirstOrDefault();       // default
+                        cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();       // default
 
                         var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                        cem1.PlanImageStr = docCem.PlanImageStr;
+                        cem.PlanImageStr = docCem.PlanImageStr;
 
-                        cem1.FinalPlanImageStr = docCem.FinalPlanImageStr;
+                        cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                        cem1.IsPlanImageActive = docCem.IsPlanImageActive;
+                        cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                        cem1.Customer = docCem.Customer;
-                        cem1.CustomerAddress = docCem.CustomerAddress;
-                        cem1.CustomerAddress1 = docCem.CustomerAddress1;
+                        cem.Customer = docCem.Customer;
+                        cem.CustomerAddress = docCem.CustomerAddress;
+                        cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                        cem1.Responsible = docCem.Responsible;
+                        cem.Responsible = docCem.Responsible;
 
-                        cem1.DocumentNumber = docCem.DocumentNumber;
+                        cem.DocumentNumber = docCem.DocumentNumber;
 
-                        cem1.Place = docCem.Place;
-                        cem1.PlaceAddress = docCem.PlaceAddress;
-                        cem1.PlaceAddress1 = docCem.PlaceAddress1;
+                        cem.Place = docCem.Place;
+                        cem.PlaceAddress = docCem.PlaceAddress;
+                        cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                        cem1.Date = docCem.Date;
+                        cem.Date = docCem.Date;
 
-                        cem1.MeasuresResponsible = docCem.MeasuresResponsible;
+                        cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                        cem1.Name = docCem.Name;
-                        cem1.Headquarter = docCem.Headquarter;
+                        cem.Name = docCem.Name;
+                        cem.Headquarter = docCem.Headquarter;
 
-                        cem1.Boss = docCem.Boss;
-                        cem1.SafetyDelegate = docCem.SafetyDelegate;
+                        cem.Boss = docCem.Boss;
+                        cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                        cem1.RSPP = docCem.RSPP;
+                        cem.RSPP = docCem.RSPP;
 
-                        cem1.RLS = docCem.RLS;
+                        cem.RLS = docCem.RLS;
 
-                        cem1.Doctor = docCem.Doctor;
+                        cem.Doctor = docCem.Doctor;
 
-                        cem1.GeneralField = docCem.GeneralField;
+                        cem.GeneralField = docCem.GeneralField;
 
-                        cem1.ProductiveField = docCem.ProductiveField;
+                        cem.ProductiveField = docCem.ProductiveField;
 
-                        cem1.List = docCem.DocList;
+                        cem.List = docCem.DocList;
 
-                        cem1.VirtualPointsList = docCem.DocVirtualPointsList;
+                        cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
                         if(docCem.CompanySelected != null)
                         {
-                            cem1.CompanySelected = cem1.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
+                            cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = cem1;
+                        CurrentPageViewModel = cem;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!cem1.CheckIfGraphsAndPhotoAreOk())
+                        if (!cem.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1424,7 +1424,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        cem1.SetupCalendar();
+                        cem.SetupCalendar();
                     }
                     else
                     {
@@ -1466,64 +1466,64 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var rorp = new ROAViewModel();
+                                var roa = new ROAViewModel();
 
-                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
                                 var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = docRoa.PlanImageStr;
+                                roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = docRoa.Customer;
-                                rorp.CustomerAddress = docRoa.CustomerAddress;
-                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
+                                roa.Customer = docRoa.Customer;
+                                roa.CustomerAddress = docRoa.CustomerAddress;
+                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = docRoa.Responsible;
+                                roa.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = docRoa.DocumentNumber;
+                                roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = docRoa.Place;
-                                rorp.PlaceAddress = docRoa.PlaceAddress;
-                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
+                                roa.Place = docRoa.Place;
+                                roa.PlaceAddress = docRoa.PlaceAddress;
+                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = docRoa.Date;
+                                roa.Date = docRoa.Date;
 
-                                rorp.List = docRoa.DocList;
+                                roa.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = docRoa.Name;
-                                rorp.Headquarter = docRoa.Headquarter;
+                                roa.Name = docRoa.Name;
+                                roa.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = docRoa.Boss;
-                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
+                                roa.Boss = docRoa.Boss;
+                                roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = docRoa.RSPP;
+                                roa.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = docRoa.RLS;
+                                roa.RLS = docRoa.RLS;
 
-                                rorp.Doctor = docRoa.Doctor;
+                                roa.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = docRoa.GeneralField;
+                                roa.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = docRoa.ProductiveField;
+                                roa.ProductiveField = docRoa.ProductiveField;
 
                                 if (docRoa.CompanySelected != null)
                                 {
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                if (!roa.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                    CurrentPageViewModel = rorp;
+                                    CurrentPageViewModel = roa;
 
                                     IsMain = false;
 
@@ -1536,7 +1536,7 @@ namespace PelnoDor.ViewModels
                                 }
                                 else
                                 {
-                                    CurrentPageViewModel = rorp;
+                                    CurrentPageViewModel = roa;
 
                                     IsMain = false;
 
@@ -1544,7 +1544,7 @@ namespace PelnoDor.ViewModels
                                     Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                 }
 
-                                rorp.SetupCalendar();
+                                roa.SetupCalendar();
                             }
                             else
                             {
@@ -1675,67 +1675,67 @@ namespace PelnoDor.ViewModels
                     {
                         if(Modules[0])
                         {
-                            var rorp = new ROAViewModel();
+                            var roa = new ROAViewModel();
 
-                            rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                            roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
                             var docRoa = (DocROA)ser.Deserialize(reader);
 
-                            rorp.PlanImageStr = docRoa.PlanImageStr;
+                            roa.PlanImageStr = docRoa.PlanImageStr;
 
-                            rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                            roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                            rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
+                            roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                            rorp.Customer = docRoa.Customer;
-                            rorp.CustomerAddress = docRoa.CustomerAddress;
-                            rorp.CustomerAddress1 = docRoa.CustomerAddress1;
+                            roa.Customer = docRoa.Customer;
+                            roa.CustomerAddress = docRoa.CustomerAddress;
+                            roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                            rorp.Responsible = docRoa.Responsible;
+                            roa.Responsible = docRoa.Responsible;
 
-                            rorp.DocumentNumber = docRoa.DocumentNumber;
+                            roa.DocumentNumber = docRoa.DocumentNumber;
 
-                            rorp.Place = docRoa.Place;
-                            rorp.PlaceAddress = docRoa.PlaceAddress;
-                            rorp.PlaceAddress1 = docRoa.PlaceAddress1;
+                            roa.Place = docRoa.Place;
+                            roa.PlaceAddress = docRoa.PlaceAddress;
+                            roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                            rorp.Date = docRoa.Date;
+                            roa.Date = docRoa.Date;
 
-                            rorp.List = docRoa.DocList;
+                            roa.List = docRoa.DocList;
 
-                            rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
+                            roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                            rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
+                            roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                            rorp.Name = docRoa.Name;
-                            rorp.Headquarter = docRoa.Headquarter;
+                            roa.Name = docRoa.Name;
+                            roa.Headquarter = docRoa.Headquarter;
 
-                            rorp.Boss = docRoa.Boss;
-                            rorp.SafetyDelegate = docRoa.SafetyDelegate;
+                            roa.Boss = docRoa.Boss;
+                            roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                            rorp.RSPP = docRoa.RSPP;
+                            roa.RSPP = docRoa.RSPP;
 
-                            rorp.RLS = docRoa.RLS;
+                            roa.RLS = docRoa.RLS;
 
-                            rorp.Doctor = docRoa.Doctor;
+                            roa.Doctor = docRoa.Doctor;
 
-                            rorp.GeneralField = docRoa.GeneralField;
+                            roa.GeneralField = docRoa.GeneralField;
 
-                            rorp.ProductiveField = docRoa.ProductiveField;
+                            roa.ProductiveField = docRoa.ProductiveField;
 
                             if (docRoa.CompanySelected != null)
                             {
-                                rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                             }
 
-                            CurrentPageViewModel = rorp;
+                            CurrentPageViewModel = roa;
 
                             IsMain = false;
 
                             _filePath = path;
                             Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                            if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                            if (!roa.CheckIfGraphsAndPhotoAreOk())
                             {
                                 await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1744,7 +1744,7 @@ namespace PelnoDor.ViewModels
                                 Messenger.Default.Send(msg);
                             }
 
-                            rorp.SetupCalendar();
+                            roa.SetupCalendar();
                         }
                         else
                         {
