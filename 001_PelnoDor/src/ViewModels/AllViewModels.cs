@@ -453,37 +453,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var rorp = (ROAViewModel)CurrentPageViewModel;
+                            var roa = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = rorp.PlanImageStr,
-                                FinalPlanImageStr = rorp.FinalPlanImageStr,
-                                IsPlanImageActive = rorp.IsPlanImageActive,
-                                Customer = rorp.Customer,
-                                CustomerAddress = rorp.CustomerAddress,
-                                CustomerAddress1 = rorp.CustomerAddress1,
-                                Responsible = rorp.Responsible,
-                                DocumentNumber = rorp.DocumentNumber,
-                                Place = rorp.Place,
-                                PlaceAddress = rorp.PlaceAddress,
-                                PlaceAddress1 = rorp.PlaceAddress1,
-                                Date = rorp.Date,
-                                DocList = rorp.List,
-                                DocVirtualPointsList = rorp.VirtualPointsList,
-                                MeasuresResponsible = rorp.MeasuresResponsible,
-                                Name = rorp.Name,
-                                Headquarter = rorp.Headquarter,
-                                Boss = rorp.Boss,
-                                SafetyDelegate = rorp.SafetyDelegate,
-                                RSPP = rorp.RSPP,
-                                RLS = rorp.RLS,
-                                Doctor = rorp.Doctor,
-                                GeneralField = rorp.GeneralField,
-                                ProductiveField = rorp.ProductiveField,
-                                CompanySelected = rorp.CompanySelected
+                                PlanImageStr = roa.PlanImageStr,
+                                FinalPlanImageStr = roa.FinalPlanImageStr,
+                                IsPlanImageActive = roa.IsPlanImageActive,
+                                Customer = roa.Customer,
+                                CustomerAddress = roa.CustomerAddress,
+                                CustomerAddress1 = roa.CustomerAddress1,
+                                Responsible = roa.Responsible,
+                                DocumentNumber = roa.DocumentNumber,
+                                Place = roa.Place,
+                                PlaceAddress = roa.PlaceAddress,
+                                PlaceAddress1 = roa.PlaceAddress1,
+                                Date = roa.Date,
+                                DocList = roa.List,
+                                DocVirtualPointsList = roa.VirtualPointsList,
+                                MeasuresResponsible = roa.MeasuresResponsible,
+                                Name = roa.Name,
+                                Headquarter = roa.Headquarter,
+                                Boss = roa.Boss,
+                                SafetyDelegate = roa.SafetyDelegate,
+                                RSPP = roa.RSPP,
+                                RLS = roa.RLS,
+                                Doctor = roa.Doctor,
+                                GeneralField = roa.GeneralField,
+                                ProductiveField = roa.ProductiveField,
+                                CompanySelected = roa.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -563,37 +563,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var rorp = (ROAViewModel)CurrentPageViewModel;
+                            var roa = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = rorp.PlanImageStr,
-                                FinalPlanImageStr = rorp.FinalPlanImageStr,
-                                IsPlanImageActive = rorp.IsPlanImageActive,
-                                Customer = rorp.Customer,
-                                CustomerAddress = rorp.CustomerAddress,
-                                CustomerAddress1 = rorp.CustomerAddress1,
-                                Responsible = rorp.Responsible,
-                                DocumentNumber = rorp.DocumentNumber,
-                                Place = rorp.Place,
-                                PlaceAddress = rorp.PlaceAddress,
-                                PlaceAddress1 = rorp.PlaceAddress1,
-                                Date = rorp.Date,
-                                DocList = rorp.List,
-                                DocVirtualPointsList = rorp.VirtualPointsList,
-                                MeasuresResponsible = rorp.MeasuresResponsible,
-                                Name = rorp.Name,
-                                Headquarter = rorp.Headquarter,
-                                Boss = rorp.Boss,
-                                SafetyDelegate = rorp.SafetyDelegate,
-                                RSPP = rorp.RSPP,
-                                RLS = rorp.RLS,
-                                Doctor = rorp.Doctor,
-                                GeneralField = rorp.GeneralField,
-                                ProductiveField = rorp.ProductiveField,
-                                CompanySelected = rorp.CompanySelected
+                                PlanImageStr = roa.PlanImageStr,
+                                FinalPlanImageStr = roa.FinalPlanImageStr,
+                                IsPlanImageActive = roa.IsPlanImageActive,
+                                Customer = roa.Customer,
+                                CustomerAddress = roa.CustomerAddress,
+                                CustomerAddress1 = roa.CustomerAddress1,
+                                Responsible = roa.Responsible,
+                                DocumentNumber = roa.DocumentNumber,
+                                Place = roa.Place,
+                                PlaceAddress = roa.PlaceAddress,
+                                PlaceAddress1 = roa.PlaceAddress1,
+                                Date = roa.Date,
+                                DocList = roa.List,
+                                DocVirtualPointsList = roa.VirtualPointsList,
+                                MeasuresResponsible = roa.MeasuresResponsible,
+                                Name = roa.Name,
+                                Headquarter = roa.Headquarter,
+                                Boss = roa.Boss,
+                                SafetyDelegate = roa.SafetyDelegate,
+                                RSPP = roa.RSPP,
+                                RLS = roa.RLS,
+                                Doctor = roa.Doctor,
+                                GeneralField = roa.GeneralField,
+                                ProductiveField = roa.ProductiveField,
+                                CompanySelected = roa.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -663,14 +663,14 @@ namespace PelnoDor.ViewModels
                 {
                     
                     //filtro
-                    OpenFileDialog saveFileDialog = new OpenFileDialog()
+                    OpenFileDialog openFileDialog = new OpenFileDialog()
                     {                       
                         Filter = "RSF-File | *.rsf"
                     };
 
-                    saveFileDialog.ShowDialog();
+                    openFileDialog.ShowDialog();
 
-                    string fullPath = saveFileDialog.FileName;
+                    string fullPath = openFileDialog.FileName;
 
                     if (fullPath != "")
                     {
@@ -685,64 +685,64 @@ namespace PelnoDor.ViewModels
                             {
                                 if(Modules[0])
                                 {
-                                    var rorp = new ROAViewModel();
+                                    var roa = new ROAViewModel();
 
-                                    rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                    roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
-                                    var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                    var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                    rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                    roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                    rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                    roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                    rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                    roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                    rorp.Customer = impiantiNeriObj.Customer;
-                                    rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                    rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                    roa.Customer = docRoa.Customer;
+                                    roa.CustomerAddress = docRoa.CustomerAddress;
+                                    roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                    rorp.Responsible = impiantiNeriObj.Responsible;
+                                    roa.Responsible = docRoa.Responsible;
 
-                                    rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                    roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                    rorp.Place = impiantiNeriObj.Place;
-                                    rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                    rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                    roa.Place = docRoa.Place;
+                                    roa.PlaceAddress = docRoa.PlaceAddress;
+                                    roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                    rorp.Date = impiantiNeriObj.Date;
+                                    roa.Date = docRoa.Date;
 
-                                    rorp.List = impiantiNeriObj.DocList;
+                                    roa.List = docRoa.DocList;
 
-                                    rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                    roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                    rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                    roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                    rorp.Name = impiantiNeriObj.Name;
-                                    rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                    roa.Name = docRoa.Name;
+                                    roa.Headquarter = docRoa.Headquarter;
 
-                                    rorp.Boss = impiantiNeriObj.Boss;
-                                    rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                    roa.Boss = docRoa.Boss;
+                                    roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                    rorp.RSPP = impiantiNeriObj.RSPP;
+                                    roa.RSPP = docRoa.RSPP;
 
-                                    rorp.RLS = impiantiNeriObj.RLS;
+                                    roa.RLS = docRoa.RLS;
 
-                                    rorp.Doctor = impiantiNeriObj.Doctor;
+                                    roa.Doctor = docRoa.Doctor;
 
-                                    rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                    roa.GeneralField = docRoa.GeneralField;
 
-                                    rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                    roa.ProductiveField = docRoa.ProductiveField;
 
-                                    if(impiantiNeriObj.CompanySelected != null)
+                                    if(docRoa.CompanySelected != null)
                                     {
-                                        rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                        roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                     }
 
-                                    if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                    if (!roa.CheckIfGraphsAndPhotoAreOk())
                                     {
                                         await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                        CurrentPageViewModel = rorp;
+                                        CurrentPageViewModel = roa;
 
                                         IsMain = false;
 
@@ -755,7 +755,7 @@ namespace PelnoDor.ViewModels
                                     }
                                     else
                                     {
-                                        CurrentPageViewModel = rorp;
+                                        CurrentPageViewModel = roa;
 
                                         IsMain = false;
 
@@ -763,7 +763,7 @@ namespace PelnoDor.ViewModels
                                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                     }
 
-                                    rorp.SetupCalendar();
+                                    roa.SetupCalendar();
                                 }
                                 else
                                 {
@@ -780,53 +780,53 @@ namespace PelnoDor.ViewModels
 
                                     cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                    var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                    var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                    cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                    cem.PlanImageStr = docCem.PlanImageStr;
 
-                                    cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                    cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                    cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                    cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                    cem.Customer = dryOdtWetObj.Customer;
-                                    cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                    cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                    cem.Customer = docCem.Customer;
+                                    cem.CustomerAddress = docCem.CustomerAddress;
+                                    cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                    cem.Responsible = dryOdtWetObj.Responsible;
+                                    cem.Responsible = docCem.Responsible;
 
-                                    cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                    cem.DocumentNumber = docCem.DocumentNumber;
 
-                                    cem.Place = dryOdtWetObj.Place;
-                                    cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                    cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                    cem.Place = docCem.Place;
+                                    cem.PlaceAddress = docCem.PlaceAddress;
+                                    cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                    cem.Date = dryOdtWetObj.Date;
+                                    cem.Date = docCem.Date;
 
-                                    cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                    cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                    cem.Name = dryOdtWetObj.Name;
-                                    cem.Headquarter = dryOdtWetObj.Headquarter;
+                                    cem.Name = docCem.Name;
+                                    cem.Headquarter = docCem.Headquarter;
 
-                                    cem.Boss = dryOdtWetObj.Boss;
-                                    cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                    cem.Boss = docCem.Boss;
+                                    cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                    cem.RSPP = dryOdtWetObj.RSPP;
+                                    cem.RSPP = docCem.RSPP;
 
-                                    cem.RLS = dryOdtWetObj.RLS;
+                                    cem.RLS = docCem.RLS;
 
-                                    cem.Doctor = dryOdtWetObj.Doctor;
+                                    cem.Doctor = docCem.Doctor;
 
-                                    cem.GeneralField = dryOdtWetObj.GeneralField;
+                                    cem.GeneralField = docCem.GeneralField;
 
-                                    cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                    cem.ProductiveField = docCem.ProductiveField;
 
-                                    cem.List = dryOdtWetObj.DocList;
+                                    cem.List = docCem.DocList;
 
-                                    cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                    cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                    if (dryOdtWetObj.CompanySelected != null)
+                                    if (docCem.CompanySelected != null)
                                     {
-                                        cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                        cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                     }
 
                                     if (!cem.CheckIfGraphsAndPhotoAreOk())
@@ -882,14 +882,14 @@ namespace PelnoDor.ViewModels
             else
             {
                 //filtro
-                OpenFileDialog saveFileDialog = new OpenFileDialog()
+                OpenFileDialog openFileDialog = new OpenFileDialog()
                 {
                     Filter = "RSF-File | *.rsf"
                 };
 
-                saveFileDialog.ShowDialog();
+                openFileDialog.ShowDialog();
 
-                string fullPath = saveFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (fullPath != "")
                 {
@@ -904,69 +904,69 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var rorp = new ROAViewModel();
+                                var roa = new ROAViewModel();
 
-                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
-                                var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = impiantiNeriObj.Customer;
-                                rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                roa.Customer = docRoa.Customer;
+                                roa.CustomerAddress = docRoa.CustomerAddress;
+                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = impiantiNeriObj.Responsible;
+                                roa.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = impiantiNeriObj.Place;
-                                rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                roa.Place = docRoa.Place;
+                                roa.PlaceAddress = docRoa.PlaceAddress;
+                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = impiantiNeriObj.Date;
+                                roa.Date = docRoa.Date;
 
-                                rorp.List = impiantiNeriObj.DocList;
+                                roa.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = impiantiNeriObj.Name;
-                                rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                roa.Name = docRoa.Name;
+                                roa.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = impiantiNeriObj.Boss;
-                                rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                roa.Boss = docRoa.Boss;
+                                roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = impiantiNeriObj.RSPP;
+                                roa.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = impiantiNeriObj.RLS;
+                                roa.RLS = docRoa.RLS;
 
-                                rorp.Doctor = impiantiNeriObj.Doctor;
+                                roa.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                roa.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                roa.ProductiveField = docRoa.ProductiveField;
 
-                                if (impiantiNeriObj.CompanySelected != null)
+                                if (docRoa.CompanySelected != null)
                                 {
                                     // se la companyselezionata è nullo faccio il default, altrimenti
                                     //imposto quella del file
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                CurrentPageViewModel = rorp;
+                                CurrentPageViewModel = roa;
 
                                 IsMain = false;
 
                                 _filePath = fullPath;
                                 Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                if (!roa.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -975,7 +975,7 @@ namespace PelnoDor.ViewModels
                                     Messenger.Default.Send(msg);
                                 }
 
-                                rorp.SetupCalendar();
+                                roa.SetupCalendar();
                             }
                             else
                             {
@@ -992,53 +992,53 @@ namespace PelnoDor.ViewModels
 
                                 cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                cem.PlanImageStr = docCem.PlanImageStr;
 
-                                cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                cem.Customer = dryOdtWetObj.Customer;
-                                cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                cem.Customer = docCem.Customer;
+                                cem.CustomerAddress = docCem.CustomerAddress;
+                                cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                cem.Responsible = dryOdtWetObj.Responsible;
+                                cem.Responsible = docCem.Responsible;
 
-                                cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                cem.DocumentNumber = docCem.DocumentNumber;
 
-                                cem.Place = dryOdtWetObj.Place;
-                                cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                cem.Place = docCem.Place;
+                                cem.PlaceAddress = docCem.PlaceAddress;
+                                cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                cem.Date = dryOdtWetObj.Date;
+                                cem.Date = docCem.Date;
 
-                                cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                cem.Name = dryOdtWetObj.Name;
-                                cem.Headquarter = dryOdtWetObj.Headquarter;
+                                cem.Name = docCem.Name;
+                                cem.Headquarter = docCem.Headquarter;
 
-                                cem.Boss = dryOdtWetObj.Boss;
-                                cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                cem.Boss = docCem.Boss;
+                                cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                cem.RSPP = dryOdtWetObj.RSPP;
+                                cem.RSPP = docCem.RSPP;
 
-                                cem.RLS = dryOdtWetObj.RLS;
+                                cem.RLS = docCem.RLS;
 
-                                cem.Doctor = dryOdtWetObj.Doctor;
+                                cem.Doctor = docCem.Doctor;
 
-                                cem.GeneralField = dryOdtWetObj.GeneralField;
+                                cem.GeneralField = docCem.GeneralField;
 
-                                cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                cem.ProductiveField = docCem.ProductiveField;
 
-                                cem.List = dryOdtWetObj.DocList;
+                                cem.List = docCem.DocList;
 
-                                cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                if (dryOdtWetObj.CompanySelected != null)
+                                if (docCem.CompanySelected != null)
                                 {
-                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 CurrentPageViewModel = cem;
@@ -1273,67 +1273,67 @@ namespace PelnoDor.ViewModels
                 {
                     if(Modules[0])
                     {
-                        var rorp = new ROAViewModel();
+                        var roa = new ROAViewModel();
 
-                        rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                        roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
-                        var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                        var docRoa = (DocROA)ser.Deserialize(reader);
 
-                        rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                        roa.PlanImageStr = docRoa.PlanImageStr;
 
-                        rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                        roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                        rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                        roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                        rorp.Customer = impiantiNeriObj.Customer;
-                        rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                        rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                        roa.Customer = docRoa.Customer;
+                        roa.CustomerAddress = docRoa.CustomerAddress;
+                        roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                        rorp.Responsible = impiantiNeriObj.Responsible;
+                        roa.Responsible = docRoa.Responsible;
 
-                        rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                        roa.DocumentNumber = docRoa.DocumentNumber;
 
-                        rorp.Place = impiantiNeriObj.Place;
-                        rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                        rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                        roa.Place = docRoa.Place;
+                        roa.PlaceAddress = docRoa.PlaceAddress;
+                        roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                        rorp.Date = impiantiNeriObj.Date;
+                        roa.Date = docRoa.Date;
 
-                        rorp.List = impiantiNeriObj.DocList;
+                        roa.List = docRoa.DocList;
 
-                        rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                        roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                        rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                        roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                        rorp.Name = impiantiNeriObj.Name;
-                        rorp.Headquarter = impiantiNeriObj.Headquarter;
+                        roa.Name = docRoa.Name;
+                        roa.Headquarter = docRoa.Headquarter;
 
-                        rorp.Boss = impiantiNeriObj.Boss;
-                        rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                        roa.Boss = docRoa.Boss;
+                        roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                        rorp.RSPP = impiantiNeriObj.RSPP;
+                        roa.RSPP = docRoa.RSPP;
 
-                        rorp.RLS = impiantiNeriObj.RLS;
+                        roa.RLS = docRoa.RLS;
 
-                        rorp.Doctor = impiantiNeriObj.Doctor;
+                        roa.Doctor = docRoa.Doctor;
 
-                        rorp.GeneralField = impiantiNeriObj.GeneralField;
+                        roa.GeneralField = docRoa.GeneralField;
 
-                        rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                        roa.ProductiveField = docRoa.ProductiveField;
 
-                        if (impiantiNeriObj.CompanySelected != null)
+                        if (docRoa.CompanySelected != null)
                         {
-                            rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                            roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = rorp;
+                        CurrentPageViewModel = roa;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                        if (!roa.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1342,7 +1342,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        rorp.SetupCalendar();
+                        roa.SetupCalendar();
                     }
                     else
                     {
@@ -1355,67 +1355,67 @@ namespace PelnoDor.ViewModels
                     {
                         var ser1 = new XmlSerializer(typeof(DocCEM));
 
-                        var cem1 = new CEMViewModel();
+                        var cem = new CEMViewModel();
 
-                        cem1.CompanySelected = cem1.CompanyTemplateList.FirstOrDefault();       // default
+                        cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();       // default
 
-                        var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                        var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                        cem1.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                        cem.PlanImageStr = docCem.PlanImageStr;
 
-                        cem1.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                        cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                        cem1.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                        cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                        cem1.Customer = dryOdtWetObj.Customer;
-                        cem1.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                        cem1.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                        cem.Customer = docCem.Customer;
+                        cem.CustomerAddress = docCem.CustomerAddress;
+                        cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                        cem1.Responsible = dryOdtWetObj.Responsible;
+                        cem.Responsible = docCem.Responsible;
 
-                        cem1.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                        cem.DocumentNumber = docCem.DocumentNumber;
 
-                        cem1.Place = dryOdtWetObj.Place;
-                        cem1.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                        cem1.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                        cem.Place = docCem.Place;
+                        cem.PlaceAddress = docCem.PlaceAddress;
+                        cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                        cem1.Date = dryOdtWetObj.Date;
+                        cem.Date = docCem.Date;
 
-                        cem1.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                        cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                        cem1.Name = dryOdtWetObj.Name;
-                        cem1.Headquarter = dryOdtWetObj.Headquarter;
+                        cem.Name = docCem.Name;
+                        cem.Headquarter = docCem.Headquarter;
 
-                        cem1.Boss = dryOdtWetObj.Boss;
-                        cem1.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                        cem.Boss = docCem.Boss;
+                        cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                        cem1.RSPP = dryOdtWetObj.RSPP;
+                        cem.RSPP = docCem.RSPP;
 
-                        cem1.RLS = dryOdtWetObj.RLS;
+                        cem.RLS = docCem.RLS;
 
-                        cem1.Doctor = dryOdtWetObj.Doctor;
+                        cem.Doctor = docCem.Doctor;
 
-                        cem1.GeneralField = dryOdtWetObj.GeneralField;
+                        cem.GeneralField = docCem.GeneralField;
 
-                        cem1.ProductiveField = dryOdtWetObj.ProductiveField;
+                        cem.ProductiveField = docCem.ProductiveField;
 
-                        cem1.List = dryOdtWetObj.DocList;
+                        cem.List = docCem.DocList;
 
-                        cem1.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                        cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                        if(dryOdtWetObj.CompanySelected != null)
+                        if(docCem.CompanySelected != null)
                         {
-                            cem1.CompanySelected = cem1.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                            cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = cem1;
+                        CurrentPageViewModel = cem;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!cem1.CheckIfGraphsAndPhotoAreOk())
+                        if (!cem.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1424,7 +1424,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        cem1.SetupCalendar();
+                        cem.SetupCalendar();
                     }
                     else
                     {
@@ -1466,64 +1466,64 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var rorp = new ROAViewModel();
+                                var roa = new ROAViewModel();
 
-                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
-                                var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                                var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                                roa.PlanImageStr = docRoa.PlanImageStr;
 
-                                rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                rorp.Customer = impiantiNeriObj.Customer;
-                                rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                                rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                                roa.Customer = docRoa.Customer;
+                                roa.CustomerAddress = docRoa.CustomerAddress;
+                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                rorp.Responsible = impiantiNeriObj.Responsible;
+                                roa.Responsible = docRoa.Responsible;
 
-                                rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                                roa.DocumentNumber = docRoa.DocumentNumber;
 
-                                rorp.Place = impiantiNeriObj.Place;
-                                rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                                rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                                roa.Place = docRoa.Place;
+                                roa.PlaceAddress = docRoa.PlaceAddress;
+                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                rorp.Date = impiantiNeriObj.Date;
+                                roa.Date = docRoa.Date;
 
-                                rorp.List = impiantiNeriObj.DocList;
+                                roa.List = docRoa.DocList;
 
-                                rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                rorp.Name = impiantiNeriObj.Name;
-                                rorp.Headquarter = impiantiNeriObj.Headquarter;
+                                roa.Name = docRoa.Name;
+                                roa.Headquarter = docRoa.Headquarter;
 
-                                rorp.Boss = impiantiNeriObj.Boss;
-                                rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                                roa.Boss = docRoa.Boss;
+                                roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                rorp.RSPP = impiantiNeriObj.RSPP;
+                                roa.RSPP = docRoa.RSPP;
 
-                                rorp.RLS = impiantiNeriObj.RLS;
+                                roa.RLS = docRoa.RLS;
 
-                                rorp.Doctor = impiantiNeriObj.Doctor;
+                                roa.Doctor = docRoa.Doctor;
 
-                                rorp.GeneralField = impiantiNeriObj.GeneralField;
+                                roa.GeneralField = docRoa.GeneralField;
 
-                                rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                                roa.ProductiveField = docRoa.ProductiveField;
 
-                                if (impiantiNeriObj.CompanySelected != null)
+                                if (docRoa.CompanySelected != null)
                                 {
-                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                                if (!roa.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                    CurrentPageViewModel = rorp;
+                                    CurrentPageViewModel = roa;
 
                                     IsMain = false;
 
@@ -1536,7 +1536,7 @@ namespace PelnoDor.ViewModels
                                 }
                                 else
                                 {
-                                    CurrentPageViewModel = rorp;
+                                    CurrentPageViewModel = roa;
 
                                     IsMain = false;
 
@@ -1544,7 +1544,7 @@ namespace PelnoDor.ViewModels
                                     Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                 }
 
-                                rorp.SetupCalendar();
+                                roa.SetupCalendar();
                             }
                             else
                             {
@@ -1561,53 +1561,53 @@ namespace PelnoDor.ViewModels
 
                                 cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                                var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                                var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                                cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                                cem.PlanImageStr = docCem.PlanImageStr;
 
-                                cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                                cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                                cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                                cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                                cem.Customer = dryOdtWetObj.Customer;
-                                cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                                cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                                cem.Customer = docCem.Customer;
+                                cem.CustomerAddress = docCem.CustomerAddress;
+                                cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                                cem.Responsible = dryOdtWetObj.Responsible;
+                                cem.Responsible = docCem.Responsible;
 
-                                cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                                cem.DocumentNumber = docCem.DocumentNumber;
 
-                                cem.Place = dryOdtWetObj.Place;
-                                cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                                cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                                cem.Place = docCem.Place;
+                                cem.PlaceAddress = docCem.PlaceAddress;
+                                cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                                cem.Date = dryOdtWetObj.Date;
+                                cem.Date = docCem.Date;
 
-                                cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                                cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                                cem.Name = dryOdtWetObj.Name;
-                                cem.Headquarter = dryOdtWetObj.Headquarter;
+                                cem.Name = docCem.Name;
+                                cem.Headquarter = docCem.Headquarter;
 
-                                cem.Boss = dryOdtWetObj.Boss;
-                                cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                                cem.Boss = docCem.Boss;
+                                cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                                cem.RSPP = dryOdtWetObj.RSPP;
+                                cem.RSPP = docCem.RSPP;
 
-                                cem.RLS = dryOdtWetObj.RLS;
+                                cem.RLS = docCem.RLS;
 
-                                cem.Doctor = dryOdtWetObj.Doctor;
+                                cem.Doctor = docCem.Doctor;
 
-                                cem.GeneralField = dryOdtWetObj.GeneralField;
+                                cem.GeneralField = docCem.GeneralField;
 
-                                cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                                cem.ProductiveField = docCem.ProductiveField;
 
-                                cem.List = dryOdtWetObj.DocList;
+                                cem.List = docCem.DocList;
 
-                                cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                                cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                                if (dryOdtWetObj.CompanySelected != null)
+                                if (docCem.CompanySelected != null)
                                 {
-                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                    cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                                 }
 
                                 if (!cem.CheckIfGraphsAndPhotoAreOk())
@@ -1675,67 +1675,67 @@ namespace PelnoDor.ViewModels
                     {
                         if(Modules[0])
                         {
-                            var rorp = new ROAViewModel();
+                            var roa = new ROAViewModel();
 
-                            rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
+                            roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
 
-                            var impiantiNeriObj = (DocROA)ser.Deserialize(reader);
+                            var docRoa = (DocROA)ser.Deserialize(reader);
 
-                            rorp.PlanImageStr = impiantiNeriObj.PlanImageStr;
+                            roa.PlanImageStr = docRoa.PlanImageStr;
 
-                            rorp.FinalPlanImageStr = impiantiNeriObj.FinalPlanImageStr;
+                            roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                            rorp.IsPlanImageActive = impiantiNeriObj.IsPlanImageActive;
+                            roa.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                            rorp.Customer = impiantiNeriObj.Customer;
-                            rorp.CustomerAddress = impiantiNeriObj.CustomerAddress;
-                            rorp.CustomerAddress1 = impiantiNeriObj.CustomerAddress1;
+                            roa.Customer = docRoa.Customer;
+                            roa.CustomerAddress = docRoa.CustomerAddress;
+                            roa.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                            rorp.Responsible = impiantiNeriObj.Responsible;
+                            roa.Responsible = docRoa.Responsible;
 
-                            rorp.DocumentNumber = impiantiNeriObj.DocumentNumber;
+                            roa.DocumentNumber = docRoa.DocumentNumber;
 
-                            rorp.Place = impiantiNeriObj.Place;
-                            rorp.PlaceAddress = impiantiNeriObj.PlaceAddress;
-                            rorp.PlaceAddress1 = impiantiNeriObj.PlaceAddress1;
+                            roa.Place = docRoa.Place;
+                            roa.PlaceAddress = docRoa.PlaceAddress;
+                            roa.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                            rorp.Date = impiantiNeriObj.Date;
+                            roa.Date = docRoa.Date;
 
-                            rorp.List = impiantiNeriObj.DocList;
+                            roa.List = docRoa.DocList;
 
-                            rorp.VirtualPointsList = impiantiNeriObj.DocVirtualPointsList;
+                            roa.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                            rorp.MeasuresResponsible = impiantiNeriObj.MeasuresResponsible;
+                            roa.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                            rorp.Name = impiantiNeriObj.Name;
-                            rorp.Headquarter = impiantiNeriObj.Headquarter;
+                            roa.Name = docRoa.Name;
+                            roa.Headquarter = docRoa.Headquarter;
 
-                            rorp.Boss = impiantiNeriObj.Boss;
-                            rorp.SafetyDelegate = impiantiNeriObj.SafetyDelegate;
+                            roa.Boss = docRoa.Boss;
+                            roa.SafetyDelegate = docRoa.SafetyDelegate;
 
-                            rorp.RSPP = impiantiNeriObj.RSPP;
+                            roa.RSPP = docRoa.RSPP;
 
-                            rorp.RLS = impiantiNeriObj.RLS;
+                            roa.RLS = docRoa.RLS;
 
-                            rorp.Doctor = impiantiNeriObj.Doctor;
+                            roa.Doctor = docRoa.Doctor;
 
-                            rorp.GeneralField = impiantiNeriObj.GeneralField;
+                            roa.GeneralField = docRoa.GeneralField;
 
-                            rorp.ProductiveField = impiantiNeriObj.ProductiveField;
+                            roa.ProductiveField = docRoa.ProductiveField;
 
-                            if (impiantiNeriObj.CompanySelected != null)
+                            if (docRoa.CompanySelected != null)
                             {
-                                rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == impiantiNeriObj.CompanySelected.ID).FirstOrDefault();
+                                roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                             }
 
-                            CurrentPageViewModel = rorp;
+                            CurrentPageViewModel = roa;
 
                             IsMain = false;
 
                             _filePath = path;
                             Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                            if (!rorp.CheckIfGraphsAndPhotoAreOk())
+                            if (!roa.CheckIfGraphsAndPhotoAreOk())
                             {
                                 await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1744,7 +1744,7 @@ namespace PelnoDor.ViewModels
                                 Messenger.Default.Send(msg);
                             }
 
-                            rorp.SetupCalendar();
+                            roa.SetupCalendar();
                         }
                         else
                         {
@@ -1761,53 +1761,53 @@ namespace PelnoDor.ViewModels
 
                             cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();     // default
 
-                            var dryOdtWetObj = (DocCEM)ser1.Deserialize(reader);
+                            var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                            cem.PlanImageStr = dryOdtWetObj.PlanImageStr;
+                            cem.PlanImageStr = docCem.PlanImageStr;
 
-                            cem.FinalPlanImageStr = dryOdtWetObj.FinalPlanImageStr;
+                            cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                            cem.IsPlanImageActive = dryOdtWetObj.IsPlanImageActive;
+                            cem.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                            cem.Customer = dryOdtWetObj.Customer;
-                            cem.CustomerAddress = dryOdtWetObj.CustomerAddress;
-                            cem.CustomerAddress1 = dryOdtWetObj.CustomerAddress1;
+                            cem.Customer = docCem.Customer;
+                            cem.CustomerAddress = docCem.CustomerAddress;
+                            cem.CustomerAddress1 = docCem.CustomerAddress1;
 
-                            cem.Responsible = dryOdtWetObj.Responsible;
+                            cem.Responsible = docCem.Responsible;
 
-                            cem.DocumentNumber = dryOdtWetObj.DocumentNumber;
+                            cem.DocumentNumber = docCem.DocumentNumber;
 
-                            cem.Place = dryOdtWetObj.Place;
-                            cem.PlaceAddress = dryOdtWetObj.PlaceAddress;
-                            cem.PlaceAddress1 = dryOdtWetObj.PlaceAddress1;
+                            cem.Place = docCem.Place;
+                            cem.PlaceAddress = docCem.PlaceAddress;
+                            cem.PlaceAddress1 = docCem.PlaceAddress1;
 
-                            cem.Date = dryOdtWetObj.Date;
+                            cem.Date = docCem.Date;
 
-                            cem.MeasuresResponsible = dryOdtWetObj.MeasuresResponsible;
+                            cem.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                            cem.Name = dryOdtWetObj.Name;
-                            cem.Headquarter = dryOdtWetObj.Headquarter;
+                            cem.Name = docCem.Name;
+                            cem.Headquarter = docCem.Headquarter;
 
-                            cem.Boss = dryOdtWetObj.Boss;
-                            cem.SafetyDelegate = dryOdtWetObj.SafetyDelegate;
+                            cem.Boss = docCem.Boss;
+                            cem.SafetyDelegate = docCem.SafetyDelegate;
 
-                            cem.RSPP = dryOdtWetObj.RSPP;
+                            cem.RSPP = docCem.RSPP;
 
-                            cem.RLS = dryOdtWetObj.RLS;
+                            cem.RLS = docCem.RLS;
 
-                            cem.Doctor = dryOdtWetObj.Doctor;
+                            cem.Doctor = docCem.Doctor;
 
-                            cem.GeneralField = dryOdtWetObj.GeneralField;
+                            cem.GeneralField = docCem.GeneralField;
 
-                            cem.ProductiveField = dryOdtWetObj.ProductiveField;
+                            cem.ProductiveField = docCem.ProductiveField;
 
-                            cem.List = dryOdtWetObj.DocList;
+                            cem.List = docCem.DocList;
 
-                            cem.VirtualPointsList = dryOdtWetObj.DocVirtualPointsList;
+                            cem.VirtualPointsList = docCem.DocVirtualPointsList;
 
-                            if (dryOdtWetObj.CompanySelected != null)
+                            if (docCem.CompanySelected != null)
                             {
-                                cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == dryOdtWetObj.CompanySelected.ID).FirstOrDefault();
+                                cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                             }
 
                             CurrentPageViewModel = cem;
