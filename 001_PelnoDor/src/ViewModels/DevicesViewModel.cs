@@ -803,19 +803,19 @@ namespace PelnoDor.ViewModels
                         }
 
                         //Ready to copy files
-                        int k = 0;
+                        int copyError = 0;
                         try
                         {
                             Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                            using (FileStream destinationStrem = File.OpenWrite(destination))
+                            using (FileStream destinationStream = File.OpenWrite(destination))
                             {
                                 BinaryReader br = new BinaryReader(sourceStream);
-                                BinaryWriter bw = new BinaryWriter(destinationStrem);
+                                BinaryWriter bw = new BinaryWriter(destinationStream);
                                 byte[] buffer = new byte[1024];
                                 int bytesRead;
                                 while ((bytesRead = sourceStream.Read(buffer, 0, 1024)) > 0)
                                 {
-                                    destinationStrem.Write(buffer, 0, bytesRead);
+                                    destinationStream.Write(buffer, 0, bytesRead);
                                 }
                             }
                             sourceStream.Close();
@@ -823,11 +823,11 @@ namespace PelnoDor.ViewModels
                         catch (Exception ex)
                         {
                             myEx = ex;
-                            k = 1;
+                            copyError = 1;
                         }
 
                         // catch exception
-                        if (k == 1)
+                        if (copyError == 1)
                         {
                             await _dialCoord.ShowMessageAsync(this, "Errore", myEx.Message);
                         }
@@ -929,19 +929,19 @@ namespace PelnoDor.ViewModels
                         }
 
                         //Ready to copy files
-                        int k = 0;
+                        int copyError = 0;
                         try
                         {
                             Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                            using (FileStream destinationStrem = File.OpenWrite(destination))
+                            using (FileStream destinationStream = File.OpenWrite(destination))
                             {
                                 BinaryReader br = new BinaryReader(sourceStream);
-                                BinaryWriter bw = new BinaryWriter(destinationStrem);
+                                BinaryWriter bw = new BinaryWriter(destinationStream);
                                 byte[] buffer = new byte[1024];
                                 int bytesRead;
                                 while ((bytesRead = sourceStream.Read(buffer, 0, 1024)) > 0)
                                 {
-                                    destinationStrem.Write(buffer, 0, bytesRead);
+                                    destinationStream.Write(buffer, 0, bytesRead);
                                 }
                             }
                             sourceStream.Close();
@@ -949,11 +949,11 @@ namespace PelnoDor.ViewModels
                         catch (Exception ex)
                         {
                             myEx = ex;
-                            k = 1;
+                            copyError = 1;
                         }
 
                         // catch exception
-                        if (k == 1)
+                        if (copyError == 1)
                         {
                             await _dialCoord.ShowMessageAsync(this, "Errore", myEx.Message);
                         }
@@ -1190,11 +1190,11 @@ namespace PelnoDor.ViewModels
                     reader.DtdProcessing = DtdProcessing.Prohibit;
                     try
                     {
-                        XmlSerializer d = new XmlSerializer(typeof(DocDevice));
-                        if (d.CanDeserialize(reader))
+                        XmlSerializer serializer = new XmlSerializer(typeof(DocDevice));
+                        if (serializer.CanDeserialize(reader))
                         {
-                            DocDevice l = d.Deserialize(reader) as DocDevice;
-                            ROADevicesList = l.ROADevicesList;
+                            DocDevice docDevice = serializer.Deserialize(reader) as DocDevice;
+                            ROADevicesList = docDevice.ROADevicesList;
 
                             await _dialCoord.ShowMessageAsync(this, "Complimenti",
                                 "Lista strumenti ROA importata con successo!\nPer rendere definitive le modifiche è necessario salvare la lista aggiornata.");
@@ -1243,11 +1243,11 @@ namespace PelnoDor.ViewModels
                     reader.DtdProcessing = DtdProcessing.Prohibit;
                     try
                     {
-                        XmlSerializer d = new XmlSerializer(typeof(DocDevice));
-                        if (d.CanDeserialize(reader))
+                        XmlSerializer serializer = new XmlSerializer(typeof(DocDevice));
+                        if (serializer.CanDeserialize(reader))
                         {
-                            DocDevice l = d.Deserialize(reader) as DocDevice;
-                            CEMDevicesList = l.CEMDevicesList;
+                            DocDevice docDevice = serializer.Deserialize(reader) as DocDevice;
+                            CEMDevicesList = docDevice.CEMDevicesList;
 
                             await _dialCoord.ShowMessageAsync(this, "Complimenti",
                                 "Lista strumenti CEM importata con successo!\nPer rendere definitive le modifiche è necessario salvare la lista aggiornata.");
@@ -1386,10 +1386,10 @@ namespace PelnoDor.ViewModels
                 try
                 {
                     XmlSerializer sr = new XmlSerializer(typeof(DocDevice));
-                    DocDevice styling = sr.Deserialize(xmlReader) as DocDevice;
+                    DocDevice docDevice = sr.Deserialize(xmlReader) as DocDevice;
 
-                    ROADevicesList = styling.ROADevicesList;
-                    CEMDevicesList = styling.CEMDevicesList;
+                    ROADevicesList = docDevice.ROADevicesList;
+                    CEMDevicesList = docDevice.CEMDevicesList;
                 }
                 catch (Exception)
                 {
