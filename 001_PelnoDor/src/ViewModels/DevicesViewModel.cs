@@ -809,8 +809,6 @@ namespace PelnoDor.ViewModels
                             Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                             using (FileStream destinationStream = File.OpenWrite(destination))
                             {
-                                BinaryReader br = new BinaryReader(sourceStream);
-                                BinaryWriter bw = new BinaryWriter(destinationStream);
                                 byte[] buffer = new byte[1024];
                                 int bytesRead;
                                 while ((bytesRead = sourceStream.Read(buffer, 0, 1024)) > 0)
@@ -935,8 +933,6 @@ namespace PelnoDor.ViewModels
                             Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                             using (FileStream destinationStream = File.OpenWrite(destination))
                             {
-                                BinaryReader br = new BinaryReader(sourceStream);
-                                BinaryWriter bw = new BinaryWriter(destinationStream);
                                 byte[] buffer = new byte[1024];
                                 int bytesRead;
                                 while ((bytesRead = sourceStream.Read(buffer, 0, 1024)) > 0)
