@@ -935,26 +935,26 @@ namespace PelnoDor.ViewModels
         private void DecompressROAFileLZMA(string inFile, string password)
         {
             FileStream fs = null;
-            SevenZipExtractor ex = null;
+            SevenZipExtractor extractor = null;
             try
             {
                 fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
-                ex = new SevenZipExtractor(fs, password);
-                foreach (var item in ex.ArchiveFileNames)
+                extractor = new SevenZipExtractor(fs, password);
+                foreach (var item in extractor.ArchiveFileNames)
                 {
                     if (!item.Contains("PDK") || !item.Contains("ROA")) throw new Exception();
                 }
 
-                ex.ExtractArchive(workFolder);
-                ex.Dispose();
+                extractor.ExtractArchive(workFolder);
+                extractor.Dispose();
                 fs.Close();
             }
             catch (Exception)
             {
                 this._dialCoord.ShowMessageAsync(this, "Attenzione", "Il modello ROA non è riconosciuto o non può essere letto.");
-                if (ex != null)
-                    ex.Dispose();
+                if (extractor != null)
+                    extractor.Dispose();
                 if (fs != null)
                     fs.Close();
                 return;
@@ -968,26 +968,26 @@ namespace PelnoDor.ViewModels
         private void DecompressCEMFileLZMA(string inFile, string password)
         {
             FileStream fs = null;
-            SevenZipExtractor ex = null;
+            SevenZipExtractor extractor = null;
             try
             {
                 fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
-                ex = new SevenZipExtractor(fs, password);
-                foreach (var item in ex.ArchiveFileNames)
+                extractor = new SevenZipExtractor(fs, password);
+                foreach (var item in extractor.ArchiveFileNames)
                 {
                     if (!item.Contains("PDK") || !item.Contains("CEM")) throw new Exception();
                 }
 
-                ex.ExtractArchive(workFolder);
-                ex.Dispose();
+                extractor.ExtractArchive(workFolder);
+                extractor.Dispose();
                 fs.Close();
             }
             catch (Exception)
             {
                 this._dialCoord.ShowMessageAsync(this, "Attenzione", "Il modello CEM non è riconosciuto o non può essere letto.");
-                if (ex != null)
-                    ex.Dispose();
+                if (extractor != null)
+                    extractor.Dispose();
                 if (fs != null)
                     fs.Close();
                 return;
@@ -1009,8 +1009,8 @@ namespace PelnoDor.ViewModels
             }
 
             DirectoryInfo d = new DirectoryInfo(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models"));
-            FileInfo[] Files = d.GetFiles("*.docx");
-            foreach (FileInfo file in Files)
+            FileInfo[] files = d.GetFiles("*.docx");
+            foreach (FileInfo file in files)
             {
                 if (file.Name == "relazioneROAPDK.docx") pdkModelRoa = true;
                 else if (file.Name == "relazioneROAfinalPDK.docx") pdkModelRoaFinal = true;
