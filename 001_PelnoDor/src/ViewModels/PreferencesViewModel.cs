@@ -573,11 +573,11 @@ namespace PelnoDor.ViewModels
         private void LookForCommonPathCommandAction()
         {
             List<string> pathsList = new List<string>();
-            string CP = String.Empty;
+            string commonPath = String.Empty;
 
-            if (this._currentDocument is ROAViewModel x)
+            if (this._currentDocument is ROAViewModel roaDocument)
             {
-                foreach (var a in x.List)
+                foreach (var a in roaDocument.List)
                 {
                     foreach (var b in a.DescList)
                     {
@@ -599,19 +599,19 @@ namespace PelnoDor.ViewModels
                 }
                 if (pathsList.Count > 0)
                 {
-                    CP = FindCommonPath(@"\", pathsList);
+                    commonPath = FindCommonPath(@"\", pathsList);
                 }
 
-                if (CP.Length > 0)
+                if (commonPath.Length > 0)
                 {
                     IsPathFound = true;
-                    PathFound = CP;
+                    PathFound = commonPath;
                 }
                 else this._dialCoord.ShowMessageAsync(this, "Attenzione", "Nessun percorso comune trovato nel documento corrente");
             }
-            else if (this._currentDocument is CEMViewModel y)
+            else if (this._currentDocument is CEMViewModel cemDocument)
             {
-                foreach (var a in y.List)
+                foreach (var a in cemDocument.List)
                 {
                     foreach (var b in a.DescList)
                     {
@@ -633,14 +633,14 @@ namespace PelnoDor.ViewModels
                 }
                 if (pathsList.Count > 0)
                 {
-                    CP = FindCommonPath(@"\", pathsList);
+                    commonPath = FindCommonPath(@"\", pathsList);
                     
                 }
 
-                if (CP.Length > 0)
+                if (commonPath.Length > 0)
                 {
                     IsPathFound = true;
-                    PathFound = CP;
+                    PathFound = commonPath;
                 }
                 else this._dialCoord.ShowMessageAsync(this, "Attenzione", "Nessun percorso comune trovato nel documento corrente");
             }
@@ -672,9 +672,9 @@ namespace PelnoDor.ViewModels
                 && PathFound != "---"
                 && NewPath != "---")
             {
-                if (this._currentDocument is ROAViewModel x)
+                if (this._currentDocument is ROAViewModel roaDocument)
                 {
-                    foreach (var a in x.List)
+                    foreach (var a in roaDocument.List)
                     {
                         foreach (var b in a.DescList)
                         {
@@ -695,9 +695,9 @@ namespace PelnoDor.ViewModels
                         }
                     }
                 }
-                else if (this._currentDocument is CEMViewModel y)
+                else if (this._currentDocument is CEMViewModel cemDocument)
                 {
-                    foreach (var a in y.List)
+                    foreach (var a in cemDocument.List)
                     {
                         foreach (var b in a.DescList)
                         {
@@ -1034,34 +1034,34 @@ namespace PelnoDor.ViewModels
                 this._CEMModelsList.Clear();
             }
         }
-        public static string FindCommonPath(string Separator, List<string> Paths)
+        public static string FindCommonPath(string separator, List<string> paths)
         {
-            string CommonPath = String.Empty;  
-            if(Paths.Count() == 1)
+            string commonPath = String.Empty;  
+            if(paths.Count() == 1)
             {
-                CommonPath = Path.GetDirectoryName(Paths.First());
+                commonPath = Path.GetDirectoryName(paths.First());
             }
             else
             {
-                foreach (string PathSegment in
-                Paths.First(str => str.Length == Paths.Max(st2 => st2.Length))
-                .Split(new String[] { Separator }, StringSplitOptions.RemoveEmptyEntries)
+                foreach (string pathSegment in
+                paths.First(str => str.Length == paths.Max(st2 => st2.Length))
+                .Split(new String[] { separator }, StringSplitOptions.RemoveEmptyEntries)
                 .ToList()
                 .AsEnumerable())
 
                 {
-                    if (CommonPath.Length == 0 && Paths.All(str => str.StartsWith(PathSegment)))
-                        CommonPath = PathSegment;
+                    if (commonPath.Length == 0 && paths.All(str => str.StartsWith(pathSegment)))
+                        commonPath = pathSegment;
 
-                    else if (Paths.All(str => str.StartsWith(CommonPath + Separator + PathSegment + Separator)))
-                        CommonPath += Separator + PathSegment;
+                    else if (paths.All(str => str.StartsWith(commonPath + separator + pathSegment + separator)))
+                        commonPath += separator + pathSegment;
 
                     else break;
                 }
             }
             
 
-            return CommonPath;
+            return commonPath;
         }
         #endregion
     }
