@@ -524,11 +524,10 @@ namespace PelnoDor.ViewModels
         /// </summary>
         private void LoadLogoCommandAction()
         {
-            string path = string.Empty;
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "Image files (*.jpg, *.jpeg, *.png) | *.jpg; *.jpeg; *.png";
             dlg.ShowDialog();
-            path = dlg.FileName;
+            string path = dlg.FileName;
             if (dlg.FileName != "")
             {
                 LogoImageStr = path;
