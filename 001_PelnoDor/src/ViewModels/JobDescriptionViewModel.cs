@@ -325,8 +325,7 @@ namespace PelnoDor.ViewModels
                     {
                         if (!CompanyList.Any(c => (c.Name.ToUpper() == Company.ToUpper())))
                         {
-                            int ID = CompanySelected.ID;
-                            this._jDH.UpdateCompany(new CompanyDBModel { ID = ID, Name = Company.Trim(' ') });
+                            this._jDH.UpdateCompany(new CompanyDBModel { ID = CompanySelected.ID, Name = Company.Trim(' ') });
 
                             SetupCompany();
                             ClearCompanyFields();
@@ -352,12 +351,12 @@ namespace PelnoDor.ViewModels
         {
             if (IsCompanySelected)
             {
-                int ID = this.CompanySelected.ID;
-                this._jDH.DeleteCompany(new CompanyDBModel { ID = ID });
+                int companyID = this.CompanySelected.ID;
+                this._jDH.DeleteCompany(new CompanyDBModel { ID = companyID });
                 SetupCompany();
 
                 // cancella tutti gli elementi che hanno quell'azienda associata
-                DeleteAllJobDescriptionOfGivenCompany(ID);
+                DeleteAllJobDescriptionOfGivenCompany(companyID);
 
                 Messenger.Default.Send(new NotificationMessage(this, "RefreshList"));
 
