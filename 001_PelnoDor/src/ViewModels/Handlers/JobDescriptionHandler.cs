@@ -15,8 +15,6 @@ namespace PelnoDor.ViewModels.Handlers
 
         public List<TaskPlaceDescriptionDBModel> GetTaskPlaceDescriptions(string module) 
         {
-            List<TaskPlaceDescriptionDBModel> hardcoded = new List<TaskPlaceDescriptionDBModel> ();
-
             List<TaskPlaceDescriptionDBModel> dbList = SqliteManager.ExecuteQuery<TaskPlaceDescriptionDBModel>(SqliteQueries.GetTaskPlaceDescriptions);
             return dbList.Where(dp => dp.Module.ToUpper() == module.ToUpper()).ToList();
         }
@@ -36,15 +34,11 @@ namespace PelnoDor.ViewModels.Handlers
 
         public List<JobDescriptionDBModel> GetJobDescriptions() 
         {
-            List<JobDescriptionDBModel> results = new List<JobDescriptionDBModel>();
-
             return SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptions);
         }
 
         public List<JobDescriptionDBModel> GetJobDescriptions(CompanyDBModel item)
         {
-            List<JobDescriptionDBModel> results = new List<JobDescriptionDBModel>();
-
             return SqliteManager.ExecuteQuery<JobDescriptionDBModel>(SqliteQueries.GetJobDescriptionsByCompanyID, item.ID.ToString());
         }
 
@@ -80,8 +74,6 @@ namespace PelnoDor.ViewModels.Handlers
 
         public List<JobDescriptionCompanyDBModel> GetJobDescriptionCompany(CompanyDBModel company) 
         {
-            List<JobDescriptionCompanyDBModel> results = new List<JobDescriptionCompanyDBModel> ();
-
             List<JobDescriptionCompanyDBModel> jdcList = SqliteManager.ExecuteQuery<JobDescriptionCompanyDBModel>(SqliteQueries.GetJobDescriptionCompany);
 
             return jdcList.Where(jdc => jdc.Company.ID == company.ID).ToList();
