@@ -524,11 +524,10 @@ namespace PelnoDor.ViewModels
         /// </summary>
         private void LoadLogoCommandAction()
         {
-            string path = string.Empty;
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "Image files (*.jpg, *.jpeg, *.png) | *.jpg; *.jpeg; *.png";
             dlg.ShowDialog();
-            path = dlg.FileName;
+            string path = dlg.FileName;
             if (dlg.FileName != "")
             {
                 LogoImageStr = path;
@@ -573,11 +572,11 @@ namespace PelnoDor.ViewModels
         private void LookForCommonPathCommandAction()
         {
             List<string> pathsList = new List<string>();
-            string CP = String.Empty;
+            string commonPath = String.Empty;
 
-            if (this._currentDocument is ROAViewModel x)
+            if (this._currentDocument is ROAViewModel roaDocument)
             {
-                foreach (var a in x.List)
+                foreach (var a in roaDocument.List)
                 {
                     foreach (var b in a.DescList)
                     {
@@ -599,19 +598,19 @@ namespace PelnoDor.ViewModels
                 }
                 if (pathsList.Count > 0)
                 {
-                    CP = FindCommonPath(@"\", pathsList);
+                    commonPath = FindCommonPath(@"\", pathsList);
                 }
 
-                if (CP.Length > 0)
+                if (commonPath.Length > 0)
                 {
                     IsPathFound = true;
-                    PathFound = CP;
+                    PathFound = commonPath;
                 }
                 else this._dialCoord.ShowMessageAsync(this, "Attenzione", "Nessun percorso comune trovato nel documento corrente");
             }
-            else if (this._currentDocument is CEMViewModel y)
+            else if (this._currentDocument is CEMViewModel cemDocument)
             {
-                foreach (var a in y.List)
+                foreach (var a in cemDocument.List)
                 {
                     foreach (var b in a.DescList)
                     {
@@ -633,14 +632,14 @@ namespace PelnoDor.ViewModels
                 }
                 if (pathsList.Count > 0)
                 {
-                    CP = FindCommonPath(@"\", pathsList);
+                    commonPath = FindCommonPath(@"\", pathsList);
                     
                 }
 
-                if (CP.Length > 0)
+                if (commonPath.Length > 0)
                 {
                     IsPathFound = true;
-                    PathFound = CP;
+                    PathFound = commonPath;
                 }
                 else this._dialCoord.ShowMessageAsync(this, "Attenzione", "Nessun percorso comune trovato nel documento corrente");
             }
@@ -672,9 +671,9 @@ namespace PelnoDor.ViewModels
                 && PathFound != "---"
                 && NewPath != "---")
             {
-                if (this._currentDocument is ROAViewModel x)
+                if (this._currentDocument is ROAViewModel roaDocument)
                 {
-                    foreach (var a in x.List)
+                    foreach (var a in roaDocument.List)
                     {
                         foreach (var b in a.DescList)
                         {
@@ -695,9 +694,9 @@ namespace PelnoDor.ViewModels
                         }
                     }
                 }
-                else if (this._currentDocument is CEMViewModel y)
+                else if (this._currentDocument is CEMViewModel cemDocument)
                 {
-                    foreach (var a in y.List)
+                    foreach (var a in cemDocument.List)
                     {
                         foreach (var b in a.DescList)
                         {
@@ -935,26 +934,26 @@ namespace PelnoDor.ViewModels
         private void DecompressROAFileLZMA(string inFile, string password)
         {
             FileStream fs = null;
-            SevenZipExtractor ex = null;
+            SevenZipExtractor extractor = null;
             try
             {
                 fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
-                ex = new SevenZipExtractor(fs, password);
-                foreach (var item in ex.ArchiveFileNames)
+                extractor = new SevenZipExtractor(fs, password);
+                foreach (var item in extractor.ArchiveFileNames)
                 {
                     if (!item.Contains("PDK") || !item.Contains("ROA")) throw new Exception();
                 }
 
-                ex.ExtractArchive(workFolder);
-                ex.Dispose();
+                extractor.ExtractArchive(workFolder);
+                extractor.Dispose();
                 fs.Close();
             }
             catch (Exception)
             {
                 this._dialCoord.ShowMessageAsync(this, "Attenzione", "Il modello ROA non è riconosciuto o non può essere letto.");
-                if (ex != null)
-                    ex.Dispose();
+                if (extractor != null)
+                    extractor.Dispose();
                 if (fs != null)
                     fs.Close();
                 return;
@@ -968,26 +967,26 @@ namespace PelnoDor.ViewModels
         private void DecompressCEMFileLZMA(string inFile, string password)
         {
             FileStream fs = null;
-            SevenZipExtractor ex = null;
+            SevenZipExtractor extractor = null;
             try
             {
                 fs = new FileStream(inFile, FileMode.Open, FileAccess.Read);
                 string workFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models");
-                ex = new SevenZipExtractor(fs, password);
-                foreach (var item in ex.ArchiveFileNames)
+                extractor = new SevenZipExtractor(fs, password);
+                foreach (var item in extractor.ArchiveFileNames)
                 {
                     if (!item.Contains("PDK") || !item.Contains("CEM")) throw new Exception();
                 }
 
-                ex.ExtractArchive(workFolder);
-                ex.Dispose();
+                extractor.ExtractArchive(workFolder);
+                extractor.Dispose();
                 fs.Close();
             }
             catch (Exception)
             {
                 this._dialCoord.ShowMessageAsync(this, "Attenzione", "Il modello CEM non è riconosciuto o non può essere letto.");
-                if (ex != null)
-                    ex.Dispose();
+                if (extractor != null)
+                    extractor.Dispose();
                 if (fs != null)
                     fs.Close();
                 return;
@@ -1009,8 +1008,8 @@ namespace PelnoDor.ViewModels
             }
 
             DirectoryInfo d = new DirectoryInfo(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "ALRARO\\Models"));
-            FileInfo[] Files = d.GetFiles("*.docx");
-            foreach (FileInfo file in Files)
+            FileInfo[] files = d.GetFiles("*.docx");
+            foreach (FileInfo file in files)
             {
                 if (file.Name == "relazioneROAPDK.docx") pdkModelRoa = true;
                 else if (file.Name == "relazioneROAfinalPDK.docx") pdkModelRoaFinal = true;
@@ -1034,34 +1033,34 @@ namespace PelnoDor.ViewModels
                 this._CEMModelsList.Clear();
             }
         }
-        public static string FindCommonPath(string Separator, List<string> Paths)
+        public static string FindCommonPath(string separator, List<string> paths)
         {
-            string CommonPath = String.Empty;  
-            if(Paths.Count() == 1)
+            string commonPath = String.Empty;  
+            if(paths.Count() == 1)
             {
-                CommonPath = Path.GetDirectoryName(Paths.First());
+                commonPath = Path.GetDirectoryName(paths.First());
             }
             else
             {
-                foreach (string PathSegment in
-                Paths.First(str => str.Length == Paths.Max(st2 => st2.Length))
-                .Split(new String[] { Separator }, StringSplitOptions.RemoveEmptyEntries)
+                foreach (string pathSegment in
+                paths.First(str => str.Length == paths.Max(st2 => st2.Length))
+                .Split(new String[] { separator }, StringSplitOptions.RemoveEmptyEntries)
                 .ToList()
                 .AsEnumerable())
 
                 {
-                    if (CommonPath.Length == 0 && Paths.All(str => str.StartsWith(PathSegment)))
-                        CommonPath = PathSegment;
+                    if (commonPath.Length == 0 && paths.All(str => str.StartsWith(pathSegment)))
+                        commonPath = pathSegment;
 
-                    else if (Paths.All(str => str.StartsWith(CommonPath + Separator + PathSegment + Separator)))
-                        CommonPath += Separator + PathSegment;
+                    else if (paths.All(str => str.StartsWith(commonPath + separator + pathSegment + separator)))
+                        commonPath += separator + pathSegment;
 
                     else break;
                 }
             }
             
 
-            return CommonPath;
+            return commonPath;
         }
         #endregion
     }
