@@ -846,11 +846,11 @@ namespace PelnoDor.ViewModels
         {
             if (MDSelected != null)
             {
-                int tmp = MDList.IndexOf(MDSelected);
-                int tmp_next = tmp - 1;
-                if (tmp_next >= 0)
+                int oldIndex = MDList.IndexOf(MDSelected);
+                int newIndex = oldIndex - 1;
+                if (newIndex >= 0)
                 {
-                    MDList.Move(tmp, tmp_next);
+                    MDList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(MDSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("MDSelected");
@@ -866,11 +866,11 @@ namespace PelnoDor.ViewModels
         {
             if (MDSelected != null)
             {
-                int tmp = MDList.IndexOf(MDSelected);
-                int tmp_prev = tmp + 1;
-                if (tmp_prev <= MDList.Count - 1)
+                int oldIndex = MDList.IndexOf(MDSelected);
+                int newIndex = oldIndex + 1;
+                if (newIndex <= MDList.Count - 1)
                 {
-                    MDList.Move(tmp, tmp_prev);
+                    MDList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(MDSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("MDSelected");
@@ -886,11 +886,11 @@ namespace PelnoDor.ViewModels
         {
             if (MSelected != null)
             {
-                int tmp = MDSelected.List.IndexOf(MSelected);
-                int tmp_next = tmp - 1;
-                if (tmp_next >= 0)
+                int oldIndex = MDSelected.List.IndexOf(MSelected);
+                int newIndex = oldIndex - 1;
+                if (newIndex >= 0)
                 {
-                    MDSelected.List.Move(tmp, tmp_next);
+                    MDSelected.List.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(MSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("MSelected");
@@ -906,11 +906,11 @@ namespace PelnoDor.ViewModels
         {
             if (MSelected != null)
             {
-                int tmp = MDSelected.List.IndexOf(MSelected);
-                int tmp_prev = tmp + 1;
-                if (tmp_prev <= MDSelected.List.Count - 1)
+                int oldIndex = MDSelected.List.IndexOf(MSelected);
+                int newIndex = oldIndex + 1;
+                if (newIndex <= MDSelected.List.Count - 1)
                 {
-                    MDSelected.List.Move(tmp, tmp_prev);
+                    MDSelected.List.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(MSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("MSelected");
@@ -940,11 +940,11 @@ namespace PelnoDor.ViewModels
         {
             if (GraphSelected != null)
             {
-                int tmp = MDSelected.GraphsList.IndexOf(GraphSelected);
-                int tmp_next = tmp - 1;
-                if (tmp_next >= 0)
+                int oldIndex = MDSelected.GraphsList.IndexOf(GraphSelected);
+                int newIndex = oldIndex - 1;
+                if (newIndex >= 0)
                 {
-                    MDSelected.GraphsList.Move(tmp, tmp_next);
+                    MDSelected.GraphsList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(GraphSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("GraphSelected");
@@ -960,11 +960,11 @@ namespace PelnoDor.ViewModels
         {
             if (GraphSelected != null)
             {
-                int tmp = MDSelected.GraphsList.IndexOf(GraphSelected);
-                int tmp_prev = tmp + 1;
-                if (tmp_prev <= MDSelected.GraphsList.Count - 1)
+                int oldIndex = MDSelected.GraphsList.IndexOf(GraphSelected);
+                int newIndex = oldIndex + 1;
+                if (newIndex <= MDSelected.GraphsList.Count - 1)
                 {
-                    MDSelected.GraphsList.Move(tmp, tmp_prev);
+                    MDSelected.GraphsList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(GraphSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("GraphSelected");
@@ -980,11 +980,11 @@ namespace PelnoDor.ViewModels
         {
             if (PhotoSelected != null)
             {
-                int tmp = MDSelected.PhotosList.IndexOf(PhotoSelected);
-                int tmp_next = tmp - 1;
-                if (tmp_next >= 0)
+                int oldIndex = MDSelected.PhotosList.IndexOf(PhotoSelected);
+                int newIndex = oldIndex - 1;
+                if (newIndex >= 0)
                 {
-                    MDSelected.PhotosList.Move(tmp, tmp_next);
+                    MDSelected.PhotosList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(PhotoSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("PhotoSelected");
@@ -1000,11 +1000,11 @@ namespace PelnoDor.ViewModels
         {
             if (PhotoSelected != null)
             {
-                int tmp = MDSelected.PhotosList.IndexOf(PhotoSelected);
-                int tmp_prev = tmp + 1;
-                if (tmp_prev <= MDSelected.PhotosList.Count - 1)
+                int oldIndex = MDSelected.PhotosList.IndexOf(PhotoSelected);
+                int newIndex = oldIndex + 1;
+                if (newIndex <= MDSelected.PhotosList.Count - 1)
                 {
-                    MDSelected.PhotosList.Move(tmp, tmp_prev);
+                    MDSelected.PhotosList.Move(oldIndex, newIndex);
                     NotificationMessage msg = new NotificationMessage(PhotoSelected, "RefreshList");
                     Messenger.Default.Send(msg);
                     OnPropertyChanged("PhotoSelected");
