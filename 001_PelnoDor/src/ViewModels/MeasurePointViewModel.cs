@@ -327,10 +327,10 @@ namespace PelnoDor.ViewModels
             {
                 if (String.IsNullOrEmpty(Distance))
                 {
-                    double tmp = -1;
-                    if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == tmp && p.UnitDistance == UnitDistanceSelected))
+                    double distance = -1;
+                    if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == distance && p.UnitDistance == UnitDistanceSelected))
                     {
-                        MeasureDescriptor desc = new MeasureDescriptor() { Description = MeasureDescription, Distance = tmp, UnitDistance = UnitDistanceSelected };
+                        MeasureDescriptor desc = new MeasureDescriptor() { Description = MeasureDescription, Distance = distance, UnitDistance = UnitDistanceSelected };
                         MDList.Add(desc);
                         _jDH.UpdateTaskPlaceDescription(new TaskPlaceDescriptionDBModel() { Module = _module, Name = MeasureDescription });
                         MDSelected = desc;
@@ -342,11 +342,11 @@ namespace PelnoDor.ViewModels
                     try {
                         if (Distance.Contains(" ")) Distance = Distance.Replace(" ", "");
                         if (Distance.Contains(".")) Distance = Distance.Replace(".", ",");
-                        double tmp = Double.Parse(Distance);
-                        if (tmp < 0) _dialCoord.ShowMessageAsync(this, "Errore", "Non sono ammessi valori negativi!", MessageDialogStyle.Affirmative);
-                        else if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == tmp && p.UnitDistance == UnitDistanceSelected))
+                        double distance = Double.Parse(Distance);
+                        if (distance < 0) _dialCoord.ShowMessageAsync(this, "Errore", "Non sono ammessi valori negativi!", MessageDialogStyle.Affirmative);
+                        else if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == distance && p.UnitDistance == UnitDistanceSelected))
                         {
-                            MeasureDescriptor desc = new MeasureDescriptor() { Description = MeasureDescription, Distance = tmp, UnitDistance = UnitDistanceSelected };
+                            MeasureDescriptor desc = new MeasureDescriptor() { Description = MeasureDescription, Distance = distance, UnitDistance = UnitDistanceSelected };
                             Distance = "";
                             MDList.Add(desc);
                             _jDH.UpdateTaskPlaceDescription(new TaskPlaceDescriptionDBModel() { Module = _module, Name = MeasureDescription });
@@ -387,15 +387,15 @@ namespace PelnoDor.ViewModels
         {
             if (IsMeasureDescriptorSelected)
             {
-                MeasureDescriptor temp = MDSelected;
+                MeasureDescriptor descriptor = MDSelected;
                 if (String.IsNullOrEmpty(Distance)){
                     double newDist = -1;
                     if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == newDist && p.UnitDistance == UnitDistanceSelected)){
-                        temp.Distance = newDist;
-                        temp.UnitDistance = UnitDistanceSelected;
-                        foreach (Graph g in temp.GraphsList)
+                        descriptor.Distance = newDist;
+                        descriptor.UnitDistance = UnitDistanceSelected;
+                        foreach (Graph g in descriptor.GraphsList)
                         {
-                            g.Parent = temp.Description;
+                            g.Parent = descriptor.Description;
                         }
                     }
                     else _dialCoord.ShowMessageAsync(this, "Errore", "La lista contiene già una descrizione di questo tipo!", MessageDialogStyle.Affirmative);
@@ -408,11 +408,11 @@ namespace PelnoDor.ViewModels
                         double newDist = Double.Parse(Distance);
                         if (newDist < 0) _dialCoord.ShowMessageAsync(this, "Errore", "Non sono ammessi valori negativi!", MessageDialogStyle.Affirmative);
                         else if (!MDList.Any(p => p.Description == MeasureDescription && p.Distance == newDist && p.UnitDistance == UnitDistanceSelected)){
-                            temp.Distance = newDist;
-                            temp.UnitDistance = UnitDistanceSelected;
-                            foreach (Graph g in temp.GraphsList)
+                            descriptor.Distance = newDist;
+                            descriptor.UnitDistance = UnitDistanceSelected;
+                            foreach (Graph g in descriptor.GraphsList)
                             {
-                                g.Parent = temp.Description + " - " + temp.Distance + " " + temp.UnitDistance;
+                                g.Parent = descriptor.Description + " - " + descriptor.Distance + " " + descriptor.UnitDistance;
                             }
                             Distance = "";
                         }
@@ -445,21 +445,20 @@ namespace PelnoDor.ViewModels
                     {
                         Measure misura = new Measure() { LawLimit = LawLimitSelected, UnitTime = UnitTimeSelected };
                         try {
-                            int tmp = Int32.Parse(Time);
-                            if (tmp < 0) throw new ApplicationException("Inserito valore negativo!");
-                            misura.Time = tmp;
+                            int time = Int32.Parse(Time);
+                            if (time < 0) throw new ApplicationException("Inserito valore negativo!");
+                            misura.Time = time;
                             if (Value.Contains(" ")) Value = Value.Replace(" ", "");
                             if (Value.Contains(",")) Value = Value.Replace(",", ".");
                             if (Value.Contains("e")) Value = Value.Replace("e", "E");
-                            double tmpVal = Double.Parse(Value, CultureInfo.InvariantCulture.NumberFormat);
-                            if (tmpVal < 0) throw new ApplicationException("Inserito valore negativo!");
-                            Calculator Cal = new Calculator();
-                            int timeSeconds = Cal.TransformTimeToSeconds(misura.UnitTime, misura.Time);
+                            double measuredValue = Double.Parse(Value, CultureInfo.InvariantCulture.NumberFormat);
+                            if (measuredValue < 0) throw new ApplicationException("Inserito valore negativo!");
+                            int timeSeconds = new Calculator().TransformTimeToSeconds(misura.UnitTime, misura.Time);
                             if (LawLimitSelected == LawLimitEnum.a || LawLimitSelected == LawLimitEnum.b)
                             {
                                 if (timeSeconds != 28800) throw new ApplicationException("Per i limiti a e b è ammesso esclusivamente un tempo di 8 ore!");
                             }
-                            misura.Value = tmpVal;
+                            misura.Value = measuredValue;
                         }
                         catch (ApplicationException e) {
                             _dialCoord.ShowMessageAsync(this, "Errore", e.Message, MessageDialogStyle.Affirmative);
@@ -471,8 +470,7 @@ namespace PelnoDor.ViewModels
                         }
                         try
                         {
-                            Calculator CalculatorAnalyzerLevel = new Calculator(misura);
-                            misura = CalculatorAnalyzerLevel.MeasureAnalyzed;
+                            misura = new Calculator(misura).MeasureAnalyzed;
                             MDSelected.AddSorted(MDSelected.List, misura, null);
                             NotificationMessage msg = new NotificationMessage(MSelected, "RefreshList");
                             Messenger.Default.Send(msg);
@@ -480,10 +478,9 @@ namespace PelnoDor.ViewModels
                             {
                                 if (!MDSelected.List.Any(p => p.LawLimit == LawLimitEnum.o))
                                 {
-                                    Measure tmp = new Measure() { LawLimit = LawLimitEnum.o, UnitTime = UnitTimeEnum.s, Time = 10, Value = misura.Value };
-                                    Calculator CalculatorAnalyzerPeak = new Calculator(tmp);
-                                    tmp = CalculatorAnalyzerPeak.MeasureAnalyzed;
-                                    MDSelected.AddSorted(MDSelected.List, tmp, null);
+                                    Measure peakMeasure = new Measure() { LawLimit = LawLimitEnum.o, UnitTime = UnitTimeEnum.s, Time = 10, Value = misura.Value };
+                                    peakMeasure = new Calculator(peakMeasure).MeasureAnalyzed;
+                                    MDSelected.AddSorted(MDSelected.List, peakMeasure, null);
                                 }
                             }
                             if (misura.LawLimit == LawLimitEnum.m)
@@ -492,10 +489,9 @@ namespace PelnoDor.ViewModels
                                 {
                                     if (!MDSelected.List.Any(p => p.LawLimit == LawLimitEnum.o))
                                     {
-                                        Measure tmp = new Measure() { LawLimit = LawLimitEnum.o, UnitTime = UnitTimeEnum.s, Time = 10, Value = misura.Value };
-                                        Calculator CalculatorAnalyzerPeak = new Calculator(tmp);
-                                        tmp = CalculatorAnalyzerPeak.MeasureAnalyzed;
-                                        MDSelected.AddSorted(MDSelected.List, tmp, null);
+                                        Measure peakMeasure = new Measure() { LawLimit = LawLimitEnum.o, UnitTime = UnitTimeEnum.s, Time = 10, Value = misura.Value };
+                                        peakMeasure = new Calculator(peakMeasure).MeasureAnalyzed;
+                                        MDSelected.AddSorted(MDSelected.List, peakMeasure, null);
                                     }
                                 }
                             }
@@ -529,8 +525,8 @@ namespace PelnoDor.ViewModels
                 {
                     try
                     {
-                        FileParserROA temp = new FileParserROA(file);
-                        if (temp.IsPossibleAverage)
+                        FileParserROA parser = new FileParserROA(file);
+                        if (parser.IsPossibleAverage)
                         {
                             MetroDialogSettings settings = new MetroDialogSettings()
                             {
@@ -541,48 +537,48 @@ namespace PelnoDor.ViewModels
 
                             if (await _dialCoord.ShowMessageAsync(this, "Avviso", "Dal file inserito risultano presenti più record per ogni riferimento normativo; selezionare in che modo si desidera vengano salvati i dati:", MessageDialogStyle.AffirmativeAndNegative, settings) == MessageDialogResult.Affirmative)
                             {
-                                MeasuresROAViewModel temporary = new MeasuresROAViewModel(MDSelected)
+                                MeasuresROAViewModel measuresViewModel = new MeasuresROAViewModel(MDSelected)
                                 {
-                                    AValue = temp.GetMaxAValue,
-                                    BValue = temp.GetMaxBValue,
-                                    CdValue = temp.GetMaxCdValue,
-                                    GhiValue = temp.GetMaxGhiValue,
-                                    JklValue = temp.GetMaxJklValue,
-                                    MnoValue = temp.GetMaxMnoValue
+                                    AValue = parser.GetMaxAValue,
+                                    BValue = parser.GetMaxBValue,
+                                    CdValue = parser.GetMaxCdValue,
+                                    GhiValue = parser.GetMaxGhiValue,
+                                    JklValue = parser.GetMaxJklValue,
+                                    MnoValue = parser.GetMaxMnoValue
                                 };
-                                temporary.ExternalCalculate();
-                                NotificationMessage msg = new NotificationMessage(temporary, "ShowMeasuresROAView");
+                                measuresViewModel.ExternalCalculate();
+                                NotificationMessage msg = new NotificationMessage(measuresViewModel, "ShowMeasuresROAView");
                                 Messenger.Default.Send(msg);
                             }
                             else
                             {
-                                MeasuresROAViewModel temporary = new MeasuresROAViewModel(MDSelected)
+                                MeasuresROAViewModel measuresViewModel = new MeasuresROAViewModel(MDSelected)
                                 {
-                                    AValue = temp.GetMeanAValue,
-                                    BValue = temp.GetMeanBValue,
-                                    CdValue = temp.GetMeanCdValue,
-                                    GhiValue = temp.GetMeanGhiValue,
-                                    JklValue = temp.GetMeanJklValue,
-                                    MnoValue = temp.GetMeanMnoValue
+                                    AValue = parser.GetMeanAValue,
+                                    BValue = parser.GetMeanBValue,
+                                    CdValue = parser.GetMeanCdValue,
+                                    GhiValue = parser.GetMeanGhiValue,
+                                    JklValue = parser.GetMeanJklValue,
+                                    MnoValue = parser.GetMeanMnoValue
                                 };
-                                temporary.ExternalCalculate();
-                                NotificationMessage msg = new NotificationMessage(temporary, "ShowMeasuresROAView");
+                                measuresViewModel.ExternalCalculate();
+                                NotificationMessage msg = new NotificationMessage(measuresViewModel, "ShowMeasuresROAView");
                                 Messenger.Default.Send(msg);
                             }
                         }
                         else
                         {
-                            MeasuresROAViewModel temporary = new MeasuresROAViewModel(MDSelected)
+                            MeasuresROAViewModel measuresViewModel = new MeasuresROAViewModel(MDSelected)
                             {
-                                AValue = temp.GetMaxAValue,
-                                BValue = temp.GetMaxBValue,
-                                CdValue = temp.GetMaxCdValue,
-                                GhiValue = temp.GetMaxGhiValue,
-                                JklValue = temp.GetMaxJklValue,
-                                MnoValue = temp.GetMaxMnoValue
+                                AValue = parser.GetMaxAValue,
+                                BValue = parser.GetMaxBValue,
+                                CdValue = parser.GetMaxCdValue,
+                                GhiValue = parser.GetMaxGhiValue,
+                                JklValue = parser.GetMaxJklValue,
+                                MnoValue = parser.GetMaxMnoValue
                             };
-                            temporary.ExternalCalculate();
-                            NotificationMessage msg = new NotificationMessage(temporary, "ShowMeasuresROAView");
+                            measuresViewModel.ExternalCalculate();
+                            NotificationMessage msg = new NotificationMessage(measuresViewModel, "ShowMeasuresROAView");
                             Messenger.Default.Send(msg);
                         }
                     }
@@ -1034,8 +1030,8 @@ namespace PelnoDor.ViewModels
                 }
                 else
                 {
-                    var MDSelected_Found = MDList.Where(p => p.Description == DescriptionToModify).ToList();
-                    foreach (MeasureDescriptor md in MDSelected_Found)
+                    var sameDescription = MDList.Where(p => p.Description == DescriptionToModify).ToList();
+                    foreach (MeasureDescriptor md in sameDescription)
                     {
                         if (md.Distance == MDSelected.Distance && md.UnitDistance == MDSelected.UnitDistance)
                         {
