@@ -405,8 +405,7 @@ namespace PelnoDor.ViewModels
                         Time = 8,
                         Value = AValue,
                     };
-                    Calculator calcA = new Calculator(measureA);
-                    measureA = calcA.MeasureAnalyzed;
+                    measureA = new Calculator(measureA).MeasureAnalyzed;
                     _mDSelected.AddSorted(_mDSelected.List, measureA);
 
                     Measure measureB = new Measure()
@@ -416,8 +415,7 @@ namespace PelnoDor.ViewModels
                         Time = 8,
                         Value = BValue,
                     };
-                    Calculator calcB = new Calculator(measureB);
-                    measureB = calcB.MeasureAnalyzed;
+                    measureB = new Calculator(measureB).MeasureAnalyzed;
                     _mDSelected.AddSorted(_mDSelected.List, measureB);
 
                     try
@@ -429,8 +427,7 @@ namespace PelnoDor.ViewModels
                             Time = int.Parse(Time),
                             Value = CdCalculatedValue,
                         };
-                        Calculator calcC = new Calculator(measureC);
-                        measureC = calcC.MeasureAnalyzed;
+                        measureC = new Calculator(measureC).MeasureAnalyzed;
                         _mDSelected.AddSorted(_mDSelected.List, measureC);
                     }
                     catch (Exception)
@@ -442,8 +439,7 @@ namespace PelnoDor.ViewModels
                             Time = int.Parse(Time),
                             Value = CdCalculatedValue,
                         };
-                        Calculator calcD = new Calculator(measureD);
-                        measureD = calcD.MeasureAnalyzed;
+                        measureD = new Calculator(measureD).MeasureAnalyzed;
                         _mDSelected.AddSorted(_mDSelected.List, measureD);
                     }
 
@@ -454,8 +450,7 @@ namespace PelnoDor.ViewModels
                         Time = int.Parse(Time),
                         Value = GhiCalculatedValue,
                     };
-                    Calculator calcG = new Calculator(measureG);
-                    measureG = calcG.MeasureAnalyzed;
+                    measureG = new Calculator(measureG).MeasureAnalyzed;
                     _mDSelected.AddSorted(_mDSelected.List, measureG);
 
                     Measure measureJ = new Measure()
@@ -465,8 +460,7 @@ namespace PelnoDor.ViewModels
                         Time = int.Parse(Time),
                         Value = JklCalculatedValue,
                     };
-                    Calculator calcJ = new Calculator(measureJ);
-                    measureJ = calcJ.MeasureAnalyzed;
+                    measureJ = new Calculator(measureJ).MeasureAnalyzed;
                     _mDSelected.AddSorted(_mDSelected.List, measureJ);
 
                     try
@@ -478,8 +472,7 @@ namespace PelnoDor.ViewModels
                             Time = int.Parse(Time),
                             Value = MnoValue,
                         };
-                        Calculator calcM = new Calculator(measureM);
-                        measureM = calcM.MeasureAnalyzed;
+                        measureM = new Calculator(measureM).MeasureAnalyzed;
                         _mDSelected.AddSorted(_mDSelected.List, measureM);
                     }
                     catch (Exception)
@@ -491,8 +484,7 @@ namespace PelnoDor.ViewModels
                             Time = int.Parse(Time),
                             Value = MnoValue,
                         };
-                        Calculator calcN = new Calculator(measureN);
-                        measureN = calcN.MeasureAnalyzed;
+                        measureN = new Calculator(measureN).MeasureAnalyzed;
                         _mDSelected.AddSorted(_mDSelected.List, measureN);
                     }
 
@@ -503,8 +495,7 @@ namespace PelnoDor.ViewModels
                         Time = 10,
                         Value = MnoValue,
                     };
-                    Calculator calcO = new Calculator(measureO);
-                    measureO = calcO.MeasureAnalyzed;
+                    measureO = new Calculator(measureO).MeasureAnalyzed;
                     _mDSelected.AddSorted(_mDSelected.List, measureO);
 
                     NotificationMessage msg = new NotificationMessage(_mDSelected, "RefreshList");
