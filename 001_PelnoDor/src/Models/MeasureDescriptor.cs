@@ -320,7 +320,7 @@ namespace PelnoDor.Models
         //Il metodo aggiorna la lista di grafici in base alle misurazioni eliminate
         public void UpdateGraphsAfterDeleting()
         {
-            List<Graph> element = new List<Graph>();
+            List<Graph> graphsToRemove = new List<Graph>();
             for (int i = 0; i < GraphsList.Count(); i++)
             {
                 if ((GraphsList[i].GraphType == "Irradianza" && GraphsList[i].Parent == Description)
@@ -328,7 +328,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.a || p.LawLimit == LawLimitEnum.b)) //Se non trova nessuna misurazione con ILBT o ICNIRP, cioè non serve che ci sia il grafico di irradianza, allora viene eliminato
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -337,7 +337,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.c || p.LawLimit == LawLimitEnum.d || p.LawLimit == LawLimitEnum.j || p.LawLimit == LawLimitEnum.g))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -346,7 +346,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.CountsValue))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -355,7 +355,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.a))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -364,7 +364,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.c || p.LawLimit == LawLimitEnum.d))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -373,7 +373,7 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.g))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
@@ -382,12 +382,12 @@ namespace PelnoDor.Models
                 {
                     if (!List.Any(p => p.LawLimit == LawLimitEnum.j))
                     {
-                        element.Add(GraphsList[i]);
+                        graphsToRemove.Add(GraphsList[i]);
                         continue;
                     }
                 }
             }
-            element.ForEach(x => GraphsList.Remove(x));
+            graphsToRemove.ForEach(x => GraphsList.Remove(x));
         }
 
         #endregion Metodi Grafici 
