@@ -836,10 +836,10 @@ namespace PelnoDor.ViewModels
                         string filepath = m_Dialog.FileName;
                         if (filepath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                             {
-                                this.CreateDocX(rest.Result, filepath);
-                                rest.Result.CloseAsync();
+                                this.CreateDocX(progressTask.Result, filepath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                         else return;
@@ -855,10 +855,10 @@ namespace PelnoDor.ViewModels
                     string filepath = m_Dialog.FileName;
                     if (filepath != "")
                     {
-                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                         {
-                            this.CreateDocX(rest.Result, filepath);
-                            rest.Result.CloseAsync();
+                            this.CreateDocX(progressTask.Result, filepath);
+                            progressTask.Result.CloseAsync();
                         });
                     }
                 }
@@ -1016,10 +1016,10 @@ namespace PelnoDor.ViewModels
                             string filepath = m_Dialog.FileName;
                             if (filepath != "")
                             {
-                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                                 {
-                                    this.CreatePDF(rest.Result, filepath);
-                                    rest.Result.CloseAsync();
+                                    this.CreatePDF(progressTask.Result, filepath);
+                                    progressTask.Result.CloseAsync();
                                 });
                             }
                         }
@@ -1034,10 +1034,10 @@ namespace PelnoDor.ViewModels
                         string filepath = m_Dialog.FileName;
                         if (filepath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                             {
-                                this.CreatePDF(rest.Result, filepath);
-                                rest.Result.CloseAsync();
+                                this.CreatePDF(progressTask.Result, filepath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }

@@ -1236,10 +1236,10 @@ namespace PelnoDor.ViewModels
 
                         if (fullPath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                             {
-                                CreateDocX(rest.Result, fullPath);
-                                rest.Result.CloseAsync();
+                                CreateDocX(progressTask.Result, fullPath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }
@@ -1257,10 +1257,10 @@ namespace PelnoDor.ViewModels
 
                     if (fullPath != "")
                     {
-                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                         {
-                            CreateDocX(rest.Result, fullPath);
-                            rest.Result.CloseAsync();
+                            CreateDocX(progressTask.Result, fullPath);
+                            progressTask.Result.CloseAsync();
                         });
                     }
                 }
@@ -1493,10 +1493,10 @@ namespace PelnoDor.ViewModels
 
                             if (fullPath != "")
                             {
-                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                                 {
-                                    CreatePDF(rest.Result, fullPath);
-                                    rest.Result.CloseAsync();
+                                    CreatePDF(progressTask.Result, fullPath);
+                                    progressTask.Result.CloseAsync();
                                 });
                             }
                         }
@@ -1515,10 +1515,10 @@ namespace PelnoDor.ViewModels
 
                         if (fullPath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                             {
-                                CreatePDF(rest.Result, fullPath);
-                                rest.Result.CloseAsync();
+                                CreatePDF(progressTask.Result, fullPath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }
