@@ -896,7 +896,7 @@ namespace PelnoDor.ViewModels
             List<string> warningMessages = new List<string>();
             try
             {
-                var DocXGenerator = new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, true, warningMessages);
+                new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, true, warningMessages);
             }
             catch (Exception e)
             {
@@ -1101,7 +1101,7 @@ namespace PelnoDor.ViewModels
             List<string> warningMessages = new List<string>();
             try
             {
-                var DocXGenerator = new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, false, warningMessages);
+                new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, false, warningMessages);
             }
             catch (Exception e)
             {

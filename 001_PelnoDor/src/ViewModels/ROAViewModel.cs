@@ -1301,7 +1301,7 @@ namespace PelnoDor.ViewModels
             bool noProblem = true;
             try
             {
-                DocXGenerator dg = new DocXGenerator(this, p, filepath, imgLocation, true);
+                new DocXGenerator(this, p, filepath, imgLocation, true);
             }
             catch (Exception e)
             {
@@ -1589,7 +1589,7 @@ namespace PelnoDor.ViewModels
             bool noProblem = true;
             try
             {
-                DocXGenerator dg = new DocXGenerator(this, p, filepath, imgLocation, false);
+                new DocXGenerator(this, p, filepath, imgLocation, false);
             }
             catch (Exception e)
             {
