@@ -465,7 +465,7 @@ namespace PelnoDor.ViewModels
                     MessageDialogStyle.AffirmativeAndNegative, mySettings);
                 if (res != MessageDialogResult.Affirmative) return;
 
-                MeasurePointCEM mpack = new MeasurePointCEM()
+                MeasurePointCEM lastModifiedMeasurePoint = new MeasurePointCEM()
                 {
                     IsVirtual = this.SelectedMeasurePoint.IsVirtual,
                     Place = this.SelectedMeasurePoint.Place,
@@ -485,7 +485,7 @@ namespace PelnoDor.ViewModels
                     VirtualReason = this.SelectedMeasurePoint.VirtualReason,
                     VirtualSuggestedActions = this.SelectedMeasurePoint.VirtualSuggestedActions,
                 };
-                LastModifiedMeasurePoint = mpack;
+                LastModifiedMeasurePoint = lastModifiedMeasurePoint;
                 LastSelectedMeasurePoint = SelectedMeasurePoint;
 
                 SelectedMeasurePoint.IsVirtual = this.MeasuresPointIsVirtual;
@@ -830,10 +830,10 @@ namespace PelnoDor.ViewModels
                     if (res == MessageDialogResult.Affirmative)
                     {
                         //Creazione nuovo .doc
-                        SaveFileDialog m_Dialog = new SaveFileDialog();
-                        m_Dialog.Filter = "Docx-File | *.docx";
-                        m_Dialog.ShowDialog();
-                        string filepath = m_Dialog.FileName;
+                        SaveFileDialog dialog = new SaveFileDialog();
+                        dialog.Filter = "Docx-File | *.docx";
+                        dialog.ShowDialog();
+                        string filepath = dialog.FileName;
                         if (filepath != "")
                         {
                             await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
@@ -849,10 +849,10 @@ namespace PelnoDor.ViewModels
                 else
                 {
                     //Creazione nuovo .doc
-                    SaveFileDialog m_Dialog = new SaveFileDialog();
-                    m_Dialog.Filter = "Docx-File | *.docx";
-                    m_Dialog.ShowDialog();
-                    string filepath = m_Dialog.FileName;
+                    SaveFileDialog dialog = new SaveFileDialog();
+                    dialog.Filter = "Docx-File | *.docx";
+                    dialog.ShowDialog();
+                    string filepath = dialog.FileName;
                     if (filepath != "")
                     {
                         await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
@@ -1010,10 +1010,10 @@ namespace PelnoDor.ViewModels
                         if (res == MessageDialogResult.Affirmative)
                         {
                             //Creazione nuovo .pdf
-                            SaveFileDialog m_Dialog = new SaveFileDialog();
-                            m_Dialog.Filter = "PDF-File | *.pdf";
-                            m_Dialog.ShowDialog();
-                            string filepath = m_Dialog.FileName;
+                            SaveFileDialog dialog = new SaveFileDialog();
+                            dialog.Filter = "PDF-File | *.pdf";
+                            dialog.ShowDialog();
+                            string filepath = dialog.FileName;
                             if (filepath != "")
                             {
                                 await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
@@ -1028,10 +1028,10 @@ namespace PelnoDor.ViewModels
                     else
                     {
                         //Creazione nuovo .pdf
-                        SaveFileDialog m_Dialog = new SaveFileDialog();
-                        m_Dialog.Filter = "PDF-File | *.pdf";
-                        m_Dialog.ShowDialog();
-                        string filepath = m_Dialog.FileName;
+                        SaveFileDialog dialog = new SaveFileDialog();
+                        dialog.Filter = "PDF-File | *.pdf";
+                        dialog.ShowDialog();
+                        string filepath = dialog.FileName;
                         if (filepath != "")
                         {
                             await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
