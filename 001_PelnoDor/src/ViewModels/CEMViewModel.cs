@@ -407,10 +407,9 @@ namespace PelnoDor.ViewModels
             if (string.IsNullOrWhiteSpace(MeasuresPointVirtualReason)) MeasuresPointVirtualReason = "n.d.";
             if (string.IsNullOrWhiteSpace(MeasuresPointVirtualSuggestedActions)) MeasuresPointVirtualSuggestedActions = "n.d.";
 
-            ObservableCollection<MeasureDescriptorCEM> list = new ObservableCollection<MeasureDescriptorCEM>();
             _measurePoint = new MeasurePointCEM()
             {
-                DescList = list,
+                DescList = new ObservableCollection<MeasureDescriptorCEM>(),
                 IsVirtual = this.MeasuresPointIsVirtual,
                 Place = this.MeasuresPointPlace,
                 Type = this.MeasuresPointType,

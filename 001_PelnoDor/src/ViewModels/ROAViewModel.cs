@@ -576,11 +576,9 @@ namespace PelnoDor.ViewModels
                 MeasuresPointVirtualSuggestedActions = "n.d.";
             }
 
-            ObservableCollection<MeasureDescriptor> MDList = new ObservableCollection<MeasureDescriptor>();
-
             _measurePoint = new MeasurePointROA
             {
-                DescList = MDList,
+                DescList = new ObservableCollection<MeasureDescriptor>(),
                 IsVirtual = MeasuresPointIsVirtual,
                 Place = MeasuresPointPlace,
                 Type = MeasuresPointType,
