@@ -407,10 +407,9 @@ namespace PelnoDor.ViewModels
             if (string.IsNullOrWhiteSpace(MeasuresPointVirtualReason)) MeasuresPointVirtualReason = "n.d.";
             if (string.IsNullOrWhiteSpace(MeasuresPointVirtualSuggestedActions)) MeasuresPointVirtualSuggestedActions = "n.d.";
 
-            ObservableCollection<MeasureDescriptorCEM> list = new ObservableCollection<MeasureDescriptorCEM>();
             _measurePoint = new MeasurePointCEM()
             {
-                DescList = list,
+                DescList = new ObservableCollection<MeasureDescriptorCEM>(),
                 IsVirtual = this.MeasuresPointIsVirtual,
                 Place = this.MeasuresPointPlace,
                 Type = this.MeasuresPointType,
@@ -465,7 +464,7 @@ namespace PelnoDor.ViewModels
                     MessageDialogStyle.AffirmativeAndNegative, mySettings);
                 if (res != MessageDialogResult.Affirmative) return;
 
-                MeasurePointCEM mpack = new MeasurePointCEM()
+                MeasurePointCEM lastModifiedMeasurePoint = new MeasurePointCEM()
                 {
                     IsVirtual = this.SelectedMeasurePoint.IsVirtual,
                     Place = this.SelectedMeasurePoint.Place,
@@ -485,7 +484,7 @@ namespace PelnoDor.ViewModels
                     VirtualReason = this.SelectedMeasurePoint.VirtualReason,
                     VirtualSuggestedActions = this.SelectedMeasurePoint.VirtualSuggestedActions,
                 };
-                LastModifiedMeasurePoint = mpack;
+                LastModifiedMeasurePoint = lastModifiedMeasurePoint;
                 LastSelectedMeasurePoint = SelectedMeasurePoint;
 
                 SelectedMeasurePoint.IsVirtual = this.MeasuresPointIsVirtual;
@@ -830,16 +829,16 @@ namespace PelnoDor.ViewModels
                     if (res == MessageDialogResult.Affirmative)
                     {
                         //Creazione nuovo .doc
-                        SaveFileDialog m_Dialog = new SaveFileDialog();
-                        m_Dialog.Filter = "Docx-File | *.docx";
-                        m_Dialog.ShowDialog();
-                        string filepath = m_Dialog.FileName;
+                        SaveFileDialog dialog = new SaveFileDialog();
+                        dialog.Filter = "Docx-File | *.docx";
+                        dialog.ShowDialog();
+                        string filepath = dialog.FileName;
                         if (filepath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                             {
-                                this.CreateDocX(rest.Result, filepath);
-                                rest.Result.CloseAsync();
+                                this.CreateDocX(progressTask.Result, filepath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                         else return;
@@ -849,16 +848,16 @@ namespace PelnoDor.ViewModels
                 else
                 {
                     //Creazione nuovo .doc
-                    SaveFileDialog m_Dialog = new SaveFileDialog();
-                    m_Dialog.Filter = "Docx-File | *.docx";
-                    m_Dialog.ShowDialog();
-                    string filepath = m_Dialog.FileName;
+                    SaveFileDialog dialog = new SaveFileDialog();
+                    dialog.Filter = "Docx-File | *.docx";
+                    dialog.ShowDialog();
+                    string filepath = dialog.FileName;
                     if (filepath != "")
                     {
-                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                         {
-                            this.CreateDocX(rest.Result, filepath);
-                            rest.Result.CloseAsync();
+                            this.CreateDocX(progressTask.Result, filepath);
+                            progressTask.Result.CloseAsync();
                         });
                     }
                 }
@@ -896,7 +895,7 @@ namespace PelnoDor.ViewModels
             List<string> warningMessages = new List<string>();
             try
             {
-                var DocXGenerator = new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, true, warningMessages);
+                new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, true, warningMessages);
             }
             catch (Exception e)
             {
@@ -1010,16 +1009,16 @@ namespace PelnoDor.ViewModels
                         if (res == MessageDialogResult.Affirmative)
                         {
                             //Creazione nuovo .pdf
-                            SaveFileDialog m_Dialog = new SaveFileDialog();
-                            m_Dialog.Filter = "PDF-File | *.pdf";
-                            m_Dialog.ShowDialog();
-                            string filepath = m_Dialog.FileName;
+                            SaveFileDialog dialog = new SaveFileDialog();
+                            dialog.Filter = "PDF-File | *.pdf";
+                            dialog.ShowDialog();
+                            string filepath = dialog.FileName;
                             if (filepath != "")
                             {
-                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                                 {
-                                    this.CreatePDF(rest.Result, filepath);
-                                    rest.Result.CloseAsync();
+                                    this.CreatePDF(progressTask.Result, filepath);
+                                    progressTask.Result.CloseAsync();
                                 });
                             }
                         }
@@ -1028,16 +1027,16 @@ namespace PelnoDor.ViewModels
                     else
                     {
                         //Creazione nuovo .pdf
-                        SaveFileDialog m_Dialog = new SaveFileDialog();
-                        m_Dialog.Filter = "PDF-File | *.pdf";
-                        m_Dialog.ShowDialog();
-                        string filepath = m_Dialog.FileName;
+                        SaveFileDialog dialog = new SaveFileDialog();
+                        dialog.Filter = "PDF-File | *.pdf";
+                        dialog.ShowDialog();
+                        string filepath = dialog.FileName;
                         if (filepath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(rest =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...").ContinueWith(progressTask =>
                             {
-                                this.CreatePDF(rest.Result, filepath);
-                                rest.Result.CloseAsync();
+                                this.CreatePDF(progressTask.Result, filepath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }
@@ -1101,7 +1100,7 @@ namespace PelnoDor.ViewModels
             List<string> warningMessages = new List<string>();
             try
             {
-                var DocXGenerator = new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, false, warningMessages);
+                new PelnoDor.Models.CEMDocXGenerator(this, p, filepath, planImagePath, false, warningMessages);
             }
             catch (Exception e)
             {

@@ -576,11 +576,9 @@ namespace PelnoDor.ViewModels
                 MeasuresPointVirtualSuggestedActions = "n.d.";
             }
 
-            ObservableCollection<MeasureDescriptor> MDList = new ObservableCollection<MeasureDescriptor>();
-
             _measurePoint = new MeasurePointROA
             {
-                DescList = MDList,
+                DescList = new ObservableCollection<MeasureDescriptor>(),
                 IsVirtual = MeasuresPointIsVirtual,
                 Place = MeasuresPointPlace,
                 Type = MeasuresPointType,
@@ -1236,10 +1234,10 @@ namespace PelnoDor.ViewModels
 
                         if (fullPath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                             {
-                                CreateDocX(rest.Result, fullPath);
-                                rest.Result.CloseAsync();
+                                CreateDocX(progressTask.Result, fullPath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }
@@ -1257,10 +1255,10 @@ namespace PelnoDor.ViewModels
 
                     if (fullPath != "")
                     {
-                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                        await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                         {
-                            CreateDocX(rest.Result, fullPath);
-                            rest.Result.CloseAsync();
+                            CreateDocX(progressTask.Result, fullPath);
+                            progressTask.Result.CloseAsync();
                         });
                     }
                 }
@@ -1301,7 +1299,7 @@ namespace PelnoDor.ViewModels
             bool noProblem = true;
             try
             {
-                DocXGenerator dg = new DocXGenerator(this, p, filepath, imgLocation, true);
+                new DocXGenerator(this, p, filepath, imgLocation, true);
             }
             catch (Exception e)
             {
@@ -1493,10 +1491,10 @@ namespace PelnoDor.ViewModels
 
                             if (fullPath != "")
                             {
-                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                                await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                                 {
-                                    CreatePDF(rest.Result, fullPath);
-                                    rest.Result.CloseAsync();
+                                    CreatePDF(progressTask.Result, fullPath);
+                                    progressTask.Result.CloseAsync();
                                 });
                             }
                         }
@@ -1515,10 +1513,10 @@ namespace PelnoDor.ViewModels
 
                         if (fullPath != "")
                         {
-                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((rest) =>
+                            await _dialCoord.ShowProgressAsync(this, "Creazione documento", "Attendere...l'operazione potrebbe richiedere diversi minuti...", false).ContinueWith((progressTask) =>
                             {
-                                CreatePDF(rest.Result, fullPath);
-                                rest.Result.CloseAsync();
+                                CreatePDF(progressTask.Result, fullPath);
+                                progressTask.Result.CloseAsync();
                             });
                         }
                     }
@@ -1589,7 +1587,7 @@ namespace PelnoDor.ViewModels
             bool noProblem = true;
             try
             {
-                DocXGenerator dg = new DocXGenerator(this, p, filepath, imgLocation, false);
+                new DocXGenerator(this, p, filepath, imgLocation, false);
             }
             catch (Exception e)
             {
