@@ -164,11 +164,11 @@ namespace PelnoDor.ViewModels
 
         private async void ConfirmCommandAction()
         {
-            bool IsUsed = MeasureCEM.IsUsed;
-            bool IsPossibleGraph = MeasureCEM.IsPossibleGraph;
+            bool isUsed = MeasureCEM.IsUsed;
+            bool isPossibleGraph = MeasureCEM.IsPossibleGraph;
             List<double> xs = MeasureCEM.XsForGraph;
             List<double> ys = MeasureCEM.YsForGraph;
-            List<double> sys = MeasureCEM.SecondYsForGraph;
+            List<double> secondYs = MeasureCEM.SecondYsForGraph;
             string fileLoc = MeasureCEM.FileLoc;
             Graph graph = MeasureCEM.Graph;
 
@@ -198,11 +198,11 @@ namespace PelnoDor.ViewModels
 
                     MeasureCEM.IsResultOfAverageMeasure = true;
 
-                    MeasureCEM.IsUsed = IsUsed;
-                    MeasureCEM.IsPossibleGraph = IsPossibleGraph;
+                    MeasureCEM.IsUsed = isUsed;
+                    MeasureCEM.IsPossibleGraph = isPossibleGraph;
                     MeasureCEM.XsForGraph = xs;
                     MeasureCEM.YsForGraph = ys;
-                    MeasureCEM.SecondYsForGraph = sys;
+                    MeasureCEM.SecondYsForGraph = secondYs;
                     MeasureCEM.FileLoc = fileLoc;
                     MeasureCEM.Graph = graph;
                 }
