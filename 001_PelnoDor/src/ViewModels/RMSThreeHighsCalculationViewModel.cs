@@ -209,7 +209,7 @@ namespace PelnoDor.ViewModels
                 MeasureCEM.Graph.Location = "";
                 MeasureCEM.XsForGraph = null;
                 MeasureCEM.YsForGraph = null;
-                CalculatorCEM c = new CalculatorCEM(MeasureCEM);
+                new CalculatorCEM(MeasureCEM);
                 MeasureCEM.IsResultOfRMSThreeHighgCalculation = true;
                 if (MeasureCEM.Type == "Elettrico")
                 {
@@ -230,7 +230,7 @@ namespace PelnoDor.ViewModels
                                 ms.HzStr = MeasureCEM.HzStr;
                                 ms.ValueStr = MeasureCEM.ValueStr;
                                 ms.IsResultOfRMSThreeHighgCalculation = MeasureCEM.IsResultOfRMSThreeHighgCalculation;
-                                CalculatorCEM cc = new CalculatorCEM(ms);
+                                new CalculatorCEM(ms);
                             }
                         }
                     }
