@@ -238,8 +238,8 @@ namespace PelnoDor.ViewModels
                         " Rimane possibile eliminarli singolarmente.");
                 }
                 MeasureDescriptorCEM.UpdateGraphsAfterAdding();
-                NotificationMessage nm1 = new NotificationMessage("ConfirmAndClose");
-                Messenger.Default.Send<NotificationMessage>(nm1);
+                NotificationMessage nm = new NotificationMessage("ConfirmAndClose");
+                Messenger.Default.Send<NotificationMessage>(nm);
             }
             catch (Exception e)
             {
@@ -347,8 +347,8 @@ namespace PelnoDor.ViewModels
             {
                 Values.Clear();
                 await _dialCoord.ShowMessageAsync(this, "Attenzione", "Uno o più file selezionati non sono validi.");
-                NotificationMessage nm1 = new NotificationMessage("ConfirmAndClose");
-                Messenger.Default.Send<NotificationMessage>(nm1);
+                NotificationMessage nm = new NotificationMessage("ConfirmAndClose");
+                Messenger.Default.Send<NotificationMessage>(nm);
             }
         }
         #endregion
