@@ -516,7 +516,7 @@ namespace PelnoDor.ViewModels
                         this.MeasureCEM.XsForGraph = null;
                         this.MeasureCEM.YsForGraph = null;
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         this.MeasureDescriptorCEM.UpdateGraphsAfterAdding();
 
@@ -662,7 +662,7 @@ namespace PelnoDor.ViewModels
                         this.MeasureCEM.XsForGraph = null;
                         this.MeasureCEM.YsForGraph = null;
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         this.MeasureDescriptorCEM.UpdateGraphsAfterAdding();
 
@@ -796,7 +796,7 @@ namespace PelnoDor.ViewModels
                         this.MeasureCEM.XsForGraph = null;
                         this.MeasureCEM.YsForGraph = null;
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         // Freq clone method
 
@@ -834,7 +834,7 @@ namespace PelnoDor.ViewModels
 
                                         measure.IsResultOfRMSThreeHighgCalculation = this.MeasureCEM.IsResultOfRMSThreeHighgCalculation;
 
-                                        var CalculatorLocal = new CalculatorCEM(measure);
+                                        new CalculatorCEM(measure);
 
                                     }
 
@@ -983,7 +983,7 @@ namespace PelnoDor.ViewModels
                         this.MeasureCEM.XsForGraph = null;
                         this.MeasureCEM.YsForGraph = null;
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         foreach (MethodCEM m in this.MeasureDescriptorCEM.MethodsList.Where(m => m.Name == "Campo statico"))
                         {
@@ -1014,7 +1014,7 @@ namespace PelnoDor.ViewModels
 
                                     measure.ValueStr = this.MeasureCEM.ValueStr;
 
-                                    var CalculatorLocal = new CalculatorCEM(measure);
+                                    new CalculatorCEM(measure);
 
                                 }
 
@@ -1138,7 +1138,7 @@ namespace PelnoDor.ViewModels
                         this.MeasureCEM.XsForGraph = null;
                         this.MeasureCEM.YsForGraph = null;
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         this.MeasureDescriptorCEM.UpdateGraphsAfterAdding();
 
@@ -1272,7 +1272,7 @@ namespace PelnoDor.ViewModels
 
                         this.MeasureDescriptorCEM.UpdateGraphsAfterAdding();
 
-                        var Calculator = new CalculatorCEM(this.MeasureCEM);
+                        new CalculatorCEM(this.MeasureCEM);
 
                         NotificationMessage msgViewModelConfirmed = new NotificationMessage("ConfirmAndClose");
                         Messenger.Default.Send(msgViewModelConfirmed);
