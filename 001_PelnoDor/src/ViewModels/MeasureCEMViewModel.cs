@@ -423,12 +423,12 @@ namespace PelnoDor.ViewModels
 
                 }
 
-                double valueShape;
+                double parsedValue;
 
-                if (double.TryParse(ValueStr, out valueShape))
+                if (double.TryParse(ValueStr, out parsedValue))
                 {
 
-                    if (valueShape <= 0)
+                    if (parsedValue <= 0)
                     {
 
                         // Warning UI
@@ -585,11 +585,11 @@ namespace PelnoDor.ViewModels
 
                     // Negative and not null HzStr under this regime
 
-                    double testHzStr;
-                    double.TryParse(HzStr, out testHzStr);
+                    double testHz;
+                    double.TryParse(HzStr, out testHz);
 
                     // Sanity check
-                    if (String.IsNullOrWhiteSpace(HzStr) || testHzStr == 0.0)
+                    if (String.IsNullOrWhiteSpace(HzStr) || testHz == 0.0)
                     {
 
                         // UI
@@ -629,12 +629,12 @@ namespace PelnoDor.ViewModels
 
                         this.MeasureCEM.UnitValue = this.UnitValueSelected;
 
-                        double freqToString = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
+                        double parsedFreq = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
 
-                        if (freqToString != 0.0)
+                        if (parsedFreq != 0.0)
                         {
 
-                            this.MeasureCEM.Hz = freqToString;
+                            this.MeasureCEM.Hz = parsedFreq;
 
                         }
 
@@ -763,12 +763,12 @@ namespace PelnoDor.ViewModels
 
                         this.MeasureCEM.UnitValue = this.UnitValueSelected;
 
-                        double freqToString = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
+                        double parsedFreq = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
 
-                        if (freqToString != 0.0)
+                        if (parsedFreq != 0.0)
                         {
 
-                            this.MeasureCEM.Hz = freqToString;
+                            this.MeasureCEM.Hz = parsedFreq;
 
                         }
 
@@ -946,9 +946,9 @@ namespace PelnoDor.ViewModels
 
                         this.MeasureCEM.UnitValue = this.UnitValueSelected;
 
-                        double freqToString = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
+                        double parsedFreq = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
 
-                        double freqValue = ConvertUMFreq(freqToString, this.UnitFreqSelected);
+                        double freqValue = ConvertUMFreq(parsedFreq, this.UnitFreqSelected);
 
                         if (freqValue > 1 || freqValue < 0)
                         {
@@ -957,7 +957,7 @@ namespace PelnoDor.ViewModels
 
                         }
 
-                        this.MeasureCEM.Hz = freqToString;
+                        this.MeasureCEM.Hz = parsedFreq;
 
                         if (ValueStr.Contains(" "))
                         {
@@ -1105,12 +1105,12 @@ namespace PelnoDor.ViewModels
 
                         this.MeasureCEM.UnitValue = this.UnitValueSelected;
 
-                        double freqToString = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
+                        double parsedFreq = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
 
-                        if (freqToString != 0.0)
+                        if (parsedFreq != 0.0)
                         {
 
-                            this.MeasureCEM.Hz = freqToString;
+                            this.MeasureCEM.Hz = parsedFreq;
 
                         }
 
@@ -1224,9 +1224,9 @@ namespace PelnoDor.ViewModels
                     try
                     {
 
-                        double testHzStr = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
+                        double testHz = double.Parse(HzStr, NumberFormatInfo.InvariantInfo);
 
-                        if (testHzStr == 0.0)
+                        if (testHz == 0.0)
                         {
 
                             if (!_forceActions)
