@@ -1179,7 +1179,7 @@ namespace PelnoDor.ViewModels
 
                 OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg, *.png, *.bmp) | *.jpg; *.jpeg; *.png; *.bmp" };
                 bool? result = openFileDialog.ShowDialog();
-                string fullPath1 = openFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (openFileDialog.FileName != "")
                 {
@@ -1187,7 +1187,7 @@ namespace PelnoDor.ViewModels
                     {
                         foreach (Models.Graph graph in md.GraphsList)
                         {
-                            if (graph.Location == fullPath1 & sayOnce == true)
+                            if (graph.Location == fullPath & sayOnce == true)
                             {
                                 sayOnce = false;
                                 await this._dialCoord.ShowMessageAsync(this,
@@ -1203,7 +1203,7 @@ namespace PelnoDor.ViewModels
                         this.MDSelected.UpdateMeasuresAfterClearingGraph();
                     }
 
-                    this.GraphSelected.Location = fullPath1;
+                    this.GraphSelected.Location = fullPath;
                 }
             }
         }
@@ -1233,7 +1233,7 @@ namespace PelnoDor.ViewModels
 
                     OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg, *.png, *.bmp) | *.jpg; *.jpeg; *.png; *.bmp" };
                     bool? result = openFileDialog.ShowDialog();
-                    string fullPath1 = openFileDialog.FileName;
+                    string fullPath = openFileDialog.FileName;
 
                     if (openFileDialog.FileName != "")
                     {
@@ -1241,7 +1241,7 @@ namespace PelnoDor.ViewModels
                         {
                             foreach (Models.Graph graph in md.GraphsList)
                             {
-                                if (graph.Location == fullPath1 & sayOnce == true)
+                                if (graph.Location == fullPath & sayOnce == true)
                                 {
                                     sayOnce = false;
                                     await this._dialCoord.ShowMessageAsync(this,
@@ -1257,7 +1257,7 @@ namespace PelnoDor.ViewModels
                             this.MDSelected.UpdateMeasuresAfterClearingGraph();
                         }
 
-                        this.GraphSelected.Location = fullPath1;
+                        this.GraphSelected.Location = fullPath;
                     }
                 }
             }
@@ -1307,11 +1307,11 @@ namespace PelnoDor.ViewModels
             {
                 OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg) | *.jpg; *.jpeg" };
                 bool? result = openFileDialog.ShowDialog();
-                string fullPath1 = openFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (openFileDialog.FileName != "")
                 {
-                    this.PhotoSelected.Location = fullPath1;
+                    this.PhotoSelected.Location = fullPath;
                 }
             }
         }
@@ -1629,8 +1629,8 @@ namespace PelnoDor.ViewModels
                 }
                 this.MDSelected.GraphsList.Add(tmpGraph);
 
-                NotificationMessage notificationMessagee = new NotificationMessage(this.MDSelected, "RefreshList");
-                Messenger.Default.Send(notificationMessagee);
+                NotificationMessage notificationMessage = new NotificationMessage(this.MDSelected, "RefreshList");
+                Messenger.Default.Send(notificationMessage);
             }
         }
         private bool CanAddESpectrum()
@@ -1743,8 +1743,8 @@ namespace PelnoDor.ViewModels
                 }
                 this.MDSelected.GraphsList.Add(tmpGraph);
 
-                NotificationMessage notificationMessagee = new NotificationMessage(this.MDSelected, "RefreshList");
-                Messenger.Default.Send(notificationMessagee);
+                NotificationMessage notificationMessage = new NotificationMessage(this.MDSelected, "RefreshList");
+                Messenger.Default.Send(notificationMessage);
             }
         }
         private bool CanDeleteHSpectrum()
