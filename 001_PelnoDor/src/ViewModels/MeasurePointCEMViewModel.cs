@@ -761,7 +761,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             this.MSelected.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(this.MSelected);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(this.MSelected);
                             if (this.MSelected.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true || fileName != null)
@@ -859,15 +859,15 @@ namespace PelnoDor.ViewModels
                                 this.MDSelected.UpdateGraphsAfterAdding();
                             }
 
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
                                 if (fileName == null)
                                 {
-                                    await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                    await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                                 }
                                 else
                                 {
-                                    this._outputMessages.Add(temp.OutputMessageFromParser);
+                                    this._outputMessages.Add(fileHandler.OutputMessageFromParser);
                                 }
                             }
                         }
@@ -1561,7 +1561,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             tmpM.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(tmpM);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(tmpM);
                             if (tmpM.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true)
@@ -1616,9 +1616,9 @@ namespace PelnoDor.ViewModels
                                     }
                                 }
                             }
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
-                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                             }
                         }
                         catch (Exception e)
@@ -1675,7 +1675,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             tmpM.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(tmpM);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(tmpM);
                             if (tmpM.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true)
@@ -1730,9 +1730,9 @@ namespace PelnoDor.ViewModels
                                     }
                                 }
                             }
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
-                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                             }
                         }
                         catch (Exception e)
