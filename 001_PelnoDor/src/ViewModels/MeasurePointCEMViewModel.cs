@@ -709,7 +709,7 @@ namespace PelnoDor.ViewModels
                         tempGraphPath = MSelected.Graph.Location;
                     }
 
-                    bool exception = false;
+                    bool exceptionOccurred = false;
 
                     string fN = string.Empty;
 
@@ -910,7 +910,7 @@ namespace PelnoDor.ViewModels
                                 }
                                 catch (Exception e1)
                                 {
-                                    if (exception == false)
+                                    if (exceptionOccurred == false)
                                     {
                                         if (fileName == null)
                                         {
@@ -921,7 +921,7 @@ namespace PelnoDor.ViewModels
                                             this._outputMessages.Add(e1.Message);
                                         }
                                     }
-                                    exception = true;
+                                    exceptionOccurred = true;
                                 }
                                 this.MDSelected.UpdateGraphsAfterAdding();
                             }
@@ -930,7 +930,7 @@ namespace PelnoDor.ViewModels
                                 DeleteSelectedMeasureCommandAction(fileName);
                             }
 
-                            if (exception == false)
+                            if (exceptionOccurred == false)
                             {
                                 if (fileName == null)
                                 {
@@ -941,12 +941,12 @@ namespace PelnoDor.ViewModels
                                     this._outputMessages.Add(e.Message);
                                 }
                             }
-                            exception = true;
+                            exceptionOccurred = true;
                             this.MDSelected.UpdateGraphsAfterAdding();
                         }
                     }
 
-                    if (this.MSelected.ParentMethod == "Alta frequenza" && this.MSelected.Type == "Elettrico" && fN != "" && exception == false)
+                    if (this.MSelected.ParentMethod == "Alta frequenza" && this.MSelected.Type == "Elettrico" && fN != "" && exceptionOccurred == false)
                     {
                         foreach (MeasureCEM m in this.MethodSelected.MeasuresList)
                         {
