@@ -2199,7 +2199,7 @@ namespace PelnoDor.ViewModels
 
                         m.IsUsed = true;
 
-                        int c4 = 0;
+                        int measureIndex = 0;
                         foreach (var x in m.AverageMeasures)
                         {
                             if (isWCFileType == true)
@@ -2207,14 +2207,14 @@ namespace PelnoDor.ViewModels
                                 FileParserCEMWC fp = new FileParserCEMWC(x); // calcola misura a partire da un file
                                 x.Value = fp.Value;
                                 x.UnitValue = fp.UnitValue;
-                                if (c4 == 0)
+                                if (measureIndex == 0)
                                 {
                                     m.IsPossibleGraph = fp.IsPossibleGraph;
                                     m.FileLoc = x.FileLoc;
                                     m.XsForGraph = fp.XsForGraph;
                                     m.YsForGraph = fp.YsForGraph;
                                 }
-                                else if (c4 == 1)
+                                else if (measureIndex == 1)
                                 {
                                     m.SecondXsForGraph = fp.XsForGraph;
                                     m.SecondYsForGraph = fp.YsForGraph;
@@ -2225,20 +2225,20 @@ namespace PelnoDor.ViewModels
                                 FileParserCEM fp = new FileParserCEM(x); // calcola misura a partire da un file
                                 x.Value = fp.Value;
                                 x.UnitValue = fp.UnitValue;
-                                if (c4 == 0)
+                                if (measureIndex == 0)
                                 {
                                     m.IsPossibleGraph = fp.IsPossibleGraph;
                                     m.FileLoc = x.FileLoc;
                                     m.XsForGraph = fp.XsForGraph;
                                     m.YsForGraph = fp.YsForGraph;
                                 }
-                                else if (c4 == 1)
+                                else if (measureIndex == 1)
                                 {
                                     m.SecondXsForGraph = fp.XsForGraph;
                                     m.SecondYsForGraph = fp.YsForGraph;
                                 }
                             }
-                            c4++;
+                            measureIndex++;
 
                             x.FileName = Path.GetFileName(x.FileLoc);
                         }
