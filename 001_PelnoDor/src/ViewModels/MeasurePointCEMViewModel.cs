@@ -2261,16 +2261,16 @@ namespace PelnoDor.ViewModels
                                     {
                                         if (this._autoGraph == true)
                                         {
-                                            string fileName2 = string.Copy(this.MSelected.FileLoc);
-                                            string fileName = Path.GetDirectoryName(fileName2);
-                                            fileName2 = Path.GetFileNameWithoutExtension(fileName2);
-                                            fileName2 = fileName2.Replace(".", string.Empty);
-                                            fileName2 = fileName + "\\" + fileName2 + ".png";
-                                            fileName2 = this.CheckIfFileNameExist(fileName2, 0);
-                                            if (fileName2 != "")
+                                            string fullPath = string.Copy(this.MSelected.FileLoc);
+                                            string directory = Path.GetDirectoryName(fullPath);
+                                            fullPath = Path.GetFileNameWithoutExtension(fullPath);
+                                            fullPath = fullPath.Replace(".", string.Empty);
+                                            fullPath = directory + "\\" + fullPath + ".png";
+                                            fullPath = this.CheckIfFileNameExist(fullPath, 0);
+                                            if (fullPath != "")
                                             {
                                                 this.MSelected.IsWantedAutoGraph = true;
-                                                this.MSelected.Graph.Location = fileName2;
+                                                this.MSelected.Graph.Location = fullPath;
                                                 this.MSelected.Graph.Status = false;
                                                 this.MDSelected.UpdateGraphsAfterAdding();
                                             }
