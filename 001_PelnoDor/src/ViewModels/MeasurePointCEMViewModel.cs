@@ -2048,10 +2048,10 @@ namespace PelnoDor.ViewModels
 
         private string AddSuffix(string filename, string suffix)
         {
-            string fNameWithoutExtension = Path.GetDirectoryName(filename);
-            string fNameWithoutDirectory = Path.GetFileNameWithoutExtension(filename);
+            string fNameDirectory = Path.GetDirectoryName(filename);
+            string fNameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
             string fNameExtension = Path.GetExtension(filename);
-            return Path.Combine(fNameWithoutExtension, fNameWithoutDirectory + suffix + fNameExtension);
+            return Path.Combine(fNameDirectory, fNameWithoutExtension + suffix + fNameExtension);
         }
 
         private async Task<List<string>> ManagePossibleAverageMeasures(List<string> files)
