@@ -2090,30 +2090,30 @@ namespace PelnoDor.ViewModels
                                 Row[] rows = worksheet.Rows.ToArray();
                                 foreach (Row row in rows)
                                 {
-                                    string valToSearch = string.Empty;
-                                    string valToCopy = string.Empty;
+                                    string cellVal = string.Empty;
+                                    string key = string.Empty;
 
                                     if (row.Cells != null)
                                     {
                                         var cells = row.Cells.ToArray();
                                         if (cells.Count() > 1)
                                         {
-                                            valToCopy = cells[1].Value.ToString();
+                                            key = cells[1].Value.ToString();
                                         }
                                         if (cells.Count() > 2)
                                         {
-                                            valToSearch = cells[2].Value.ToString();
+                                            cellVal = cells[2].Value.ToString();
                                             if (cells.Count() > 4)
                                             {
                                                 cells[4].Value.ToString();
                                             }
                                         }
 
-                                        if (string.IsNullOrEmpty(valToCopy) == false && string.IsNullOrEmpty(valToSearch) == false)
+                                        if (string.IsNullOrEmpty(key) == false && string.IsNullOrEmpty(cellVal) == false)
                                         {
-                                            if (valToCopy == "Probe frequencies" || valToCopy == "Limit" || valToCopy == "Units" || valToCopy == "Maximum" || valToCopy == "Last average")
+                                            if (key == "Probe frequencies" || key == "Limit" || key == "Units" || key == "Maximum" || key == "Last average")
                                             {
-                                                allVals.Add(valToCopy, valToSearch);
+                                                allVals.Add(key, cellVal);
                                             }
                                         }
                                     }
