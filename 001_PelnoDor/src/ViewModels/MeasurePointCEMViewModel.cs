@@ -424,13 +424,13 @@ namespace PelnoDor.ViewModels
             {
                 if (string.IsNullOrEmpty(this.Distance) == true)
                 {
-                    double tmp = -1;
-                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == tmp && p.UnitDistance == this.UnitDistanceSelected) == false)
+                    double noDistance = -1;
+                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == noDistance && p.UnitDistance == this.UnitDistanceSelected) == false)
                     {
                         MeasureDescriptorCEM measureDescriptor = new MeasureDescriptorCEM
                         {
                             Description = this.MeasureDescription,
-                            Distance = tmp,
+                            Distance = noDistance,
                             UnitDistance = this.UnitDistanceSelected
                         };
                         MethodCEM peakMethod = new MethodCEM("Picco ponderato");
@@ -557,10 +557,10 @@ namespace PelnoDor.ViewModels
             {
                 if (string.IsNullOrEmpty(this.Distance) == true)
                 {
-                    double tmp = -1;
-                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == tmp && p.UnitDistance == this.UnitDistanceSelected) == false)
+                    double noDistance = -1;
+                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == noDistance && p.UnitDistance == this.UnitDistanceSelected) == false)
                     {
-                        this.MDSelected.Distance = tmp;
+                        this.MDSelected.Distance = noDistance;
                         this.MDSelected.UnitDistance = this.UnitDistanceSelected;
                     }
                     else
