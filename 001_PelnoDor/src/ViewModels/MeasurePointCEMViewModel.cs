@@ -424,13 +424,13 @@ namespace PelnoDor.ViewModels
             {
                 if (string.IsNullOrEmpty(this.Distance) == true)
                 {
-                    double tmp = -1;
-                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == tmp && p.UnitDistance == this.UnitDistanceSelected) == false)
+                    double noDistance = -1;
+                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == noDistance && p.UnitDistance == this.UnitDistanceSelected) == false)
                     {
                         MeasureDescriptorCEM measureDescriptor = new MeasureDescriptorCEM
                         {
                             Description = this.MeasureDescription,
-                            Distance = tmp,
+                            Distance = noDistance,
                             UnitDistance = this.UnitDistanceSelected
                         };
                         MethodCEM peakMethod = new MethodCEM("Picco ponderato");
@@ -557,10 +557,10 @@ namespace PelnoDor.ViewModels
             {
                 if (string.IsNullOrEmpty(this.Distance) == true)
                 {
-                    double tmp = -1;
-                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == tmp && p.UnitDistance == this.UnitDistanceSelected) == false)
+                    double noDistance = -1;
+                    if (this.MDList.Any(p => p.Description == this.MeasureDescription && p.Distance == noDistance && p.UnitDistance == this.UnitDistanceSelected) == false)
                     {
-                        this.MDSelected.Distance = tmp;
+                        this.MDSelected.Distance = noDistance;
                         this.MDSelected.UnitDistance = this.UnitDistanceSelected;
                     }
                     else
@@ -709,7 +709,7 @@ namespace PelnoDor.ViewModels
                         tempGraphPath = MSelected.Graph.Location;
                     }
 
-                    bool exception = false;
+                    bool exceptionOccurred = false;
 
                     string fN = string.Empty;
 
@@ -761,7 +761,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             this.MSelected.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(this.MSelected);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(this.MSelected);
                             if (this.MSelected.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true || fileName != null)
@@ -859,15 +859,15 @@ namespace PelnoDor.ViewModels
                                 this.MDSelected.UpdateGraphsAfterAdding();
                             }
 
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
                                 if (fileName == null)
                                 {
-                                    await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                    await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                                 }
                                 else
                                 {
-                                    this._outputMessages.Add(temp.OutputMessageFromParser);
+                                    this._outputMessages.Add(fileHandler.OutputMessageFromParser);
                                 }
                             }
                         }
@@ -910,7 +910,7 @@ namespace PelnoDor.ViewModels
                                 }
                                 catch (Exception e1)
                                 {
-                                    if (exception == false)
+                                    if (exceptionOccurred == false)
                                     {
                                         if (fileName == null)
                                         {
@@ -921,7 +921,7 @@ namespace PelnoDor.ViewModels
                                             this._outputMessages.Add(e1.Message);
                                         }
                                     }
-                                    exception = true;
+                                    exceptionOccurred = true;
                                 }
                                 this.MDSelected.UpdateGraphsAfterAdding();
                             }
@@ -930,7 +930,7 @@ namespace PelnoDor.ViewModels
                                 DeleteSelectedMeasureCommandAction(fileName);
                             }
 
-                            if (exception == false)
+                            if (exceptionOccurred == false)
                             {
                                 if (fileName == null)
                                 {
@@ -941,12 +941,12 @@ namespace PelnoDor.ViewModels
                                     this._outputMessages.Add(e.Message);
                                 }
                             }
-                            exception = true;
+                            exceptionOccurred = true;
                             this.MDSelected.UpdateGraphsAfterAdding();
                         }
                     }
 
-                    if (this.MSelected.ParentMethod == "Alta frequenza" && this.MSelected.Type == "Elettrico" && fN != "" && exception == false)
+                    if (this.MSelected.ParentMethod == "Alta frequenza" && this.MSelected.Type == "Elettrico" && fN != "" && exceptionOccurred == false)
                     {
                         foreach (MeasureCEM m in this.MethodSelected.MeasuresList)
                         {
@@ -1179,7 +1179,7 @@ namespace PelnoDor.ViewModels
 
                 OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg, *.png, *.bmp) | *.jpg; *.jpeg; *.png; *.bmp" };
                 bool? result = openFileDialog.ShowDialog();
-                string fullPath1 = openFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (openFileDialog.FileName != "")
                 {
@@ -1187,7 +1187,7 @@ namespace PelnoDor.ViewModels
                     {
                         foreach (Models.Graph graph in md.GraphsList)
                         {
-                            if (graph.Location == fullPath1 & sayOnce == true)
+                            if (graph.Location == fullPath & sayOnce == true)
                             {
                                 sayOnce = false;
                                 await this._dialCoord.ShowMessageAsync(this,
@@ -1203,7 +1203,7 @@ namespace PelnoDor.ViewModels
                         this.MDSelected.UpdateMeasuresAfterClearingGraph();
                     }
 
-                    this.GraphSelected.Location = fullPath1;
+                    this.GraphSelected.Location = fullPath;
                 }
             }
         }
@@ -1233,7 +1233,7 @@ namespace PelnoDor.ViewModels
 
                     OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg, *.png, *.bmp) | *.jpg; *.jpeg; *.png; *.bmp" };
                     bool? result = openFileDialog.ShowDialog();
-                    string fullPath1 = openFileDialog.FileName;
+                    string fullPath = openFileDialog.FileName;
 
                     if (openFileDialog.FileName != "")
                     {
@@ -1241,7 +1241,7 @@ namespace PelnoDor.ViewModels
                         {
                             foreach (Models.Graph graph in md.GraphsList)
                             {
-                                if (graph.Location == fullPath1 & sayOnce == true)
+                                if (graph.Location == fullPath & sayOnce == true)
                                 {
                                     sayOnce = false;
                                     await this._dialCoord.ShowMessageAsync(this,
@@ -1257,7 +1257,7 @@ namespace PelnoDor.ViewModels
                             this.MDSelected.UpdateMeasuresAfterClearingGraph();
                         }
 
-                        this.GraphSelected.Location = fullPath1;
+                        this.GraphSelected.Location = fullPath;
                     }
                 }
             }
@@ -1307,11 +1307,11 @@ namespace PelnoDor.ViewModels
             {
                 OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Image files (*.jpg, *.jpeg) | *.jpg; *.jpeg" };
                 bool? result = openFileDialog.ShowDialog();
-                string fullPath1 = openFileDialog.FileName;
+                string fullPath = openFileDialog.FileName;
 
                 if (openFileDialog.FileName != "")
                 {
-                    this.PhotoSelected.Location = fullPath1;
+                    this.PhotoSelected.Location = fullPath;
                 }
             }
         }
@@ -1561,7 +1561,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             tmpM.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(tmpM);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(tmpM);
                             if (tmpM.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true)
@@ -1616,9 +1616,9 @@ namespace PelnoDor.ViewModels
                                     }
                                 }
                             }
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
-                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                             }
                         }
                         catch (Exception e)
@@ -1629,8 +1629,8 @@ namespace PelnoDor.ViewModels
                 }
                 this.MDSelected.GraphsList.Add(tmpGraph);
 
-                NotificationMessage notificationMessagee = new NotificationMessage(this.MDSelected, "RefreshList");
-                Messenger.Default.Send(notificationMessagee);
+                NotificationMessage notificationMessage = new NotificationMessage(this.MDSelected, "RefreshList");
+                Messenger.Default.Send(notificationMessage);
             }
         }
         private bool CanAddESpectrum()
@@ -1675,7 +1675,7 @@ namespace PelnoDor.ViewModels
                         try
                         {
                             tmpM.FileLoc = fileLocation;
-                            FileHandlerCEM temp = new FileHandlerCEM(tmpM);
+                            FileHandlerCEM fileHandler = new FileHandlerCEM(tmpM);
                             if (tmpM.IsPossibleGraph)
                             {
                                 if (this._autoGraph == true)
@@ -1730,9 +1730,9 @@ namespace PelnoDor.ViewModels
                                     }
                                 }
                             }
-                            if (temp.OutputMessageFromParser != "")
+                            if (fileHandler.OutputMessageFromParser != "")
                             {
-                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", temp.OutputMessageFromParser);
+                                await this._dialCoord.ShowMessageAsync(this, "Attenzione", fileHandler.OutputMessageFromParser);
                             }
                         }
                         catch (Exception e)
@@ -1743,8 +1743,8 @@ namespace PelnoDor.ViewModels
                 }
                 this.MDSelected.GraphsList.Add(tmpGraph);
 
-                NotificationMessage notificationMessagee = new NotificationMessage(this.MDSelected, "RefreshList");
-                Messenger.Default.Send(notificationMessagee);
+                NotificationMessage notificationMessage = new NotificationMessage(this.MDSelected, "RefreshList");
+                Messenger.Default.Send(notificationMessage);
             }
         }
         private bool CanDeleteHSpectrum()
@@ -2048,10 +2048,10 @@ namespace PelnoDor.ViewModels
 
         private string AddSuffix(string filename, string suffix)
         {
-            string fNameWithoutExtension = Path.GetDirectoryName(filename);
-            string fNameWithoutDirectory = Path.GetFileNameWithoutExtension(filename);
+            string fNameDirectory = Path.GetDirectoryName(filename);
+            string fNameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
             string fNameExtension = Path.GetExtension(filename);
-            return Path.Combine(fNameWithoutExtension, fNameWithoutDirectory + suffix + fNameExtension);
+            return Path.Combine(fNameDirectory, fNameWithoutExtension + suffix + fNameExtension);
         }
 
         private async Task<List<string>> ManagePossibleAverageMeasures(List<string> files)
@@ -2090,30 +2090,30 @@ namespace PelnoDor.ViewModels
                                 Row[] rows = worksheet.Rows.ToArray();
                                 foreach (Row row in rows)
                                 {
-                                    string valToSearch = string.Empty;
-                                    string valToCopy = string.Empty;
+                                    string cellVal = string.Empty;
+                                    string key = string.Empty;
 
                                     if (row.Cells != null)
                                     {
                                         var cells = row.Cells.ToArray();
                                         if (cells.Count() > 1)
                                         {
-                                            valToCopy = cells[1].Value.ToString();
+                                            key = cells[1].Value.ToString();
                                         }
                                         if (cells.Count() > 2)
                                         {
-                                            valToSearch = cells[2].Value.ToString();
+                                            cellVal = cells[2].Value.ToString();
                                             if (cells.Count() > 4)
                                             {
                                                 cells[4].Value.ToString();
                                             }
                                         }
 
-                                        if (string.IsNullOrEmpty(valToCopy) == false && string.IsNullOrEmpty(valToSearch) == false)
+                                        if (string.IsNullOrEmpty(key) == false && string.IsNullOrEmpty(cellVal) == false)
                                         {
-                                            if (valToCopy == "Probe frequencies" || valToCopy == "Limit" || valToCopy == "Units" || valToCopy == "Maximum" || valToCopy == "Last average")
+                                            if (key == "Probe frequencies" || key == "Limit" || key == "Units" || key == "Maximum" || key == "Last average")
                                             {
-                                                allVals.Add(valToCopy, valToSearch);
+                                                allVals.Add(key, cellVal);
                                             }
                                         }
                                     }
@@ -2199,7 +2199,7 @@ namespace PelnoDor.ViewModels
 
                         m.IsUsed = true;
 
-                        int c4 = 0;
+                        int measureIndex = 0;
                         foreach (var x in m.AverageMeasures)
                         {
                             if (isWCFileType == true)
@@ -2207,14 +2207,14 @@ namespace PelnoDor.ViewModels
                                 FileParserCEMWC fp = new FileParserCEMWC(x); // calcola misura a partire da un file
                                 x.Value = fp.Value;
                                 x.UnitValue = fp.UnitValue;
-                                if (c4 == 0)
+                                if (measureIndex == 0)
                                 {
                                     m.IsPossibleGraph = fp.IsPossibleGraph;
                                     m.FileLoc = x.FileLoc;
                                     m.XsForGraph = fp.XsForGraph;
                                     m.YsForGraph = fp.YsForGraph;
                                 }
-                                else if (c4 == 1)
+                                else if (measureIndex == 1)
                                 {
                                     m.SecondXsForGraph = fp.XsForGraph;
                                     m.SecondYsForGraph = fp.YsForGraph;
@@ -2225,20 +2225,20 @@ namespace PelnoDor.ViewModels
                                 FileParserCEM fp = new FileParserCEM(x); // calcola misura a partire da un file
                                 x.Value = fp.Value;
                                 x.UnitValue = fp.UnitValue;
-                                if (c4 == 0)
+                                if (measureIndex == 0)
                                 {
                                     m.IsPossibleGraph = fp.IsPossibleGraph;
                                     m.FileLoc = x.FileLoc;
                                     m.XsForGraph = fp.XsForGraph;
                                     m.YsForGraph = fp.YsForGraph;
                                 }
-                                else if (c4 == 1)
+                                else if (measureIndex == 1)
                                 {
                                     m.SecondXsForGraph = fp.XsForGraph;
                                     m.SecondYsForGraph = fp.YsForGraph;
                                 }
                             }
-                            c4++;
+                            measureIndex++;
 
                             x.FileName = Path.GetFileName(x.FileLoc);
                         }
@@ -2261,16 +2261,16 @@ namespace PelnoDor.ViewModels
                                     {
                                         if (this._autoGraph == true)
                                         {
-                                            string fileName2 = string.Copy(this.MSelected.FileLoc);
-                                            string fileName = Path.GetDirectoryName(fileName2);
-                                            fileName2 = Path.GetFileNameWithoutExtension(fileName2);
-                                            fileName2 = fileName2.Replace(".", string.Empty);
-                                            fileName2 = fileName + "\\" + fileName2 + ".png";
-                                            fileName2 = this.CheckIfFileNameExist(fileName2, 0);
-                                            if (fileName2 != "")
+                                            string fullPath = string.Copy(this.MSelected.FileLoc);
+                                            string directory = Path.GetDirectoryName(fullPath);
+                                            fullPath = Path.GetFileNameWithoutExtension(fullPath);
+                                            fullPath = fullPath.Replace(".", string.Empty);
+                                            fullPath = directory + "\\" + fullPath + ".png";
+                                            fullPath = this.CheckIfFileNameExist(fullPath, 0);
+                                            if (fullPath != "")
                                             {
                                                 this.MSelected.IsWantedAutoGraph = true;
-                                                this.MSelected.Graph.Location = fileName2;
+                                                this.MSelected.Graph.Location = fullPath;
                                                 this.MSelected.Graph.Status = false;
                                                 this.MDSelected.UpdateGraphsAfterAdding();
                                             }

@@ -209,7 +209,7 @@ namespace PelnoDor.ViewModels
                 MeasureCEM.Graph.Location = "";
                 MeasureCEM.XsForGraph = null;
                 MeasureCEM.YsForGraph = null;
-                CalculatorCEM c = new CalculatorCEM(MeasureCEM);
+                new CalculatorCEM(MeasureCEM);
                 MeasureCEM.IsResultOfRMSThreeHighgCalculation = true;
                 if (MeasureCEM.Type == "Elettrico")
                 {
@@ -230,7 +230,7 @@ namespace PelnoDor.ViewModels
                                 ms.HzStr = MeasureCEM.HzStr;
                                 ms.ValueStr = MeasureCEM.ValueStr;
                                 ms.IsResultOfRMSThreeHighgCalculation = MeasureCEM.IsResultOfRMSThreeHighgCalculation;
-                                CalculatorCEM cc = new CalculatorCEM(ms);
+                                new CalculatorCEM(ms);
                             }
                         }
                     }
@@ -238,8 +238,8 @@ namespace PelnoDor.ViewModels
                         " Rimane possibile eliminarli singolarmente.");
                 }
                 MeasureDescriptorCEM.UpdateGraphsAfterAdding();
-                NotificationMessage nm1 = new NotificationMessage("ConfirmAndClose");
-                Messenger.Default.Send<NotificationMessage>(nm1);
+                NotificationMessage nm = new NotificationMessage("ConfirmAndClose");
+                Messenger.Default.Send<NotificationMessage>(nm);
             }
             catch (Exception e)
             {
@@ -347,8 +347,8 @@ namespace PelnoDor.ViewModels
             {
                 Values.Clear();
                 await _dialCoord.ShowMessageAsync(this, "Attenzione", "Uno o più file selezionati non sono validi.");
-                NotificationMessage nm1 = new NotificationMessage("ConfirmAndClose");
-                Messenger.Default.Send<NotificationMessage>(nm1);
+                NotificationMessage nm = new NotificationMessage("ConfirmAndClose");
+                Messenger.Default.Send<NotificationMessage>(nm);
             }
         }
         #endregion
