@@ -182,36 +182,36 @@ namespace PelnoDor.Models
                         {
                             throw new Exception("Non è previsto un limite di intensità di campo magnetico da questa normativa!");
                         }
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph >= 1 && valForGraph < 8)
+                        double frequency = ConvertUMFreq();
+                        if (frequency >= 1 && frequency < 8)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
+                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / frequency);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);                           
                             return;
                         }
-                        else if (valForGraph >= 8 && valForGraph < 25)
+                        else if (frequency >= 8 && frequency < 25)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
+                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / frequency);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 25 && valForGraph < 300)
+                        else if (frequency >= 25 && frequency < 300)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
+                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / frequency);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 300 && valForGraph < 3000)
+                        else if (frequency >= 300 && frequency < 3000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / valForGraph);
+                            _measureToBeAnalyzed.LawLimitsValues.Add(900000 / frequency);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 3000 && valForGraph <= 1e7)
+                        else if (frequency >= 3000 && frequency <= 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(300);
@@ -231,78 +231,78 @@ namespace PelnoDor.Models
                     {
                         if (_measureToBeAnalyzed.UnitValue == UnitValueEnumCEM.AmperePerMeter)
                         {
-                            double valForGraph = ConvertUMFreq();
-                            if (valForGraph > 0 && valForGraph < 1)
+                            double frequency = ConvertUMFreq();
+                            if (frequency > 0 && frequency < 1)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(32000);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 1 && valForGraph < 8)
+                            else if (frequency >= 1 && frequency < 8)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(32000 / (Math.Pow(valForGraph, 2)));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(32000 / (Math.Pow(frequency, 2)));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 8 && valForGraph < 25)
+                            else if (frequency >= 8 && frequency < 25)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(4000 / (valForGraph));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(4000 / (frequency));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 25 && valForGraph < 800)
+                            else if (frequency >= 25 && frequency < 800)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(4 / ((valForGraph) / 1000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(4 / ((frequency) / 1000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 800 && valForGraph < 3000)
-                            {
-                                _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(5);
-                                _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
-                                return;
-                            }
-                            else if (valForGraph >= 3000 && valForGraph < 150000)
+                            else if (frequency >= 800 && frequency < 3000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(5);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 150000 && valForGraph < 1000000)
+                            else if (frequency >= 3000 && frequency < 150000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(5);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                            else if (frequency >= 150000 && frequency < 1000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                            else if (frequency >= 1000000 && frequency < 1e7)
+                            {
+                                _measureToBeAnalyzed.LawLimits.Add("Single");
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency / 1000000));
+                                _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
+                                return;
+                            }
+                            else if (frequency >= 1e7 && frequency < 400000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.073);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                            else if (frequency >= 400000000 && frequency < 2e9)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 2e9 && valForGraph <= 3e11)
+                            else if (frequency >= 2e9 && frequency <= 3e11)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.16);
@@ -315,78 +315,78 @@ namespace PelnoDor.Models
                             }
                         }
 
-                        double valForGraphmupl = ConvertUMFreq();
-                        if (valForGraphmupl > 0 && valForGraphmupl < 1)
+                        double frequencyForMicroTesla = ConvertUMFreq();
+                        if (frequencyForMicroTesla > 0 && frequencyForMicroTesla < 1)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(40000);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 1 && valForGraphmupl < 8)
+                        else if (frequencyForMicroTesla >= 1 && frequencyForMicroTesla < 8)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(40000 / (Math.Pow(valForGraphmupl, 2)));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(40000 / (Math.Pow(frequencyForMicroTesla, 2)));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 8 && valForGraphmupl < 25)
+                        else if (frequencyForMicroTesla >= 8 && frequencyForMicroTesla < 25)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add((5000) / (valForGraphmupl));
+                            _measureToBeAnalyzed.LawLimitsValues.Add((5000) / (frequencyForMicroTesla));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 25 && valForGraphmupl < 800)
+                        else if (frequencyForMicroTesla >= 25 && frequencyForMicroTesla < 800)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(5 / ((valForGraphmupl) / 1000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(5 / ((frequencyForMicroTesla) / 1000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 800 && valForGraphmupl < 3000)
-                        {
-                            _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(6.25);
-                            _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
-                            return;
-                        }
-                        else if (valForGraphmupl >= 3000 && valForGraphmupl < 150000)
+                        else if (frequencyForMicroTesla >= 800 && frequencyForMicroTesla < 3000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(6.25);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 150000 && valForGraphmupl < 1000000)
+                        else if (frequencyForMicroTesla >= 3000 && frequencyForMicroTesla < 150000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / ((valForGraphmupl) / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(6.25);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 1000000 && valForGraphmupl < 1e7)
+                        else if (frequencyForMicroTesla >= 150000 && frequencyForMicroTesla < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / ((valForGraphmupl) / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / ((frequencyForMicroTesla) / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 1e7 && valForGraphmupl < 400000000)
+                        else if (frequencyForMicroTesla >= 1000000 && frequencyForMicroTesla < 1e7)
+                        {
+                            _measureToBeAnalyzed.LawLimits.Add("Single");
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / ((frequencyForMicroTesla) / 1000000));
+                            _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
+                            return;
+                        }
+                        else if (frequencyForMicroTesla >= 1e7 && frequencyForMicroTesla < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.092);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 400000000 && valForGraphmupl < 2e9)
+                        else if (frequencyForMicroTesla >= 400000000 && frequencyForMicroTesla < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 2e9 && valForGraphmupl <= 3e11)
+                        else if (frequencyForMicroTesla >= 2e9 && frequencyForMicroTesla <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
@@ -402,75 +402,75 @@ namespace PelnoDor.Models
                     else if (_measureToBeAnalyzed.Type == "Elettrico")
                     {
 
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph > 0 && valForGraph < 1)
+                        double frequency = ConvertUMFreq();
+                        if (frequency > 0 && frequency < 1)
                         {
                             throw new Exception("Frequenza inserita non conforme ai limiti previsti dalla normativa!");
                         }
-                        else if (valForGraph >= 1 && valForGraph < 8)
+                        else if (frequency >= 1 && frequency < 8)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(10000);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 8 && valForGraph < 25)
+                        else if (frequency >= 8 && frequency < 25)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(10000);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 25 && valForGraph < 800)
+                        else if (frequency >= 25 && frequency < 800)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(250 / ((valForGraph) / 1000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(250 / ((frequency) / 1000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 800 && valForGraph < 3000)
+                        else if (frequency >= 800 && frequency < 3000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(250 / ((valForGraph) / 1000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(250 / ((frequency) / 1000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 3000 && valForGraph < 150000)
-                        {
-                            _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(87);
-                            _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
-                            return;
-                        }
-                        else if (valForGraph >= 150000 && valForGraph < 1000000)
+                        else if (frequency >= 3000 && frequency < 150000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(87);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                        else if (frequency >= 150000 && frequency < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(87 / Math.Sqrt(valForGraph / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(87);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                        else if (frequency >= 1000000 && frequency < 1e7)
+                        {
+                            _measureToBeAnalyzed.LawLimits.Add("Single");
+                            _measureToBeAnalyzed.LawLimitsValues.Add(87 / Math.Sqrt(frequency / 1000000));
+                            _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
+                            return;
+                        }
+                        else if (frequency >= 1e7 && frequency < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(28);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                        else if (frequency >= 400000000 && frequency < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(1.375 * Math.Sqrt(valForGraph / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(1.375 * Math.Sqrt(frequency / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph >= 2e9 && valForGraph <= 3e11)
+                        else if (frequency >= 2e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(61);
@@ -576,31 +576,31 @@ namespace PelnoDor.Models
                         {
                             throw new Exception("Non è previsto un limite di intensità di campo magnetico da questa normativa!");
                         }
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 100000 && valForGraph < 1000000)
+                        else if (frequency >= 100000 && frequency < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                        else if (frequency >= 1000000 && frequency < 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                        else if (frequency >= 1e7 && frequency < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
@@ -608,22 +608,22 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                        else if (frequency >= 400000000 && frequency < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.00001 * Math.Sqrt(valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.00001 * Math.Sqrt(frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraph >= 2e9 && valForGraph <= 6e9)
+                        else if (frequency >= 2e9 && frequency <= 6e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.45);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 6e9 && valForGraph <= 3e11)
+                        else if (frequency >= 6e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.45);
@@ -701,15 +701,15 @@ namespace PelnoDor.Models
                     {
                         if (_measureToBeAnalyzed.UnitValue == UnitValueEnumCEM.AmperePerMeter)
                         {
-                            double valForGraph = ConvertUMFreq();
-                            if (valForGraph == 0)
+                            double frequency = ConvertUMFreq();
+                            if (frequency == 0)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.073);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 100000 && valForGraph < 150000)
+                            else if (frequency >= 100000 && frequency < 150000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(5);
@@ -717,23 +717,23 @@ namespace PelnoDor.Models
                                 return;
 
                             }
-                            else if (valForGraph >= 150000 && valForGraph < 1000000)
+                            else if (frequency >= 150000 && frequency < 1000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph/1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency/1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                            else if (frequency >= 1000000 && frequency < 1e7)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                            else if (frequency >= 1e7 && frequency < 400000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.073);
@@ -741,15 +741,15 @@ namespace PelnoDor.Models
                                 return;
 
                             }
-                            else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                            else if (frequency >= 400000000 && frequency < 2e9)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 2e9 && valForGraph <= 3e11)
+                            else if (frequency >= 2e9 && frequency <= 3e11)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.16);
@@ -762,15 +762,15 @@ namespace PelnoDor.Models
                             }
                         }
 
-                        double valForGraphmupl = ConvertUMFreq();
-                        if (valForGraphmupl == 0)
+                        double frequencyForMicroTesla = ConvertUMFreq();
+                        if (frequencyForMicroTesla == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.092);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 100000 && valForGraphmupl < 150000)
+                        else if (frequencyForMicroTesla >= 100000 && frequencyForMicroTesla < 150000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(6.25);
@@ -778,23 +778,23 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraphmupl >= 150000 && valForGraphmupl < 1000000)
+                        else if (frequencyForMicroTesla >= 150000 && frequencyForMicroTesla < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 1000000 && valForGraphmupl < 1e7)
+                        else if (frequencyForMicroTesla >= 1000000 && frequencyForMicroTesla < 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 1e7 && valForGraphmupl < 400000000)
+                        else if (frequencyForMicroTesla >= 1e7 && frequencyForMicroTesla < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.092);
@@ -802,15 +802,15 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraphmupl >= 400000000 && valForGraphmupl < 2e9)
+                        else if (frequencyForMicroTesla >= 400000000 && frequencyForMicroTesla < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 2e9 && valForGraphmupl <= 3e11)
+                        else if (frequencyForMicroTesla >= 2e9 && frequencyForMicroTesla <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
@@ -888,29 +888,29 @@ namespace PelnoDor.Models
                 {
                     if (_measureToBeAnalyzed.Type == "Elettrico")
                     {
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(6);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 100000 && valForGraph <= 3000000)
+                        else if (frequency > 100000 && frequency <= 3000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(60);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3000000 && valForGraph <= 3e9)
+                        else if (frequency > 3000000 && frequency <= 3e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(20);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3e9 && valForGraph <= 3e11)
+                        else if (frequency > 3e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(40);
@@ -927,29 +927,29 @@ namespace PelnoDor.Models
                 {
                     if (_measureToBeAnalyzed.Type == "Elettrico")
                     {
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(15);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 100000 && valForGraph <= 3000000)
+                        else if (frequency > 100000 && frequency <= 3000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(60);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3000000 && valForGraph <= 3e9)
+                        else if (frequency > 3000000 && frequency <= 3e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(20);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3e9 && valForGraph <= 3e11)
+                        else if (frequency > 3e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(40);
@@ -976,30 +976,30 @@ namespace PelnoDor.Models
                         {
                             throw new Exception("Non è previsto un limite di intensità di campo magnetico da questa normativa!");
                         }
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 100000 && valForGraph < 1000000)
+                        else if (frequency >= 100000 && frequency < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                        else if (frequency >= 1000000 && frequency < 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(2000000 / (frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                        else if (frequency >= 1e7 && frequency < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
@@ -1007,22 +1007,22 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                        else if (frequency >= 400000000 && frequency < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.00001 * Math.Sqrt(valForGraph));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.00001 * Math.Sqrt(frequency));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraph >= 2e9 && valForGraph <= 6e9)
+                        else if (frequency >= 2e9 && frequency <= 6e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.45);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraph >= 6e9 && valForGraph <= 3e11)
+                        else if (frequency >= 6e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.45);
@@ -1100,15 +1100,15 @@ namespace PelnoDor.Models
                     {
                         if (_measureToBeAnalyzed.UnitValue == UnitValueEnumCEM.AmperePerMeter)
                         {
-                            double valForGraph = ConvertUMFreq();
-                            if (valForGraph == 0)
+                            double frequency = ConvertUMFreq();
+                            if (frequency == 0)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.073);
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
                             }
-                            else if (valForGraph >= 100000 && valForGraph < 150000)
+                            else if (frequency >= 100000 && frequency < 150000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(5);
@@ -1116,23 +1116,23 @@ namespace PelnoDor.Models
                                 return;
 
                             }
-                            else if (valForGraph >= 150000 && valForGraph < 1000000)
+                            else if (frequency >= 150000 && frequency < 1000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 1000000 && valForGraph < 1e7)
+                            else if (frequency >= 1000000 && frequency < 1e7)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.73 / (frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 1e7 && valForGraph < 400000000)
+                            else if (frequency >= 1e7 && frequency < 400000000)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.073);
@@ -1140,15 +1140,15 @@ namespace PelnoDor.Models
                                 return;
 
                             }
-                            else if (valForGraph >= 400000000 && valForGraph < 2e9)
+                            else if (frequency >= 400000000 && frequency < 2e9)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
-                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(valForGraph / 1000000));
+                                _measureToBeAnalyzed.LawLimitsValues.Add(0.0037 * Math.Sqrt(frequency / 1000000));
                                 _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.AmperePerMeter);
                                 return;
 
                             }
-                            else if (valForGraph >= 2e9 && valForGraph <= 3e11)
+                            else if (frequency >= 2e9 && frequency <= 3e11)
                             {
                                 _measureToBeAnalyzed.LawLimits.Add("Single");
                                 _measureToBeAnalyzed.LawLimitsValues.Add(0.16);
@@ -1161,15 +1161,15 @@ namespace PelnoDor.Models
                             }
                         }
 
-                        double valForGraphmupl = ConvertUMFreq();
-                        if (valForGraphmupl == 0)
+                        double frequencyForMicroTesla = ConvertUMFreq();
+                        if (frequencyForMicroTesla == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.092);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
                         }
-                        else if (valForGraphmupl >= 100000 && valForGraphmupl < 150000)
+                        else if (frequencyForMicroTesla >= 100000 && frequencyForMicroTesla < 150000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(6.25);
@@ -1177,23 +1177,23 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraphmupl >= 150000 && valForGraphmupl < 1000000)
+                        else if (frequencyForMicroTesla >= 150000 && frequencyForMicroTesla < 1000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 1000000 && valForGraphmupl < 1e7)
+                        else if (frequencyForMicroTesla >= 1000000 && frequencyForMicroTesla < 1e7)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.92 / (frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 1e7 && valForGraphmupl < 400000000)
+                        else if (frequencyForMicroTesla >= 1e7 && frequencyForMicroTesla < 400000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.092);
@@ -1201,15 +1201,15 @@ namespace PelnoDor.Models
                             return;
 
                         }
-                        else if (valForGraphmupl >= 400000000 && valForGraphmupl < 2e9)
+                        else if (frequencyForMicroTesla >= 400000000 && frequencyForMicroTesla < 2e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
-                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(valForGraphmupl / 1000000));
+                            _measureToBeAnalyzed.LawLimitsValues.Add(0.0046 * Math.Sqrt(frequencyForMicroTesla / 1000000));
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.MicroTesla);
                             return;
 
                         }
-                        else if (valForGraphmupl >= 2e9 && valForGraphmupl <= 3e11)
+                        else if (frequencyForMicroTesla >= 2e9 && frequencyForMicroTesla <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(0.2);
@@ -1287,29 +1287,29 @@ namespace PelnoDor.Models
                 {
                     if (_measureToBeAnalyzed.Type == "Elettrico")
                     {
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(6);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 100000 && valForGraph <= 3000000)
+                        else if (frequency > 100000 && frequency <= 3000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(60);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3000000 && valForGraph <= 3e9)
+                        else if (frequency > 3000000 && frequency <= 3e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(20);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3e9 && valForGraph <= 3e11)
+                        else if (frequency > 3e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(40);
@@ -1326,29 +1326,29 @@ namespace PelnoDor.Models
                 {
                     if (_measureToBeAnalyzed.Type == "Elettrico")
                     {
-                        double valForGraph = ConvertUMFreq();
-                        if (valForGraph == 0)
+                        double frequency = ConvertUMFreq();
+                        if (frequency == 0)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(15);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 100000 && valForGraph <= 3000000)
+                        else if (frequency > 100000 && frequency <= 3000000)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(60);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3000000 && valForGraph <= 3e9)
+                        else if (frequency > 3000000 && frequency <= 3e9)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(20);
                             _measureToBeAnalyzed.LawLimitsUM.Add(UnitValueEnumCEM.VoltPerMeter);
                             return;
                         }
-                        else if (valForGraph > 3e9 && valForGraph <= 3e11)
+                        else if (frequency > 3e9 && frequency <= 3e11)
                         {
                             _measureToBeAnalyzed.LawLimits.Add("Single");
                             _measureToBeAnalyzed.LawLimitsValues.Add(40);
@@ -1556,9 +1556,9 @@ namespace PelnoDor.Models
         private void CalculateGlobalOutcome()
         {
             
-            foreach (bool checkMe in _measureToBeAnalyzed.OutComes)
+            foreach (bool outcome in _measureToBeAnalyzed.OutComes)
             {
-                if(!checkMe)
+                if(!outcome)
                 {
                     _measureToBeAnalyzed.OutCome = false;
                     return;
