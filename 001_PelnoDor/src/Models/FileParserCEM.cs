@@ -472,10 +472,10 @@ namespace PelnoDor.Models
             IsPossibleGraph = true;
             string content = File.ReadAllText(filepath);
             _limit = GetLimitFromFile(content);
-            string string1 = content.Substring(content.LastIndexOf('%') + 1);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf('%') + 1);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             //OVERRANGE HANDLING
             if (lines.Contains("*"))
             {
@@ -529,10 +529,10 @@ namespace PelnoDor.Models
             IsPossibleGraph = true;
             _typeValue = "none";
             string content = File.ReadAllText(filepath);
-            string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
 
             for (int i = 1; i < lines.Count; i++)
@@ -573,18 +573,18 @@ namespace PelnoDor.Models
         private double GetHzFreqAnalysisFromTxt(string filepath)
         {
             string content = File.ReadAllText(filepath);
-            string string1 = string.Empty;
+            string tail = string.Empty;
             if (content.Contains("Highest Peak:"))
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
             }
             else
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
             }
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             double retvalue = double.Parse(lines[3], c);
             retvalue = SmoothHz(retvalue);
@@ -596,18 +596,18 @@ namespace PelnoDor.Models
         private double GetValueFreqAnalysisFromTxt(string filepath)
         {
             string content = File.ReadAllText(filepath);
-            string string1 = string.Empty;
+            string tail = string.Empty;
             if (content.Contains("Highest Peak:"))
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
             }
             else
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
             }
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             double retvalue = double.Parse(lines[0], c);
             return retvalue;
@@ -619,10 +619,10 @@ namespace PelnoDor.Models
         {
             IsPossibleGraph = true;
             string content = File.ReadAllText(filepath);
-            string string1 = content.Substring(content.LastIndexOf("Freq"));
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("Freq"));
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
 
             //OVERRANGE HANDLING
             if (lines.Contains("*"))
@@ -697,10 +697,10 @@ namespace PelnoDor.Models
             {
                 _typeValue = "RMS";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -737,10 +737,10 @@ namespace PelnoDor.Models
             {
                 _typeValue = "Average";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("Average:") + 8);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Average:") + 8);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -787,10 +787,10 @@ namespace PelnoDor.Models
                 string content = File.ReadAllText(filepath);
                 content = content.Replace("Velocità", "Rate");
                 //TIME CONTROL, NO TIMESTAMP DIAGRAM IF NOT ORDERED
-                string string1 = content.Substring(content.LastIndexOf("Time") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Time") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 List<DateTime> time = new List<DateTime>();
                 for (int i = 0; i < lines.Count; i++)
                 {
@@ -802,9 +802,9 @@ namespace PelnoDor.Models
                 }
                 _isTimeOrdered = CheckIfTimeIsOrdered(time);
                 //RETRIEVING MEDIAN VALUE OF H
-                string1 = content.Substring(content.LastIndexOf("Median") + 6);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                tail = content.Substring(content.LastIndexOf("Median") + 6);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 Regex rx = new Regex("[^\\d,.]+");
                 lines[0] = rx.Replace(lines[0], "");
@@ -815,9 +815,9 @@ namespace PelnoDor.Models
                 {
                     IsPossibleGraph = true;
                     //RETRIEVING GRAPH
-                    string1 = content.Substring(content.LastIndexOf("Rate:") + 5);
-                    string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                    lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                    tail = content.Substring(content.LastIndexOf("Rate:") + 5);
+                    tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                    lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                     int offset = int.Parse(CleanStringOfNonDigits(lines[0]));
                     int val = 1;
                     for (int i = 3; i < lines.Count; i++)
@@ -843,10 +843,10 @@ namespace PelnoDor.Models
                 IsPossibleGraph = true;
                 _typeValue = "RMS";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -884,10 +884,10 @@ namespace PelnoDor.Models
                 IsPossibleGraph = true;
                 _typeValue = "Average";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("Average:") + 8);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Average:") + 8);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -928,10 +928,10 @@ namespace PelnoDor.Models
         private double GetValue24HoursFromNewFile(string filepath)
         {
             string content = File.ReadAllText(filepath).Replace("Velocità", "Rate");
-            string string1 = content.Substring(content.LastIndexOf("Time") + 4);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("Time") + 4);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             List<DateTime> time = new List<DateTime>();
             for (int i = 0; i < lines.Count; i++)
             {
@@ -943,9 +943,9 @@ namespace PelnoDor.Models
             }
             _isTimeOrdered = CheckIfTimeIsOrdered(time);
             //RETRIEVING MEDIAN VALUE OF H
-            string1 = content.Substring(content.LastIndexOf("Median W") + 8);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-            lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            tail = content.Substring(content.LastIndexOf("Median W") + 8);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             Regex rx = new Regex("[^\\d,.]+");
             lines[0] = rx.Replace(lines[0], "").Replace(",", ".");
@@ -959,9 +959,9 @@ namespace PelnoDor.Models
             {
                 IsPossibleGraph = true;
                 //RETRIEVING GRAPH
-                string1 = content.Substring(content.LastIndexOf("Rate:"));
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                tail = content.Substring(content.LastIndexOf("Rate:"));
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 int offset = int.Parse(CleanStringOfNonDigits(lines[1]));
                 //SOLO IN CASO MISURA DI FREQ ED ERRATA DESCRIZIONE NEL FILE
                 int divideFreqH, divideFreqW;
