@@ -489,13 +489,11 @@ namespace PelnoDor.Models
             {
                 if (i % 2 == 0)
                 {
-                    double add = (CalculateMillisTotal(lines[i]) - first) / 1000.0;
-                    XsForGraph.Add(add);
+                    XsForGraph.Add((CalculateMillisTotal(lines[i]) - first) / 1000.0);
                 }
                 else
                 {
-                    double add = double.Parse(lines[i], c);
-                    YsForGraph.Add(add);
+                    YsForGraph.Add(double.Parse(lines[i], c));
                 }
 
             }
@@ -609,8 +607,7 @@ namespace PelnoDor.Models
             var delimiters = new string[0];
             List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
-            double retvalue = double.Parse(lines[0], c);
-            return retvalue;
+            return double.Parse(lines[0], c);
         }
 
         //GET GRAPH FOR FREQ ANALYSIS E/M TXT
@@ -796,8 +793,7 @@ namespace PelnoDor.Models
                 {
                     if (lines[i].Contains(":"))
                     {
-                        DateTime value = DateTime.Parse(lines[i]);
-                        time.Add(value);
+                        time.Add(DateTime.Parse(lines[i]));
                     }
                 }
                 _isTimeOrdered = CheckIfTimeIsOrdered(time);
@@ -818,13 +814,13 @@ namespace PelnoDor.Models
                     tail = content.Substring(content.LastIndexOf("Rate:") + 5);
                     tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                     lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
-                    int offset = int.Parse(CleanStringOfNonDigits(lines[0]));
-                    int val = 1;
+                    int rate = int.Parse(CleanStringOfNonDigits(lines[0]));
+                    int step = 1;
                     for (int i = 3; i < lines.Count; i++)
                     {
                         if (lines[i].Contains(":") && !lines[i].Contains(","))
                         {
-                            XsForGraph.Add(val++ * offset);
+                            XsForGraph.Add(step++ * rate);
                         }
                         else if (lines[i].Contains("."))
                         {
@@ -937,8 +933,7 @@ namespace PelnoDor.Models
             {
                 if (lines[i].Contains(":"))
                 {
-                    DateTime value = DateTime.Parse(lines[i]);
-                    time.Add(value);
+                    time.Add(DateTime.Parse(lines[i]));
                 }
             }
             _isTimeOrdered = CheckIfTimeIsOrdered(time);
@@ -950,10 +945,10 @@ namespace PelnoDor.Models
             Regex rx = new Regex("[^\\d,.]+");
             lines[0] = rx.Replace(lines[0], "").Replace(",", ".");
             lines[3] = rx.Replace(lines[3], "").Replace(",", ".");
-            double retVal = double.Parse(lines[0], c);
-            double retVal2 = double.Parse(lines[3], c);
+            double firstMedian = double.Parse(lines[0], c);
+            double secondMedian = double.Parse(lines[3], c);
             _typeValue = "Mediana H";
-            _secondValue = retVal;
+            _secondValue = firstMedian;
             _typeSecondValue = "Mediana W";
             if (_isTimeOrdered)
             {
@@ -962,7 +957,7 @@ namespace PelnoDor.Models
                 tail = content.Substring(content.LastIndexOf("Rate:"));
                 tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
-                int offset = int.Parse(CleanStringOfNonDigits(lines[1]));
+                int rate = int.Parse(CleanStringOfNonDigits(lines[1]));
                 //SOLO IN CASO MISURA DI FREQ ED ERRATA DESCRIZIONE NEL FILE
                 int divideFreqH, divideFreqW;
                 if(lines[2] == "Id")
@@ -976,13 +971,12 @@ namespace PelnoDor.Models
                     divideFreqW = 10;
                 }                
                 //==========================
-                int val = 1;
+                int step = 1;
                 for (int i = 2; i < lines.Count; i++)
                 {
                     if (lines[i].Contains(":"))
                     {
-                        double add = val++ * offset;
-                        XsForGraph.Add((int)add);
+                        XsForGraph.Add(step++ * rate);
                     }
                     else if ((i-divideFreqH)>=0 && (i - divideFreqH) % divideFreqW == 0)
                     {
@@ -999,7 +993,7 @@ namespace PelnoDor.Models
             }
             else
                 IsPossibleGraph = false;
-            return retVal2;
+            return secondMedian;
         }
 
 
@@ -1018,7 +1012,7 @@ namespace PelnoDor.Models
         //CONTROLLO SE CONTINUO E' ORDINATO
         private bool CheckIfTimeIsOrdered(List<DateTime> time)
         {
-            int flag = 0;
+            int outOfOrder = 0;
             int tolerance = 3;
             for (int i = 0; i < time.Count; i++)
             {
@@ -1026,11 +1020,11 @@ namespace PelnoDor.Models
                 {
                     if (time[i].TimeOfDay > time[i + 1].TimeOfDay)
                     {
-                        flag++;
+                        outOfOrder++;
                     }
                 }
             }
-            if (flag>tolerance)
+            if (outOfOrder>tolerance)
             {
                 return false; //time of day is not ordered, no time sorted graph
             }
