@@ -83,9 +83,9 @@ namespace PelnoDor.Models {
                     rowNumber++;
                 }
 
-                var rws = rows.Where(r => r.RowNumber > 80 && r.Cells != null && !string.IsNullOrEmpty(r.Cells.ToArray()[0].Value.ToString()) );
-                _xsForGraph = rws.Select(r => double.Parse(r.Cells.ToArray()[_frequencyDomain ? 0 : 1].Value.ToString(), CultureInfo.InvariantCulture)).ToList();
-                _ysForGraph = rws.Select(r => double.Parse(r.Cells.ToArray()[_frequencyDomain ? 1 : 2].Value.ToString(), CultureInfo.InvariantCulture)).ToList();
+                var dataRows = rows.Where(r => r.RowNumber > 80 && r.Cells != null && !string.IsNullOrEmpty(r.Cells.ToArray()[0].Value.ToString()) );
+                _xsForGraph = dataRows.Select(r => double.Parse(r.Cells.ToArray()[_frequencyDomain ? 0 : 1].Value.ToString(), CultureInfo.InvariantCulture)).ToList();
+                _ysForGraph = dataRows.Select(r => double.Parse(r.Cells.ToArray()[_frequencyDomain ? 1 : 2].Value.ToString(), CultureInfo.InvariantCulture)).ToList();
             }
 
             if(vals.ContainsKey("Limit") && vals.ContainsKey("Maximum") && vals["Units"] == "%H") { //0 - WEIGHTED PEAK MAGNETIC or INTERMEDIATE QUANTITIES
