@@ -25,8 +25,8 @@ namespace PelnoDor.Models
                     Hz = m.XsForGraph[i]
                 };
                 new CalculatorCEM(line);
-                int l = m.Limit == "2013/35 HIGH" ? 1 : 0;
-                index += CalculatorCEM.ConvertUMValue(m.YsForGraph[i], m.UnitValue, line.LawLimitsUM[l]) / line.LawLimitsValues[l];
+                int limitIndex = m.Limit == "2013/35 HIGH" ? 1 : 0;
+                index += CalculatorCEM.ConvertUMValue(m.YsForGraph[i], m.UnitValue, line.LawLimitsUM[limitIndex]) / line.LawLimitsValues[limitIndex];
             }
             m.UnitValue = UnitValueEnumCEM.Percentage;
             m.Value = Math.Round(index * 100, 2);
