@@ -188,24 +188,24 @@ namespace PelnoDor.Models
                                         mea.Graph.GraphType = mea.ParentMethod + " - " + mea.Limit + " - " + mea.Type;
                                     }
                                     mea.Graph.IsMain = true;
-                                    string xAxysTitle = "Tempo [s]";
+                                    string xAxisTitle = "Tempo [s]";
                                     if (mea.Hz != 0 && mea.TypeValue != "none")
                                     {
-                                        xAxysTitle = mea.UnitFreq.ToString();
+                                        xAxisTitle = mea.UnitFreq.ToString();
                                     }
                                     if(mea.ParentMethod == "Alta frequenza" || mea.ParentMethod == "24 ore")
                                     {
-                                        mea.Graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, mea.TypeValue, mea.SecondValue, mea.TypeSecondValue);
+                                        mea.Graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondYsForGraph, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, mea.TypeValue, mea.SecondValue, mea.TypeSecondValue);
                                     }
                                     else if (mea.IsResultOfAverageMeasure)
                                     {
-                                        mea.Graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, 
+                                        mea.Graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, 
                                             $"{mea.AverageMeasures[0].DistanceForAverageMeasure} {mea.AverageMeasures[0].UnitDistanceForAverageMeasure}",
                                             $"{mea.AverageMeasures[1].DistanceForAverageMeasure} {mea.AverageMeasures[1].UnitDistanceForAverageMeasure}");
                                     }
                                     else
                                     {
-                                        mea.Graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, null, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), 0, "none", 0,"");
+                                        mea.Graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, null, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), 0, "none", 0,"");
                                     }
                                     mea.Graph.ExportPlotToPng(mea.Graph.Location);
                                     mea.Graph.Status = true;
@@ -324,24 +324,24 @@ namespace PelnoDor.Models
                                     if(mea.IsPossibleGraph && mea.IsWantedAutoGraph && graph.Status == false && mea.Graph.Location != "")
                                     {
                                         graph.Location = mea.Graph.Location;
-                                        string xAxysTitle = "Tempo [s]";
+                                        string xAxisTitle = "Tempo [s]";
                                         if (mea.Hz != 0 && mea.TypeValue != "none")
                                         {
-                                            xAxysTitle = mea.UnitFreq.ToString();
+                                            xAxisTitle = mea.UnitFreq.ToString();
                                         }
                                         if (mea.ParentMethod == "Alta frequenza" || mea.ParentMethod == "24 ore")
                                         {
-                                            graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, mea.TypeValue, mea.SecondValue, mea.TypeSecondValue);
+                                            graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondYsForGraph, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value, mea.TypeValue, mea.SecondValue, mea.TypeSecondValue);
                                         }
                                         else if(mea.IsResultOfAverageMeasure)
                                         {
-                                            graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value,
+                                            graph.GenerateAverageGraph(mea.XsForGraph, mea.YsForGraph, mea.SecondXsForGraph, mea.SecondYsForGraph, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), mea.Value,
                                                 $"{mea.AverageMeasures[0].DistanceForAverageMeasure} {mea.AverageMeasures[0].UnitDistanceForAverageMeasure}",
                                                 $"{mea.AverageMeasures[1].DistanceForAverageMeasure} {mea.AverageMeasures[1].UnitDistanceForAverageMeasure}");
                                         }
                                         else
                                         {
-                                            graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, null, xAxysTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), 0, "none", 0,"");                                           
+                                            graph.GenerateGraph(mea.XsForGraph, mea.YsForGraph, null, xAxisTitle, MeasureCEM.GetEnumDescription(mea.UnitValue), 0, "none", 0,"");                                           
                                         }
                                         graph.ExportPlotToPng(graph.Location);
                                         graph.Status = true;
