@@ -288,7 +288,7 @@ namespace PelnoDor.Models
             if (dict != null)
                 foreach (KeyValuePair<string, JobDescription> kvp in dict)
                 {
-                    ser.Add(kvp.Key, (object)kvp.Value);
+                    ser.Add(kvp.Key, kvp.Value);
                 }
             return ser;
         }
