@@ -472,10 +472,10 @@ namespace PelnoDor.Models
             IsPossibleGraph = true;
             string content = File.ReadAllText(filepath);
             _limit = GetLimitFromFile(content);
-            string string1 = content.Substring(content.LastIndexOf('%') + 1);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf('%') + 1);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             //OVERRANGE HANDLING
             if (lines.Contains("*"))
             {
@@ -489,13 +489,11 @@ namespace PelnoDor.Models
             {
                 if (i % 2 == 0)
                 {
-                    double add = (CalculateMillisTotal(lines[i]) - first) / 1000.0;
-                    XsForGraph.Add(add);
+                    XsForGraph.Add((CalculateMillisTotal(lines[i]) - first) / 1000.0);
                 }
                 else
                 {
-                    double add = double.Parse(lines[i], c);
-                    YsForGraph.Add(add);
+                    YsForGraph.Add(double.Parse(lines[i], c));
                 }
 
             }
@@ -529,10 +527,10 @@ namespace PelnoDor.Models
             IsPossibleGraph = true;
             _typeValue = "none";
             string content = File.ReadAllText(filepath);
-            string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
 
             for (int i = 1; i < lines.Count; i++)
@@ -573,18 +571,18 @@ namespace PelnoDor.Models
         private double GetHzFreqAnalysisFromTxt(string filepath)
         {
             string content = File.ReadAllText(filepath);
-            string string1 = string.Empty;
+            string tail = string.Empty;
             if (content.Contains("Highest Peak:"))
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
             }
             else
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
             }
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             double retvalue = double.Parse(lines[3], c);
             retvalue = SmoothHz(retvalue);
@@ -596,21 +594,20 @@ namespace PelnoDor.Models
         private double GetValueFreqAnalysisFromTxt(string filepath)
         {
             string content = File.ReadAllText(filepath);
-            string string1 = string.Empty;
+            string tail = string.Empty;
             if (content.Contains("Highest Peak:"))
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak:") + 13 /*13 = lunghezza stringa "Highest Peak:"*/);
             }
             else
             {
-                string1 = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
+                tail = content.Substring(content.LastIndexOf("Highest Peak") + 12 /*12 = lunghezza stringa "Highest Peak"*/);
             }
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
-            double retvalue = double.Parse(lines[0], c);
-            return retvalue;
+            return double.Parse(lines[0], c);
         }
 
         //GET GRAPH FOR FREQ ANALYSIS E/M TXT
@@ -619,10 +616,10 @@ namespace PelnoDor.Models
         {
             IsPossibleGraph = true;
             string content = File.ReadAllText(filepath);
-            string string1 = content.Substring(content.LastIndexOf("Freq"));
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("Freq"));
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
 
             //OVERRANGE HANDLING
             if (lines.Contains("*"))
@@ -697,10 +694,10 @@ namespace PelnoDor.Models
             {
                 _typeValue = "RMS";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -737,10 +734,10 @@ namespace PelnoDor.Models
             {
                 _typeValue = "Average";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("Average:") + 8);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Average:") + 8);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -787,24 +784,23 @@ namespace PelnoDor.Models
                 string content = File.ReadAllText(filepath);
                 content = content.Replace("Velocità", "Rate");
                 //TIME CONTROL, NO TIMESTAMP DIAGRAM IF NOT ORDERED
-                string string1 = content.Substring(content.LastIndexOf("Time") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Time") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 List<DateTime> time = new List<DateTime>();
                 for (int i = 0; i < lines.Count; i++)
                 {
                     if (lines[i].Contains(":"))
                     {
-                        DateTime value = DateTime.Parse(lines[i]);
-                        time.Add(value);
+                        time.Add(DateTime.Parse(lines[i]));
                     }
                 }
                 _isTimeOrdered = CheckIfTimeIsOrdered(time);
                 //RETRIEVING MEDIAN VALUE OF H
-                string1 = content.Substring(content.LastIndexOf("Median") + 6);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                tail = content.Substring(content.LastIndexOf("Median") + 6);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 Regex rx = new Regex("[^\\d,.]+");
                 lines[0] = rx.Replace(lines[0], "");
@@ -815,16 +811,16 @@ namespace PelnoDor.Models
                 {
                     IsPossibleGraph = true;
                     //RETRIEVING GRAPH
-                    string1 = content.Substring(content.LastIndexOf("Rate:") + 5);
-                    string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                    lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
-                    int offset = int.Parse(CleanStringOfNonDigits(lines[0]));
-                    int val = 1;
+                    tail = content.Substring(content.LastIndexOf("Rate:") + 5);
+                    tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                    lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                    int rate = int.Parse(CleanStringOfNonDigits(lines[0]));
+                    int step = 1;
                     for (int i = 3; i < lines.Count; i++)
                     {
                         if (lines[i].Contains(":") && !lines[i].Contains(","))
                         {
-                            XsForGraph.Add(val++ * offset);
+                            XsForGraph.Add(step++ * rate);
                         }
                         else if (lines[i].Contains("."))
                         {
@@ -843,10 +839,10 @@ namespace PelnoDor.Models
                 IsPossibleGraph = true;
                 _typeValue = "RMS";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("RMS:") + 4);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("RMS:") + 4);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -884,10 +880,10 @@ namespace PelnoDor.Models
                 IsPossibleGraph = true;
                 _typeValue = "Average";
                 string content = File.ReadAllText(filepath);
-                string string1 = content.Substring(content.LastIndexOf("Average:") + 8);
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                string tail = content.Substring(content.LastIndexOf("Average:") + 8);
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
                 var delimiters = new string[0];
-                List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
                 CultureInfo c = CultureInfo.InvariantCulture;
                 retVal = double.Parse(lines[0], c);
                 for (int i = 1; i < lines.Count; i++)
@@ -928,41 +924,40 @@ namespace PelnoDor.Models
         private double GetValue24HoursFromNewFile(string filepath)
         {
             string content = File.ReadAllText(filepath).Replace("Velocità", "Rate");
-            string string1 = content.Substring(content.LastIndexOf("Time") + 4);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            string tail = content.Substring(content.LastIndexOf("Time") + 4);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
             var delimiters = new string[0];
-            List<string> lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            List<string> lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             List<DateTime> time = new List<DateTime>();
             for (int i = 0; i < lines.Count; i++)
             {
                 if (lines[i].Contains(":"))
                 {
-                    DateTime value = DateTime.Parse(lines[i]);
-                    time.Add(value);
+                    time.Add(DateTime.Parse(lines[i]));
                 }
             }
             _isTimeOrdered = CheckIfTimeIsOrdered(time);
             //RETRIEVING MEDIAN VALUE OF H
-            string1 = content.Substring(content.LastIndexOf("Median W") + 8);
-            string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-            lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+            tail = content.Substring(content.LastIndexOf("Median W") + 8);
+            tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+            lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
             CultureInfo c = CultureInfo.InvariantCulture;
             Regex rx = new Regex("[^\\d,.]+");
             lines[0] = rx.Replace(lines[0], "").Replace(",", ".");
             lines[3] = rx.Replace(lines[3], "").Replace(",", ".");
-            double retVal = double.Parse(lines[0], c);
-            double retVal2 = double.Parse(lines[3], c);
+            double firstMedian = double.Parse(lines[0], c);
+            double secondMedian = double.Parse(lines[3], c);
             _typeValue = "Mediana H";
-            _secondValue = retVal;
+            _secondValue = firstMedian;
             _typeSecondValue = "Mediana W";
             if (_isTimeOrdered)
             {
                 IsPossibleGraph = true;
                 //RETRIEVING GRAPH
-                string1 = content.Substring(content.LastIndexOf("Rate:"));
-                string1.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                lines = new List<string>(string1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
-                int offset = int.Parse(CleanStringOfNonDigits(lines[1]));
+                tail = content.Substring(content.LastIndexOf("Rate:"));
+                tail.Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
+                lines = new List<string>(tail.Split(delimiters, StringSplitOptions.RemoveEmptyEntries));
+                int rate = int.Parse(CleanStringOfNonDigits(lines[1]));
                 //SOLO IN CASO MISURA DI FREQ ED ERRATA DESCRIZIONE NEL FILE
                 int divideFreqH, divideFreqW;
                 if(lines[2] == "Id")
@@ -976,13 +971,12 @@ namespace PelnoDor.Models
                     divideFreqW = 10;
                 }                
                 //==========================
-                int val = 1;
+                int step = 1;
                 for (int i = 2; i < lines.Count; i++)
                 {
                     if (lines[i].Contains(":"))
                     {
-                        double add = val++ * offset;
-                        XsForGraph.Add((int)add);
+                        XsForGraph.Add(step++ * rate);
                     }
                     else if ((i-divideFreqH)>=0 && (i - divideFreqH) % divideFreqW == 0)
                     {
@@ -999,7 +993,7 @@ namespace PelnoDor.Models
             }
             else
                 IsPossibleGraph = false;
-            return retVal2;
+            return secondMedian;
         }
 
 
@@ -1018,7 +1012,7 @@ namespace PelnoDor.Models
         //CONTROLLO SE CONTINUO E' ORDINATO
         private bool CheckIfTimeIsOrdered(List<DateTime> time)
         {
-            int flag = 0;
+            int outOfOrder = 0;
             int tolerance = 3;
             for (int i = 0; i < time.Count; i++)
             {
@@ -1026,11 +1020,11 @@ namespace PelnoDor.Models
                 {
                     if (time[i].TimeOfDay > time[i + 1].TimeOfDay)
                     {
-                        flag++;
+                        outOfOrder++;
                     }
                 }
             }
-            if (flag>tolerance)
+            if (outOfOrder>tolerance)
             {
                 return false; //time of day is not ordered, no time sorted graph
             }
