@@ -451,7 +451,7 @@ namespace PelnoDor.Models
                             for (var j = 0; j < lawLimitList.Count; j++)
                             {
                                 var lawLimit = lawLimitList[j].LawLimit.ToString();
-                                var range = getPointFields(lawLimitList[j].LawLimit);
+                                var range = GetPointFields(lawLimitList[j].LawLimit);
 
                                 t4.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
                                 t4.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
@@ -464,13 +464,13 @@ namespace PelnoDor.Models
                                 t4.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
                                 t4.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
 
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.pointDescription}\n{lawLimitList[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList[j].WaveLenght}", 8, "", "", true, margins, "center");
                                 SetCellProperties(t4.Rows[lastRow1Table].Cells[1], lawLimitList[j].Time + " " + lawLimitList[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[2], range.appliedcurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[3], range.irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[3], range.Irradiance, 8, "", "", false, margins, "center");
                                 SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], lawLimitList[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
                                 SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[4], range.radiance, 8, "", "", false, margins, "center");                                
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[4], range.Radiance, 8, "", "", false, margins, "center");                                
                                 if (lawLimit == "o")
                                 {
                                     SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], lawLimitList[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", lawLimitList[j].CountsValue);
@@ -562,7 +562,7 @@ namespace PelnoDor.Models
                             for (var j = 0; j < lawLimitList2.Count; j++)
                             {
                                 var lawLimit = lawLimitList2[j].LawLimit.ToString();
-                                var range = getPointFields(lawLimitList2[j].LawLimit);
+                                var range = GetPointFields(lawLimitList2[j].LawLimit);
 
                                 t5.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
                                 t5.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
@@ -571,13 +571,13 @@ namespace PelnoDor.Models
                                 t5.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
                                 t5.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
 
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.pointDescription}\n{lawLimitList2[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList2[j].WaveLenght}", 8, "", "", true, margins, "center");
                                 SetCellProperties(t5.Rows[lastRow1Table].Cells[1], lawLimitList2[j].Time + " " + lawLimitList2[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[2], range.appliedcurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[3], range.irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[3], range.Irradiance, 8, "", "", false, margins, "center");
                                 SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], lawLimitList2[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
                                 SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[4], range.radiance, 8, "", "", false, margins, "center");                            
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[4], range.Radiance, 8, "", "", false, margins, "center");                            
                                 SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], lawLimitList2[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", lawLimitList2[j].CountsValue);
                                 SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
                                 SetCellProperties(t5.Rows[lastRow1Table].Cells[5], lawLimitList2[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
@@ -727,7 +727,7 @@ namespace PelnoDor.Models
                             for (var j = 0; j < lawLimitList3.Count; j++)
                             {
                                 var lawLimit = lawLimitList3[j].LawLimit.ToString();
-                                var range = getPointFields(lawLimitList3[j].LawLimit);
+                                var range = GetPointFields(lawLimitList3[j].LawLimit);
 
                                 t6.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
                                 t6.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
@@ -737,10 +737,10 @@ namespace PelnoDor.Models
                                 t6.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
 
 
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.pointDescription}\n{lawLimitList3[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList3[j].WaveLenght}", 8, "", "", true, margins, "center");
                                 SetCellProperties(t6.Rows[lastRow1Table].Cells[1], lawLimitList3[j].Time + " " + lawLimitList3[j].UnitTime, 9, "", "", true, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[2], range.appliedcurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[3], range.radiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[3], range.Radiance, 8, "", "", false, margins, "center");
                                 SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], lawLimitList3[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center");
                                 SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], " W/sr·m^2", 9, "", "", false, margins, "center");
 

@@ -280,89 +280,89 @@ namespace PelnoDor.Models
 
 
         }
-        private PointFields getPointFields(LawLimitEnum point)
+        private PointFields GetPointFields(LawLimitEnum lawLimit)
         {
-            switch (point)
+            switch (lawLimit)
             {
                 case LawLimitEnum.a:
                     return new PointFields()
                     {
-                        pointDescription = "(UVA-UVB-UVC)",
-                        irradiance = "Eeff = Eλ· S(λ)",
-                        radiance = "Heff = Eeff · Δt",
-                        appliedcurve = "Sλ",
+                        PointDescription = "(UVA-UVB-UVC)",
+                        Irradiance = "Eeff = Eλ· S(λ)",
+                        Radiance = "Heff = Eeff · Δt",
+                        AppliedCurve = "Sλ",
 
                     };
                 case LawLimitEnum.b:
                     return new PointFields()
                     {
-                        pointDescription = "(UVA)",
-                        irradiance = "EUVA = ∫Eλ(315-400 nm)",
-                        radiance = "HUVA = EUVA · Δt",
-                        appliedcurve = "-",
+                        PointDescription = "(UVA)",
+                        Irradiance = "EUVA = ∫Eλ(315-400 nm)",
+                        Radiance = "HUVA = EUVA · Δt",
+                        AppliedCurve = "-",
 
                     };
                 case LawLimitEnum.c:
                     return new PointFields()
                     {
-                        pointDescription = "(LUCE BLU)",
-                        irradiance = "-",
-                        radiance = "LB = Lλ · B(λ)",
-                        appliedcurve = "Bλ",
+                        PointDescription = "(LUCE BLU)",
+                        Irradiance = "-",
+                        Radiance = "LB = Lλ · B(λ)",
+                        AppliedCurve = "Bλ",
 
                     };
                 case LawLimitEnum.d:
                     return new PointFields()
                     {
-                        pointDescription = "(LUCE BLU)",
-                        irradiance = "",
-                        radiance = "LB = Lλ · B(λ)",
-                        appliedcurve = "Bλ",
+                        PointDescription = "(LUCE BLU)",
+                        Irradiance = "",
+                        Radiance = "LB = Lλ · B(λ)",
+                        AppliedCurve = "Bλ",
 
                     };
                 case LawLimitEnum.g:
                     return new PointFields()
                     {
-                        pointDescription = "(VISIBILE – IRA)",
-                        irradiance = "-",
-                        radiance = "LR = Lλ · R(λ)",
-                        appliedcurve = "Rλ",
+                        PointDescription = "(VISIBILE – IRA)",
+                        Irradiance = "-",
+                        Radiance = "LR = Lλ · R(λ)",
+                        AppliedCurve = "Rλ",
 
                     };
                 case LawLimitEnum.j:
                     return new PointFields()
                     {
-                        pointDescription = "(IRA)",
-                        irradiance = "-",
-                        radiance = "LR = Lλ · R(λ)",
-                        appliedcurve = "Rλ",
+                        PointDescription = "(IRA)",
+                        Irradiance = "-",
+                        Radiance = "LR = Lλ · R(λ)",
+                        AppliedCurve = "Rλ",
 
                     };
                 case LawLimitEnum.m:
                     return new PointFields()
                     {
-                        pointDescription = "(IRA-IRB)",
-                        irradiance = "EIR = ∫Eλ[780-3000 nm]",
-                        radiance = "-",
-                        appliedcurve = "-",
+                        PointDescription = "(IRA-IRB)",
+                        Irradiance = "EIR = ∫Eλ[780-3000 nm]",
+                        Radiance = "-",
+                        AppliedCurve = "-",
 
                     };
                 case LawLimitEnum.n:
                     return new PointFields()
                     {
-                        pointDescription = "(IRA-IRB)",
-                        irradiance = "EIR = ∫Eλ[780-3000 nm]",
-                        radiance = "-",
-                        appliedcurve = "-",
+                        PointDescription = "(IRA-IRB)",
+                        Irradiance = "EIR = ∫Eλ[780-3000 nm]",
+                        Radiance = "-",
+                        AppliedCurve = "-",
 
                     };
                 case LawLimitEnum.o:
                     return new PointFields()
                     {
-                        pointDescription = "(VISIBILE – IRA – IRB) ",
-                        irradiance = "ESkin = ∫Eλ[380-3000 nm]",
-                        radiance = "HSkin = ESkin · Δt",
-                        appliedcurve = "-",
+                        PointDescription = "(VISIBILE – IRA – IRB) ",
+                        Irradiance = "ESkin = ∫Eλ[380-3000 nm]",
+                        Radiance = "HSkin = ESkin · Δt",
+                        AppliedCurve = "-",
 
                     };
             }

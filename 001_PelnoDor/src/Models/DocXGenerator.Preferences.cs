@@ -798,10 +798,10 @@ namespace PelnoDor.Models
 
     public class PointFields
     {
-            public string pointDescription { get; set; }
-            public string irradiance { get; set; }
-            public string radiance { get; set; }
-            public string appliedcurve { get; set; }
+            public string PointDescription { get; set; }
+            public string Irradiance { get; set; }
+            public string Radiance { get; set; }
+            public string AppliedCurve { get; set; }
 
     }
 }

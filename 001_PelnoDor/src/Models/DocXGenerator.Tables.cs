@@ -14,7 +14,7 @@ namespace PelnoDor.Models
 {
     internal partial class DocXGenerator
     {        
-        private void InsertimprovementPlanTable(DocX document, ObservableCollection<MeasurePointROA> list)
+        private void InsertImprovementPlanTable(DocX document, ObservableCollection<MeasurePointROA> list)
         {
             var last = document.Paragraphs.Last();
             var found = false;

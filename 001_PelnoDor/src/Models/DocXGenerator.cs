@@ -100,7 +100,7 @@ namespace PelnoDor.Models
 
             InsertConclusionTables(document, vm.List);
 
-            InsertimprovementPlanTable(document, vm.List);
+            InsertImprovementPlanTable(document, vm.List);
 
             InsertNotEvaluatedSourcesTable(document, vm.VirtualPointsList);
 
