@@ -42,7 +42,7 @@ namespace PelnoDor.Models
             {
                 Paragraph par = pStart.InsertParagraphBeforeSelf(string.Empty);
                 par.Append("Considerato che i valori limite di esposizione alle radiazioni ottiche dipendono dalla durata di ogni singola esposizione, è possibile stabilire per ognuna un tempo limite che consente di non superare il rispettivo limite. Si riportano di seguito tali tempi considerando il tempo più restrittivo per ogni punto per il quale è stato riscontrato un superamento insieme al grado di protezione del dpi corretto da adottare. Si riportano inoltre gli adeguamenti necessari, qualora non siano già disponibili e conformi i DPI:\n");
-                par.Font(ff);
+                par.Font(arialFont);
                 par.FontSize(11);
 
                 Table t = document.AddTable(1, 2);
@@ -51,12 +51,12 @@ namespace PelnoDor.Models
                 t.Alignment = Alignment.both;
                 t.Design = TableDesign.TableGrid;
                 t.Rows[0].Cells[0].Paragraphs.First().Append("✔ Nessuna ulteriore misura da applicare").Bold().Color(Color.Green);
-                t.Rows[0].Cells[0].Paragraphs.First().Font(ff1);
+                t.Rows[0].Cells[0].Paragraphs.First().Font(symbolFont);
                 t.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
                 t.Rows[0].Cells[0].Paragraphs.Last().Alignment = Alignment.left;
                 t.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 t.Rows[0].Cells[1].Paragraphs.First().Append("✘ Misure attuali non sufficienti o da implementare").Bold().Color(Color.Red);
-                t.Rows[0].Cells[1].Paragraphs.First().Font(ff1);
+                t.Rows[0].Cells[1].Paragraphs.First().Font(symbolFont);
                 t.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
                 t.Rows[0].Cells[1].Paragraphs.Last().Alignment = Alignment.left;
                 t.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
@@ -73,7 +73,7 @@ namespace PelnoDor.Models
                 t.Alignment = Alignment.center;
                 pStart.InsertTableBeforeSelf(t).AutoFit = AutoFit.Window;
                 pStart.InsertParagraphBeforeSelf(string.Empty);
-                par.Font(ff);
+                par.Font(arialFont);
                 par.FontSize(11);
 
                 Table t2 = document.AddTable(errors + 1, 6);
@@ -86,32 +86,32 @@ namespace PelnoDor.Models
                 t2.Alignment = Alignment.both;
                 t2.Design = TableDesign.TableGrid;
                 t2.Rows[0].Cells[0].Paragraphs.First().Append("DESCRIZIONE PUNTO\nRif.Tabelle Dettagliate").Bold();
-                t2.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[0].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[0].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[0].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 t2.Rows[0].Cells[1].Paragraphs.First().Append("Punti con superamento del limite").Bold();
-                t2.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[1].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[1].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[1].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 t2.Rows[0].Cells[2].Paragraphs.First().Append("Tempo Max di esposizione\nSENZA DPI").Bold();
-                t2.Rows[0].Cells[2].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[2].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[2].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 t2.Rows[0].Cells[3].Paragraphs.First().Append("GRADO DI PROTEZIONE DPI/DPC").Bold();
-                t2.Rows[0].Cells[3].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[3].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[3].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 t2.Rows[0].Cells[4].Paragraphs.First().Append("NOTE RELATIVE AL PUNTO DI MISURA RILEVATO SUL CAMPO").Bold();
-                t2.Rows[0].Cells[4].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[4].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[4].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 t2.Rows[0].Cells[5].Paragraphs.First().Append("Esito").Bold();
-                t2.Rows[0].Cells[5].Paragraphs.First().Font(ff);
+                t2.Rows[0].Cells[5].Paragraphs.First().Font(arialFont);
                 t2.Rows[0].Cells[5].Paragraphs.First().FontSize(10);
                 t2.Rows[0].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                 t2.Rows[0].Cells[5].VerticalAlignment = VerticalAlignment.Center;
@@ -163,17 +163,17 @@ namespace PelnoDor.Models
                         }
                         t2.Rows[errors].Cells[0].Paragraphs.First().Append(sPt).Bold();
                         t2.Rows[errors].Cells[0].Paragraphs.First().Append(desc);
-                        t2.Rows[errors].Cells[0].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[0].Paragraphs.First().Font(arialFont);
                         t2.Rows[errors].Cells[0].Paragraphs.First().FontSize(9);
                         t2.Rows[errors].Cells[0].Paragraphs.Last().Alignment = Alignment.center;
                         t2.Rows[errors].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                         t2.Rows[errors].Cells[1].Paragraphs.First().Append(code).Bold();
-                        t2.Rows[errors].Cells[1].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[1].Paragraphs.First().Font(arialFont);
                         t2.Rows[errors].Cells[1].Paragraphs.First().FontSize(9);
                         t2.Rows[errors].Cells[1].Paragraphs.Last().Alignment = Alignment.center;
                         t2.Rows[errors].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                         t2.Rows[errors].Cells[2].Paragraphs.First().Append(tMax);
-                        t2.Rows[errors].Cells[2].Paragraphs.First().Font(ff);
+                        t2.Rows[errors].Cells[2].Paragraphs.First().Font(arialFont);
                         t2.Rows[errors].Cells[2].Paragraphs.First().FontSize(9);
                         t2.Rows[errors].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
                         t2.Rows[errors].Cells[2].VerticalAlignment = VerticalAlignment.Center;
@@ -183,7 +183,7 @@ namespace PelnoDor.Models
                 t2.Alignment = Alignment.center;
                 pStart.InsertTableBeforeSelf(t2).AutoFit = AutoFit.Window;
                 Paragraph par2 = pStart.InsertParagraphBeforeSelf(string.Empty);
-                par2.Font(ff);
+                par2.Font(arialFont);
                 par2.FontSize(10);
             }
             document.ReplaceText("FinalTable", "");

@@ -57,7 +57,7 @@ namespace PelnoDor.Models
                 paragTitle.IndentationBefore = 0f;
 
                 paragTitle.Append("Punto " + (i + 1).ToString() + " - " + mp.Place + " - " + mp.Type + "\n")
-                    .Bold().Font(ff).FontSize(12);
+                    .Bold().Font(arialFont).FontSize(12);
 
 
                 var t = document.AddTable(21, 4);
@@ -882,7 +882,7 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(t7.Rows[0], 0, 3);
                 t7.MergeCellsInColumn(0, 2, 4);
 
-                lastMP.InsertParagraphBeforeSelf("Indice di rischio per il punto " + (i + 1).ToString() + "\n").Font(ff).FontSize(12).Bold();
+                lastMP.InsertParagraphBeforeSelf("Indice di rischio per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
 
                 SetCellProperties(t7.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", "#D9D9D9", true, margins3, "center");
@@ -903,7 +903,7 @@ namespace PelnoDor.Models
                 // ----------------------------------- RIPRISTINO PSR -------------------------------
                 // ----------------------------------------------------------------------------------
 
-                lastMP.InsertParagraphBeforeSelf("Misure programmate per il punto " + (i + 1).ToString() + "\n").Font(ff).FontSize(12).Bold();
+                lastMP.InsertParagraphBeforeSelf("Misure programmate per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
             var t8 = document.AddTable(12, 2);
 

@@ -155,7 +155,7 @@ namespace PelnoDor.Models
                                 table2.Rows[rowCount].Cells[2].Paragraphs.First().Italic();
                             }
 
-                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Font(ff);
+                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Font(arialFont);
                             table2.Rows[rowCount].Cells[1].Paragraphs.First().FontSize(9);
                             table2.Rows[rowCount].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
@@ -265,7 +265,7 @@ namespace PelnoDor.Models
             {
                 cell.Paragraphs.First().Italic();
             }
-            cell.Paragraphs.First().Font(ff);
+            cell.Paragraphs.First().Font(arialFont);
             cell.Paragraphs.First().Alignment = horizontalAlignment == "center" ? Alignment.center : horizontalAlignment == "right" ? Alignment.right : Alignment.left;
 
             if (!string.IsNullOrEmpty(backgroundColor))

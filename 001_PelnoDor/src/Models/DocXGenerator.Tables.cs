@@ -241,10 +241,10 @@ namespace PelnoDor.Models
             var count = jobDescriptionList.Count();
             var st = last.InsertParagraphBeforeSelf(string.Empty, false);
             st.Append($"\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n");
-            st.Font(ff);
+            st.Font(arialFont);
             st.FontSize(10);
             var st2 = last.InsertParagraphBeforeSelf(string.Empty, false);
-            st2.Font(ff);
+            st2.Font(arialFont);
             st2.FontSize(10);
             var t = document.AddTable(count+1, 3);
             int[] borderDefinition = new int[] { 5, 5 };
@@ -278,7 +278,7 @@ namespace PelnoDor.Models
 
             string str = "";
             var st3 = last.InsertParagraphBeforeSelf(str, false);
-            st3.Font(ff);
+            st3.Font(arialFont);
             st3.FontSize(10);
             document.ReplaceText("JobDescriptionChapter", "");
         }

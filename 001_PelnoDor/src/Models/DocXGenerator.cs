@@ -21,8 +21,8 @@ namespace PelnoDor.Models
     {
         private bool useDistance = true;
 		private string _planimetryImagePath;
-        private static readonly System.Drawing.FontFamily ff = new System.Drawing.FontFamily("Arial");
-        private System.Drawing.FontFamily ff1 = new System.Drawing.FontFamily("Segoe UI Symbol");
+        private static readonly System.Drawing.FontFamily arialFont = new System.Drawing.FontFamily("Arial");
+        private System.Drawing.FontFamily symbolFont = new System.Drawing.FontFamily("Segoe UI Symbol");
         private Novacode.Border blank = new Novacode.Border(BorderStyle.Tcbs_none, BorderSize.one, 1, System.Drawing.Color.Transparent);
         private ObservableCollection<Device> _devicesList = new ObservableCollection<Device>();
         private List<JobDescription> jobDescriptionList = new List<JobDescription>();
