@@ -52,32 +52,32 @@ namespace PelnoDor.Models
                           tab.Alignment = Alignment.both;
                           tab.Design = Novacode.TableDesign.TableGrid;
 
-                          int[] colsWidth = new int[]
+                          int[] margins = new int[]
                           {
                               5, 5
                           };
 
-                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", "#D9D9D9", true, colsWidth, "left", false);
+                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", "#D9D9D9", true, margins, "left", false);
 
-                          SetCellProperties(tab.Rows[0].Cells[1], device.Description, 9, "", "", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[1].Cells[1], device.Manufacturer, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[2].Cells[1], device.Model, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[3].Cells[1], device.SerialNumber, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[4].Cells[1], device.DateOfCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[5].Cells[1], device.DateOfNextCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[6].Cells[1], device.MeasureRangeFirst, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[7].Cells[1], device.MeasureRangeSecond, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[8].Cells[1], device.ToleranceFirst, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[9].Cells[1], device.ToleranceSecond, 9, "", "", false, colsWidth, "left", false);
+                          SetCellProperties(tab.Rows[0].Cells[1], device.Description, 9, "", "", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[1].Cells[1], device.Manufacturer, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[2].Cells[1], device.Model, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[3].Cells[1], device.SerialNumber, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[4].Cells[1], device.DateOfCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[5].Cells[1], device.DateOfNextCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[6].Cells[1], device.MeasureRangeFirst, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[7].Cells[1], device.MeasureRangeSecond, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[8].Cells[1], device.ToleranceFirst, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[9].Cells[1], device.ToleranceSecond, 9, "", "", false, margins, "left", false);
 
                           tab.Alignment = Novacode.Alignment.center;
 

@@ -29,7 +29,7 @@ namespace PelnoDor.Models
             if(!found)
                 return;
             var t = document.AddTable(2+(list.Count*2), 10);
-            int[] borderDefinition = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             t.Alignment = Alignment.center;
             t.SetColumnWidth(0, 250);
             t.SetColumnWidth(1, 650);
@@ -48,16 +48,16 @@ namespace PelnoDor.Models
             t.MergeCellsInColumn(2, 0, 1);
             t.MergeCellsInColumn(3, 0, 1);
             t.MergeCellsInColumn(4, 0, 1);
-            SetCellProperties(t.Rows[0].Cells[0], "Punto di misura", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "REPARTO", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "SORGENTE", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[3], "TEMPO MAX DI ESPOSIZIONE SENZA DPI/DPC", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[4], "TIPO DI RADIAZIONE OTTICA & RANGE", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[5], "MISURE DI MIGLIORAMENTO DA ATTUARE", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[5], "SEGNALETICA", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[6], "DPI", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[7], "DPC", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[8], "AZIONI SPECIFICHE", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "Punto di misura", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "REPARTO", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "SORGENTE", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[3], "TEMPO MAX DI ESPOSIZIONE SENZA DPI/DPC", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[4], "TIPO DI RADIAZIONE OTTICA & RANGE", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[5], "MISURE DI MIGLIORAMENTO DA ATTUARE", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[5], "SEGNALETICA", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[6], "DPI", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[7], "DPC", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[8], "AZIONI SPECIFICHE", 9, "", "#D9D9D9", true, margins, "center", false);
             var index = 1;
             var rowIndex = 2;
             foreach (var mp in list)
@@ -69,14 +69,14 @@ namespace PelnoDor.Models
                 t.MergeCellsInColumn(4, rowIndex, rowIndex+1);
                 t.MergeCellsInColumn(5, rowIndex, rowIndex + 1);
 
-                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{index}", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place.ToUpper()}", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.Type.ToUpper()}\n\r", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.BrandModel.ToUpper()}", 9, "", "", false, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[4], $"Incoerente\n\r", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[4], $"{mp.WorkingFrequence.ToUpper()}", 9, "", "", false, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[6], "OCCHI", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex + 1 ].Cells[6], "CUTE", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{index}", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place.ToUpper()}", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.Type.ToUpper()}\n\r", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.BrandModel.ToUpper()}", 9, "", "", false, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[4], $"Incoerente\n\r", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[4], $"{mp.WorkingFrequence.ToUpper()}", 9, "", "", false, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[6], "OCCHI", 9, "", "#F2F2F2", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex + 1 ].Cells[6], "CUTE", 9, "", "#F2F2F2", true, margins, "center", false);
                 index++;
                 rowIndex += 2;
             }
@@ -101,7 +101,7 @@ namespace PelnoDor.Models
             if (!found)
                 return;
 
-            int[] borderDefinition = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             var t = document.AddTable(3+list.Count, 10);
             t.Alignment = Alignment.center;
             t.SetColumnWidth(0, 400);
@@ -120,30 +120,30 @@ namespace PelnoDor.Models
             MergeAndFormatCells(t.Rows[1], 4, 6);
             t.MergeCellsInColumn(0, 1, 2);
             t.MergeCellsInColumn(1, 1, 2);
-            SetCellProperties(t.Rows[0].Cells[0], "TABELLA CONCLUSIVA - ROA INCOERENTI", 11, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[0], "Punto di misura", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[1], "REPARTO/\nSORGENTE", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[2], "SUPERAMENTO\nVLE", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[3], "SEGNALETICA", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[1].Cells[4], "AZIONI DI MIGLIORAMENTO", 9, "", "#F2F2F2", true, borderDefinition, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "TABELLA CONCLUSIVA - ROA INCOERENTI", 11, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[0], "Punto di misura", 9, "", "#F2F2F2", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[1], "REPARTO/\nSORGENTE", 9, "", "#F2F2F2", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[2], "SUPERAMENTO\nVLE", 9, "", "#F2F2F2", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[3], "SEGNALETICA", 9, "", "#F2F2F2", true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[4], "AZIONI DI MIGLIORAMENTO", 9, "", "#F2F2F2", true, margins, "center", false);
 
-            SetCellProperties(t.Rows[2].Cells[2], "Si", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[3], "No", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[4], "Necessaria", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[5], "Consigliata", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[6], "Non necessaria", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[7], "Necessarie", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[8], "Consigliate", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[2].Cells[9], "Non necessarie", 8, "", "#F2F2F2", false, borderDefinition, "center", false);
+            SetCellProperties(t.Rows[2].Cells[2], "Si", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[3], "No", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[4], "Necessaria", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[5], "Consigliata", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[6], "Non necessaria", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[7], "Necessarie", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[8], "Consigliate", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[9], "Non necessarie", 8, "", "#F2F2F2", false, margins, "center", false);
 
             var index = 1;
             var rowIndex = 3;
             foreach (var mp in list)
             {
-                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{index}", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place.ToUpper()}\n\r", 9, "", "", true, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Type.ToUpper()}\n\r", 9, "", "", false, borderDefinition, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.BrandModel.ToUpper()}\n", 7, "", "", false, borderDefinition, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{index}", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place.ToUpper()}\n\r", 9, "", "", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Type.ToUpper()}\n\r", 9, "", "", false, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.BrandModel.ToUpper()}\n", 7, "", "", false, margins, "center", false);
                 index++;
                 rowIndex += 1;
             }
@@ -170,7 +170,7 @@ namespace PelnoDor.Models
                 t = document.AddTable(1 + 1, 8);
             else
                 t = document.AddTable(count + 1, 8);
-            int[] borderDefinition = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             t.Alignment = Alignment.center;
             t.SetColumnWidth(0, 625);
             t.SetColumnWidth(1, 680);
@@ -180,21 +180,21 @@ namespace PelnoDor.Models
             t.SetColumnWidth(5, 585);
             t.SetColumnWidth(6, 800);
             t.SetColumnWidth(7, 800);
-            SetCellProperties(t.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[5], "Lunghezze d'onda", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, borderDefinition, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[5], "Lunghezze d'onda", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, margins, "center", false);
             if (count == 0)
             {
                 var row = t.Rows[1];
                 MergeAndFormatCells(row, 0, 7);
-                int[] borderDefinition2 = new int[] { 15, 5 };
+                int[] noSourcesMargins = new int[] { 15, 5 };
                 var cell = row.Cells[0];
-                SetCellProperties(cell, "PER IL CASO SPECIFICO NON SONO PRESENTI ULTERIORI SORGENTI POTENZIALMENTE PERICOLOSE OLTRE A QUELLE MISURATE DURANTE IL SOPRALLUOGO", 9, "", "", false, borderDefinition2, "center", false);
+                SetCellProperties(cell, "PER IL CASO SPECIFICO NON SONO PRESENTI ULTERIORI SORGENTI POTENZIALMENTE PERICOLOSE OLTRE A QUELLE MISURATE DURANTE IL SOPRALLUOGO", 9, "", "", false, noSourcesMargins, "center", false);
                 cell.Paragraphs.First().Italic();
             }
             else
@@ -202,14 +202,14 @@ namespace PelnoDor.Models
                 int rowIndex = 1;
                 foreach (var mp in list)
                 {
-                    SetCellProperties(t.Rows[rowIndex].Cells[0], $"{mp.Type}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.Role}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[3], $"{mp.BrandModel}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[4], $"{mp.Sn}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[5], $"{mp.WorkingFrequence}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[6], $"{mp.VirtualReason}", 9, "", "", false, borderDefinition, "center", false);
-                    SetCellProperties(t.Rows[rowIndex].Cells[7], $"{mp.VirtualSuggestedActions}", 9, "", "", false, borderDefinition, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[0], $"{mp.Type}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[1], $"{mp.Place}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.Role}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[3], $"{mp.BrandModel}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[4], $"{mp.Sn}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[5], $"{mp.WorkingFrequence}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[6], $"{mp.VirtualReason}", 9, "", "", false, margins, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[7], $"{mp.VirtualSuggestedActions}", 9, "", "", false, margins, "center", false);
                     rowIndex++;
                 }
             }
@@ -247,28 +247,28 @@ namespace PelnoDor.Models
             st2.Font(arialFont);
             st2.FontSize(10);
             var t = document.AddTable(count+1, 3);
-            int[] borderDefinition = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             t.Alignment = Alignment.center;
             t.SetColumnWidth(0, 2150);
             t.SetColumnWidth(1, 1200);
             t.SetColumnWidth(2, 1650);
-            SetCellProperties(t.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, borderDefinition, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "PUNTI DI MISURA", 11, "", "#D9D9D9", true, borderDefinition, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "PUNTI DI MISURA", 11, "", "#D9D9D9", true, margins, "center", false);
             var rowIndex = 1;
             foreach (var jd in jobDescriptionList)
             {
                 var measurePoints = list.Where(mp => mp.SelectedJobDescription.Keys.Any(k => k.ToUpper() == jd.Name.ToUpper())).ToList();
-                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{jd.Name}", 9, "", "", false, borderDefinition, "left", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{jd.Description}", 9, "", "", false, borderDefinition, "left", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[0], $"{jd.Name}", 9, "", "", false, margins, "left", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[1], $"{jd.Description}", 9, "", "", false, margins, "left", false);
                 if(measurePoints.Any())
                 {
                     var mpNums = measurePoints.Select(mp => list.IndexOf(mp) + 1);
                     var measurePointStr = string.Join(" - ", mpNums);
-                    SetCellProperties(t.Rows[rowIndex].Cells[2], $"{measurePointStr}", 9, "", "", true, borderDefinition, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[2], $"{measurePointStr}", 9, "", "", true, margins, "center", false);
                 }
                 else
-                    SetCellProperties(t.Rows[rowIndex].Cells[2], "Nessuna esposizione a ROA", 9, "", "", true, borderDefinition, "center", false);
+                    SetCellProperties(t.Rows[rowIndex].Cells[2], "Nessuna esposizione a ROA", 9, "", "", true, margins, "center", false);
                 rowIndex++;
             }
             t.Rows[0].TableHeader = true;
