@@ -19,12 +19,12 @@ namespace PelnoDor.Models
         private void SetDevices(DocX doc)
         {
           
-            DevicesViewModel instance = new DevicesViewModel();
+            DevicesViewModel devicesViewModel = new DevicesViewModel();
 
 
-            if (instance.ROADevicesList.Count > 0 && instance.ROADevicesList.Any(d => d.ToUse))
+            if (devicesViewModel.ROADevicesList.Count > 0 && devicesViewModel.ROADevicesList.Any(d => d.ToUse))
             {
-                foreach (Device device in instance.ROADevicesList)
+                foreach (Device device in devicesViewModel.ROADevicesList)
                 {
                     if (device.ToUse)
                     {
@@ -245,15 +245,15 @@ namespace PelnoDor.Models
 
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
                      
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc); 
+                            image = PicFromFile2(logoPath, doc); 
                         }
                         catch (Exception)
                         {
@@ -264,15 +264,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -284,15 +284,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -304,15 +304,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -324,15 +324,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -359,15 +359,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -379,15 +379,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -399,15 +399,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -419,15 +419,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -439,15 +439,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -475,15 +475,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -495,15 +495,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -515,15 +515,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -535,15 +535,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -555,15 +555,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -586,15 +586,15 @@ namespace PelnoDor.Models
               
                 if (p.Text.Contains("Logoimagefirst"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -607,15 +607,15 @@ namespace PelnoDor.Models
                 else
                     if (p.Text.Contains("Logoimagesecond"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -629,15 +629,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagethird"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -648,15 +648,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefourth"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -667,15 +667,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefifth"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -736,16 +736,16 @@ namespace PelnoDor.Models
 			object missing = Type.Missing;
 			object isVisible = true;
 			object readOnly = false;
-			object INP_WORD_DOC1 = input;
-			object OUT_WORD_DOC1 = output;
+			object inputFile = input;
+			object outputFile = output;
 			object oFormat = format;
 
 			try
 			{
-				Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref INP_WORD_DOC1, ref missing, ref readOnly, ref missing, ref missing, ref missing,
+				Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref inputFile, ref missing, ref readOnly, ref missing, ref missing, ref missing,
 						ref missing, ref missing, ref missing, ref missing, ref missing, ref isVisible, ref missing, ref missing, ref missing, ref missing);
 				wordDoc.Activate();
-				wordDoc.SaveAs(ref OUT_WORD_DOC1, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
+				wordDoc.SaveAs(ref outputFile, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
 					ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
 			}
 			finally

@@ -123,12 +123,12 @@ namespace PelnoDor.Models
             }
             else
             {
-                int num = 0;
-                while (File.Exists(Path.Combine(Path.GetTempPath(), "temp" + num + ".docx")))
+                int tempNumber = 0;
+                while (File.Exists(Path.Combine(Path.GetTempPath(), "temp" + tempNumber + ".docx")))
                 {
-                    num++;
+                    tempNumber++;
                 }
-                string temp = Path.Combine(Path.GetTempPath(), "temp" + num + ".docx");
+                string temp = Path.Combine(Path.GetTempPath(), "temp" + tempNumber + ".docx");
 
                 document.SaveAs(temp);
                 document.Dispose();
