@@ -81,7 +81,7 @@ namespace PelnoDor.Models
                 rowIndex += 2;
             }
             last.InsertTableBeforeSelf(t).AutoFit = AutoFit.Contents;
-            var st3 = last.InsertParagraphBeforeSelf("", false);
+            last.InsertParagraphBeforeSelf("", false);
             document.ReplaceText("improvementPlanTable", "");
         }
         private void InsertConclusionTables(DocX document, ObservableCollection<MeasurePointROA> list)
@@ -239,13 +239,13 @@ namespace PelnoDor.Models
                 return;
             }
             var count = jobDescriptionList.Count();
-            var st = last.InsertParagraphBeforeSelf(string.Empty, false);
-            st.Append($"\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n");
-            st.Font(arialFont);
-            st.FontSize(10);
-            var st2 = last.InsertParagraphBeforeSelf(string.Empty, false);
-            st2.Font(arialFont);
-            st2.FontSize(10);
+            var introParagraph = last.InsertParagraphBeforeSelf(string.Empty, false);
+            introParagraph.Append($"\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n");
+            introParagraph.Font(arialFont);
+            introParagraph.FontSize(10);
+            var emptyParagraph = last.InsertParagraphBeforeSelf(string.Empty, false);
+            emptyParagraph.Font(arialFont);
+            emptyParagraph.FontSize(10);
             var t = document.AddTable(count+1, 3);
             int[] margins = new int[] { 5, 5 };
             t.Alignment = Alignment.center;
@@ -276,10 +276,9 @@ namespace PelnoDor.Models
             last.InsertTableBeforeSelf(t)
                 .AutoFit = AutoFit.Contents;
 
-            string str = "";
-            var st3 = last.InsertParagraphBeforeSelf(str, false);
-            st3.Font(arialFont);
-            st3.FontSize(10);
+            var closingParagraph = last.InsertParagraphBeforeSelf("", false);
+            closingParagraph.Font(arialFont);
+            closingParagraph.FontSize(10);
             document.ReplaceText("JobDescriptionChapter", "");
         }
     }
