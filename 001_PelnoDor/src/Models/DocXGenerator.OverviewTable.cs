@@ -27,35 +27,34 @@ namespace PelnoDor.Models
                 }
             }
 
-            Table table = document.AddTable(1, 8);
-            table.Alignment = Alignment.center;
-            table.Design = TableDesign.TableGrid;
-            table.SetTableCellMargin(TableCellMarginType.top, 1500);
-            table.SetTableCellMargin(TableCellMarginType.bottom, 150);
-            table.SetColumnWidth(0, 150);
-            table.SetColumnWidth(1, 900);
-            table.SetColumnWidth(2, 150);
-            table.SetColumnWidth(3, 1100);
-            table.SetColumnWidth(4, 150);
-            table.SetColumnWidth(5, 850);
-            table.SetColumnWidth(6, 315);
-            table.SetColumnWidth(7, 1736);
+            Table legendTable = document.AddTable(1, 8);
+            legendTable.Alignment = Alignment.center;
+            legendTable.Design = TableDesign.TableGrid;
+            legendTable.SetTableCellMargin(TableCellMarginType.top, 1500);
+            legendTable.SetTableCellMargin(TableCellMarginType.bottom, 150);
+            legendTable.SetColumnWidth(0, 150);
+            legendTable.SetColumnWidth(1, 900);
+            legendTable.SetColumnWidth(2, 150);
+            legendTable.SetColumnWidth(3, 1100);
+            legendTable.SetColumnWidth(4, 150);
+            legendTable.SetColumnWidth(5, 850);
+            legendTable.SetColumnWidth(6, 315);
+            legendTable.SetColumnWidth(7, 1736);
             int[] margin = { 5, 0 };
-            SetCellProperties(table.Rows[0].Cells[0], "", 7, "", "#a9d18d", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[1], "Valore limite rispettato", 7, "", "", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[0], "", 7, "", "#a9d18d", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[1], "Valore limite rispettato", 7, "", "", false, margin, "left");
 
-            SetCellProperties(table.Rows[0].Cells[2], "", 7, "", "#ffcc66", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[3], "Possibile superamento data l’incertezza di misura", 7, "", "", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[4], "", 7, "", "#c00000", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[5], "Valore limite superato", 7, "", "", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[6], "n.a.", 7, "", "#afafaf", false, margin, "left");
-            SetCellProperties(table.Rows[0].Cells[7], "Limite non applicabile in funzione del tempo di esposizione o del tipo di radiazione ottica valutata", 7, "", "", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[2], "", 7, "", "#ffcc66", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[3], "Possibile superamento data l’incertezza di misura", 7, "", "", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[4], "", 7, "", "#c00000", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[5], "Valore limite superato", 7, "", "", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[6], "n.a.", 7, "", "#afafaf", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[7], "Limite non applicabile in funzione del tempo di esposizione o del tipo di radiazione ottica valutata", 7, "", "", false, margin, "left");
 
-            Table table1 = p.InsertTableBeforeSelf(table);
-            table1.AutoFit = AutoFit.Window;
+            p.InsertTableBeforeSelf(legendTable).AutoFit = AutoFit.Window;
 
 
-            Paragraph emptyParagraph = p.InsertParagraphBeforeSelf(string.Empty);
+            p.InsertParagraphBeforeSelf(string.Empty);
 
 
             int count = 0;
@@ -71,93 +70,93 @@ namespace PelnoDor.Models
 
             if (count > 0)
             {
-                Table table2 = document.AddTable(3 + count, 12);
-                table2.SetColumnWidth(0, 315);
-                table2.SetColumnWidth(1, 890);
-                table2.SetColumnWidth(2, 450);
-                table2.SetColumnWidth(3, 410);
-                table2.SetColumnWidth(4, 410);
-                table2.SetColumnWidth(5, 410);
-                table2.SetColumnWidth(6, 410);
-                table2.SetColumnWidth(7, 410);
-                table2.SetColumnWidth(8, 410);
-                table2.SetColumnWidth(9, 410);
-                table2.SetColumnWidth(10, 410);
-                table2.SetColumnWidth(11, 410);
-                table2.SetTableCellMargin(TableCellMarginType.left, 0);
-                table2.SetTableCellMargin(TableCellMarginType.right, 0);
-                table2.Alignment = Alignment.both;
-                table2.Design = TableDesign.TableGrid;
-                MergeAndFormatCells(table2.Rows[0], 3, 11);
-                table2.MergeCellsInColumn(0, 0, 2);
-                table2.MergeCellsInColumn(1, 0, 2);
-                table2.MergeCellsInColumn(2, 0, 2);
+                Table overviewTable = document.AddTable(3 + count, 12);
+                overviewTable.SetColumnWidth(0, 315);
+                overviewTable.SetColumnWidth(1, 890);
+                overviewTable.SetColumnWidth(2, 450);
+                overviewTable.SetColumnWidth(3, 410);
+                overviewTable.SetColumnWidth(4, 410);
+                overviewTable.SetColumnWidth(5, 410);
+                overviewTable.SetColumnWidth(6, 410);
+                overviewTable.SetColumnWidth(7, 410);
+                overviewTable.SetColumnWidth(8, 410);
+                overviewTable.SetColumnWidth(9, 410);
+                overviewTable.SetColumnWidth(10, 410);
+                overviewTable.SetColumnWidth(11, 410);
+                overviewTable.SetTableCellMargin(TableCellMarginType.left, 0);
+                overviewTable.SetTableCellMargin(TableCellMarginType.right, 0);
+                overviewTable.Alignment = Alignment.both;
+                overviewTable.Design = TableDesign.TableGrid;
+                MergeAndFormatCells(overviewTable.Rows[0], 3, 11);
+                overviewTable.MergeCellsInColumn(0, 0, 2);
+                overviewTable.MergeCellsInColumn(1, 0, 2);
+                overviewTable.MergeCellsInColumn(2, 0, 2);
 
 
-                SetCellProperties(table2.Rows[0].Cells[0], "Punto", 7, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[0].Cells[2], "Distanza", 8, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[0], "Punto", 7, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[2], "Distanza", 8, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", "#d9d9d9", true, margin, "center");
 
-                table2.Rows[1].Cells[3].MarginTop = 5;
-                table2.Rows[1].Cells[3].MarginBottom = 5;
+                overviewTable.Rows[1].Cells[3].MarginTop = 5;
+                overviewTable.Rows[1].Cells[3].MarginBottom = 5;
 
 
-                SetCellProperties(table2.Rows[1].Cells[3], "a", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[4], "b", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[5], "c", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[6], "d", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[7], "g", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[8], "j", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[9], "m", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[10], "n", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(table2.Rows[1].Cells[11], "o", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[3], "a", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[4], "b", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[5], "c", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[6], "d", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[7], "g", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[8], "j", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[9], "m", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[10], "n", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[11], "o", 9, "", "#d9d9d9", true, margin, "center");
 
-                table2.Rows[2].Cells[3].MarginTop = 5;
-                table2.Rows[2].Cells[3].MarginBottom = 5;
+                overviewTable.Rows[2].Cells[3].MarginTop = 5;
+                overviewTable.Rows[2].Cells[3].MarginBottom = 5;
 
-                SetCellProperties(table2.Rows[2].Cells[3], "UV\n180-400", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[4], "UV-A\n315-400", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[5], "VIS\n300-700", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[6], "VIS\n300-700", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[7], "VIS-IR(A)\n380-1400", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[8], "IR(A)\n780-1400", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[9], "IR\n780-3000", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[10], "IR\n780-3000", 7, "", "", true, margin, "center");
-                SetCellProperties(table2.Rows[2].Cells[11], "IR\n380-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[3], "UV\n180-400", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[4], "UV-A\n315-400", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[5], "VIS\n300-700", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[6], "VIS\n300-700", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[7], "VIS-IR(A)\n380-1400", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[8], "IR(A)\n780-1400", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[9], "IR\n780-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[10], "IR\n780-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[2].Cells[11], "IR\n380-3000", 7, "", "", true, margin, "center");
 
                 int rowCount = 3;
 
                 for (int i = 0; i < mpcoll.Count; i++)
                 {
                     MeasurePointROA point = mpcoll[i];
-                    int cc = 0;
+                    int letterIndex = 0;
                     foreach (var descriptor in point.DescList)
                     {
 
                         if (descriptor.List.Any(m => !string.IsNullOrEmpty(m.FinalValueString)))
                         {
                             //sequenzalettere
-                            char letter = (char)('a' + cc);
-                            SetCellProperties(table2.Rows[rowCount].Cells[0], $"{i + 1}{letter}", 10, "", "", true, margin, "center");
-                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Append($"{point.Place}\n").Bold();
-                            cc += 1;
-                            SetCellProperties(table2.Rows[rowCount].Cells[1], $"{point.Type}\n{descriptor.Description}", 9, "", "", false, margin, "center");
+                            char letter = (char)('a' + letterIndex);
+                            SetCellProperties(overviewTable.Rows[rowCount].Cells[0], $"{i + 1}{letter}", 10, "", "", true, margin, "center");
+                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Append($"{point.Place}\n").Bold();
+                            letterIndex += 1;
+                            SetCellProperties(overviewTable.Rows[rowCount].Cells[1], $"{point.Type}\n{descriptor.Description}", 9, "", "", false, margin, "center");
 
-                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Alignment = Alignment.left;
 
 
                             if (descriptor.Distance >= 0)
-                                SetCellProperties(table2.Rows[rowCount].Cells[2], $"{descriptor.Distance} {descriptor.UnitDistance}", 10, "", "", true, margin, "center");
+                                SetCellProperties(overviewTable.Rows[rowCount].Cells[2], $"{descriptor.Distance} {descriptor.UnitDistance}", 10, "", "", true, margin, "center");
                             else
                             {
-                                SetCellProperties(table2.Rows[rowCount].Cells[2], $"n.a.", 10, "#afafaf", "", false, margin, "center");
-                                table2.Rows[rowCount].Cells[2].Paragraphs.First().Italic();
+                                SetCellProperties(overviewTable.Rows[rowCount].Cells[2], $"n.a.", 10, "#afafaf", "", false, margin, "center");
+                                overviewTable.Rows[rowCount].Cells[2].Paragraphs.First().Italic();
                             }
 
-                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Font(arialFont);
-                            table2.Rows[rowCount].Cells[1].Paragraphs.First().FontSize(9);
-                            table2.Rows[rowCount].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Font(arialFont);
+                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().FontSize(9);
+                            overviewTable.Rows[rowCount].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
 
                             List<int> indexes = new List<int>();
@@ -200,21 +199,21 @@ namespace PelnoDor.Models
                                 string valueWithNewline = measure.FinalValueString.IndexOf('E') != -1 ? measure.FinalValueString.Insert(measure.FinalValueString.IndexOf('E'), "\n") : measure.FinalValueString;
                                 if (measure.Outcome || measure.CountsValue)
                                 {
-                                    SetCellProperties(table2.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#a9d18d", false, margin, "center");
-                                    table2.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
+                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#a9d18d", false, margin, "center");
+                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
 
 
 
                                     if ((index == 3 || index == 4) && (measure.CountsValue && (measure.FinalValue / measure.LimitValue) > 0.7))
                                     {
-                                        table2.Rows[rowCount].Cells[index].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+                                        overviewTable.Rows[rowCount].Cells[index].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
                                     }
                                 }
                                 else
                                 {
-                                    SetCellProperties(table2.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#c00000", false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
-                                    table2.Rows[rowCount].Cells[index].Paragraphs.First().Color(Color.White);
-                                    table2.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
+                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#c00000", false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
+                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.First().Color(Color.White);
+                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
                                 }
 
 
@@ -223,7 +222,7 @@ namespace PelnoDor.Models
                             for (int i1 = 3; i1 < 12; i1++)
                             {
                                 if (!indexes.Contains(i1))
-                                    SetCellProperties(table2.Rows[rowCount].Cells[i1], $"n.a.", 10, "#afafaf", "", false, margin, "center");
+                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[i1], $"n.a.", 10, "#afafaf", "", false, margin, "center");
                             }
 
                             rowCount++;
@@ -231,13 +230,12 @@ namespace PelnoDor.Models
                     }
                 }
 
-                table2.Rows[0].TableHeader = true;
-                table2.Rows[1].TableHeader = true;
-                table2.Rows[2].TableHeader = true;
-                table2.Alignment = Alignment.center;
+                overviewTable.Rows[0].TableHeader = true;
+                overviewTable.Rows[1].TableHeader = true;
+                overviewTable.Rows[2].TableHeader = true;
+                overviewTable.Alignment = Alignment.center;
 
-                Table table3 = p.InsertTableBeforeSelf(table2);
-                table3.AutoFit = AutoFit.Window;
+                p.InsertTableBeforeSelf(overviewTable).AutoFit = AutoFit.Window;
             }
 
             document.ReplaceText("OverviewTable", "");
@@ -422,16 +420,16 @@ namespace PelnoDor.Models
         }
         internal static Picture PicFromFile(string path, DocX document)
         {
-            byte[] ss = File.ReadAllBytes(path);
-            MemoryStream moria = new MemoryStream(ss);
-            moria.Seek(0, System.IO.SeekOrigin.Begin);
+            byte[] bytes = File.ReadAllBytes(path);
+            MemoryStream stream = new MemoryStream(bytes);
+            stream.Seek(0, System.IO.SeekOrigin.Begin);
 
-            Picture p = document.AddImage(moria).CreatePicture();
+            Picture p = document.AddImage(stream).CreatePicture();
 
 
-            moria.Flush();
-            moria.Dispose();
-            moria.Close();
+            stream.Flush();
+            stream.Dispose();
+            stream.Close();
 
             return p;
 
@@ -439,11 +437,11 @@ namespace PelnoDor.Models
         private Picture PicFromFile2(string path, DocX document)
         {
 
-            using (MemoryStream moria = new MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
                 System.Drawing.Image image = System.Drawing.Image.FromFile(path);
-                double maxWidthCm = 1;
-                double maxHeightCm = 1;
+                double widthScale = 1;
+                double heightScale = 1;
                 double fitWidth = 2d; //solo per grafici
                 double fitHeight = 3d;
 
@@ -453,31 +451,29 @@ namespace PelnoDor.Models
                 double horizontalResolution = image.HorizontalResolution;
                 double verticalResolution = image.VerticalResolution;
 
-                double maxWidthInch = pixelsPerInch / horizontalResolution;
-                double maxHeightInch = pixelsPerInch / verticalResolution;
+                double pixelScaleX = pixelsPerInch / horizontalResolution;
+                double pixelScaleY = pixelsPerInch / verticalResolution;
 
-                double width = image.Width / horizontalResolution; ;
+                double width = image.Width / horizontalResolution;
                 if (width > fitWidth)
                 {
-                    maxWidthCm = (fitWidth / width) * maxWidthInch;
+                    widthScale = (fitWidth / width) * pixelScaleX;
                 }
 
                 double height = image.Height / verticalResolution;
                 if (height > fitHeight)
                 {
-                    maxHeightCm = (fitHeight / height) * maxHeightInch;
+                    heightScale = (fitHeight / height) * pixelScaleY;
                 }
 
-                double minScale = Math.Min(maxWidthCm, maxHeightCm);
+                double minScale = Math.Min(widthScale, heightScale);
 
 
-                image.Save(moria, image.RawFormat);
-                moria.Seek(0, System.IO.SeekOrigin.Begin);
-                Picture p = document.AddImage(moria).CreatePicture();
-                double gw = Math.Round(image.Width * minScale);
-                double gh = Math.Round(image.Height * minScale);
-                p.Width = (int)gw;
-                p.Height = (int)gh;
+                image.Save(stream, image.RawFormat);
+                stream.Seek(0, System.IO.SeekOrigin.Begin);
+                Picture p = document.AddImage(stream).CreatePicture();
+                p.Width = (int)Math.Round(image.Width * minScale);
+                p.Height = (int)Math.Round(image.Height * minScale);
                 return p;
 
             }
@@ -550,36 +546,36 @@ namespace PelnoDor.Models
         internal static int CalculateDifferenceBetweenTwoString(string s1, string s2)
         {
             List<string> diff;
-            IEnumerable<string> x1cars = s1.Split(' ').Distinct();
-            IEnumerable<string> x2cars = s2.Split(' ').Distinct();
+            IEnumerable<string> words1 = s1.Split(' ').Distinct();
+            IEnumerable<string> words2 = s2.Split(' ').Distinct();
 
-            if (x2cars.Count() > x1cars.Count())
-                diff = x2cars.Except(x1cars, StringComparer.OrdinalIgnoreCase).ToList();
+            if (words2.Count() > words1.Count())
+                diff = words2.Except(words1, StringComparer.OrdinalIgnoreCase).ToList();
             else
-                diff = x1cars.Except(x2cars, StringComparer.OrdinalIgnoreCase).ToList();
+                diff = words1.Except(words2, StringComparer.OrdinalIgnoreCase).ToList();
             return diff.Count;
         }
-        private string GetMinValueFromTimeStrings(params string[] array)
+        private string GetMinValueFromTimeStrings(params string[] timeStrings)
         {
-            double vv;
-            List<double> ss = new List<double>();
-            foreach (string s in array)
+            double seconds;
+            List<double> secondsList = new List<double>();
+            foreach (string s in timeStrings)
             {
                 if (s.Contains("ore"))
                 {
-                    vv = Double.Parse(Regex.Match(s, @"\d+").Value) * 3600;
+                    seconds = Double.Parse(Regex.Match(s, @"\d+").Value) * 3600;
                 }
                 else if (s.Contains("min"))
                 {
-                    vv = Double.Parse(Regex.Match(s, @"\d+").Value) * 60;
+                    seconds = Double.Parse(Regex.Match(s, @"\d+").Value) * 60;
                 }
                 else
                 {
-                    vv = Double.Parse(Regex.Match(s, @"\d+").Value);
+                    seconds = Double.Parse(Regex.Match(s, @"\d+").Value);
                 }
-                ss.Add(vv);
+                secondsList.Add(seconds);
             }
-            return array[ss.IndexOf(ss.Min())];
+            return timeStrings[secondsList.IndexOf(secondsList.Min())];
 
         }
         #endregion
