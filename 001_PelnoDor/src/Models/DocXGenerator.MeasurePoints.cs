@@ -157,10 +157,10 @@ namespace PelnoDor.Models
                 foreach(var desc in mp.DescList)
                 {
                     var listAppoggio = new List<string>();
-                    bool countsListContains = !desc.List.Any(p=>p.LawLimit.ToString()!="a" && p.LawLimit.ToString() != "b");
+                    bool onlyLimitsAB = !desc.List.Any(p=>p.LawLimit.ToString()!="a" && p.LawLimit.ToString() != "b");
                     foreach(var mis in desc.List)
                     {
-                        if (countsListContains)
+                        if (onlyLimitsAB)
                         {
                             listAppoggio.Add($"{vm.List.IndexOf(mp) + 1 + ((char)('a' + mp.DescList.IndexOf(desc))).ToString()}-{mis.Time.ToString() + " " + mis.UnitTime.ToString()}");
                             break;
@@ -266,15 +266,14 @@ namespace PelnoDor.Models
                 // ----------------------------------------------------------------------------------
                 int graphsListCount = 0;
                 int photosListCount = 0;
-                foreach (var device in mp.DescList)
+                foreach (var desc in mp.DescList)
                 {
-                    int graphCount = device.GraphsList.Count;
+                    int graphCount = desc.GraphsList.Count;
                     for (int ii = 0; ii < graphCount; ii++)
                     {
                         graphsListCount += 1;
                     }
-                    int photoCount = device.PhotosList.Count;
-                    photosListCount += photoCount;
+                    photosListCount += desc.PhotosList.Count;
                 }
 
                 if (photosListCount > 0)
@@ -284,17 +283,17 @@ namespace PelnoDor.Models
                     int photoCol = 2;
                     int photoRow = (int)Math.Ceiling(photosListCount / (double)photoCol);
 
-                    var t10 = document.AddTable(photoRow * 2 + 3, 2);
-                    t10.Alignment = Novacode.Alignment.center;
-                    t10.SetColumnWidth(0, 2600);
-                    t10.SetColumnWidth(1, 2600);
+                    var photosTable = document.AddTable(photoRow * 2 + 3, 2);
+                    photosTable.Alignment = Novacode.Alignment.center;
+                    photosTable.SetColumnWidth(0, 2600);
+                    photosTable.SetColumnWidth(1, 2600);
 
-                    MergeAndFormatCells(t10.Rows[0], 0, 1);
-                    MergeAndFormatCells(t10.Rows[photoRow * 2 + 1], 0, 1);
-                    MergeAndFormatCells(t10.Rows[photoRow * 2 + 2], 0, 1);
+                    MergeAndFormatCells(photosTable.Rows[0], 0, 1);
+                    MergeAndFormatCells(photosTable.Rows[photoRow * 2 + 1], 0, 1);
+                    MergeAndFormatCells(photosTable.Rows[photoRow * 2 + 2], 0, 1);
 
 
-                    SetCellProperties(t10.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", "#D9D9D9", true, margins, "center");
+                    SetCellProperties(photosTable.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", "#D9D9D9", true, margins, "center");
 
                     var photoList = new ObservableCollection<Photo>();
 
@@ -309,12 +308,12 @@ namespace PelnoDor.Models
                         }
                     }
 
-                    int photoCount10 = photoList.Count;
-                    int rowIndex10 = 1; // Indice corretto per la prima riga dopo l'header (riga 0 - Index 1)
-                    int colIndex10 = 0; // Indice corretto per la prima colonna (colonna 0 - Index 0)
-                    int titleIndex10 = 1; // Indice unico del titolo per la foto
+                    int photoCount = photoList.Count;
+                    int rowIndex = 1; // Indice corretto per la prima riga dopo l'header (riga 0 - Index 1)
+                    int colIndex = 0; // Indice corretto per la prima colonna (colonna 0 - Index 0)
+                    int titleIndex = 1; // Indice unico del titolo per la foto
 
-                    for (int j = 0; j < photoCount10; j++)
+                    for (int j = 0; j < photoCount; j++)
                     {
                         string loc = photoList[j].Location;
 
@@ -334,14 +333,14 @@ namespace PelnoDor.Models
                                 break;
                         }
                         
-                        // Aggiungi il titolo al rowIndex10 e colIndex10 corretti
-                        var titleText1 = "FOTO " + (i + 1) + "." + titleIndex10 + "\n" + (i + 1);
+                        // Aggiungi il titolo al rowIndex e colIndex corretti
+                        var titleText1 = "FOTO " + (i + 1) + "." + titleIndex + "\n" + (i + 1);
                         if (arcIndex >= 0)
                         {
                             titleText1 += ((char)('a' + arcIndex)).ToString() + " - " + mp.DescList[arcIndex].Description;
                         }
 
-                        SetCellProperties(t10.Rows[rowIndex10].Cells[colIndex10], titleText1, 10, "", "#F2F2F2", true, margins, "center");
+                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], titleText1, 10, "", "#F2F2F2", true, margins, "center");
 
                         if (loc != null & loc != "")
                         {
@@ -349,12 +348,12 @@ namespace PelnoDor.Models
                             {
                                 var photo = PicFromFile2(loc, document, 1.5);
 
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].Paragraphs.First().AppendPicture(photo);
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].Paragraphs.First().Alignment = Novacode.Alignment.center;
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].MarginBottom = 5;
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].MarginTop = 5;
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].MarginRight = 5;
-                                t10.Rows[rowIndex10 + 1].Cells[colIndex10].MarginLeft = 5;
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
                             }
                             catch (Exception)
                             {
@@ -363,22 +362,22 @@ namespace PelnoDor.Models
                         }
                         else
                         {
-                            t10.Rows[rowIndex10 + 1].Cells[colIndex10].Paragraphs.First().Append("-------------------------------------------------").Color(System.Drawing.Color.Transparent);
+                            photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Append("-------------------------------------------------").Color(System.Drawing.Color.Transparent);
                         }
 
-                        colIndex10 += 1;
-                        if (colIndex10 > 1)
+                        colIndex += 1;
+                        if (colIndex > 1)
                         {
-                            colIndex10 = 0;
-                            rowIndex10 += 2;
+                            colIndex = 0;
+                            rowIndex += 2;
                         }
-                        titleIndex10 += 1;
+                        titleIndex += 1;
                     }
 
-                    SetCellProperties(t10.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", "#D9D9D9", true, margins, "left");
-                    SetCellProperties(t10.Rows[photoRow * 2 + 2].Cells[0], mp.Note, 11, "", "", false, margins, "left");
+                    SetCellProperties(photosTable.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", "#D9D9D9", true, margins, "left");
+                    SetCellProperties(photosTable.Rows[photoRow * 2 + 2].Cells[0], mp.Note, 11, "", "", false, margins, "left");
 
-                    lastMP.InsertTableBeforeSelf(t10).AutoFit = Novacode.AutoFit.Window;
+                    lastMP.InsertTableBeforeSelf(photosTable).AutoFit = Novacode.AutoFit.Window;
 
                     pdc.SetProgress(0.6);
                 }
@@ -389,14 +388,14 @@ namespace PelnoDor.Models
 
                 lastMP.InsertParagraphBeforeSelf(string.Empty).InsertPageBreakBeforeSelf();
 
-                int cont_list = 0;
-                for (int j = 0, loopTo = mp.DescList.Count - 1; j <= loopTo; j++)
+                int measureCount = 0;
+                for (int j = 0, lastDescIndex = mp.DescList.Count - 1; j <= lastDescIndex; j++)
                 {
-                    for (int ind = 0, loopTo5 = mp.DescList[j].List.Count - 1; ind <= loopTo5; ind++)
-                        cont_list += 1;
+                    for (int ind = 0, lastMeasureIndex = mp.DescList[j].List.Count - 1; ind <= lastMeasureIndex; ind++)
+                        measureCount += 1;
                 }
 
-                if (cont_list > 0)
+                if (measureCount > 0)
                 {
                     lastMP.InsertParagraphBeforeSelf(string.Empty).FontSize(1);
 
@@ -413,78 +412,78 @@ namespace PelnoDor.Models
                         lastMP.InsertTableBeforeSelf(posPlace).AutoFit = Novacode.AutoFit.Window;
 
 
-                        var lastRow1Table = 4;
+                        var limitRow = 4;
                         
-                        var lawLimitList = mp.DescList[k].List.Where(item => new List<string>() { "m", "n", "o" }.Contains(item.LawLimit.ToString())).ToList();
-                        if (lawLimitList.Count > 0)
+                        var infraredMeasures = mp.DescList[k].List.Where(item => new List<string>() { "m", "n", "o" }.Contains(item.LawLimit.ToString())).ToList();
+                        if (infraredMeasures.Count > 0)
                         {
 
-                            var t4 = document.AddTable(lawLimitList.Count * 2 + 4, 8);
-                            t4.Alignment = Novacode.Alignment.center;
-                            t4.SetColumnWidth(0, (800));
-                            t4.SetColumnWidth(1, (600));
-                            t4.SetColumnWidth(2, (400));
-                            t4.SetColumnWidth(3, (1100));
-                            t4.SetColumnWidth(4, (1100));
-                            t4.SetColumnWidth(5, (600));
-                            t4.SetColumnWidth(6, (500));
-                            t4.SetColumnWidth(7, (400));
+                            var infraredTable = document.AddTable(infraredMeasures.Count * 2 + 4, 8);
+                            infraredTable.Alignment = Novacode.Alignment.center;
+                            infraredTable.SetColumnWidth(0, (800));
+                            infraredTable.SetColumnWidth(1, (600));
+                            infraredTable.SetColumnWidth(2, (400));
+                            infraredTable.SetColumnWidth(3, (1100));
+                            infraredTable.SetColumnWidth(4, (1100));
+                            infraredTable.SetColumnWidth(5, (600));
+                            infraredTable.SetColumnWidth(6, (500));
+                            infraredTable.SetColumnWidth(7, (400));
 
 
-                            MergeAndFormatCells(t4.Rows[0], 0, 7);
-                            MergeAndFormatCells(t4.Rows[1], 0, 7);
-                            MergeAndFormatCells(t4.Rows[3], 0, 7);
+                            MergeAndFormatCells(infraredTable.Rows[0], 0, 7);
+                            MergeAndFormatCells(infraredTable.Rows[1], 0, 7);
+                            MergeAndFormatCells(infraredTable.Rows[3], 0, 7);
 
-                            SetCellProperties(t4.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(t4.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t4.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
                        
-                            SetCellProperties(t4.Rows[3].Cells[0], "INFRAROSSO", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[3].Cells[0], "INFRAROSSO", 10, "", "#D9D9D9", true, margins, "center");
 
-                            for (var j = 0; j < lawLimitList.Count; j++)
+                            for (var j = 0; j < infraredMeasures.Count; j++)
                             {
-                                var lawLimit = lawLimitList[j].LawLimit.ToString();
-                                var range = GetPointFields(lawLimitList[j].LawLimit);
+                                var lawLimit = infraredMeasures[j].LawLimit.ToString();
+                                var pointFields = GetPointFields(infraredMeasures[j].LawLimit);
 
-                                t4.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
-                                t4.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
-                                t4.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
+                                infraredTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
+                                infraredTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
+                                infraredTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
                                 if (lawLimit != "o")
                                 {
-                                    t4.MergeCellsInColumn(4, lastRow1Table, lastRow1Table + 1);
+                                    infraredTable.MergeCellsInColumn(4, limitRow, limitRow + 1);
                                 }
-                                t4.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
-                                t4.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
-                                t4.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
+                                infraredTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
+                                infraredTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
+                                infraredTable.MergeCellsInColumn(7, limitRow, limitRow + 1);
 
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[1], lawLimitList[j].Time + " " + lawLimitList[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[3], range.Irradiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], lawLimitList[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[4], range.Radiance, 8, "", "", false, margins, "center");                                
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{infraredMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[1], infraredMeasures[j].Time + " " + infraredMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[3], infraredMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                                
                                 if (lawLimit == "o")
                                 {
-                                    SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], lawLimitList[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", lawLimitList[j].CountsValue);
-                                    SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
+                                    SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[4], infraredMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", infraredMeasures[j].CountsValue);
+                                    SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
                                 }
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], lawLimitList[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], (lawLimit == "m" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[5], infraredMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[5], (lawLimit == "m" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
                                 
-                                string outcome = "";
-                                string outcomeColor = "";
-                                if (lawLimitList[j].Outcome || lawLimitList[j].CountsValue)
+                                string outcome;
+                                string outcomeColor;
+                                if (infraredMeasures[j].Outcome || infraredMeasures[j].CountsValue)
                                 {
                                     outcome = "POSITIVO";
-                                    if (lawLimitList[j].CountsValue)
+                                    if (infraredMeasures[j].CountsValue)
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
@@ -495,100 +494,100 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = "#C00000";
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
-                                    if (lawLimitList[j].TimeLimit == null)
+                                    if (infraredMeasures[j].TimeLimit == null)
                                     {
                                         _conclusions.Add("Tempo massimo di esposizione senza DPI: N/A");
                                     }
                                     else
                                     {
-                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + lawLimitList[j].TimeLimit);
+                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + infraredMeasures[j].TimeLimit);
                                     }
 
                                 }
-                                SetCellProperties(t4.Rows[lastRow1Table].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
-                                if (!lawLimitList[j].CountsValue)
+                                SetCellProperties(infraredTable.Rows[limitRow].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
+                                if (!infraredMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(t4.Rows[lastRow1Table].Cells[7], lawLimitList[j]?.TimeLimit?.ToString(), 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(infraredTable.Rows[limitRow].Cells[7], infraredMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
                                 
-                                lastRow1Table = lastRow1Table + 2;
+                                limitRow = limitRow + 2;
                             }
 
 
-                            lastMP.InsertTableBeforeSelf(t4).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(infraredTable).AutoFit = Novacode.AutoFit.Window;
                             lastMP.InsertParagraphBeforeSelf(string.Empty).InsertPageBreakAfterSelf();
                         }
 
 
-                        lastRow1Table = 4;
-                        var lawLimitList2 = mp.DescList[k].List.Where(item => new List<string>() { "a", "b" }.Contains(item.LawLimit.ToString())).ToList();
+                        limitRow = 4;
+                        var ultravioletMeasures = mp.DescList[k].List.Where(item => new List<string>() { "a", "b" }.Contains(item.LawLimit.ToString())).ToList();
                         // lista dei punti di misura che hanno come grandezza specifica a (altera la visione dei colori: rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.7) e b analisi del rischio del Blue Light Hazard (rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.8; normativa CEI EN 62471-5 del settembre 2015).
-                        if (lawLimitList2.Count > 0)
+                        if (ultravioletMeasures.Count > 0)
                         {
-                            var graphsListForPoint1 = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Irradianza", "Spettro Pesato - Sλ", "Conteggi" }.Contains(item.GraphType.ToString())).ToList();
+                            var irradianceGraphs = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Irradianza", "Spettro Pesato - Sλ", "Conteggi" }.Contains(item.GraphType.ToString())).ToList();
 
 
-                            var t5 = document.AddTable(lawLimitList2.Count * 2 + 4, 8);
+                            var ultravioletTable = document.AddTable(ultravioletMeasures.Count * 2 + 4, 8);
 
-                            t5.Alignment = Novacode.Alignment.center;
-                            t5.SetColumnWidth(0, (800));
-                            t5.SetColumnWidth(1, (600));
-                            t5.SetColumnWidth(2, (400));
-                            t5.SetColumnWidth(3, (1100));
-                            t5.SetColumnWidth(4, (1100));
-                            t5.SetColumnWidth(5, (600));
-                            t5.SetColumnWidth(6, (500));
-                            t5.SetColumnWidth(7, (400));
+                            ultravioletTable.Alignment = Novacode.Alignment.center;
+                            ultravioletTable.SetColumnWidth(0, (800));
+                            ultravioletTable.SetColumnWidth(1, (600));
+                            ultravioletTable.SetColumnWidth(2, (400));
+                            ultravioletTable.SetColumnWidth(3, (1100));
+                            ultravioletTable.SetColumnWidth(4, (1100));
+                            ultravioletTable.SetColumnWidth(5, (600));
+                            ultravioletTable.SetColumnWidth(6, (500));
+                            ultravioletTable.SetColumnWidth(7, (400));
 
-                            MergeAndFormatCells(t5.Rows[0], 0, 7);
-                            MergeAndFormatCells(t5.Rows[1], 0, 7);
-                            MergeAndFormatCells(t5.Rows[3], 0, 7);
+                            MergeAndFormatCells(ultravioletTable.Rows[0], 0, 7);
+                            MergeAndFormatCells(ultravioletTable.Rows[1], 0, 7);
+                            MergeAndFormatCells(ultravioletTable.Rows[3], 0, 7);
 
-                            SetCellProperties(t5.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(t5.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t5.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
                     
-                            SetCellProperties(t5.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", "#D9D9D9", true, margins, "center");
 
-                            for (var j = 0; j < lawLimitList2.Count; j++)
+                            for (var j = 0; j < ultravioletMeasures.Count; j++)
                             {
-                                var lawLimit = lawLimitList2[j].LawLimit.ToString();
-                                var range = GetPointFields(lawLimitList2[j].LawLimit);
+                                var lawLimit = ultravioletMeasures[j].LawLimit.ToString();
+                                var pointFields = GetPointFields(ultravioletMeasures[j].LawLimit);
 
-                                t5.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
-                                t5.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
-                                t5.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
-                                t5.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
-                                t5.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
-                                t5.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
+                                ultravioletTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
+                                ultravioletTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
+                                ultravioletTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
+                                ultravioletTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
+                                ultravioletTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
+                                ultravioletTable.MergeCellsInColumn(7, limitRow, limitRow + 1);
 
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList2[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[1], lawLimitList2[j].Time + " " + lawLimitList2[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[3], range.Irradiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], lawLimitList2[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[4], range.Radiance, 8, "", "", false, margins, "center");                            
-                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], lawLimitList2[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", lawLimitList2[j].CountsValue);
-                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[5], lawLimitList2[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[5], " J/m^2", 8, "", "", false, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{ultravioletMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[1], ultravioletMeasures[j].Time + " " + ultravioletMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[3], ultravioletMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                            
+                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[4], ultravioletMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", ultravioletMeasures[j].CountsValue);
+                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[5], ultravioletMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[5], " J/m^2", 8, "", "", false, margins, "center");
 
-                                string outcome = "";
-                                string outcomeColor = "";
-                                if (lawLimitList2[j].Outcome || lawLimitList2[j].CountsValue)
+                                string outcome;
+                                string outcomeColor;
+                                if (ultravioletMeasures[j].Outcome || ultravioletMeasures[j].CountsValue)
                                 {
                                     outcome = "POSITIVO";
-                                    if (lawLimitList2[j].CountsValue)
+                                    if (ultravioletMeasures[j].CountsValue)
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
@@ -599,61 +598,60 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = "#C00000";
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
-                                    if (lawLimitList2[j].TimeLimit == null)
+                                    if (ultravioletMeasures[j].TimeLimit == null)
                                     {
                                         _conclusions.Add("Tempo massimo di esposizione senza DPI: N/A");
                                     }
                                     else
                                     {
-                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + lawLimitList2[j].TimeLimit);
+                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + ultravioletMeasures[j].TimeLimit);
                                     }
 
                                 }
-                                SetCellProperties(t5.Rows[lastRow1Table].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
-                                if (!lawLimitList2[j].CountsValue)
+                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
+                                if (!ultravioletMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(t5.Rows[lastRow1Table].Cells[7], lawLimitList2[j]?.TimeLimit?.ToString(), 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(ultravioletTable.Rows[limitRow].Cells[7], ultravioletMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
 
                               
-                                lastRow1Table = lastRow1Table + 2;
+                                limitRow = limitRow + 2;
                             }
-                            lastMP.InsertTableBeforeSelf(t5).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(ultravioletTable).AutoFit = Novacode.AutoFit.Window;
 
-                            if (graphsListForPoint1.Count > 0)
+                            if (irradianceGraphs.Count > 0)
                             {
-                                int graphsListRow1 = 0;
-                                int countGraphs1 = 0;
-                                countGraphs1 = graphsListForPoint1.Count;
-                                if (countGraphs1 > 0)
+                                int graphRows = 0;
+                                int graphCount = irradianceGraphs.Count;
+                                if (graphCount > 0)
                                 {
-                                    graphsListRow1 = (int)Math.Ceiling(countGraphs1 / 2d) * 2 + 1;
+                                    graphRows = (int)Math.Ceiling(graphCount / 2d) * 2 + 1;
                                 }
 
-                                var t50 = document.AddTable(graphsListRow1, 2);
-                                t50.Alignment = Novacode.Alignment.center;
-                                t50.SetColumnWidth(0, (2750));
-                                t50.SetColumnWidth(1, (2750));
-                                MergeAndFormatCells(t50.Rows[0], 0, 1);
+                                var irradianceGraphsTable = document.AddTable(graphRows, 2);
+                                irradianceGraphsTable.Alignment = Novacode.Alignment.center;
+                                irradianceGraphsTable.SetColumnWidth(0, (2750));
+                                irradianceGraphsTable.SetColumnWidth(1, (2750));
+                                MergeAndFormatCells(irradianceGraphsTable.Rows[0], 0, 1);
 
-                                SetCellProperties(t50.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", "#D9D9D9", true, margins, "center");
+                                SetCellProperties(irradianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", "#D9D9D9", true, margins, "center");
 
-                                int rowIndex50 = 1;
-                                int colIndex50 = 0;
+                                int rowIndex = 1;
+                                int colIndex = 0;
 
-                                for (var i50 = 0; i50 < graphsListForPoint1.Count; i50++)
+                                for (var graphIndex = 0; graphIndex < irradianceGraphs.Count; graphIndex++)
                                 {
-                                    var loc = graphsListForPoint1[i50].Location;
-                                    var graphTitle = graphsListForPoint1[i50].GraphType == "Irradianza" ? "IRRADIANZA SPETTRALE MISURATA" : graphsListForPoint1[i50].GraphType.ToUpper();
-                                    SetCellProperties(t50.Rows[rowIndex50].Cells[colIndex50], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
+                                    var loc = irradianceGraphs[graphIndex].Location;
+                                    var graphTitle = irradianceGraphs[graphIndex].GraphType == "Irradianza" ? "IRRADIANZA SPETTRALE MISURATA" : irradianceGraphs[graphIndex].GraphType.ToUpper();
+                                    SetCellProperties(irradianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
 
                                     Novacode.Picture photo;
                                     
                                     try
                                     {
-                                        photo = PicFromFile(graphsListForPoint1[i50].Location, document);
+                                        photo = PicFromFile(irradianceGraphs[graphIndex].Location, document);
                                     }
                                     catch (Exception)
                                     {
@@ -662,26 +660,26 @@ namespace PelnoDor.Models
                                     
                                     photo.Width = photo.Width * 200 / photo.Height;
                                     photo.Height = 200;
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].Paragraphs.First().AppendPicture(photo);
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
 
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].VerticalAlignment = Novacode.VerticalAlignment.Center;
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].MarginTop = 5;
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].MarginLeft = 5;
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].MarginRight = 5;
-                                    t50.Rows[rowIndex50 + 1].Cells[colIndex50].MarginBottom = 5;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
                                     GC.Collect();
                                     GC.WaitForPendingFinalizers();
 
-                                    colIndex50 += 1;
-                                    if (colIndex50 > 1)
+                                    colIndex += 1;
+                                    if (colIndex > 1)
                                     {
-                                        colIndex50 = 0;
-                                        rowIndex50 += 2;
+                                        colIndex = 0;
+                                        rowIndex += 2;
                                     }
                                 }
 
-                                lastMP.InsertTableBeforeSelf(t50).AutoFit = Novacode.AutoFit.Window;
+                                lastMP.InsertTableBeforeSelf(irradianceGraphsTable).AutoFit = Novacode.AutoFit.Window;
 
                             }
 
@@ -689,69 +687,69 @@ namespace PelnoDor.Models
                             lastMP.InsertParagraphBeforeSelf(string.Empty).InsertPageBreakAfterSelf();
                         }
 
-                        lastRow1Table = 4;
-                        var lawLimitList3 = mp.DescList[k].List.Where(item => new List<string>() { "c", "d", "g", "j" }.Contains(item.LawLimit.ToString())).ToList();
+                        limitRow = 4;
+                        var radianceMeasures = mp.DescList[k].List.Where(item => new List<string>() { "c", "d", "g", "j" }.Contains(item.LawLimit.ToString())).ToList();
                         // lista dei punti di misura che hanno come grandezza specifica c (rischio per l’occhio: UV-A 315÷400 nm A, lunghezza d’onda 315÷400 nm, 300÷3000 s; rischio per l’occhio: infrarosso non focalizzato 780÷3000 nm C), d (rischio per l’occhio: infrarosso focalizzato 770÷1400 nm D; rischio per l’occhio e la cute: da 180 a 3000 nm B), g (analisi del rischio Blue Light Hazard rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.8; normativa CEI EN 62471-5 del settembre 2015) e j (rischio per l’occhio ELI).    
-                        if (lawLimitList3.Count > 0)
+                        if (radianceMeasures.Count > 0)
                         {
 
-                            var graphsListForPoint2 = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Radianza", "Spettro Pesato - Bλ", "Spettro Pesato - Rλ 'g'", "Spettro Pesato - Rλ 'j'" }.Contains(item.GraphType.ToString())).ToList();
+                            var radianceGraphs = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Radianza", "Spettro Pesato - Bλ", "Spettro Pesato - Rλ 'g'", "Spettro Pesato - Rλ 'j'" }.Contains(item.GraphType.ToString())).ToList();
 
-                            var t6 = document.AddTable(4 + lawLimitList3.Count * 2, 7);
+                            var radianceTable = document.AddTable(4 + radianceMeasures.Count * 2, 7);
 
-                            t6.Alignment = Novacode.Alignment.center;
-                            t6.SetColumnWidth(0, (800));
-                            t6.SetColumnWidth(1, (800));
-                            t6.SetColumnWidth(2, (500));
-                            t6.SetColumnWidth(3, (1600));
-                            t6.SetColumnWidth(4, (700));
-                            t6.SetColumnWidth(5, (700));
-                            t6.SetColumnWidth(6, (400));
+                            radianceTable.Alignment = Novacode.Alignment.center;
+                            radianceTable.SetColumnWidth(0, (800));
+                            radianceTable.SetColumnWidth(1, (800));
+                            radianceTable.SetColumnWidth(2, (500));
+                            radianceTable.SetColumnWidth(3, (1600));
+                            radianceTable.SetColumnWidth(4, (700));
+                            radianceTable.SetColumnWidth(5, (700));
+                            radianceTable.SetColumnWidth(6, (400));
 
-                            MergeAndFormatCells(t6.Rows[0], 0, 6);
-                            MergeAndFormatCells(t6.Rows[1], 0, 6);
-                            MergeAndFormatCells(t6.Rows[3], 0, 6);
+                            MergeAndFormatCells(radianceTable.Rows[0], 0, 6);
+                            MergeAndFormatCells(radianceTable.Rows[1], 0, 6);
+                            MergeAndFormatCells(radianceTable.Rows[3], 0, 6);
 
-                            SetCellProperties(t6.Rows[0].Cells[0], "RADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(t6.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[5], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(t6.Rows[2].Cells[6], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[0].Cells[0], "RADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[5], "Esito", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[6], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
                             
-                            SetCellProperties(t6.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", "#D9D9D9", true, margins, "center");
 
-                            for (var j = 0; j < lawLimitList3.Count; j++)
+                            for (var j = 0; j < radianceMeasures.Count; j++)
                             {
-                                var lawLimit = lawLimitList3[j].LawLimit.ToString();
-                                var range = GetPointFields(lawLimitList3[j].LawLimit);
+                                var lawLimit = radianceMeasures[j].LawLimit.ToString();
+                                var pointFields = GetPointFields(radianceMeasures[j].LawLimit);
 
-                                t6.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
-                                t6.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
-                                t6.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
-                                t6.MergeCellsInColumn(4, lastRow1Table, lastRow1Table + 1);
-                                t6.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
-                                t6.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
+                                radianceTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
+                                radianceTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
+                                radianceTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
+                                radianceTable.MergeCellsInColumn(4, limitRow, limitRow + 1);
+                                radianceTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
+                                radianceTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
 
 
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{range.PointDescription}\n{lawLimitList3[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[1], lawLimitList3[j].Time + " " + lawLimitList3[j].UnitTime, 9, "", "", true, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[2], range.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[3], range.Radiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], lawLimitList3[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], " W/sr·m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{radianceMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[1], radianceMeasures[j].Time + " " + radianceMeasures[j].UnitTime, 9, "", "", true, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[3], pointFields.Radiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow + 1].Cells[3], radianceMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(radianceTable.Rows[limitRow + 1].Cells[3], " W/sr·m^2", 9, "", "", false, margins, "center");
 
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[4], lawLimitList3[j].LimitValue.ToString(), 8, "", "", true, margins, "center", lawLimitList3[j].CountsValue);
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[4], " W/sr·m^2", 8, "", "", false, margins, "center");
-                                string outcome = "";
-                                string outcomeColor = "";
-                                if (lawLimitList3[j].Outcome || lawLimitList3[j].CountsValue)
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[4], radianceMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center", radianceMeasures[j].CountsValue);
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[4], " W/sr·m^2", 8, "", "", false, margins, "center");
+                                string outcome;
+                                string outcomeColor;
+                                if (radianceMeasures[j].Outcome || radianceMeasures[j].CountsValue)
                                 {
                                     outcome = "POSITIVO";
-                                    if (lawLimitList3[j].CountsValue)
+                                    if (radianceMeasures[j].CountsValue)
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
@@ -762,64 +760,63 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = "#C00000";
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
-                                    if (lawLimitList3[j].TimeLimit == null)
+                                    if (radianceMeasures[j].TimeLimit == null)
                                     {
                                         _conclusions.Add("Tempo massimo di esposizione senza DPI: N/A");
                                     }
                                     else
                                     {
-                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + lawLimitList3[j].TimeLimit);
+                                        _conclusions.Add("Tempo massimo di esposizione senza DPI: " + radianceMeasures[j].TimeLimit);
                                     }
 
 
                                 }
-                                SetCellProperties(t6.Rows[lastRow1Table].Cells[5], outcome, 8, outcomeColor, "", true, margins, "center");
-                                if (!lawLimitList3[j].CountsValue)
+                                SetCellProperties(radianceTable.Rows[limitRow].Cells[5], outcome, 8, outcomeColor, "", true, margins, "center");
+                                if (!radianceMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(t6.Rows[lastRow1Table].Cells[6], lawLimitList3[j]?.TimeLimit?.ToString(), 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(radianceTable.Rows[limitRow].Cells[6], radianceMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
                                 
-                                lastRow1Table = lastRow1Table + 2;
+                                limitRow = limitRow + 2;
                             }
 
 
-                            lastMP.InsertTableBeforeSelf(t6).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(radianceTable).AutoFit = Novacode.AutoFit.Window;
 
-                            if (graphsListForPoint2.Count > 0)
+                            if (radianceGraphs.Count > 0)
                             {
-                                int graphsListCount2 = 0;
-                                int countGraphs2 = 0;
-                                countGraphs2 = graphsListForPoint2.Count;
-                                if (countGraphs2 > 0)
+                                int graphRows = 0;
+                                int graphCount = radianceGraphs.Count;
+                                if (graphCount > 0)
                                 {
-                                    graphsListCount2 = (int)Math.Ceiling(countGraphs2 / 2d) * 2 + 1;
+                                    graphRows = (int)Math.Ceiling(graphCount / 2d) * 2 + 1;
                                 }
 
-                                var t60 = document.AddTable(graphsListCount2, 2);
-                                t60.Alignment = Novacode.Alignment.center;
-                                t60.SetColumnWidth(0, (2750));
-                                t60.SetColumnWidth(1, (2750));
-                                MergeAndFormatCells(t60.Rows[0], 0, 1);
+                                var radianceGraphsTable = document.AddTable(graphRows, 2);
+                                radianceGraphsTable.Alignment = Novacode.Alignment.center;
+                                radianceGraphsTable.SetColumnWidth(0, (2750));
+                                radianceGraphsTable.SetColumnWidth(1, (2750));
+                                MergeAndFormatCells(radianceGraphsTable.Rows[0], 0, 1);
 
-                                SetCellProperties(t60.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", "#D9D9D9", true, margins, "center");
+                                SetCellProperties(radianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", "#D9D9D9", true, margins, "center");
 
-                                int rowIndex60 = 1;
-                                int colIndex60 = 0;
+                                int rowIndex = 1;
+                                int colIndex = 0;
 
-                                for (var i60 = 0; i60 < graphsListForPoint2.Count; i60++)
+                                for (var graphIndex = 0; graphIndex < radianceGraphs.Count; graphIndex++)
                                 {
-                                    var loc = graphsListForPoint2[i60].Location;
-                                    var graphTitle = graphsListForPoint2[i60].GraphType == "Radianza" ? "RADIANZA SPETTRALE MISURATA" : graphsListForPoint2[i60].GraphType.ToUpper();
-                                    SetCellProperties(t60.Rows[rowIndex60].Cells[colIndex60], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
+                                    var loc = radianceGraphs[graphIndex].Location;
+                                    var graphTitle = radianceGraphs[graphIndex].GraphType == "Radianza" ? "RADIANZA SPETTRALE MISURATA" : radianceGraphs[graphIndex].GraphType.ToUpper();
+                                    SetCellProperties(radianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
 
 
                                     Novacode.Picture photo;
 
                                     try
                                     {
-                                        photo = PicFromFile(graphsListForPoint2[i60].Location, document);
+                                        photo = PicFromFile(radianceGraphs[graphIndex].Location, document);
                                     }
                                     catch (Exception)
                                     {
@@ -828,26 +825,26 @@ namespace PelnoDor.Models
 
                                     photo.Width = photo.Width * 200 / photo.Height;
                                     photo.Height = 200;
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].Paragraphs.First().AppendPicture(photo);
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
 
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].VerticalAlignment = Novacode.VerticalAlignment.Center;
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].MarginTop = 5;
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].MarginLeft = 5;
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].MarginRight = 5;
-                                    t60.Rows[rowIndex60 + 1].Cells[colIndex60].MarginBottom = 5;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
                                     GC.Collect();
                                     GC.WaitForPendingFinalizers();
 
-                                    colIndex60 += 1;
-                                    if (colIndex60 > 1)
+                                    colIndex += 1;
+                                    if (colIndex > 1)
                                     {
-                                        colIndex60 = 0;
-                                        rowIndex60 += 2;
+                                        colIndex = 0;
+                                        rowIndex += 2;
                                     }
                                 }
 
-                                lastMP.InsertTableBeforeSelf(t60).AutoFit = Novacode.AutoFit.Window;
+                                lastMP.InsertTableBeforeSelf(radianceGraphsTable).AutoFit = Novacode.AutoFit.Window;
 
                             }
 
@@ -866,37 +863,37 @@ namespace PelnoDor.Models
 
                 lastMP.InsertParagraphBeforeSelf(string.Empty);
 
-                var t7 = document.AddTable(5, 4);
+                var riskTable = document.AddTable(5, 4);
 
-                int[] margins3 = new int[]
+                int[] riskTableMargins = new int[]
                 {
                 5,
                 5
                 };
 
-                t7.Alignment = Novacode.Alignment.center;
-                t7.SetColumnWidth(0, (1700));
-                t7.SetColumnWidth(1, (1000));
-                t7.SetColumnWidth(2, (1400));
-                t7.SetColumnWidth(3, (1400));
-                MergeAndFormatCells(t7.Rows[0], 0, 3);
-                t7.MergeCellsInColumn(0, 2, 4);
+                riskTable.Alignment = Novacode.Alignment.center;
+                riskTable.SetColumnWidth(0, (1700));
+                riskTable.SetColumnWidth(1, (1000));
+                riskTable.SetColumnWidth(2, (1400));
+                riskTable.SetColumnWidth(3, (1400));
+                MergeAndFormatCells(riskTable.Rows[0], 0, 3);
+                riskTable.MergeCellsInColumn(0, 2, 4);
 
                 lastMP.InsertParagraphBeforeSelf("Indice di rischio per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
 
-                SetCellProperties(t7.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", "#D9D9D9", true, margins3, "center");
-                SetCellProperties(t7.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", "#F2F2F2", false, margins3, "center");
-                SetCellProperties(t7.Rows[1].Cells[1], "RANGE", 10, "", "#F2F2F2", false, margins3, "center");
-                SetCellProperties(t7.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, margins3, "center");
-                SetCellProperties(t7.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, margins3, "center");
+                SetCellProperties(riskTable.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", "#D9D9D9", true, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[1], "RANGE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
                 
-                SetCellProperties(t7.Rows[2].Cells[0], string.Join("\n", list[i].SelectedJobDescription.Values.Select(v => v.Name)), 10, "", "", true, margins3, "left");
-                SetCellProperties(t7.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", "#F2F2F2", false, margins3, "center");
-                SetCellProperties(t7.Rows[3].Cells[1], "VISIBILE", 9, "", "#F2F2F2", false, margins3, "center");
-                SetCellProperties(t7.Rows[4].Cells[1], "INFRAROSSO", 9, "", "#F2F2F2", false, margins3, "center");
+                SetCellProperties(riskTable.Rows[2].Cells[0], string.Join("\n", list[i].SelectedJobDescription.Values.Select(v => v.Name)), 10, "", "", true, riskTableMargins, "left");
+                SetCellProperties(riskTable.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[3].Cells[1], "VISIBILE", 9, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[4].Cells[1], "INFRAROSSO", 9, "", "#F2F2F2", false, riskTableMargins, "center");
                
-                lastMP.InsertTableBeforeSelf(t7).AutoFit = Novacode.AutoFit.Window;
+                lastMP.InsertTableBeforeSelf(riskTable).AutoFit = Novacode.AutoFit.Window;
                 lastMP.InsertParagraphBeforeSelf(string.Empty);
 
                 // ----------------------------------------------------------------------------------
@@ -905,53 +902,53 @@ namespace PelnoDor.Models
 
                 lastMP.InsertParagraphBeforeSelf("Misure programmate per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
-            var t8 = document.AddTable(12, 2);
+            var actionPlanTable = document.AddTable(12, 2);
 
-            int[] margins4 = new int[]
+            int[] actionPlanMargins = new int[]
             {
             5,
             5
             };
 
-            t8.Alignment = Novacode.Alignment.center;
-            t8.SetColumnWidth(0, (2000));
-            t8.SetColumnWidth(1, (3500));
+            actionPlanTable.Alignment = Novacode.Alignment.center;
+            actionPlanTable.SetColumnWidth(0, (2000));
+            actionPlanTable.SetColumnWidth(1, (3500));
 
-            MergeAndFormatCells(t8.Rows[0], 0, 1);
-            MergeAndFormatCells(t8.Rows[1], 0, 1);
+            MergeAndFormatCells(actionPlanTable.Rows[0], 0, 1);
+            MergeAndFormatCells(actionPlanTable.Rows[1], 0, 1);
 
-            t8.MergeCellsInColumn(0, 5, 8);
+            actionPlanTable.MergeCellsInColumn(0, 5, 8);
 
 
 
-            SetCellProperties(t8.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", "#D9D9D9", true, margins4, "center");
-            SetCellProperties(t8.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", "#F2F2F2", true, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", "#D9D9D9", true, actionPlanMargins, "center");
+            SetCellProperties(actionPlanTable.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", "#F2F2F2", true, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[2].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[2].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[3].Cells[0], "SEGNALETICA", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[3].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[3].Cells[0], "SEGNALETICA", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[3].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[4].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[4].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[5].Cells[1], "OCCHI", 10, "", "#F2F2F2", false, margins4, "left");
-            SetCellProperties(t8.Rows[6].Cells[1], "", 10, "", "", false, margins4, "left");
-            SetCellProperties(t8.Rows[7].Cells[1], "CUTE", 10, "", "#F2F2F2", false, margins4, "left");
-            SetCellProperties(t8.Rows[8].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[5].Cells[1], "OCCHI", 10, "", "#F2F2F2", false, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[6].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[7].Cells[1], "CUTE", 10, "", "#F2F2F2", false, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[8].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[9].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[9].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[10].Cells[0], "DIVIETI", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[10].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[10].Cells[0], "DIVIETI", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[10].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(t8.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", "#F2F2F2", true, margins4, "left");
-            SetCellProperties(t8.Rows[11].Cells[1], "", 10, "", "", false, margins4, "left");
+            SetCellProperties(actionPlanTable.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[11].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            lastMP.InsertTableBeforeSelf(t8).AutoFit = Novacode.AutoFit.Window;
+            lastMP.InsertTableBeforeSelf(actionPlanTable).AutoFit = Novacode.AutoFit.Window;
 
             lastMP.InsertParagraphBeforeSelf(string.Empty);
 
