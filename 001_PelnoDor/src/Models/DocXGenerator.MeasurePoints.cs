@@ -111,11 +111,11 @@ namespace PelnoDor.Models
 
                 // Set the properties for each cell in the table
                 // Subheader for Punto di Misura
-                SetCellProperties(t.Rows[0].Cells[0], "DETTAGLIO DEL PUNTO MISURATO", 11, "#ffffff", "#000000", true, margins, "center");
+                SetCellProperties(t.Rows[0].Cells[0], "DETTAGLIO DEL PUNTO MISURATO", 11, GlobalConstants.White, "#000000", true, margins, "center");
 
                 // Sub headers
-                SetCellProperties(t.Rows[1].Cells[0], "CARATTERISTICHE DELLA SORGENTE", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(t.Rows[1].Cells[1], "CARATTERISTICHE DELLA MISURA", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(t.Rows[1].Cells[0], "CARATTERISTICHE DELLA SORGENTE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(t.Rows[1].Cells[1], "CARATTERISTICHE DELLA MISURA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                 // First line of the subtable
                 SetCellProperties(t.Rows[2].Cells[0], "REPARTO", 9, "", "", true, margins, "left");
@@ -221,7 +221,7 @@ namespace PelnoDor.Models
                 SetCellProperties(t.Rows[9].Cells[3], "", 9, "", "", false, margins, "left");
 
                 // Header line for the "DJP..." segnalations                
-                SetCellProperties(t.Rows[10].Cells[0], "STATO DI FATTO AL MOMENTO DEL SOPRALLUOGO", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(t.Rows[10].Cells[0], "STATO DI FATTO AL MOMENTO DEL SOPRALLUOGO", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                 // Subheader for the past and actual safety measures
                 SetCellProperties(t.Rows[11].Cells[0], "SEGNALETICA", 9, "", "", true, margins, "left");
@@ -231,15 +231,15 @@ namespace PelnoDor.Models
                 SetCellProperties(t.Rows[12].Cells[0], "D.P.I./D.P.C.", 9, "", "", true, margins, "left");
 
                 // First DPI row
-                SetCellProperties(t.Rows[12].Cells[1], "DPI-OCCHI", 9, "", "#F2F2F2", true, margins, "left");
+                SetCellProperties(t.Rows[12].Cells[1], "DPI-OCCHI", 9, "", GlobalConstants.LightGrey242, true, margins, "left");
                 SetCellProperties(t.Rows[13].Cells[1], "", 9, "", "", false, margins, "left");
 
                 // Second DPI row
-                SetCellProperties(t.Rows[14].Cells[1], "DPI-CUTE", 9, "", "#F2F2F2", true, margins, "left");
+                SetCellProperties(t.Rows[14].Cells[1], "DPI-CUTE", 9, "", GlobalConstants.LightGrey242, true, margins, "left");
                 SetCellProperties(t.Rows[15].Cells[1], "", 9, "", "", false, margins, "left");
 
                 // Third DPI row
-                SetCellProperties(t.Rows[16].Cells[1], "DPC", 9, "", "#F2F2F2", true, margins, "left");
+                SetCellProperties(t.Rows[16].Cells[1], "DPC", 9, "", GlobalConstants.LightGrey242, true, margins, "left");
                 SetCellProperties(t.Rows[17].Cells[1], "", 9, "", "", false, margins, "left");
 
                 // Last side subheader
@@ -247,7 +247,7 @@ namespace PelnoDor.Models
                 SetCellProperties(t.Rows[18].Cells[1], "Niente da segnalare", 9, "", "", false, margins, "left");
 
                 // Last header for the method
-                SetCellProperties(t.Rows[19].Cells[0], "METODOLOGIA E DESCRIZIONE DELLA MISURA", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(t.Rows[19].Cells[0], "METODOLOGIA E DESCRIZIONE DELLA MISURA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                 // Description of the measurement
                 SetCellProperties(t.Rows[20].Cells[0], "La sorgente analizzata emette radiazione laser COERENTE.\nLe considerazioni che seguono si riferiscono esclusivamente alla valutazione relativa agli effetti provocati dalla\nradiazione ottica INCOERENTE che si genera dall’incidenza dal fascio laser sulla superficie.\nPer la valutazione dei rischi specifici derivanti dai laser, si rimanda al paragrafo “9 - ROA COERENTI” del presente\ndocumento.\nLa strumentazione utilizzata per le misurazioni è lo SPETTRORADIOMETRO.\nIn funzione dei tempi di esposizione dichiarati di procede alla verifica dei limiti “a”, “b”, “c”, “g”, “j”\ndi cui al Titolo VIII, Capo V del D.Lgs 81/2008", 9, "", "", true, margins, "left");
@@ -293,7 +293,7 @@ namespace PelnoDor.Models
                     MergeAndFormatCells(photosTable.Rows[photoRow * 2 + 2], 0, 1);
 
 
-                    SetCellProperties(photosTable.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", "#D9D9D9", true, margins, "center");
+                    SetCellProperties(photosTable.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                     var photoList = new ObservableCollection<Photo>();
 
@@ -340,7 +340,7 @@ namespace PelnoDor.Models
                             titleText1 += ((char)('a' + arcIndex)).ToString() + " - " + mp.DescList[arcIndex].Description;
                         }
 
-                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], titleText1, 10, "", "#F2F2F2", true, margins, "center");
+                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], titleText1, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
                         if (loc != null & loc != "")
                         {
@@ -374,7 +374,7 @@ namespace PelnoDor.Models
                         titleIndex += 1;
                     }
 
-                    SetCellProperties(photosTable.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", "#D9D9D9", true, margins, "left");
+                    SetCellProperties(photosTable.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", GlobalConstants.LightGrey217, true, margins, "left");
                     SetCellProperties(photosTable.Rows[photoRow * 2 + 2].Cells[0], mp.Note, 11, "", "", false, margins, "left");
 
                     lastMP.InsertTableBeforeSelf(photosTable).AutoFit = Novacode.AutoFit.Window;
@@ -408,7 +408,7 @@ namespace PelnoDor.Models
                         var posPlace = document.AddTable(1, 1);
                         posPlace.Alignment = Novacode.Alignment.center;
                         posPlace.SetColumnWidth(0, 5500);
-                        SetCellProperties(posPlace.Rows[0].Cells[0], $"SCHEDA {i + 1}{(char)('a' + k)} - {descPost}" + (distance >= 0 ? $" - {distance} {unitDis}" : ""), 11, "#ffcc66", "#7F7F7F", true, margins, "center");
+                        SetCellProperties(posPlace.Rows[0].Cells[0], $"SCHEDA {i + 1}{(char)('a' + k)} - {descPost}" + (distance >= 0 ? $" - {distance} {unitDis}" : ""), 11, "#ffcc66", GlobalConstants.DarkGrey127, true, margins, "center");
                         lastMP.InsertTableBeforeSelf(posPlace).AutoFit = Novacode.AutoFit.Window;
 
 
@@ -434,18 +434,18 @@ namespace PelnoDor.Models
                             MergeAndFormatCells(infraredTable.Rows[1], 0, 7);
                             MergeAndFormatCells(infraredTable.Rows[3], 0, 7);
 
-                            SetCellProperties(infraredTable.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(infraredTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(infraredTable.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                        
-                            SetCellProperties(infraredTable.Rows[3].Cells[0], "INFRAROSSO", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(infraredTable.Rows[3].Cells[0], "INFRAROSSO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < infraredMeasures.Count; j++)
                             {
@@ -487,12 +487,12 @@ namespace PelnoDor.Models
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
-                                    outcomeColor = "#008000";
+                                    outcomeColor = GlobalConstants.Success;
                                 }
                                 else
                                 {
                                     outcome = "NEGATIVO";
-                                    outcomeColor = "#C00000";
+                                    outcomeColor = GlobalConstants.Danger;
 
                                     _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
@@ -545,18 +545,18 @@ namespace PelnoDor.Models
                             MergeAndFormatCells(ultravioletTable.Rows[1], 0, 7);
                             MergeAndFormatCells(ultravioletTable.Rows[3], 0, 7);
 
-                            SetCellProperties(ultravioletTable.Rows[0].Cells[0], "IRRADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[6], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[7], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                     
-                            SetCellProperties(ultravioletTable.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(ultravioletTable.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < ultravioletMeasures.Count; j++)
                             {
@@ -591,12 +591,12 @@ namespace PelnoDor.Models
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
-                                    outcomeColor = "#008000";
+                                    outcomeColor = GlobalConstants.Success;
                                 }
                                 else
                                 {
                                     outcome = "NEGATIVO";
-                                    outcomeColor = "#C00000";
+                                    outcomeColor = GlobalConstants.Danger;
 
                                     _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
@@ -636,7 +636,7 @@ namespace PelnoDor.Models
                                 irradianceGraphsTable.SetColumnWidth(1, (2750));
                                 MergeAndFormatCells(irradianceGraphsTable.Rows[0], 0, 1);
 
-                                SetCellProperties(irradianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", "#D9D9D9", true, margins, "center");
+                                SetCellProperties(irradianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                                 int rowIndex = 1;
                                 int colIndex = 0;
@@ -645,7 +645,7 @@ namespace PelnoDor.Models
                                 {
                                     var loc = irradianceGraphs[graphIndex].Location;
                                     var graphTitle = irradianceGraphs[graphIndex].GraphType == "Irradianza" ? "IRRADIANZA SPETTRALE MISURATA" : irradianceGraphs[graphIndex].GraphType.ToUpper();
-                                    SetCellProperties(irradianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
+                                    SetCellProperties(irradianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
                                     Novacode.Picture photo;
                                     
@@ -710,17 +710,17 @@ namespace PelnoDor.Models
                             MergeAndFormatCells(radianceTable.Rows[1], 0, 6);
                             MergeAndFormatCells(radianceTable.Rows[3], 0, 6);
 
-                            SetCellProperties(radianceTable.Rows[0].Cells[0], "RADIANZA", 11, "#ffffff", "#7F7F7F", true, margins, "center");
-                            SetCellProperties(radianceTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", "#D9D9D9", true, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[2], "Curva Applicata", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[5], "Esito", 8, "", "#D9D9D9", false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[6], "Δt Limite", 8, "", "#D9D9D9", false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[0].Cells[0], "RADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[5], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(radianceTable.Rows[2].Cells[6], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                             
-                            SetCellProperties(radianceTable.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", "#D9D9D9", true, margins, "center");
+                            SetCellProperties(radianceTable.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < radianceMeasures.Count; j++)
                             {
@@ -753,12 +753,12 @@ namespace PelnoDor.Models
                                     {
                                         outcome += " Par. 8.1 Lettera 'b'";
                                     }
-                                    outcomeColor = "#008000";
+                                    outcomeColor = GlobalConstants.Success;
                                 }
                                 else
                                 {
                                     outcome = "NEGATIVO";
-                                    outcomeColor = "#C00000";
+                                    outcomeColor = GlobalConstants.Danger;
 
                                     _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
 
@@ -800,7 +800,7 @@ namespace PelnoDor.Models
                                 radianceGraphsTable.SetColumnWidth(1, (2750));
                                 MergeAndFormatCells(radianceGraphsTable.Rows[0], 0, 1);
 
-                                SetCellProperties(radianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", "#D9D9D9", true, margins, "center");
+                                SetCellProperties(radianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                                 int rowIndex = 1;
                                 int colIndex = 0;
@@ -809,7 +809,7 @@ namespace PelnoDor.Models
                                 {
                                     var loc = radianceGraphs[graphIndex].Location;
                                     var graphTitle = radianceGraphs[graphIndex].GraphType == "Radianza" ? "RADIANZA SPETTRALE MISURATA" : radianceGraphs[graphIndex].GraphType.ToUpper();
-                                    SetCellProperties(radianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", "#F2F2F2", true, margins, "center");
+                                    SetCellProperties(radianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
 
                                     Novacode.Picture photo;
@@ -882,16 +882,16 @@ namespace PelnoDor.Models
                 lastMP.InsertParagraphBeforeSelf("Indice di rischio per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
 
-                SetCellProperties(riskTable.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", "#D9D9D9", true, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[1], "RANGE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", GlobalConstants.LightGrey217, true, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[1], "RANGE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
                 
                 SetCellProperties(riskTable.Rows[2].Cells[0], string.Join("\n", list[i].SelectedJobDescription.Values.Select(v => v.Name)), 10, "", "", true, riskTableMargins, "left");
-                SetCellProperties(riskTable.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", "#F2F2F2", false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[3].Cells[1], "VISIBILE", 9, "", "#F2F2F2", false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[4].Cells[1], "INFRAROSSO", 9, "", "#F2F2F2", false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[3].Cells[1], "VISIBILE", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(riskTable.Rows[4].Cells[1], "INFRAROSSO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
                
                 lastMP.InsertTableBeforeSelf(riskTable).AutoFit = Novacode.AutoFit.Window;
                 lastMP.InsertParagraphBeforeSelf(string.Empty);
@@ -921,31 +921,31 @@ namespace PelnoDor.Models
 
 
 
-            SetCellProperties(actionPlanTable.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", "#D9D9D9", true, actionPlanMargins, "center");
-            SetCellProperties(actionPlanTable.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", GlobalConstants.LightGrey217, true, actionPlanMargins, "center");
+            SetCellProperties(actionPlanTable.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[2].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[3].Cells[0], "SEGNALETICA", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[3].Cells[0], "SEGNALETICA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[3].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[4].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[5].Cells[1], "OCCHI", 10, "", "#F2F2F2", false, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[5].Cells[1], "OCCHI", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[6].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[7].Cells[1], "CUTE", 10, "", "#F2F2F2", false, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[7].Cells[1], "CUTE", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[8].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[9].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[10].Cells[0], "DIVIETI", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[10].Cells[0], "DIVIETI", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[10].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", "#F2F2F2", true, actionPlanMargins, "left");
+            SetCellProperties(actionPlanTable.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
             SetCellProperties(actionPlanTable.Rows[11].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
             lastMP.InsertTableBeforeSelf(actionPlanTable).AutoFit = Novacode.AutoFit.Window;

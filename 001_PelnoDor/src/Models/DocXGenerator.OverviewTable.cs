@@ -1,4 +1,5 @@
 using Novacode;
+using PelnoDor.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -41,12 +42,12 @@ namespace PelnoDor.Models
             legendTable.SetColumnWidth(6, 315);
             legendTable.SetColumnWidth(7, 1736);
             int[] margin = { 5, 0 };
-            SetCellProperties(legendTable.Rows[0].Cells[0], "", 7, "", "#a9d18d", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[0], "", 7, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "left");
             SetCellProperties(legendTable.Rows[0].Cells[1], "Valore limite rispettato", 7, "", "", false, margin, "left");
 
-            SetCellProperties(legendTable.Rows[0].Cells[2], "", 7, "", "#ffcc66", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[2], "", 7, "", GlobalConstants.LegendTableCellWarningBackgroundColor, false, margin, "left");
             SetCellProperties(legendTable.Rows[0].Cells[3], "Possibile superamento data l’incertezza di misura", 7, "", "", false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[4], "", 7, "", "#c00000", false, margin, "left");
+            SetCellProperties(legendTable.Rows[0].Cells[4], "", 7, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "left");
             SetCellProperties(legendTable.Rows[0].Cells[5], "Valore limite superato", 7, "", "", false, margin, "left");
             SetCellProperties(legendTable.Rows[0].Cells[6], "n.a.", 7, "", "#afafaf", false, margin, "left");
             SetCellProperties(legendTable.Rows[0].Cells[7], "Limite non applicabile in funzione del tempo di esposizione o del tipo di radiazione ottica valutata", 7, "", "", false, margin, "left");
@@ -93,24 +94,24 @@ namespace PelnoDor.Models
                 overviewTable.MergeCellsInColumn(2, 0, 2);
 
 
-                SetCellProperties(overviewTable.Rows[0].Cells[0], "Punto", 7, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[2], "Distanza", 8, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[0], "Punto", 7, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[1], "DESCRIZIONE", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[2], "Distanza", 8, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
 
                 overviewTable.Rows[1].Cells[3].MarginTop = 5;
                 overviewTable.Rows[1].Cells[3].MarginBottom = 5;
 
 
-                SetCellProperties(overviewTable.Rows[1].Cells[3], "a", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[4], "b", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[5], "c", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[6], "d", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[7], "g", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[8], "j", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[9], "m", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[10], "n", 9, "", "#d9d9d9", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[11], "o", 9, "", "#d9d9d9", true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[3], "a", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[4], "b", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[5], "c", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[6], "d", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[7], "g", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[8], "j", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[9], "m", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[10], "n", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(overviewTable.Rows[1].Cells[11], "o", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
 
                 overviewTable.Rows[2].Cells[3].MarginTop = 5;
                 overviewTable.Rows[2].Cells[3].MarginBottom = 5;
@@ -199,7 +200,7 @@ namespace PelnoDor.Models
                                 string valueWithNewline = measure.FinalValueString.IndexOf('E') != -1 ? measure.FinalValueString.Insert(measure.FinalValueString.IndexOf('E'), "\n") : measure.FinalValueString;
                                 if (measure.Outcome || measure.CountsValue)
                                 {
-                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#a9d18d", false, margin, "center");
+                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "center");
                                     overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
 
 
@@ -211,7 +212,7 @@ namespace PelnoDor.Models
                                 }
                                 else
                                 {
-                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", "#c00000", false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
+                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
                                     overviewTable.Rows[rowCount].Cells[index].Paragraphs.First().Color(Color.White);
                                     overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
                                 }

@@ -8,6 +8,7 @@ using PelnoDor.DAL;
 using PelnoDor.DAL.DbModels;
 using PelnoDor.ViewModels;
 using PelnoDor.ViewModels.Handlers;
+using PelnoDor.Shared;
 using System.Reflection;
 using PelnoDor.Models;
 
@@ -57,16 +58,16 @@ namespace PelnoDor.Models
                               5, 5
                           };
 
-                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", "#D9D9D9", true, margins, "left", false);
-                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", "#D9D9D9", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
 
                           SetCellProperties(tab.Rows[0].Cells[1], device.Description, 9, "", "", true, margins, "left", false);
                           SetCellProperties(tab.Rows[1].Cells[1], device.Manufacturer, 9, "", "", false, margins, "left", false);

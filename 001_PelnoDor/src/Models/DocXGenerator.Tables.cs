@@ -2,6 +2,7 @@ using FastExcel;
 using Novacode;
 using OxyPlot;
 using OxyPlot.Axes;
+using PelnoDor.Shared;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Drawing;
@@ -48,16 +49,16 @@ namespace PelnoDor.Models
             t.MergeCellsInColumn(2, 0, 1);
             t.MergeCellsInColumn(3, 0, 1);
             t.MergeCellsInColumn(4, 0, 1);
-            SetCellProperties(t.Rows[0].Cells[0], "Punto di misura", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "REPARTO", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "SORGENTE", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[3], "TEMPO MAX DI ESPOSIZIONE SENZA DPI/DPC", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[4], "TIPO DI RADIAZIONE OTTICA & RANGE", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[5], "MISURE DI MIGLIORAMENTO DA ATTUARE", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[5], "SEGNALETICA", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[6], "DPI", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[7], "DPC", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[8], "AZIONI SPECIFICHE", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "Punto di misura", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "REPARTO", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "SORGENTE", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[3], "TEMPO MAX DI ESPOSIZIONE SENZA DPI/DPC", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[4], "TIPO DI RADIAZIONE OTTICA & RANGE", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[5], "MISURE DI MIGLIORAMENTO DA ATTUARE", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[5], "SEGNALETICA", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[6], "DPI", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[7], "DPC", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[8], "AZIONI SPECIFICHE", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
             var index = 1;
             var rowIndex = 2;
             foreach (var mp in list)
@@ -75,8 +76,8 @@ namespace PelnoDor.Models
                 SetCellProperties(t.Rows[rowIndex].Cells[2], $"{mp.BrandModel.ToUpper()}", 9, "", "", false, margins, "center", false);
                 SetCellProperties(t.Rows[rowIndex].Cells[4], $"Incoerente\n\r", 9, "", "", true, margins, "center", false);
                 SetCellProperties(t.Rows[rowIndex].Cells[4], $"{mp.WorkingFrequence.ToUpper()}", 9, "", "", false, margins, "center", false);
-                SetCellProperties(t.Rows[rowIndex].Cells[6], "OCCHI", 9, "", "#F2F2F2", true, margins, "center", false);
-                SetCellProperties(t.Rows[rowIndex + 1 ].Cells[6], "CUTE", 9, "", "#F2F2F2", true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex].Cells[6], "OCCHI", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
+                SetCellProperties(t.Rows[rowIndex + 1 ].Cells[6], "CUTE", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
                 index++;
                 rowIndex += 2;
             }
@@ -120,21 +121,21 @@ namespace PelnoDor.Models
             MergeAndFormatCells(t.Rows[1], 4, 6);
             t.MergeCellsInColumn(0, 1, 2);
             t.MergeCellsInColumn(1, 1, 2);
-            SetCellProperties(t.Rows[0].Cells[0], "TABELLA CONCLUSIVA - ROA INCOERENTI", 11, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[0], "Punto di misura", 9, "", "#F2F2F2", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[1], "REPARTO/\nSORGENTE", 9, "", "#F2F2F2", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[2], "SUPERAMENTO\nVLE", 9, "", "#F2F2F2", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[3], "SEGNALETICA", 9, "", "#F2F2F2", true, margins, "center", false);
-            SetCellProperties(t.Rows[1].Cells[4], "AZIONI DI MIGLIORAMENTO", 9, "", "#F2F2F2", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "TABELLA CONCLUSIVA - ROA INCOERENTI", 11, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[0], "Punto di misura", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[1], "REPARTO/\nSORGENTE", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[2], "SUPERAMENTO\nVLE", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[3], "SEGNALETICA", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
+            SetCellProperties(t.Rows[1].Cells[4], "AZIONI DI MIGLIORAMENTO", 9, "", GlobalConstants.LightGrey242, true, margins, "center", false);
 
-            SetCellProperties(t.Rows[2].Cells[2], "Si", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[3], "No", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[4], "Necessaria", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[5], "Consigliata", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[6], "Non necessaria", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[7], "Necessarie", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[8], "Consigliate", 8, "", "#F2F2F2", false, margins, "center", false);
-            SetCellProperties(t.Rows[2].Cells[9], "Non necessarie", 8, "", "#F2F2F2", false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[2], "Si", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[3], "No", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[4], "Necessaria", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[5], "Consigliata", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[6], "Non necessaria", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[7], "Necessarie", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[8], "Consigliate", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
+            SetCellProperties(t.Rows[2].Cells[9], "Non necessarie", 8, "", GlobalConstants.LightGrey242, false, margins, "center", false);
 
             var index = 1;
             var rowIndex = 3;
@@ -180,14 +181,14 @@ namespace PelnoDor.Models
             t.SetColumnWidth(5, 585);
             t.SetColumnWidth(6, 800);
             t.SetColumnWidth(7, 800);
-            SetCellProperties(t.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[5], "Lunghezze d'onda", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "Collocazione in azienda", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "Mansione", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[3], "Marca modello", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[4], "Numero di serie", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[5], "Lunghezze d'onda", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[6], "Motivo mancata misura", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", GlobalConstants.LightGrey217, true, margins, "center", false);
             if (count == 0)
             {
                 var row = t.Rows[1];
@@ -252,9 +253,9 @@ namespace PelnoDor.Models
             t.SetColumnWidth(0, 2150);
             t.SetColumnWidth(1, 1200);
             t.SetColumnWidth(2, 1650);
-            SetCellProperties(t.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, margins, "center", false);
-            SetCellProperties(t.Rows[0].Cells[2], "PUNTI DI MISURA", 11, "", "#D9D9D9", true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[0], "MANSIONE", 11, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[1], "DESCRIZIONE", 11, "", GlobalConstants.LightGrey217, true, margins, "center", false);
+            SetCellProperties(t.Rows[0].Cells[2], "PUNTI DI MISURA", 11, "", GlobalConstants.LightGrey217, true, margins, "center", false);
             var rowIndex = 1;
             foreach (var jd in jobDescriptionList)
             {
