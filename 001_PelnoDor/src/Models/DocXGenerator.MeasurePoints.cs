@@ -150,7 +150,7 @@ namespace PelnoDor.Models
                 SetCellProperties(t.Rows[4].Cells[0], "RANGE DI LUNGHEZZE D'ONDA", 9, "", "", true, margins, "left");
                 SetCellProperties(t.Rows[4].Cells[1], mp.WorkingFrequence, 9, "", "", false, margins, "left");
                 SetCellProperties(t.Rows[4].Cells[2], "TEMPO DI ESPOSIZIONE ALLA SORGENTE", 9, "", "", true, margins, "left");
-                string minmaxTimeExp = "";
+                string exposureTimes;
 
                 var listTimes = new List<string>();
 
@@ -172,9 +172,9 @@ namespace PelnoDor.Models
                     }
                     listTimes.AddRange(listAppoggio);
                 }              
-                minmaxTimeExp = (listTimes.Any() && mp.DescList.Count<4) ? string.Join("\n", listTimes.Distinct().ToList()) : $"Vedi dettaglio misure";
+                exposureTimes = (listTimes.Any() && mp.DescList.Count<4) ? string.Join("\n", listTimes.Distinct().ToList()) : $"Vedi dettaglio misure";
 
-                SetCellProperties(t.Rows[4].Cells[3], minmaxTimeExp, 9, "", "", false, margins, "left");
+                SetCellProperties(t.Rows[4].Cells[3], exposureTimes, 9, "", "", false, margins, "left");
 
                 // Fourth line of the subtable
                 SetCellProperties(t.Rows[5].Cells[0], "MARCA/MODELLO", 9, "", "", true, margins, "left");
@@ -334,13 +334,13 @@ namespace PelnoDor.Models
                         }
                         
                         // Aggiungi il titolo al rowIndex e colIndex corretti
-                        var titleText1 = "FOTO " + (i + 1) + "." + titleIndex + "\n" + (i + 1);
+                        var photoTitle = "FOTO " + (i + 1) + "." + titleIndex + "\n" + (i + 1);
                         if (arcIndex >= 0)
                         {
-                            titleText1 += ((char)('a' + arcIndex)).ToString() + " - " + mp.DescList[arcIndex].Description;
+                            photoTitle += ((char)('a' + arcIndex)).ToString() + " - " + mp.DescList[arcIndex].Description;
                         }
 
-                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], titleText1, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
+                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], photoTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
                         if (loc != null & loc != "")
                         {
