@@ -8,6 +8,7 @@ using PelnoDor.DAL;
 using PelnoDor.DAL.DbModels;
 using PelnoDor.ViewModels;
 using PelnoDor.ViewModels.Handlers;
+using PelnoDor.Shared;
 using System.Reflection;
 using PelnoDor.Models;
 
@@ -19,12 +20,12 @@ namespace PelnoDor.Models
         private void SetDevices(DocX doc)
         {
           
-            DevicesViewModel instance = new DevicesViewModel();
+            DevicesViewModel devicesViewModel = new DevicesViewModel();
 
 
-            if (instance.ROADevicesList.Count > 0 && instance.ROADevicesList.Any(d => d.ToUse))
+            if (devicesViewModel.ROADevicesList.Count > 0 && devicesViewModel.ROADevicesList.Any(d => d.ToUse))
             {
-                foreach (Device device in instance.ROADevicesList)
+                foreach (Device device in devicesViewModel.ROADevicesList)
                 {
                     if (device.ToUse)
                     {
@@ -52,32 +53,32 @@ namespace PelnoDor.Models
                           tab.Alignment = Alignment.both;
                           tab.Design = Novacode.TableDesign.TableGrid;
 
-                          int[] colsWidth = new int[]
+                          int[] margins = new int[]
                           {
                               5, 5
                           };
 
-                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", "#D9D9D9", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", "#D9D9D9", true, colsWidth, "left", false);
+                          SetCellProperties(tab.Rows[0].Cells[0], "Descrizione", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[1].Cells[0], "Costruttore", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[2].Cells[0], "Modello", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[3].Cells[0], "Numero di serie", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[4].Cells[0], "Data taratura", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[5].Cells[0], "Prossima taratura", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[6].Cells[0], "Range di misura\nIrradianza Spettrale", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[7].Cells[0], "Range di misura\nRadianza Spettrale", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[8].Cells[0], "Tolleranza strumento", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
+                          SetCellProperties(tab.Rows[9].Cells[0], "Angolo α", 9, "", GlobalConstants.LightGrey217, true, margins, "left", false);
 
-                          SetCellProperties(tab.Rows[0].Cells[1], device.Description, 9, "", "", true, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[1].Cells[1], device.Manufacturer, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[2].Cells[1], device.Model, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[3].Cells[1], device.SerialNumber, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[4].Cells[1], device.DateOfCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[5].Cells[1], device.DateOfNextCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[6].Cells[1], device.MeasureRangeFirst, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[7].Cells[1], device.MeasureRangeSecond, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[8].Cells[1], device.ToleranceFirst, 9, "", "", false, colsWidth, "left", false);
-                          SetCellProperties(tab.Rows[9].Cells[1], device.ToleranceSecond, 9, "", "", false, colsWidth, "left", false);
+                          SetCellProperties(tab.Rows[0].Cells[1], device.Description, 9, "", "", true, margins, "left", false);
+                          SetCellProperties(tab.Rows[1].Cells[1], device.Manufacturer, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[2].Cells[1], device.Model, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[3].Cells[1], device.SerialNumber, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[4].Cells[1], device.DateOfCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[5].Cells[1], device.DateOfNextCalibration.ToString("dd/MM/yyyy"), 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[6].Cells[1], device.MeasureRangeFirst, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[7].Cells[1], device.MeasureRangeSecond, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[8].Cells[1], device.ToleranceFirst, 9, "", "", false, margins, "left", false);
+                          SetCellProperties(tab.Rows[9].Cells[1], device.ToleranceSecond, 9, "", "", false, margins, "left", false);
 
                           tab.Alignment = Novacode.Alignment.center;
 
@@ -245,15 +246,15 @@ namespace PelnoDor.Models
 
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
                      
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc); 
+                            image = PicFromFile2(logoPath, doc); 
                         }
                         catch (Exception)
                         {
@@ -264,15 +265,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -284,15 +285,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -304,15 +305,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -324,15 +325,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -359,15 +360,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -379,15 +380,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -399,15 +400,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -419,15 +420,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -439,15 +440,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -475,15 +476,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -495,15 +496,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -515,15 +516,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -535,15 +536,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -555,15 +556,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String LogoStr;
+                        String logoPath;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else LogoStr = preferenceManager.LogoImageStr;
+                        else logoPath = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(LogoStr, doc);
+                            image = PicFromFile2(logoPath, doc);
                         }
                         catch (Exception)
                         {
@@ -586,15 +587,15 @@ namespace PelnoDor.Models
               
                 if (p.Text.Contains("Logoimagefirst"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -607,15 +608,15 @@ namespace PelnoDor.Models
                 else
                     if (p.Text.Contains("Logoimagesecond"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -629,15 +630,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagethird"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -648,15 +649,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefourth"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -667,15 +668,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefifth"))
                 {
-                    String LogoStr;
+                    String logoPath;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else LogoStr = preferenceManager.LogoImageStr;
+                    else logoPath = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(LogoStr, doc);
+                        image = PicFromFile2(logoPath, doc);
                     }
                     catch (Exception)
                     {
@@ -736,16 +737,16 @@ namespace PelnoDor.Models
 			object missing = Type.Missing;
 			object isVisible = true;
 			object readOnly = false;
-			object INP_WORD_DOC1 = input;
-			object OUT_WORD_DOC1 = output;
+			object inputFile = input;
+			object outputFile = output;
 			object oFormat = format;
 
 			try
 			{
-				Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref INP_WORD_DOC1, ref missing, ref readOnly, ref missing, ref missing, ref missing,
+				Microsoft.Office.Interop.Word._Document wordDoc = oWord.Documents.Open(ref inputFile, ref missing, ref readOnly, ref missing, ref missing, ref missing,
 						ref missing, ref missing, ref missing, ref missing, ref missing, ref isVisible, ref missing, ref missing, ref missing, ref missing);
 				wordDoc.Activate();
-				wordDoc.SaveAs(ref OUT_WORD_DOC1, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
+				wordDoc.SaveAs(ref outputFile, ref oFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
 					ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
 			}
 			finally
@@ -798,10 +799,10 @@ namespace PelnoDor.Models
 
     public class PointFields
     {
-            public string pointDescription { get; set; }
-            public string irradiance { get; set; }
-            public string radiance { get; set; }
-            public string appliedcurve { get; set; }
+            public string PointDescription { get; set; }
+            public string Irradiance { get; set; }
+            public string Radiance { get; set; }
+            public string AppliedCurve { get; set; }
 
     }
 }

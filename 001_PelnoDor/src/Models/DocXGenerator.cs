@@ -21,8 +21,8 @@ namespace PelnoDor.Models
     {
         private bool useDistance = true;
 		private string _planimetryImagePath;
-        private static readonly System.Drawing.FontFamily ff = new System.Drawing.FontFamily("Arial");
-        private System.Drawing.FontFamily ff1 = new System.Drawing.FontFamily("Segoe UI Symbol");
+        private static readonly System.Drawing.FontFamily arialFont = new System.Drawing.FontFamily("Arial");
+        private System.Drawing.FontFamily symbolFont = new System.Drawing.FontFamily("Segoe UI Symbol");
         private Novacode.Border blank = new Novacode.Border(BorderStyle.Tcbs_none, BorderSize.one, 1, System.Drawing.Color.Transparent);
         private ObservableCollection<Device> _devicesList = new ObservableCollection<Device>();
         private List<JobDescription> jobDescriptionList = new List<JobDescription>();
@@ -100,7 +100,7 @@ namespace PelnoDor.Models
 
             InsertConclusionTables(document, vm.List);
 
-            InsertimprovementPlanTable(document, vm.List);
+            InsertImprovementPlanTable(document, vm.List);
 
             InsertNotEvaluatedSourcesTable(document, vm.VirtualPointsList);
 
@@ -123,12 +123,12 @@ namespace PelnoDor.Models
             }
             else
             {
-                int num = 0;
-                while (File.Exists(Path.Combine(Path.GetTempPath(), "temp" + num + ".docx")))
+                int tempNumber = 0;
+                while (File.Exists(Path.Combine(Path.GetTempPath(), "temp" + tempNumber + ".docx")))
                 {
-                    num++;
+                    tempNumber++;
                 }
-                string temp = Path.Combine(Path.GetTempPath(), "temp" + num + ".docx");
+                string temp = Path.Combine(Path.GetTempPath(), "temp" + tempNumber + ".docx");
 
                 document.SaveAs(temp);
                 document.Dispose();
