@@ -20,7 +20,7 @@ namespace PelnoDor.Models
 
    paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
    paragraph.Bold();
-   paragraph.Font(ff);
+   paragraph.Font(reportFont);
    paragraph.FontSize(16);
    for(int mpc = 0; mpc < mpcoll.Count; mpc++)
    {
@@ -46,7 +46,7 @@ namespace PelnoDor.Models
     title[6] = "\n";
     mp1 = par.InsertParagraphBeforeSelf(String.Concat(title));
     mp1.Bold();
-    mp1.Font(ff);
+    mp1.Font(reportFont);
     mp1.FontSize(12);
 
     Table t0;
@@ -92,20 +92,20 @@ namespace PelnoDor.Models
     MergeAndFormatCells(t0.Rows[6], 2, 4);
     MergeAndFormatCells(t0.Rows[6], 3, 5);
     t0.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
-    t0.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
     t0.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
-    t0.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
-    t0.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
-    t0.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     if(useDistance)
@@ -131,87 +131,87 @@ namespace PelnoDor.Models
     {
      t0.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
     }
-    t0.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
-    t0.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
-    t0.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
-    t0.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
-    t0.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
-    t0.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
-    t0.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
-    t0.Rows[3].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
-    t0.Rows[3].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
-    t0.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
-    t0.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
-    t0.Rows[4].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
-    t0.Rows[4].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
-    t0.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
-    t0.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
-    t0.Rows[5].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
-    t0.Rows[5].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
-    t0.Rows[6].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[0].Paragraphs.First().Font(reportFont);
     t0.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
     t0.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
-    t0.Rows[6].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[1].Paragraphs.First().Font(reportFont);
     t0.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
     t0.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
-    t0.Rows[6].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[2].Paragraphs.First().Font(reportFont);
     t0.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
     t0.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     t0.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
-    t0.Rows[6].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[3].Paragraphs.First().Font(reportFont);
     t0.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
     t0.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
     t0.Alignment = Alignment.center;
@@ -249,10 +249,10 @@ namespace PelnoDor.Models
     t1.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
     t1.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
     t1.Rows[0].Cells[0].Paragraphs.First().Append("Note");
-    t1.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
     t1.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
     t1.Rows[0].Cells[1].Paragraphs.First().Append(txt).Bold();
-    t1.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
     t1.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
     t1.Alignment = Alignment.center;
     par.InsertTableBeforeSelf(t1).AutoFit = AutoFit.Window;
@@ -343,88 +343,88 @@ namespace PelnoDor.Models
      t2.MergeCellsInColumn(9, 0, 2);
      t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     t2.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
      t2.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
      t2.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     t2.Rows[0].Cells[7].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[7].Paragraphs.First().Font(reportFont);
      t2.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
      t2.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     t2.Rows[0].Cells[8].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[8].Paragraphs.First().Font(reportFont);
      t2.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
      t2.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     t2.Rows[0].Cells[9].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[9].Paragraphs.First().Font(reportFont);
      t2.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
      t2.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
      MergeAndFormatCells(t2.Rows[0], 1, 6);
      t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     t2.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
      t2.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
      t2.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
-     t2.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
-     t2.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
-     t2.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[5].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[6].Paragraphs.First().Font(reportFont);
      t2.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
      t2.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
-     t2.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     t2.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
-     t2.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     t2.Rows[2].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[4].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
-     t2.Rows[2].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[5].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
      t2.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
      t2.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
-     t2.Rows[2].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[6].Paragraphs.First().Font(reportFont);
      t2.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
      t2.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
@@ -447,7 +447,7 @@ namespace PelnoDor.Models
          {
           t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
           t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
           t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
          }
@@ -457,7 +457,7 @@ namespace PelnoDor.Models
           t2.Rows[r + 3].Cells[9].InsertParagraph();
           t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
@@ -465,7 +465,7 @@ namespace PelnoDor.Models
          {
           t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
           t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
@@ -483,7 +483,7 @@ namespace PelnoDor.Models
           {
            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
@@ -496,7 +496,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           t2.Rows[r + 3].Cells[2].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
@@ -534,7 +534,7 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
@@ -549,7 +549,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           t2.Rows[r + 3].Cells[4].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
@@ -587,13 +587,13 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
@@ -612,13 +612,13 @@ namespace PelnoDor.Models
           {
            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-           t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
@@ -653,7 +653,7 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
@@ -661,7 +661,7 @@ namespace PelnoDor.Models
           {
            t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
@@ -695,13 +695,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
@@ -720,13 +720,13 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
             t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
@@ -744,7 +744,7 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
@@ -752,7 +752,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
@@ -770,13 +770,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
@@ -784,7 +784,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
            }
@@ -794,7 +794,7 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[9].InsertParagraph();
             t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
@@ -802,7 +802,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
             t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
@@ -824,13 +824,13 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
             t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
@@ -845,7 +845,7 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
@@ -853,7 +853,7 @@ namespace PelnoDor.Models
            {
             t2.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
 
             if(m.OutComes[0])
@@ -869,13 +869,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
@@ -899,13 +899,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
 
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
             t2.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[5].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
@@ -921,13 +921,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
             t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
@@ -1008,47 +1008,47 @@ namespace PelnoDor.Models
      MergeAndFormatCells(table.Rows[0], 1, 4);
      table.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     table.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
      table.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
      table.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     table.Rows[0].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
      table.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
      table.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     table.Rows[0].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
      table.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
      table.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     table.Rows[0].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
      table.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
      table.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     table.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
      table.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
      table.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
-     table.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
      table.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
      table.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
-     table.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
      table.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
      table.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
-     table.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
      table.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
      table.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
      table.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
      table.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
-     table.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
      table.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
      table.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
@@ -1079,7 +1079,7 @@ namespace PelnoDor.Models
          {
           table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
          }
-         table.Rows[r + 2].Cells[0].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[0].Paragraphs.First().Font(reportFont);
          table.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
          if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
          {
@@ -1094,7 +1094,7 @@ namespace PelnoDor.Models
          {
           table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
           table.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
          }
@@ -1104,7 +1104,7 @@ namespace PelnoDor.Models
           table.Rows[r + 2].Cells[7].InsertParagraph();
           table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
           table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
           table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
@@ -1112,7 +1112,7 @@ namespace PelnoDor.Models
          {
           table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[7].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
           table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
           table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
@@ -1122,14 +1122,14 @@ namespace PelnoDor.Models
           {
            table.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
            table.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Font(reportFont);
            table.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
            table.Rows[r + 2].Cells[1].Paragraphs.First().Color(c);
            table.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
           }
           table.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[2].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
           if(m.OutComes[0])
           {
@@ -1160,14 +1160,14 @@ namespace PelnoDor.Models
           {
            table.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
            table.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Font(reportFont);
            table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
            table.Rows[r + 2].Cells[3].Paragraphs.First().Color(c);
            table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
           }
           table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[4].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
 
           if(m.OutComes[0])
@@ -1197,12 +1197,12 @@ namespace PelnoDor.Models
          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
          if(m.LawLimits[0] != "Single") table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-         table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
@@ -1213,12 +1213,12 @@ namespace PelnoDor.Models
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
           table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
           table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
@@ -1230,12 +1230,12 @@ namespace PelnoDor.Models
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
           table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
           table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
           table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
           table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
@@ -1293,7 +1293,7 @@ namespace PelnoDor.Models
       do
       {
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Append(graphs[countGraphs].Parent + " - " + graphs[countGraphs].GraphType + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(ff);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(reportFont);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().FontSize(10);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(c);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
@@ -1356,7 +1356,7 @@ namespace PelnoDor.Models
        int column = it1 % 2;
 
        grTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (it1 + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Font(ff);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Font(reportFont);
        grTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
        grTable.Rows[row].Cells[column].Paragraphs.First().Color(c);
        grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
@@ -1387,7 +1387,7 @@ namespace PelnoDor.Models
 
     mp1mr3 = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
     mp1mr3.Bold().UnderlineStyle(UnderlineStyle.singleLine);
-    mp1mr3.Font(ff);
+    mp1mr3.Font(reportFont);
     mp1mr3.FontSize(12);
 
     Table t3;
@@ -1434,32 +1434,32 @@ namespace PelnoDor.Models
     t3.Rows[5].Cells[1].MarginTop = 10;
     t3.Rows[5].Cells[1].MarginBottom = 10;
     t3.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
-    t3.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     t3.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
-    t3.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     t3.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
-    t3.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     t3.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
-    t3.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     t3.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
-    t3.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     t3.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
-    t3.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
     t3.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
     t3.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
@@ -1479,11 +1479,11 @@ namespace PelnoDor.Models
        document.AddListItem(L02N12, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in L02N12.Items)
        { 
-        l.Font(ff);
+        l.Font(reportFont);
         l.FontSize(11);
        }
        t3.Rows[0].Cells[1].InsertList(L02N12);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1498,11 +1498,11 @@ namespace PelnoDor.Models
        document.AddListItem(L11N06, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in L11N06.Items)
        { 
-        l.Font(ff);
+        l.Font(reportFont);
         l.FontSize(11);
        }
        t3.Rows[0].Cells[1].InsertList(L11N06);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1518,11 +1518,11 @@ namespace PelnoDor.Models
       document.AddListItem(L97N74, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
       foreach(Paragraph l in L97N74.Items)
       { 
-       l.Font(ff);
+       l.Font(reportFont);
        l.FontSize(11);
       }
       t3.Rows[0].Cells[1].InsertList(L97N74);
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1535,11 +1535,11 @@ namespace PelnoDor.Models
       document.AddListItem(L97N74_2, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
       foreach(Paragraph l in L97N74_2.Items)
       { 
-       l.Font(ff);
+       l.Font(reportFont);
        l.FontSize(11);
       }
       t3.Rows[0].Cells[1].InsertList(L97N74_2);
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1547,7 +1547,7 @@ namespace PelnoDor.Models
      else
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1562,11 +1562,11 @@ namespace PelnoDor.Models
        document.AddListItem(L10N87, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
        foreach(Paragraph l in L10N87.Items)
        {
-        l.Font(ff);
+        l.Font(reportFont);
         l.FontSize(11);
        }
        t3.Rows[0].Cells[1].InsertList(L10N87);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1574,7 +1574,7 @@ namespace PelnoDor.Models
       else
       {
        t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1586,7 +1586,7 @@ namespace PelnoDor.Models
      if(!F7)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1596,7 +1596,7 @@ namespace PelnoDor.Models
       if(!F6)
       {
        t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1604,7 +1604,7 @@ namespace PelnoDor.Models
       else
       {
        t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1613,7 +1613,7 @@ namespace PelnoDor.Models
      else if(!F6)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1621,7 +1621,7 @@ namespace PelnoDor.Models
      else if(F7)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1634,7 +1634,7 @@ namespace PelnoDor.Models
       if(!F6)
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1642,7 +1642,7 @@ namespace PelnoDor.Models
       else
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1651,7 +1651,7 @@ namespace PelnoDor.Models
      else if(!F6)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1659,7 +1659,7 @@ namespace PelnoDor.Models
      else
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1667,7 +1667,7 @@ namespace PelnoDor.Models
      if(!F7)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1678,7 +1678,7 @@ namespace PelnoDor.Models
      if(!F7)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1688,7 +1688,7 @@ namespace PelnoDor.Models
       if(!F6)
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1696,7 +1696,7 @@ namespace PelnoDor.Models
       else
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
        t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
        t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1705,7 +1705,7 @@ namespace PelnoDor.Models
      else if(!F6)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1713,7 +1713,7 @@ namespace PelnoDor.Models
      else if(F7)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1722,7 +1722,7 @@ namespace PelnoDor.Models
     if(!F4 || !F5 || !F6)
     {
      t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
      t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1761,7 +1761,7 @@ namespace PelnoDor.Models
     else if(!F9 || !F7)
     {
      t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
      t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1801,20 +1801,20 @@ namespace PelnoDor.Models
     else
     {
      t3.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
      t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
     t3.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
-    t3.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
     t3.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
     t3.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     if(!F8)
     {
      t3.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
-     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
      t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
      t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
@@ -1822,13 +1822,13 @@ namespace PelnoDor.Models
     else
     {
      t3.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
-     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
      t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
      t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
     t3.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
-    t3.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
     t3.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
     t3.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;

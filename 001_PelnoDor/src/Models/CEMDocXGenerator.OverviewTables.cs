@@ -139,77 +139,77 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 4, 5);
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
-                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].InsertParagraph();
-                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column7)
 
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].InsertParagraph();
-                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].InsertParagraph();
-                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].InsertParagraph();
-                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column10)
-                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml("#44546A");
                 #endregion
                 #region Cell'1'
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 #endregion
@@ -229,27 +229,27 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 6);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
+                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
-                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'3'
                                     if (method.MeasuresList.Any(m => m.IsResultOfAverageMeasure))
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     else if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -269,7 +269,7 @@ namespace PelnoDor.Models
                                                             contentTable.Rows[rIndx].Cells[4].FillColor = cell_green;
 
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -281,7 +281,7 @@ namespace PelnoDor.Models
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
 
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -298,7 +298,7 @@ namespace PelnoDor.Models
                                                         {
                                                             contentTable.Rows[rIndx].Cells[7].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -309,7 +309,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -329,7 +329,7 @@ namespace PelnoDor.Models
                                                             contentTable.Rows[rIndx].Cells[5].FillColor = cell_green;
 
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -340,7 +340,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -357,7 +357,7 @@ namespace PelnoDor.Models
                                                         {
                                                             contentTable.Rows[rIndx].Cells[8].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -368,7 +368,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -385,7 +385,7 @@ namespace PelnoDor.Models
                                                     {
                                                         contentTable.Rows[rIndx].Cells[6].FillColor = cell_green;
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
@@ -396,7 +396,7 @@ namespace PelnoDor.Models
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
                                                         else
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
@@ -414,7 +414,7 @@ namespace PelnoDor.Models
                                                         {
                                                             contentTable.Rows[rIndx].Cells[9].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -425,7 +425,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -442,7 +442,7 @@ namespace PelnoDor.Models
                                                         {
                                                             contentTable.Rows[rIndx].Cells[10].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -453,7 +453,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
@@ -558,37 +558,37 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[10].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[9].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[8].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
@@ -670,54 +670,54 @@ namespace PelnoDor.Models
 
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
                 contentTable.MergeCellsInColumn(3, 1, 2);
                 contentTable.MergeCellsInColumn(4, 1, 2);
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(ff).FontSize(10).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(reportFont).FontSize(10).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml("#FFFFFF")).Font(ff).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml("#FFFFFF")).Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#44546A");
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 #endregion
@@ -736,20 +736,20 @@ namespace PelnoDor.Models
                                     #region Measure Setup
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 8);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append(desc.Description).Font(ff).FontSize(9);
+                                        .Append(desc.Description).Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -764,14 +764,14 @@ namespace PelnoDor.Models
                                                 if (m.Type == "Magnetico" && contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{m.Value}");
-                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                 }
                                                 if (m.Type == "Elettrico" && contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter)}");
-                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                 }
@@ -794,7 +794,7 @@ namespace PelnoDor.Models
                                             if (!string.IsNullOrEmpty(m.HzStr) && String.IsNullOrEmpty(contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Text))
                                             {
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText(m.HzStr);
-                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                             }
@@ -830,9 +830,9 @@ namespace PelnoDor.Models
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                         }
                                     }
-                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
 
                                     if (zonConfLvl > 0)
@@ -915,27 +915,27 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[3].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
@@ -1019,44 +1019,44 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(content_table_Anteprima_6.Rows[1], 1, 7);
                 // == (column0)
                 content_table_Anteprima_6.MergeCellsInColumn(0, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column1)
                 content_table_Anteprima_6.MergeCellsInColumn(1, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
-                content_table_Anteprima_6.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[2].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[3].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[4].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[5].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                content_table_Anteprima_6.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                content_table_Anteprima_6.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 content_table_Anteprima_6.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 content_table_Anteprima_6.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#44546A");
                 #endregion
@@ -1078,7 +1078,7 @@ namespace PelnoDor.Models
                                     MergeAndFormatCells(content_table_Anteprima_6.Rows[rIndx + 1], 1, 7);
                                     content_table_Anteprima_6.MergeCellsInColumn(1, rIndx, rIndx + 1);
                                     // == (column0)
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     content_table_Anteprima_6.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     if (desc.Distance >= 0)
@@ -1096,7 +1096,7 @@ namespace PelnoDor.Models
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}");
                                     }
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First().Font(ff).FontSize(9);
+                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First().Font(reportFont).FontSize(9);
                                     content_table_Anteprima_6.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'2'
@@ -1114,7 +1114,7 @@ namespace PelnoDor.Models
                                                             if (content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
                                                             {
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1122,7 +1122,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
                                                             }
@@ -1130,12 +1130,12 @@ namespace PelnoDor.Models
                                                             {
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                                             }
                                                             content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             content_table_Anteprima_6.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
@@ -1149,7 +1149,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
                                                             }
@@ -1157,12 +1157,12 @@ namespace PelnoDor.Models
                                                             {
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                                             }
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                             continue;
@@ -1330,71 +1330,71 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 0, 9);
 
                 contentTable.MergeCellsInColumn(0, 0, 1);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 1);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#44546A");
 
                 contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml("#A6A6A6");
                 // == (column1)
-                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
-                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 #endregion
@@ -1414,18 +1414,18 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 7);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
+                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -1444,7 +1444,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1452,7 +1452,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
@@ -1461,7 +1461,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
@@ -1474,7 +1474,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1482,7 +1482,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
@@ -1491,7 +1491,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
@@ -1504,7 +1504,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1512,7 +1512,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
@@ -1521,7 +1521,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
@@ -1534,7 +1534,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1542,7 +1542,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
@@ -1551,7 +1551,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
@@ -1564,7 +1564,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1572,7 +1572,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
@@ -1581,7 +1581,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
@@ -1670,7 +1670,7 @@ namespace PelnoDor.Models
             #endregion
             if (twfMeasureQty > 0)
             {
-                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(ff).FontSize(14);
+                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(reportFont).FontSize(14);
             }
         }
     }

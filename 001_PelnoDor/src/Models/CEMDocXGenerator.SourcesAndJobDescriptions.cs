@@ -172,11 +172,11 @@ namespace PelnoDor.Models
             Paragraph p3 = par_ref.InsertParagraphBeforeSelf(string.Empty, false);
             string intro = "\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n";
             p3.Append(intro);
-            p3.Font(ff);
+            p3.Font(reportFont);
             p3.FontSize(10);
 
             Paragraph p2 = par_ref.InsertParagraphBeforeSelf(string.Empty, false);
-            p2.Font(ff);
+            p2.Font(reportFont);
             p2.FontSize(10);
 
             // Build job descriptions table
@@ -212,7 +212,7 @@ namespace PelnoDor.Models
             string text = string.Empty;
 
             Paragraph p4 = par_ref.InsertParagraphBeforeSelf(text, false);
-            p4.Font(ff);
+            p4.Font(reportFont);
             p4.FontSize(10);
 
             document.ReplaceText("JobDescriptionChapter", "");
