@@ -75,8 +75,7 @@ namespace PelnoDor.Models
 
             pdc.SetProgress(0.1);
 
-            DateTime d = DateTime.Now;
-            string s = d.ToString("dd/MM/yyyy");
+            string today = DateTime.Now.ToString("dd/MM/yyyy");
 
                 try
                 {
@@ -93,10 +92,10 @@ namespace PelnoDor.Models
                     // remove spaces tra la parola giorno (ottenuta alla linea precedente)
                     weekDay = weekDay.Replace(" ", "");
 
-                    string s2 = string.Copy(vm.PlaceAddress1);
+                    string placeTown = string.Copy(vm.PlaceAddress1);
 
-                    s2 = Regex.Replace(s2, "[\\d-]", string.Empty);
-                    s2 = s2.Replace("  ", "");
+                    placeTown = Regex.Replace(placeTown, "[\\d-]", string.Empty);
+                    placeTown = placeTown.Replace("  ", "");
                  
 
                     document.ReplaceText("docnumfirst", vm.DocumentNumber, false, RegexOptions.None);
@@ -110,16 +109,16 @@ namespace PelnoDor.Models
                     document.ReplaceText("docnumninth", vm.DocumentNumber, false, RegexOptions.None);
                     document.ReplaceText("docnumtenth", vm.DocumentNumber, false, RegexOptions.None);
 
-                    document.ReplaceText("datefirst", s, false, RegexOptions.None);
-                    document.ReplaceText("datesecond", s, false, RegexOptions.None);
-                    document.ReplaceText("datethird", s, false, RegexOptions.None);
-                    document.ReplaceText("datefourth", s, false, RegexOptions.None);
-                    document.ReplaceText("datefifth", s, false, RegexOptions.None);
-                    document.ReplaceText("datesixth", s, false, RegexOptions.None);
-                    document.ReplaceText("dateseventh", s, false, RegexOptions.None);
-                    document.ReplaceText("dateeighth", s, false, RegexOptions.None);
-                    document.ReplaceText("dateninth", s, false, RegexOptions.None);
-                    document.ReplaceText("datetenth", s, false, RegexOptions.None);
+                    document.ReplaceText("datefirst", today, false, RegexOptions.None);
+                    document.ReplaceText("datesecond", today, false, RegexOptions.None);
+                    document.ReplaceText("datethird", today, false, RegexOptions.None);
+                    document.ReplaceText("datefourth", today, false, RegexOptions.None);
+                    document.ReplaceText("datefifth", today, false, RegexOptions.None);
+                    document.ReplaceText("datesixth", today, false, RegexOptions.None);
+                    document.ReplaceText("dateseventh", today, false, RegexOptions.None);
+                    document.ReplaceText("dateeighth", today, false, RegexOptions.None);
+                    document.ReplaceText("dateninth", today, false, RegexOptions.None);
+                    document.ReplaceText("datetenth", today, false, RegexOptions.None);
 
                     document.ReplaceText("placefirst", vm.Place, false, RegexOptions.None);
                     document.ReplaceText("placesecond", vm.Place, false, RegexOptions.None);
@@ -349,16 +348,16 @@ namespace PelnoDor.Models
                     document.ReplaceText("productivefieldninth", vm.ProductiveField, false, RegexOptions.None);
                     document.ReplaceText("productivefieldtenth", vm.ProductiveField, false, RegexOptions.None);
 
-                    document.ReplaceText("placetownfirst", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownsecond", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownthird", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownfourth", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownfifth", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownsixth", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownseventh", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetowneighth", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetownninth", s2, false, RegexOptions.None);
-                    document.ReplaceText("placetowntenth", s2, false, RegexOptions.None);
+                    document.ReplaceText("placetownfirst", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownsecond", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownthird", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownfourth", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownfifth", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownsixth", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownseventh", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetowneighth", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetownninth", placeTown, false, RegexOptions.None);
+                    document.ReplaceText("placetowntenth", placeTown, false, RegexOptions.None);
 
                     document.ReplaceText("responsiblefirst", vm.Responsible, false, RegexOptions.None);
                     document.ReplaceText("responsiblesecond", vm.Responsible, false, RegexOptions.None);
@@ -487,26 +486,26 @@ namespace PelnoDor.Models
             }
             else
             {
-                int num = 0;
+                int tempFileIndex = 0;
 
-                while (File.Exists(Path.GetTempPath() + "\\" + "temp" + num + ".docx"))
+                while (File.Exists(Path.GetTempPath() + "\\" + "temp" + tempFileIndex + ".docx"))
                 {
-                    num++;
+                    tempFileIndex++;
                 }
 
-                document.SaveAs(Path.GetTempPath() + "\\" + "temp" + num + ".docx");
+                document.SaveAs(Path.GetTempPath() + "\\" + "temp" + tempFileIndex + ".docx");
                 document.Dispose();
-                Convert(Path.GetTempPath() + "\\" + "temp" + num + ".docx", filePath,
+                Convert(Path.GetTempPath() + "\\" + "temp" + tempFileIndex + ".docx", filePath,
                     WdSaveFormat.wdFormatPDF);
 
-                FileInfo fi = new FileInfo(Path.GetTempPath() + "\\" + "temp" + num + ".docx");
+                FileInfo fi = new FileInfo(Path.GetTempPath() + "\\" + "temp" + tempFileIndex + ".docx");
 
                 while (IsFileLocked(fi))
                 {
                     Thread.Sleep(500);
                 }
 
-                File.Delete(Path.GetTempPath() + "\\" + "temp" + num + ".docx");
+                File.Delete(Path.GetTempPath() + "\\" + "temp" + tempFileIndex + ".docx");
             }
 
             GC.Collect();
