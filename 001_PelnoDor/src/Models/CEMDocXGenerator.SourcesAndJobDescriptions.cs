@@ -13,7 +13,7 @@ namespace PelnoDor.Models
         {
             // Create table with a header row plus one row per measurement point
             var table = document.AddTable(1 + list.Count, 6);
-            int[] border = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             table.Alignment = Alignment.center;
 
             // Set column widths
@@ -25,23 +25,23 @@ namespace PelnoDor.Models
             table.SetColumnWidth(5, 900); // mansioni
 
             // Header row formatting
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "NUMERO PUNTO DI MISURA", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "TIPOLOGIA", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "MARCA E MODELLO (SE PRESENTI)", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "COLLOCAZIONE IN AZIENDA", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "FREQUENZE DI FUNZIONAMENTO", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Mansioni", 9, "", "#D9D9D9", true, border, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "NUMERO PUNTO DI MISURA", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "TIPOLOGIA", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "MARCA E MODELLO (SE PRESENTI)", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "COLLOCAZIONE IN AZIENDA", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "FREQUENZE DI FUNZIONAMENTO", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Mansioni", 9, "", "#D9D9D9", true, margins, "center");
 
             int rowIdx = 1;
             foreach (var item in list)
             {
-                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[0], (list.IndexOf(item) + 1).ToString(), 9, "", "", true, border, "center");
-                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[1], item.Type, 9, "", "", true, border, "center");
-                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], item.BrandModel, 9, "", "", false, border, "center");
-                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[3], item.Place, 9, "", "", false, border, "center");
-                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[4], item.WorkingFrequence, 9, "", "", false, border, "center");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[0], (list.IndexOf(item) + 1).ToString(), 9, "", "", true, margins, "center");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[1], item.Type, 9, "", "", true, margins, "center");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], item.BrandModel, 9, "", "", false, margins, "center");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[3], item.Place, 9, "", "", false, margins, "center");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[4], item.WorkingFrequence, 9, "", "", false, margins, "center");
                 if (item.SelectedJobDescription != null)
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[5], string.Join("\n", item.SelectedJobDescription.Values.Select(v => v.Name)), 9, "", "", false, border, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[5], string.Join("\n", item.SelectedJobDescription.Values.Select(v => v.Name)), 9, "", "", false, margins, "center");
 
                 rowIdx++;
             }
@@ -49,37 +49,37 @@ namespace PelnoDor.Models
         }
 
         // Inserts a table listing possible field emitting sources that were not evaluated (virtual sources).
-        private void InsertNotEvaluatedSourcesTable(DocX document, ObservableCollection<MeasurePointCEM> list, Paragraph parag)
+        private void InsertNotEvaluatedSourcesTable(DocX document, ObservableCollection<MeasurePointCEM> list, Paragraph placeholder)
         {
             // Check if placeholder "notEvaluatedSourcesTable" exists in the document
-            bool check = false;
+            bool placeholderFound = false;
             foreach (Paragraph par in document.Paragraphs)
             {
                 if (par.Text.Contains("notEvaluatedSourcesTable"))
                 {
-                    check = true;
-                    parag = par;
+                    placeholderFound = true;
+                    placeholder = par;
                 }
             }
-            if (!check)
+            if (!placeholderFound)
             {
                 return;
             }
 
-            int cem_virtual_count = list.Count();
+            int virtualPointsCount = list.Count();
             Table table;
-            if (cem_virtual_count == 0)
+            if (virtualPointsCount == 0)
             {
                 // No virtual sources - create empty table with message row
                 table = document.AddTable(2, 8);
             }
             else
             {
-                table = document.AddTable(cem_virtual_count + 1, 8);
+                table = document.AddTable(virtualPointsCount + 1, 8);
             }
 
             // Table header formatting
-            int[] border = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             table.Alignment = Alignment.center;
 
             // Define column widths for headers and repeated rows
@@ -92,23 +92,23 @@ namespace PelnoDor.Models
             table.SetColumnWidth(6, 800); // motivo mancata misura
             table.SetColumnWidth(7, 800); // possibili interventi
 
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Frequenza segnale emesso", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, border, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Frequenza segnale emesso", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, margins, "center");
 
             // Fill rows or show fallback message
-            if (cem_virtual_count == 0)
+            if (virtualPointsCount == 0)
             {
                 Row row = table.Rows[1];
                 CEMDocXGenerator.MergeAndFormatCells(row, 0, 7);
-                int[] border2 = new int[2] { 15, 5 };
+                int[] messageMargins = new int[2] { 15, 5 };
                 Cell cell = row.Cells[0];
-                CEMDocXGenerator.SetCellProperties(cell, "PER IL CASO SPECIFICO NON SONO PRESENTI ULTERIORI SORGENTI POTENZIALMENTE PERICOLOSE OLTRE A QUELLE MISURATE DURANTE IL SOPRALLUOGO", 9, "", "", false, border2, "center");
+                CEMDocXGenerator.SetCellProperties(cell, "PER IL CASO SPECIFICO NON SONO PRESENTI ULTERIORI SORGENTI POTENZIALMENTE PERICOLOSE OLTRE A QUELLE MISURATE DURANTE IL SOPRALLUOGO", 9, "", "", false, messageMargins, "center");
                 cell.Paragraphs.First().Italic();
             }
             else
@@ -116,14 +116,14 @@ namespace PelnoDor.Models
                 int rowIdx = 1;
                 foreach (var item in list)
                 {
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[0], item.Type, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[1], item.Place, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], item.Role, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[3], item.BrandModel, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[4], item.Sn, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[5], item.WorkingFrequence, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[6], item.VirtualReason, 9, "", "", false, border, "center");
-                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[7], item.VirtualSuggestedActions, 9, "", "", false, border, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[0], item.Type, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[1], item.Place, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], item.Role, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[3], item.BrandModel, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[4], item.Sn, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[5], item.WorkingFrequence, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[6], item.VirtualReason, 9, "", "", false, margins, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[7], item.VirtualSuggestedActions, 9, "", "", false, margins, "center");
                     rowIdx++;
                 }
             }
@@ -131,7 +131,7 @@ namespace PelnoDor.Models
             // Final formatting and insertion
             table.Rows[0].TableHeader = true;
             table.Alignment = Alignment.center;
-            parag.InsertTableBeforeSelf(table).AutoFit = AutoFit.ColumnWidth;
+            placeholder.InsertTableBeforeSelf(table).AutoFit = AutoFit.ColumnWidth;
             document.ReplaceText("notEvaluatedSourcesTable", "");
         }
 
@@ -143,18 +143,18 @@ namespace PelnoDor.Models
         /// <param name="list">List of measurement points</param>
         private void InsertJobDescriptionChapter(DocX document, ObservableCollection<MeasurePointCEM> list)
         {
-            bool check = false;
+            bool placeholderFound = false;
             // Check if the placeholder "JobDescriptionChapter" exists in the document
-            Paragraph par_ref = document.Paragraphs.Last();
+            Paragraph placeholder = document.Paragraphs.Last();
             foreach (Paragraph par in document.Paragraphs)
             {
                 if (par.Text.Contains("JobDescriptionChapter"))
                 {
-                    check = true;
-                    par_ref = par;
+                    placeholderFound = true;
+                    placeholder = par;
                 }
             }
-            if (!check)
+            if (!placeholderFound)
             {
                 return;
             }
@@ -169,51 +169,49 @@ namespace PelnoDor.Models
             int numRows = this.jobDescriptionList.Count();
 
             // Insert introductory paragraphs
-            Paragraph p3 = par_ref.InsertParagraphBeforeSelf(string.Empty, false);
+            Paragraph introParagraph = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
             string intro = "\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n";
-            p3.Append(intro);
-            p3.Font(reportFont);
-            p3.FontSize(10);
+            introParagraph.Append(intro);
+            introParagraph.Font(reportFont);
+            introParagraph.FontSize(10);
 
-            Paragraph p2 = par_ref.InsertParagraphBeforeSelf(string.Empty, false);
-            p2.Font(reportFont);
-            p2.FontSize(10);
+            Paragraph blankBeforeTable = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
+            blankBeforeTable.Font(reportFont);
+            blankBeforeTable.FontSize(10);
 
             // Build job descriptions table
             Table table = document.AddTable(numRows + 1, 3);
-            int[] border = new int[] { 5, 5 };
+            int[] margins = new int[] { 5, 5 };
             table.Alignment = Alignment.center;
 
             table.SetColumnWidth(0, 2150); // mansione
             table.SetColumnWidth(1, 1200); // descrizione
             table.SetColumnWidth(2, 1650); // esposizione
 
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, border, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "POTENZIALE ESPOSIZIONE AL RISCHIO", 11, "", "#D9D9D9", true, border, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "POTENZIALE ESPOSIZIONE AL RISCHIO", 11, "", "#D9D9D9", true, margins, "center");
 
-            int row_idx = 1;
+            int rowIdx = 1;
             foreach (var jd in this.jobDescriptionList)
             {
                 var listWithJobDescription = list.Where(mp => mp.SelectedJobDescription != null && mp.SelectedJobDescription.Keys.Any(k => k.ToUpper() == jd.Name.ToUpper())).ToList();
-                CEMDocXGenerator.SetCellProperties(table.Rows[row_idx].Cells[0], jd.Name, 9, "", "", false, border, "left");
-                CEMDocXGenerator.SetCellProperties(table.Rows[row_idx].Cells[1], jd.Description, 9, "", "", false, border, "left");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[0], jd.Name, 9, "", "", false, margins, "left");
+                CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[1], jd.Description, 9, "", "", false, margins, "left");
                 if (listWithJobDescription.Any())
-                    CEMDocXGenerator.SetCellProperties(table.Rows[row_idx].Cells[2], "SI", 9, "", "", true, border, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], "SI", 9, "", "", true, margins, "center");
                 else
-                    CEMDocXGenerator.SetCellProperties(table.Rows[row_idx].Cells[2], "NO", 9, "", "", true, border, "center");
+                    CEMDocXGenerator.SetCellProperties(table.Rows[rowIdx].Cells[2], "NO", 9, "", "", true, margins, "center");
 
-                row_idx++;
+                rowIdx++;
             }
             table.Rows[0].TableHeader = true;
             table.Alignment = Alignment.center;
-            par_ref.InsertTableBeforeSelf(table).AutoFit = AutoFit.ColumnWidth;
+            placeholder.InsertTableBeforeSelf(table).AutoFit = AutoFit.ColumnWidth;
 
-            string text = string.Empty;
-
-            Paragraph p4 = par_ref.InsertParagraphBeforeSelf(text, false);
-            p4.Font(reportFont);
-            p4.FontSize(10);
+            Paragraph blankAfterTable = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
+            blankAfterTable.Font(reportFont);
+            blankAfterTable.FontSize(10);
 
             document.ReplaceText("JobDescriptionChapter", "");
         }
