@@ -13,7 +13,7 @@ namespace PelnoDor.Models
         private void SetDevices(DocX doc)
         {
             DevicesViewModel devicesViewModel = new DevicesViewModel();
-            bool toleranceDone = false;
+            bool anyToleranceGiven = false;
             if (devicesViewModel.CEMDevicesList.Count > 0 && devicesViewModel.CEMDevicesList.Any(d => d.ToUse))
             {
                 foreach (var device in devicesViewModel.CEMDevicesList)
@@ -25,7 +25,7 @@ namespace PelnoDor.Models
                 throw new System.Exception("Non sono stati selezionati gli strumenti usati per le misure. Inserire e selezionare gli strumenti tramite il comando \"Impostazioni - Strumenti utilizzati\".");
 
             int r = _devicesList.Count * 2 + 1;
-            int rt = _devicesList.Count * 4 + 1;
+            int toleranceRow = _devicesList.Count * 4 + 1;
             foreach (var par in doc.Paragraphs)
             {
                 if (par.Text.Contains("DevicesTable"))
@@ -136,12 +136,12 @@ namespace PelnoDor.Models
                 {
                     foreach (var device in _devicesList)
                     {
-                        if (device.ToleranceFirst != "n.d." || device.ToleranceSecond != "n.d." || device.ToleranceThird != "n.d." || device.ToleranceFourth != "n.d.") toleranceDone = true;
+                        if (device.ToleranceFirst != "n.d." || device.ToleranceSecond != "n.d." || device.ToleranceThird != "n.d." || device.ToleranceFourth != "n.d.") anyToleranceGiven = true;
                     }
 
-                    if (toleranceDone)
+                    if (anyToleranceGiven)
                     {
-                        Novacode.Table t = doc.AddTable(rt, 6);
+                        Novacode.Table t = doc.AddTable(toleranceRow, 6);
                         t.SetColumnWidth(0, 1250);
                         t.SetColumnWidth(1, 600);
                         t.SetColumnWidth(2, 600);
@@ -183,7 +183,7 @@ namespace PelnoDor.Models
                         t.Rows[0].Cells[5].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
-                        for (int i = 1; i < rt; i++)
+                        for (int i = 1; i < toleranceRow; i++)
                         {
                             if ((i - 1) % 4 != 0)
                             {
@@ -191,92 +191,92 @@ namespace PelnoDor.Models
                             }
                         }
 
-                        rt = 1;
+                        toleranceRow = 1;
                         foreach (var device in _devicesList)
                         {
-                            t.Rows[rt].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[0].Paragraphs.First().Append(device.Description);
-                            t.Rows[rt].Cells[0].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[0].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[1].Paragraphs.First().Append(device.Manufacturer);
-                            t.Rows[rt].Cells[1].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[1].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[2].Paragraphs.First().Append(device.Model);
-                            t.Rows[rt].Cells[2].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[2].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[3].Paragraphs.First().Append("E-Field");
-                            t.Rows[rt].Cells[3].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[3].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[4].Paragraphs.First().Append("Main Freq.");
-                            t.Rows[rt].Cells[4].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[4].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[5].Paragraphs.First().Append(device.ToleranceFirst);
-                            t.Rows[rt].Cells[5].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[5].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[0].Paragraphs.First().Append(device.Description);
+                            t.Rows[toleranceRow].Cells[0].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[0].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Append(device.Manufacturer);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append(device.Model);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append("E-Field");
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().Append("Main Freq.");
+                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().Append(device.ToleranceFirst);
+                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
-                            rt = rt + 1;
+                            toleranceRow = toleranceRow + 1;
 
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Left, blank);
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
-                            t.Rows[rt].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[2].Paragraphs.First().Append("Other Freq.");
-                            t.Rows[rt].Cells[2].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[2].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[3].Paragraphs.First().Append(device.ToleranceThird);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[3].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Left, blank);
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
+                            t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Other Freq.");
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceThird);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 
-                            rt = rt + 1;
+                            toleranceRow = toleranceRow + 1;
 
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Top, blank);
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Left, blank);
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
-                            t.Rows[rt].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[1].Paragraphs.First().Append("H-Field");
-                            t.Rows[rt].Cells[1].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[1].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[2].Paragraphs.First().Append("Main Freq.");
-                            t.Rows[rt].Cells[2].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[2].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[3].Paragraphs.First().Append(device.ToleranceSecond);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[3].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Top, blank);
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Left, blank);
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
+                            t.Rows[toleranceRow].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Append("H-Field");
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Main Freq.");
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceSecond);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 
-                            rt = rt + 1;
+                            toleranceRow = toleranceRow + 1;
 
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Top, blank);
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Left, blank);
-                            t.Rows[rt].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
-                            t.Rows[rt].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[2].Paragraphs.First().Append("Other Freq.");
-                            t.Rows[rt].Cells[2].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[2].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-                            t.Rows[rt].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                            t.Rows[rt].Cells[3].Paragraphs.First().Append(device.ToleranceFourth);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Font(reportFont);
-                            t.Rows[rt].Cells[3].Paragraphs.First().FontSize(9);
-                            t.Rows[rt].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Top, blank);
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Left, blank);
+                            t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
+                            t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Other Freq.");
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+                            t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceFourth);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 
-                            rt = rt + 1;
+                            toleranceRow = toleranceRow + 1;
                         }
                         t.Alignment = Alignment.center;
 
@@ -284,7 +284,7 @@ namespace PelnoDor.Models
                     }
                 }
             }
-            if (!toleranceDone)
+            if (!anyToleranceGiven)
             {
                 doc.ReplaceText("Di seguito è riportata l’incertezza di misura come da certificati di taratura del costruttore", "", false, RegexOptions.None);
             }
