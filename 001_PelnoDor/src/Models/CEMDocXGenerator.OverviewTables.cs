@@ -17,9 +17,9 @@ namespace PelnoDor.Models
     {
         private void InsertOverviewTables(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, Paragraph mainPar, Paragraph widebandTablePar, Paragraph staticFieldTablePar, Paragraph HFTablePar)
         {
-            Color cell_green = Color.FromArgb(112, 173, 71);
-            Color cell_orange = Color.FromArgb(255, 192, 000);
-            Color cell_red = Color.FromArgb(192, 0, 0);
+            Color cellGreen = Color.FromArgb(112, 173, 71);
+            Color cellOrange = Color.FromArgb(255, 192, 000);
+            Color cellRed = Color.FromArgb(192, 0, 0);
 
             int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.CemZonizationThresholdLevel);
             #region ZonizationConfidenceLevel
@@ -266,7 +266,7 @@ namespace PelnoDor.Models
                                                         // == (column4)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellGreen;
 
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
@@ -275,7 +275,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -287,7 +287,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -296,7 +296,7 @@ namespace PelnoDor.Models
                                                         // == (column7)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
@@ -304,7 +304,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -315,7 +315,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -326,7 +326,7 @@ namespace PelnoDor.Models
                                                         // == (column5)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellGreen;
 
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
@@ -335,7 +335,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -346,7 +346,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -355,7 +355,7 @@ namespace PelnoDor.Models
                                                         // == (column8)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
@@ -363,7 +363,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -374,7 +374,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -383,7 +383,7 @@ namespace PelnoDor.Models
                                                     // == (column6)
                                                     if (m.OutComes[0])
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_green;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellGreen;
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
@@ -391,7 +391,7 @@ namespace PelnoDor.Models
                                                     }
                                                     else
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_red;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellRed;
                                                         if (string.IsNullOrEmpty(implicitPercentage))
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
                                                         else
@@ -402,7 +402,7 @@ namespace PelnoDor.Models
                                                     }
                                                     // == Give 75 - 100 color
                                                     if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_orange;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellOrange;
                                                     #endregion
                                                     break;
                                                 case "GENERAL PUBLIC '98":
@@ -412,7 +412,7 @@ namespace PelnoDor.Models
                                                         // == (column9)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
@@ -420,7 +420,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -431,7 +431,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -440,7 +440,7 @@ namespace PelnoDor.Models
                                                         // == (column10)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
@@ -448,7 +448,7 @@ namespace PelnoDor.Models
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
                                                             else
@@ -459,7 +459,7 @@ namespace PelnoDor.Models
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -753,8 +753,8 @@ namespace PelnoDor.Models
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
-                                    bool? LV = null;
-                                    bool? RCC = null;
+                                    bool? workersLimitRespected = null;
+                                    bool? populationLimitRespected = null;
                                     foreach (MeasureCEM m in method.MeasuresList)
                                     {
                                         if (m.IsUsed)
@@ -779,15 +779,15 @@ namespace PelnoDor.Models
                                                 {
                                                     case "Lavoratori 2013/35":
                                                         if (m.OutComes.Count > 1)
-                                                            LV = (LV ?? true) && m.OutComes[1];
+                                                            workersLimitRespected = (workersLimitRespected ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            LV = (LV ?? true) && m.OutComes[0];
+                                                            workersLimitRespected = (workersLimitRespected ?? true) && m.OutComes[0];
                                                         break;
                                                     case "Popolazione Racc. '99/519":
                                                         if (m.OutComes.Count > 1)
-                                                            RCC = (RCC ?? true) && m.OutComes[1];
+                                                            populationLimitRespected = (populationLimitRespected ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            RCC = (RCC ?? true) && m.OutComes[0];
+                                                            populationLimitRespected = (populationLimitRespected ?? true) && m.OutComes[0];
                                                         break;
                                                 }
                                             }
@@ -800,9 +800,9 @@ namespace PelnoDor.Models
                                             }
                                         }
                                     }
-                                    if (LV != null)
+                                    if (workersLimitRespected != null)
                                     {
-                                        if (LV == true)
+                                        if (workersLimitRespected == true)
                                         {
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
@@ -815,9 +815,9 @@ namespace PelnoDor.Models
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                         }
                                     }
-                                    if (RCC != null)
+                                    if (populationLimitRespected != null)
                                     {
-                                        if (RCC == true)
+                                        if (populationLimitRespected == true)
                                         {
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
@@ -993,72 +993,72 @@ namespace PelnoDor.Models
             if (hfEMeasureQty > 0)
             {
                 #region GUI
-                Table content_table_Anteprima_6 = document.AddTable(2 + (hfEMeasureQty * 2), 13);
+                Table contentTable = document.AddTable(2 + (hfEMeasureQty * 2), 13);
                 #region Set width
-                content_table_Anteprima_6.SetColumnWidth(0, 400);
-                content_table_Anteprima_6.SetColumnWidth(1, 180);
-                content_table_Anteprima_6.SetColumnWidth(2, 180);
-                content_table_Anteprima_6.SetColumnWidth(3, 180);
-                content_table_Anteprima_6.SetColumnWidth(4, 180);
-                content_table_Anteprima_6.SetColumnWidth(5, 180);
-                content_table_Anteprima_6.SetColumnWidth(6, 180);
-                content_table_Anteprima_6.SetColumnWidth(7, 180);
-                content_table_Anteprima_6.SetColumnWidth(8, 720);
-                content_table_Anteprima_6.SetColumnWidth(9, 720);
-                content_table_Anteprima_6.SetColumnWidth(10, 720);
-                content_table_Anteprima_6.SetColumnWidth(11, 720);
-                content_table_Anteprima_6.SetColumnWidth(12, 900);
+                contentTable.SetColumnWidth(0, 400);
+                contentTable.SetColumnWidth(1, 180);
+                contentTable.SetColumnWidth(2, 180);
+                contentTable.SetColumnWidth(3, 180);
+                contentTable.SetColumnWidth(4, 180);
+                contentTable.SetColumnWidth(5, 180);
+                contentTable.SetColumnWidth(6, 180);
+                contentTable.SetColumnWidth(7, 180);
+                contentTable.SetColumnWidth(8, 720);
+                contentTable.SetColumnWidth(9, 720);
+                contentTable.SetColumnWidth(10, 720);
+                contentTable.SetColumnWidth(11, 720);
+                contentTable.SetColumnWidth(12, 900);
                 #endregion
                 #region Cell'0'
-                content_table_Anteprima_6.Alignment = Alignment.both;
-                content_table_Anteprima_6.Design = TableDesign.TableGrid;
+                contentTable.Alignment = Alignment.both;
+                contentTable.Design = TableDesign.TableGrid;
 
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[0], 1, 7);
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[0], 2, 6);
+                MergeAndFormatCells(contentTable.Rows[0], 1, 7);
+                MergeAndFormatCells(contentTable.Rows[0], 2, 6);
 
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[1], 1, 7);
+                MergeAndFormatCells(contentTable.Rows[1], 1, 7);
                 // == (column0)
-                content_table_Anteprima_6.MergeCellsInColumn(0, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.MergeCellsInColumn(0, 0, 1);
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column1)
-                content_table_Anteprima_6.MergeCellsInColumn(1, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.MergeCellsInColumn(1, 0, 1);
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
-                content_table_Anteprima_6.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column2)
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[2].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].InsertParagraph();
+                contentTable.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column3)
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[3].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].InsertParagraph();
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column4)
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[4].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].InsertParagraph();
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column5)
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[5].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].InsertParagraph();
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
                 // == (column6)
-                content_table_Anteprima_6.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#44546A");
                 #endregion
                 int rIndx = 2;
                 for (int i = 0; i < mpcoll.Count; i++)
@@ -1073,17 +1073,17 @@ namespace PelnoDor.Models
                                 if (method.MeasuresList.Any(item => item.IsUsed && item.Type == "Elettrico"))
                                 {
                                     #region Setup table
-                                    content_table_Anteprima_6.MergeCellsInColumn(0, rIndx, rIndx + 1);
-                                    MergeAndFormatCells(content_table_Anteprima_6.Rows[rIndx], 1, 7);
-                                    MergeAndFormatCells(content_table_Anteprima_6.Rows[rIndx + 1], 1, 7);
-                                    content_table_Anteprima_6.MergeCellsInColumn(1, rIndx, rIndx + 1);
+                                    contentTable.MergeCellsInColumn(0, rIndx, rIndx + 1);
+                                    MergeAndFormatCells(contentTable.Rows[rIndx], 1, 7);
+                                    MergeAndFormatCells(contentTable.Rows[rIndx + 1], 1, 7);
+                                    contentTable.MergeCellsInColumn(1, rIndx, rIndx + 1);
                                     // == (column0)
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     if (desc.Distance >= 0)
                                     {
-                                        content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First()
+                                        contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                             .Append($"{mp.Place}\n").Bold()
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}\n")
@@ -1091,13 +1091,13 @@ namespace PelnoDor.Models
                                     }
                                     else
                                     {
-                                        content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First()
+                                        contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                             .Append($"{mp.Place}\n").Bold()
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}");
                                     }
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First().Font(reportFont).FontSize(9);
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                                    contentTable.Rows[rIndx].Cells[1].Paragraphs.First().Font(reportFont).FontSize(9);
+                                    contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'2'
                                     foreach (MeasureCEM m in method.MeasuresList)
@@ -1111,33 +1111,33 @@ namespace PelnoDor.Models
                                                     case "Lavoratori 2013/35":
                                                         if (m.Type == "Elettrico")
                                                         {
-                                                            if (content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
+                                                            if (contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                                             }
                                                             if (m.OutComes[0])
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
                                                             }
                                                             else
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                                             }
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
+                                                            contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
                                                             continue;
                                                         }
@@ -1147,24 +1147,24 @@ namespace PelnoDor.Models
                                                         {
                                                             if (m.OutComes[0])
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
                                                             }
                                                             else
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
                                                             }
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                                                            contentTable.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                             continue;
                                                         }
                                                         break;
@@ -1172,7 +1172,7 @@ namespace PelnoDor.Models
                                             }
                                         }
                                     }
-                                    content_table_Anteprima_6.MergeCellsInColumn(6, rIndx, rIndx + 1);
+                                    contentTable.MergeCellsInColumn(6, rIndx, rIndx + 1);
                                     if (zonConfLvl > 0)
                                     {
                                         int[] margins = new int[] { 5, 5 };
@@ -1180,7 +1180,7 @@ namespace PelnoDor.Models
                                         switch (zone)
                                         {
                                             case Zones.NoZone:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "",
                                                     11,
                                                     "",
@@ -1192,7 +1192,7 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone0:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 0",
                                                     11,
                                                     "#4EA72E",
@@ -1204,7 +1204,7 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone1a:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1a",
                                                     11,
                                                     "#FFC000",
@@ -1216,7 +1216,7 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone1b:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1b",
                                                     11,
                                                     "#C00000",
@@ -1228,7 +1228,7 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone2:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 2",
                                                     11,
                                                     "#7030A0",
@@ -1249,44 +1249,44 @@ namespace PelnoDor.Models
                         }
                     }
                 }
-                content_table_Anteprima_6.Rows[0].TableHeader = true;
-                content_table_Anteprima_6.Rows[1].TableHeader = true;
+                contentTable.Rows[0].TableHeader = true;
+                contentTable.Rows[1].TableHeader = true;
                 #region Cell'12' q: 1_1
 
                 bool breakLoop = false;
-                for (int r = 0; r < content_table_Anteprima_6.Rows.Count; r++)
+                for (int r = 0; r < contentTable.Rows.Count; r++)
                 {
-                    if (r + 1 >= content_table_Anteprima_6.Rows.Count)
+                    if (r + 1 >= contentTable.Rows.Count)
                         break;
-                    if (content_table_Anteprima_6.Rows[r].Cells[0].Paragraphs.First().Text == content_table_Anteprima_6.Rows[r + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(content_table_Anteprima_6.Rows[r].Cells[0].Paragraphs.First().Text))
+                    if (contentTable.Rows[r].Cells[0].Paragraphs.First().Text == contentTable.Rows[r + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(contentTable.Rows[r].Cells[0].Paragraphs.First().Text))
                     {
                         int i = r;
-                        while (content_table_Anteprima_6.Rows[i].Cells[0].Paragraphs.First().Text == content_table_Anteprima_6.Rows[i + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(content_table_Anteprima_6.Rows[i].Cells[0].Paragraphs.First().Text))
+                        while (contentTable.Rows[i].Cells[0].Paragraphs.First().Text == contentTable.Rows[i + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(contentTable.Rows[i].Cells[0].Paragraphs.First().Text))
                         {
                             i++;
-                            if (i + 1 >= content_table_Anteprima_6.Rows.Count)
+                            if (i + 1 >= contentTable.Rows.Count)
                             {
                                 breakLoop = true;
                                 break;
                             }
                         }
-                        content_table_Anteprima_6.MergeCellsInColumn(0, r, i);
+                        contentTable.MergeCellsInColumn(0, r, i);
                         r = i - 1;
                     }
                     if (breakLoop)
                         break;
                 }
                 #endregion
-                content_table_Anteprima_6.Alignment = Alignment.center;
+                contentTable.Alignment = Alignment.center;
                 if (HFTablePar != null)
                 {
                     HFTablePar.InsertText("✔ Valore Limite Rispettato \t\t", false, optLegendOverviewTableGreen);
                     HFTablePar.InsertText("✘ Valore Limite non Rispettato", false, optLegendOverviewTableRed);
-                    HFTablePar.InsertTableAfterSelf(content_table_Anteprima_6).AutoFit = AutoFit.Window;
+                    HFTablePar.InsertTableAfterSelf(contentTable).AutoFit = AutoFit.Window;
                     document.ReplaceText("HFOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(content_table_Anteprima_6).AutoFit = AutoFit.Window;
+                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
