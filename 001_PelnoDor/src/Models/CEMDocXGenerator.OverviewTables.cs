@@ -38,16 +38,16 @@ namespace PelnoDor.Models
             }
             else
             {
-                document.ReplaceText("zonizationconfidencelevelfirst", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelsecond", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelthird", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelfourth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelfifth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelsixth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelseventh", $"{50} %");
-                document.ReplaceText("zonizationconfidenceleveleighth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelninth", $"{50} %");
-                document.ReplaceText("zonizationconfidenceleveltenth", $"{50} %");
+                document.ReplaceText("zonizationconfidencelevelfirst", "50 %");
+                document.ReplaceText("zonizationconfidencelevelsecond", "50 %");
+                document.ReplaceText("zonizationconfidencelevelthird", "50 %");
+                document.ReplaceText("zonizationconfidencelevelfourth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelfifth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelsixth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelseventh", "50 %");
+                document.ReplaceText("zonizationconfidenceleveleighth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelninth", "50 %");
+                document.ReplaceText("zonizationconfidenceleveltenth", "50 %");
             }
             #endregion
             int wbMeasureQty = 0;
@@ -623,7 +623,7 @@ namespace PelnoDor.Models
                         break;
                 }
                 contentTable.Alignment = Alignment.center;
-                _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -981,7 +981,7 @@ namespace PelnoDor.Models
                     document.ReplaceText("widebandOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -1286,7 +1286,7 @@ namespace PelnoDor.Models
                     document.ReplaceText("HFOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -1661,7 +1661,7 @@ namespace PelnoDor.Models
                     document.ReplaceText("staticFieldOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
             }
             else if (staticFieldTablePar != null)
