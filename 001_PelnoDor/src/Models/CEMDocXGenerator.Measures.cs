@@ -14,8 +14,8 @@ namespace PelnoDor.Models
  {
   private void InsertMeasures(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, ProgressDialogController pdc, Paragraph par, List<string> warningMessages)
   {
-   Color d = Color.FromArgb(192, 0, 0);
-   Color c = Color.FromArgb(0, 32, 96);
+   Color darkRed = Color.FromArgb(192, 0, 0);
+   Color darkBlue = Color.FromArgb(0, 32, 96);
    Paragraph paragraph;
 
    paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
@@ -24,13 +24,13 @@ namespace PelnoDor.Models
    paragraph.FontSize(16);
    for(int mpc = 0; mpc < mpcoll.Count; mpc++)
    {
-    bool F3 = false;
-    bool F4 = true;
-    bool F5 = true;
-    bool F6 = true;
-    bool F7 = true;
-    bool F8 = true;
-    bool F9 = true;
+    bool populationLimitApplied = false;
+    bool populationLimitRespected = true;
+    bool lowerActionLevelRespected = true;
+    bool upperActionLevelRespected = true;
+    bool staticFieldLimitsRespected = true;
+    bool propulsionActionLevelRespected = true;
+    bool highFrequencyLimitsRespected = true;
     Paragraph mp1;
     string[] title = new string[7];
 
@@ -505,30 +505,30 @@ namespace PelnoDor.Models
            }
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(c);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
              t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
-             F3 = true;
+             populationLimitApplied = true;
             }
            }
            else
            {
             if(m.Limit == "2013/35 LOW")
             {
-             F5 = false;
+             lowerActionLevelRespected = false;
             }
             else if(m.Limit == "2013/35 HIGH")
             {
-             F6 = false;
+             upperActionLevelRespected = false;
             }
             else if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
-             F3 = true;
-             F4 = false;
+             populationLimitApplied = true;
+             populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(d);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkRed);
            }
            t2.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -558,30 +558,30 @@ namespace PelnoDor.Models
            }
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(c);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
              t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
-             F3 = true;
+             populationLimitApplied = true;
             }
            }
            else
            {
             if(m.Limit == "2013/35 LOW")
             {
-             F5 = false;
+             lowerActionLevelRespected = false;
             }
             else if(m.Limit == "2013/35 HIGH")
             {
-             F6 = false;
+             upperActionLevelRespected = false;
             }
             else if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
-             F3 = true;
-             F4 = false;
+             populationLimitApplied = true;
+             populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(d);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkRed);
            }
            t2.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -595,7 +595,7 @@ namespace PelnoDor.Models
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
          }
          else if(m.ParentMethod == "Analisi in frequenza o Wideband")
@@ -622,24 +622,24 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
-             F3 = true;
+             populationLimitApplied = true;
             }
            }
            else
            {
             if(m.Limit == "Lavoratori 2013/35")
             {
-             F5 = false;
+             lowerActionLevelRespected = false;
             }
             else if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
-             F3 = true;
-             F4 = false;
+             populationLimitApplied = true;
+             populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
            }
            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -665,24 +665,24 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(c);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
-             F3 = true;
+             populationLimitApplied = true;
             }
            }
            else
            {
             if(m.Limit == "Lavoratori 2013/35")
             {
-             F5 = false;
+             lowerActionLevelRespected = false;
             }
             else if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
-             F3 = true;
-             F4 = false;
+             populationLimitApplied = true;
+             populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(d);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
            }
            t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -703,7 +703,7 @@ namespace PelnoDor.Models
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           if(m.OutComes.Count > 1)
           {
@@ -730,15 +730,15 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              if(m.Limit == "Lavoratori 2013/35")
              {
-              F6 = false;
+              upperActionLevelRespected = false;
              }
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
             t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -756,15 +756,15 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(c);
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              if(m.Limit == "Lavoratori 2013/35")
              {
-              F6 = false;
+              upperActionLevelRespected = false;
              }
-             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(d);
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
             }
             t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -778,7 +778,7 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
            if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
            {
@@ -834,12 +834,12 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(c);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
-             F9 = false;
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(d);
+             highFrequencyLimitsRespected = false;
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
             t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -858,12 +858,12 @@ namespace PelnoDor.Models
 
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(c);
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkBlue);
             }
             else
             {
-             F9 = false;
-             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(d);
+             highFrequencyLimitsRespected = false;
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkRed);
             }
             t2.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -877,7 +877,7 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
@@ -909,13 +909,13 @@ namespace PelnoDor.Models
             t2.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(c);
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkBlue);
             }
             else
             {
-             F7 = false;
-             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(d);
-             if(m.Limit == "2013/35 LA AP (3 mT)") F8 = false;
+             staticFieldLimitsRespected = false;
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkRed);
+             if(m.Limit == "2013/35 LA AP (3 mT)") propulsionActionLevelRespected = false;
             }
             t2.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
             t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
@@ -929,7 +929,7 @@ namespace PelnoDor.Models
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(c);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
            t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
@@ -1124,7 +1124,7 @@ namespace PelnoDor.Models
            table.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
            table.Rows[r + 2].Cells[1].Paragraphs.First().Font(reportFont);
            table.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Color(darkBlue);
            table.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
           }
           table.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
@@ -1135,22 +1135,22 @@ namespace PelnoDor.Models
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
            {
-            F3 = true;
+            populationLimitApplied = true;
            }
-           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkBlue);
           }
           else
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
            {
-            F3 = true;
-            F4 = false;
+            populationLimitApplied = true;
+            populationLimitRespected = false;
            }
            else if(m.Limit == "Lavoratori 2013/35")
            {
-            F4 = false;
+            populationLimitRespected = false;
            }
-           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(d);
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkRed);
           }
           table.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
          }
@@ -1162,7 +1162,7 @@ namespace PelnoDor.Models
            table.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
            table.Rows[r + 2].Cells[3].Paragraphs.First().Font(reportFont);
            table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Color(darkBlue);
            table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
           }
           table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
@@ -1174,22 +1174,22 @@ namespace PelnoDor.Models
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200" || m.Limit == "DPCM 08/07/03 n. 199" || m.Limit == "Legge 30 Dicembre 2023 n. 214")
            {
-            F3 = true;
+            populationLimitApplied = true;
            }
-           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(c);
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkBlue);
           }
           else
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200" || m.Limit == "DPCM 08/07/03 n. 199" || m.Limit == "Legge 30 Dicembre 2023 n. 214")
            {
-            F3 = true;
-            F4 = false;
+            populationLimitApplied = true;
+            populationLimitRespected = false;
            }
            else if(m.Limit == "Lavoratori 2013/35")
            {
-            F4 = false;
+            populationLimitRespected = false;
            }
-           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(d);
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkRed);
           }
           table.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
          }
@@ -1204,7 +1204,7 @@ namespace PelnoDor.Models
          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          if(m.LawLimits.Count > 1)
          {
@@ -1220,7 +1220,7 @@ namespace PelnoDor.Models
           table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
           table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          if(m.LawLimits.Count > 2)
@@ -1237,7 +1237,7 @@ namespace PelnoDor.Models
           table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
           table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
           table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(c);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
           table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          r++;
@@ -1295,7 +1295,7 @@ namespace PelnoDor.Models
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Append(graphs[countGraphs].Parent + " - " + graphs[countGraphs].GraphType + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(reportFont);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().FontSize(10);
-       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(c);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(darkBlue);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
        Picture gr1;
 
@@ -1358,7 +1358,7 @@ namespace PelnoDor.Models
        grTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (it1 + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
        grTable.Rows[row].Cells[column].Paragraphs.First().Font(reportFont);
        grTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Color(c);
+       grTable.Rows[row].Cells[column].Paragraphs.First().Color(darkBlue);
        grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
        Picture gr1;
 
@@ -1465,11 +1465,11 @@ namespace PelnoDor.Models
     t3.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     bool skipMeasureDivieti = false;
 
-    if(F3 && !F4)
+    if(populationLimitApplied && !populationLimitRespected)
     {
-     if(!F5)
+     if(!lowerActionLevelRespected)
      {
-      if(!F6)
+      if(!upperActionLevelRespected)
       {
        skipMeasureDivieti = true;
        List L02N12;
@@ -1508,7 +1508,7 @@ namespace PelnoDor.Models
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
-     else if(!F6)
+     else if(!upperActionLevelRespected)
      {
       skipMeasureDivieti = true;
       List L97N74;
@@ -1552,7 +1552,7 @@ namespace PelnoDor.Models
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       if(skipMeasureDivieti)
       {
@@ -1583,7 +1583,7 @@ namespace PelnoDor.Models
     }
     else
     {
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1591,9 +1591,9 @@ namespace PelnoDor.Models
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     if(!F5)
+     if(!lowerActionLevelRespected)
      {
-      if(!F6)
+      if(!upperActionLevelRespected)
       {
        t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1610,7 +1610,7 @@ namespace PelnoDor.Models
        t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
-     else if(!F6)
+     else if(!upperActionLevelRespected)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1618,7 +1618,7 @@ namespace PelnoDor.Models
       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     else if(F7)
+     else if(staticFieldLimitsRespected)
      {
       t3.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1627,11 +1627,11 @@ namespace PelnoDor.Models
       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
-    if(F3 && !F4)
+    if(populationLimitApplied && !populationLimitRespected)
     {
-     if(!F5)
+     if(!lowerActionLevelRespected)
      {
-      if(!F6)
+      if(!upperActionLevelRespected)
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
        t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1648,7 +1648,7 @@ namespace PelnoDor.Models
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
-     else if(!F6)
+     else if(!upperActionLevelRespected)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1664,7 +1664,7 @@ namespace PelnoDor.Models
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1675,7 +1675,7 @@ namespace PelnoDor.Models
     }
     else
     {
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1683,9 +1683,9 @@ namespace PelnoDor.Models
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     if(!F5)
+     if(!lowerActionLevelRespected)
      {
-      if(!F6)
+      if(!upperActionLevelRespected)
       {
        t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
        t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1702,7 +1702,7 @@ namespace PelnoDor.Models
        t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
-     else if(!F6)
+     else if(!upperActionLevelRespected)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1710,7 +1710,7 @@ namespace PelnoDor.Models
       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     else if(F7)
+     else if(staticFieldLimitsRespected)
      {
       t3.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1719,7 +1719,7 @@ namespace PelnoDor.Models
       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
-    if(!F4 || !F5 || !F6)
+    if(!populationLimitRespected || !lowerActionLevelRespected || !upperActionLevelRespected)
     {
      t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
      t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1738,7 +1738,7 @@ namespace PelnoDor.Models
      imgG.Height = imgG.Height * 52 / 100;
      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
-     if(!F9)
+     if(!highFrequencyLimitsRespected)
      {
       Picture imgH;
 
@@ -1747,7 +1747,7 @@ namespace PelnoDor.Models
       imgH.Height = imgH.Height * 52 / 100;
       t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
      }
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       Picture img4;
 
@@ -1758,7 +1758,7 @@ namespace PelnoDor.Models
      }
      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     }
-    else if(!F9 || !F7)
+    else if(!highFrequencyLimitsRespected || !staticFieldLimitsRespected)
     {
      t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
      t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
@@ -1777,7 +1777,7 @@ namespace PelnoDor.Models
      imgG.Height = imgG.Height * 52 / 100;
      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
-     if(!F9)
+     if(!highFrequencyLimitsRespected)
      {
       Picture imgH;
 
@@ -1787,7 +1787,7 @@ namespace PelnoDor.Models
       t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
       t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      }
-     if(!F7)
+     if(!staticFieldLimitsRespected)
      {
       Picture img4;
 
@@ -1811,7 +1811,7 @@ namespace PelnoDor.Models
     t3.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
     t3.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     t3.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-    if(!F8)
+    if(!propulsionActionLevelRespected)
     {
      t3.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
      t3.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
