@@ -31,238 +31,233 @@ namespace PelnoDor.Models
     bool staticFieldLimitsRespected = true;
     bool propulsionActionLevelRespected = true;
     bool highFrequencyLimitsRespected = true;
-    Paragraph mp1;
+    Paragraph titleParagraph;
     string[] title = new string[7];
 
     title[0] = "Punto ";
 
-    int numberIndex = 1;
-
-    title[numberIndex] = (mpc + 1).ToString();
+    title[1] = (mpc + 1).ToString();
     title[2] = " - ";
     title[3] = mpcoll[mpc].Place;
     title[4] = " - ";
     title[5] = mpcoll[mpc].Type;
     title[6] = "\n";
-    mp1 = par.InsertParagraphBeforeSelf(String.Concat(title));
-    mp1.Bold();
-    mp1.Font(reportFont);
-    mp1.FontSize(12);
+    titleParagraph = par.InsertParagraphBeforeSelf(String.Concat(title));
+    titleParagraph.Bold();
+    titleParagraph.Font(reportFont);
+    titleParagraph.FontSize(12);
 
-    Table t0;
+    Table machineryTable;
 
-    t0 = document.AddTable(7, 12);
-    t0.SetColumnWidth(0, 400);
-    t0.SetColumnWidth(1, 400);
-    t0.SetColumnWidth(2, 400);
-    t0.SetColumnWidth(3, 420);
-    t0.SetColumnWidth(4, 410);
-    t0.SetColumnWidth(5, 410);
-    t0.SetColumnWidth(6, 430);
-    t0.SetColumnWidth(7, 430);
-    t0.SetColumnWidth(8, 430);
-    t0.SetColumnWidth(9, 410);
-    t0.SetColumnWidth(10, 410);
-    t0.SetColumnWidth(11, 410);
-    t0.Alignment = Alignment.both;
-    t0.Design = TableDesign.TableGrid;
-    MergeAndFormatCells(t0.Rows[0], 0, 11);
-    MergeAndFormatCells(t0.Rows[1], 0, 2);
-    MergeAndFormatCells(t0.Rows[1], 1, 3);
-    MergeAndFormatCells(t0.Rows[1], 2, 4);
-    MergeAndFormatCells(t0.Rows[1], 3, 5);
-    MergeAndFormatCells(t0.Rows[2], 0, 2);
-    MergeAndFormatCells(t0.Rows[2], 1, 3);
-    MergeAndFormatCells(t0.Rows[2], 2, 4);
-    MergeAndFormatCells(t0.Rows[2], 3, 5);
-    MergeAndFormatCells(t0.Rows[3], 0, 2);
-    MergeAndFormatCells(t0.Rows[3], 1, 3);
-    MergeAndFormatCells(t0.Rows[3], 2, 4);
-    MergeAndFormatCells(t0.Rows[3], 3, 5);
-    MergeAndFormatCells(t0.Rows[4], 0, 2);
-    MergeAndFormatCells(t0.Rows[4], 1, 3);
-    MergeAndFormatCells(t0.Rows[4], 2, 4);
-    MergeAndFormatCells(t0.Rows[4], 3, 5);
-    MergeAndFormatCells(t0.Rows[5], 0, 2);
-    MergeAndFormatCells(t0.Rows[5], 1, 3);
-    MergeAndFormatCells(t0.Rows[5], 2, 4);
-    MergeAndFormatCells(t0.Rows[5], 3, 5);
-    MergeAndFormatCells(t0.Rows[6], 0, 2);
-    MergeAndFormatCells(t0.Rows[6], 1, 3);
-    MergeAndFormatCells(t0.Rows[6], 2, 4);
-    MergeAndFormatCells(t0.Rows[6], 3, 5);
-    t0.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
-    t0.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-    t0.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
-    t0.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
-    t0.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
-    t0.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable = document.AddTable(7, 12);
+    machineryTable.SetColumnWidth(0, 400);
+    machineryTable.SetColumnWidth(1, 400);
+    machineryTable.SetColumnWidth(2, 400);
+    machineryTable.SetColumnWidth(3, 420);
+    machineryTable.SetColumnWidth(4, 410);
+    machineryTable.SetColumnWidth(5, 410);
+    machineryTable.SetColumnWidth(6, 430);
+    machineryTable.SetColumnWidth(7, 430);
+    machineryTable.SetColumnWidth(8, 430);
+    machineryTable.SetColumnWidth(9, 410);
+    machineryTable.SetColumnWidth(10, 410);
+    machineryTable.SetColumnWidth(11, 410);
+    machineryTable.Alignment = Alignment.both;
+    machineryTable.Design = TableDesign.TableGrid;
+    MergeAndFormatCells(machineryTable.Rows[0], 0, 11);
+    MergeAndFormatCells(machineryTable.Rows[1], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[1], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[1], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[1], 3, 5);
+    MergeAndFormatCells(machineryTable.Rows[2], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[2], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[2], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[2], 3, 5);
+    MergeAndFormatCells(machineryTable.Rows[3], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[3], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[3], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[3], 3, 5);
+    MergeAndFormatCells(machineryTable.Rows[4], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[4], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[4], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[4], 3, 5);
+    MergeAndFormatCells(machineryTable.Rows[5], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[5], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[5], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[5], 3, 5);
+    MergeAndFormatCells(machineryTable.Rows[6], 0, 2);
+    MergeAndFormatCells(machineryTable.Rows[6], 1, 3);
+    MergeAndFormatCells(machineryTable.Rows[6], 2, 4);
+    MergeAndFormatCells(machineryTable.Rows[6], 3, 5);
+    machineryTable.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
+    machineryTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+    machineryTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
+    machineryTable.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
+    machineryTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
+    machineryTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     if(useDistance)
     {
-     List<string> rowOneHFive;
+     List<string> distances;
 
-     rowOneHFive = new List<string>();
-     foreach(MeasureDescriptorCEM z in mpcoll[mpc].DescList)
+     distances = new List<string>();
+     foreach(MeasureDescriptorCEM descriptor in mpcoll[mpc].DescList)
      {
-      double c5v;
-
-      if(z.Distance >= 0)
+      if(descriptor.Distance >= 0)
       {
-       c5v = z.Distance;
-       rowOneHFive.Add(c5v.ToString() + " " + z.UnitDistance.EnumDescription() + "; ");
+       distances.Add(descriptor.Distance.ToString() + " " + descriptor.UnitDistance.EnumDescription() + "; ");
       }
      }
-     rowOneHFive = rowOneHFive.Distinct().ToList();
-     foreach(string str in rowOneHFive)
-      t0.Rows[1].Cells[3].Paragraphs.First().Append(str).Bold();
+     distances = distances.Distinct().ToList();
+     foreach(string str in distances)
+      machineryTable.Rows[1].Cells[3].Paragraphs.First().Append(str).Bold();
     }
     else
     {
-     t0.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
+     machineryTable.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
     }
-    t0.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
-    t0.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
-    t0.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
-    t0.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
-    t0.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
-    t0.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
-    t0.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
-    t0.Rows[3].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
-    t0.Rows[3].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
-    t0.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
-    t0.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
-    t0.Rows[4].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
-    t0.Rows[4].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
-    t0.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
-    t0.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
-    t0.Rows[5].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
-    t0.Rows[5].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
-    t0.Rows[6].Cells[0].Paragraphs.First().Font(reportFont);
-    t0.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
-    t0.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
-    t0.Rows[6].Cells[1].Paragraphs.First().Font(reportFont);
-    t0.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
-    t0.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
-    t0.Rows[6].Cells[2].Paragraphs.First().Font(reportFont);
-    t0.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
-    t0.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    t0.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
-    t0.Rows[6].Cells[3].Paragraphs.First().Font(reportFont);
-    t0.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
-    t0.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    t0.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(t0).AutoFit = AutoFit.Window;
-    String txt = mpcoll[mpc].Note;
+    machineryTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
+    machineryTable.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
+    machineryTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
+    machineryTable.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
+    machineryTable.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
+    machineryTable.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
+    machineryTable.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
+    machineryTable.Rows[3].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
+    machineryTable.Rows[3].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
+    machineryTable.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
+    machineryTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
+    machineryTable.Rows[4].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
+    machineryTable.Rows[4].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
+    machineryTable.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
+    machineryTable.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
+    machineryTable.Rows[5].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
+    machineryTable.Rows[5].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
+    machineryTable.Rows[6].Cells[0].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
+    machineryTable.Rows[6].Cells[1].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
+    machineryTable.Rows[6].Cells[2].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
+    machineryTable.Rows[6].Cells[3].Paragraphs.First().Font(reportFont);
+    machineryTable.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
+    machineryTable.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    machineryTable.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(machineryTable).AutoFit = AutoFit.Window;
+    String note = mpcoll[mpc].Note;
 
     if(mpcoll[mpc].DescList.Any(md => md.MethodsList.Where(me => me.Name == "Picco ponderato").Any(me => me.MeasuresList.Any(m => m.IsUsed && m.IsResultOfAverageMeasure))))
     {
      if(mpcoll[mpc].Note == "n.d.")
      {
-      txt = "*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.";
+      note = "*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.";
      }
      else
      {
-      txt = $"*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.\n{mpcoll[mpc].Note}";
+      note = $"*Per le misure indicate con sottolineatura e asterisco è stato calcolato valore di picco medio.\n{mpcoll[mpc].Note}";
      }
     }
     par.InsertParagraphBeforeSelf("").FontSize(1);
-    Table t1;
+    Table noteTable;
 
-    t1 = document.AddTable(1, 10);
-    t1.SetColumnWidth(0, 388);
-    t1.SetColumnWidth(1, 508);
-    t1.SetColumnWidth(2, 508);
-    t1.SetColumnWidth(3, 508);
-    t1.SetColumnWidth(4, 508);
-    t1.SetColumnWidth(5, 508);
-    t1.SetColumnWidth(6, 508);
-    t1.SetColumnWidth(7, 508);
-    t1.SetColumnWidth(8, 508);
-    t1.SetColumnWidth(9, 508);
-    MergeAndFormatCells(t1.Rows[0], 1, 9);
-    t1.Alignment = Alignment.both;
-    t1.Design = TableDesign.TableGrid;
-    t1.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    t1.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    t1.Rows[0].Cells[0].Paragraphs.First().Append("Note");
-    t1.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    t1.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
-    t1.Rows[0].Cells[1].Paragraphs.First().Append(txt).Bold();
-    t1.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-    t1.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
-    t1.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(t1).AutoFit = AutoFit.Window;
+    noteTable = document.AddTable(1, 10);
+    noteTable.SetColumnWidth(0, 388);
+    noteTable.SetColumnWidth(1, 508);
+    noteTable.SetColumnWidth(2, 508);
+    noteTable.SetColumnWidth(3, 508);
+    noteTable.SetColumnWidth(4, 508);
+    noteTable.SetColumnWidth(5, 508);
+    noteTable.SetColumnWidth(6, 508);
+    noteTable.SetColumnWidth(7, 508);
+    noteTable.SetColumnWidth(8, 508);
+    noteTable.SetColumnWidth(9, 508);
+    MergeAndFormatCells(noteTable.Rows[0], 1, 9);
+    noteTable.Alignment = Alignment.both;
+    noteTable.Design = TableDesign.TableGrid;
+    noteTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    noteTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    noteTable.Rows[0].Cells[0].Paragraphs.First().Append("Note");
+    noteTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+    noteTable.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    noteTable.Rows[0].Cells[1].Paragraphs.First().Append(note).Bold();
+    noteTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+    noteTable.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
+    noteTable.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(noteTable).AutoFit = AutoFit.Window;
     par.InsertParagraphBeforeSelf("").FontSize(1);
 
-    int tipo1 = 0;
-    int count1 = 0;
-    int count2 = 0;
-    int count3 = 0;
-    int c24hrs = 0;
+    int weightedPeakRows = 0;
+    int widebandRows = 0;
+    int staticFieldRows = 0;
+    int highFrequencyRows = 0;
+    int twentyFourHourRows = 0;
 
     foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
     {
@@ -272,29 +267,29 @@ namespace PelnoDor.Models
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
-        if(m.IsUsed) tipo1++;
+        if(m.IsUsed) weightedPeakRows++;
        }
       }
       if(me.Name == "Analisi in frequenza o Wideband")
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
-        if(m.IsUsed) count1++;
-        if(m.IsUsed && m.OutComes.Count > 1) count1++;
+        if(m.IsUsed) widebandRows++;
+        if(m.IsUsed && m.OutComes.Count > 1) widebandRows++;
        }
       }
       if(me.Name == "Campo statico")
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
-        if(m.IsUsed) count2++;
+        if(m.IsUsed) staticFieldRows++;
        }
       }
       if(me.Name == "Alta frequenza")
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
-        if(m.IsUsed) count3++;
+        if(m.IsUsed) highFrequencyRows++;
        }
       }
       if(me.Name == "24 ore")
@@ -305,11 +300,11 @@ namespace PelnoDor.Models
         {
          if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
          {
-          c24hrs += 3;
+          twentyFourHourRows += 3;
          }
          else
          {
-          c24hrs++;
+          twentyFourHourRows++;
          }
         }
        }
@@ -317,197 +312,197 @@ namespace PelnoDor.Models
      }
     }
 
-    Table t2, table;
+    Table measuresTable, twentyFourHourTable;
 
-    if(c24hrs == 0)
+    if(twentyFourHourRows == 0)
     {
-     t2 = document.AddTable(3 + tipo1 + count1 + count2 + count3, 10);
-     t2.Rows[0].TableHeader = true;
-     t2.Rows[1].TableHeader = true;
-     t2.Rows[2].TableHeader = true;
-     t2.SetColumnWidth(0, 590);
-     t2.SetColumnWidth(1, 465);
-     t2.SetColumnWidth(2, 465);
-     t2.SetColumnWidth(3, 465);
-     t2.SetColumnWidth(4, 465);
-     t2.SetColumnWidth(5, 465);
-     t2.SetColumnWidth(6, 485);
-     t2.SetColumnWidth(7, 550);
-     t2.SetColumnWidth(8, 510);
-     t2.SetColumnWidth(9, 500);
-     t2.Alignment = Alignment.both;
-     t2.Design = TableDesign.TableGrid;
-     t2.MergeCellsInColumn(0, 0, 2);
-     t2.MergeCellsInColumn(7, 0, 2);
-     t2.MergeCellsInColumn(8, 0, 2);
-     t2.MergeCellsInColumn(9, 0, 2);
-     t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     t2.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-     t2.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
-     t2.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     t2.Rows[0].Cells[7].Paragraphs.First().Font(reportFont);
-     t2.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
-     t2.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     t2.Rows[0].Cells[8].Paragraphs.First().Font(reportFont);
-     t2.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
-     t2.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     t2.Rows[0].Cells[9].Paragraphs.First().Font(reportFont);
-     t2.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
-     t2.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
-     MergeAndFormatCells(t2.Rows[0], 1, 6);
-     t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     t2.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-     t2.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
-     t2.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
-     t2.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
-     t2.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
-     t2.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[5].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     t2.Rows[1].Cells[6].Paragraphs.First().Font(reportFont);
-     t2.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
-     t2.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
-     t2.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     t2.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
-     t2.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     t2.Rows[2].Cells[4].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
-     t2.Rows[2].Cells[5].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-     t2.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-     t2.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
-     t2.Rows[2].Cells[6].Paragraphs.First().Font(reportFont);
-     t2.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
-     t2.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable = document.AddTable(3 + weightedPeakRows + widebandRows + staticFieldRows + highFrequencyRows, 10);
+     measuresTable.Rows[0].TableHeader = true;
+     measuresTable.Rows[1].TableHeader = true;
+     measuresTable.Rows[2].TableHeader = true;
+     measuresTable.SetColumnWidth(0, 590);
+     measuresTable.SetColumnWidth(1, 465);
+     measuresTable.SetColumnWidth(2, 465);
+     measuresTable.SetColumnWidth(3, 465);
+     measuresTable.SetColumnWidth(4, 465);
+     measuresTable.SetColumnWidth(5, 465);
+     measuresTable.SetColumnWidth(6, 485);
+     measuresTable.SetColumnWidth(7, 550);
+     measuresTable.SetColumnWidth(8, 510);
+     measuresTable.SetColumnWidth(9, 500);
+     measuresTable.Alignment = Alignment.both;
+     measuresTable.Design = TableDesign.TableGrid;
+     measuresTable.MergeCellsInColumn(0, 0, 2);
+     measuresTable.MergeCellsInColumn(7, 0, 2);
+     measuresTable.MergeCellsInColumn(8, 0, 2);
+     measuresTable.MergeCellsInColumn(9, 0, 2);
+     measuresTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     measuresTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     measuresTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     measuresTable.Rows[0].Cells[7].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
+     measuresTable.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     measuresTable.Rows[0].Cells[8].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
+     measuresTable.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     measuresTable.Rows[0].Cells[9].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
+     measuresTable.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+     MergeAndFormatCells(measuresTable.Rows[0], 1, 6);
+     measuresTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     measuresTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     measuresTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
+     measuresTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
+     measuresTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     measuresTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
+     measuresTable.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
+     measuresTable.Rows[1].Cells[5].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     measuresTable.Rows[1].Cells[6].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
+     measuresTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     measuresTable.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
+     measuresTable.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     measuresTable.Rows[2].Cells[4].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
+     measuresTable.Rows[2].Cells[5].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     measuresTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     measuresTable.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
+     measuresTable.Rows[2].Cells[6].Paragraphs.First().Font(reportFont);
+     measuresTable.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
+     measuresTable.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
-     int tps = 1;
-     int g =  0;
+     int firstPhotoNumber = 1;
+     int photoOffset =  0;
 
-     for(int md = 0; md < mpcoll[mpc].DescList.Count; md++)
+     for(int descIndex = 0; descIndex < mpcoll[mpc].DescList.Count; descIndex++)
      {
-      string desc = mpcoll[mpc].DescList[md].Description;
-      double dist = mpcoll[mpc].DescList[md].Distance;
-      UnitDistanceEnum udist = mpcoll[mpc].DescList[md].UnitDistance;
+      string desc = mpcoll[mpc].DescList[descIndex].Description;
+      double dist = mpcoll[mpc].DescList[descIndex].Distance;
+      UnitDistanceEnum udist = mpcoll[mpc].DescList[descIndex].UnitDistance;
 
-      foreach(MethodCEM me in mpcoll[mpc].DescList[md].MethodsList)
+      foreach(MethodCEM me in mpcoll[mpc].DescList[descIndex].MethodsList)
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
         if(m.IsUsed)
         {
-         if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+         if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
          {
-          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
-          t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
-          t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
          }
-         g = 0;
-         if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+         photoOffset = 0;
+         if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
          {
-          t2.Rows[r + 3].Cells[9].InsertParagraph();
-          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+          measuresTable.Rows[r + 3].Cells[9].InsertParagraph();
+          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
-         foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+         foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
          {
-          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
          if(m.ParentMethod == "Picco ponderato")
          {
-          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
           if(dist >= 0)
           {
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
           }
           else
           {
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
-           t2.Rows[r + 3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
            if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
            {
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(implicitPercentage).Bold();
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append(implicitPercentage).Bold();
            }
            else
            {
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           t2.Rows[r + 3].Cells[2].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append("*");
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append("*");
            }
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkBlue);
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-             t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+             measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
              populationLimitApplied = true;
@@ -528,39 +523,39 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkRed);
+            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkRed);
            }
-           t2.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           else if(m.Type == "Elettrico")
           {
-           t2.Rows[r + 3].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[4].VerticalAlignment = VerticalAlignment.Center;
            if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
            {
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
            }
            else
            {
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           t2.Rows[r + 3].Cells[4].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append("*");
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append("*");
            }
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkBlue);
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-             t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+             measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
              populationLimitApplied = true;
@@ -581,48 +576,48 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkRed);
+            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkRed);
            }
-           t2.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
-          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
          }
          else if(m.ParentMethod == "Analisi in frequenza o Wideband")
          {
-          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
           if(dist >= 0)
           {
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
           }
           else
           {
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
-           t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-           t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
              populationLimitApplied = true;
@@ -639,33 +634,33 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
            }
-           t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
 
            if(m.Limit == "Lavoratori 2013/35")
            {
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
            }
            else
            {
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           else if(m.Type == "Elettrico")
           {
-           t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
              populationLimitApplied = true;
@@ -682,55 +677,55 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
            }
-           t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
            if(m.Limit == "Lavoratori 2013/35")
            {
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
            }
            else
            {
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
-          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           if(m.OutComes.Count > 1)
           {
            r++;
-           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
            if(dist >= 0)
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
@@ -738,25 +733,25 @@ namespace PelnoDor.Models
              {
               upperActionLevelRespected = false;
              }
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            else if(m.Type == "Elettrico")
            {
-            t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+            measuresTable.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
+             measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             }
             else
             {
@@ -764,47 +759,47 @@ namespace PelnoDor.Models
              {
               upperActionLevelRespected = false;
              }
-             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
+             measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
             }
-            t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
-           if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
            {
-            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
            }
-           g = 0;
-           if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+           photoOffset = 0;
+           if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
            {
-            t2.Rows[r + 3].Cells[9].InsertParagraph();
-            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[9].InsertParagraph();
+            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
-           foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+           foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
            {
-            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
           }
          }
@@ -812,332 +807,332 @@ namespace PelnoDor.Models
          {
           if(m.IsUsed)
           {
-           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
            if(dist >= 0)
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              highFrequencyLimitsRespected = false;
-             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
-            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            else if(m.Type == "Elettrico")
            {
-            t2.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
+            measuresTable.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
 
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkBlue);
+             measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              highFrequencyLimitsRespected = false;
-             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkRed);
+             measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkRed);
             }
-            t2.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
-            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
          else if(m.ParentMethod == "Campo statico")
          {
           if(m.IsUsed)
           {
-           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
 
            if(dist >= 0)
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
 
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            t2.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            t2.Rows[r + 3].Cells[5].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
+            measuresTable.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkBlue);
+             measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              staticFieldLimitsRespected = false;
-             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkRed);
+             measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkRed);
              if(m.Limit == "2013/35 LA AP (3 mT)") propulsionActionLevelRespected = false;
             }
-            t2.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
          r++;
         }
        }
       }
-      tps += g;
+      firstPhotoNumber += photoOffset;
      }
-     for(int rr = 0; rr < t2.Rows.Count; rr++)
+     for(int rr = 0; rr < measuresTable.Rows.Count; rr++)
      {
       bool exitloop = false;
-      if(rr + 1 >= t2.Rows.Count) break;
-      if(t2.Rows[rr].Cells[0].Paragraphs.First().Text == t2.Rows[rr + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells[0].Paragraphs.First().Text))
+      if(rr + 1 >= measuresTable.Rows.Count) break;
+      if(measuresTable.Rows[rr].Cells[0].Paragraphs.First().Text == measuresTable.Rows[rr + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells[0].Paragraphs.First().Text))
       {
-       int stealrow = rr;
+       int lastEqualRow = rr;
 
-        while(t2.Rows[stealrow].Cells[0].Paragraphs.First().Text == t2.Rows[stealrow + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells[0].Paragraphs.First().Text))
+        while(measuresTable.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text == measuresTable.Rows[lastEqualRow + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text))
         {
-         stealrow++;
-         if(stealrow + 1 >= t2.Rows.Count)
+         lastEqualRow++;
+         if(lastEqualRow + 1 >= measuresTable.Rows.Count)
          {
           exitloop = true;
           break;
          }
         }
-        t2.MergeCellsInColumn(0, rr, stealrow);
-        rr = stealrow - 1;
+        measuresTable.MergeCellsInColumn(0, rr, lastEqualRow);
+        rr = lastEqualRow - 1;
       }
       if(exitloop) break;
      }
-     for(int rr = 0; rr < t2.Rows.Count; rr++)
+     for(int rr = 0; rr < measuresTable.Rows.Count; rr++)
      {
       bool exitloop = false;
-      if(rr + 1 >= t2.Rows.Count) break;
-      if(t2.Rows[rr].Cells.Last().Paragraphs.First().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.First().Text) && t2.Rows[rr].Cells.Last().Paragraphs.Last().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.Last().Text))
+      if(rr + 1 >= measuresTable.Rows.Count) break;
+      if(measuresTable.Rows[rr].Cells.Last().Paragraphs.First().Text == measuresTable.Rows[rr + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells.Last().Paragraphs.First().Text) && measuresTable.Rows[rr].Cells.Last().Paragraphs.Last().Text == measuresTable.Rows[rr + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells.Last().Paragraphs.Last().Text))
       {
-       int stealrow = rr;
-       int stealColumn = t2.Rows[stealrow].Cells.Count - 1;
-       while(t2.Rows[stealrow].Cells.Last().Paragraphs.First().Text == t2.Rows[stealrow + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells.Last().Paragraphs.First().Text) && t2.Rows[stealrow].Cells.Last().Paragraphs.Last().Text == t2.Rows[stealrow + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[stealrow].Cells.Last().Paragraphs.Last().Text))
+       int lastEqualRow = rr;
+       int lastColumn = measuresTable.Rows[lastEqualRow].Cells.Count - 1;
+       while(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text == measuresTable.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text) && measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text == measuresTable.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text))
        {
-        stealrow++;
-        if(stealrow + 1 >= t2.Rows.Count)
+        lastEqualRow++;
+        if(lastEqualRow + 1 >= measuresTable.Rows.Count)
         {
          exitloop = true;
          break;
         }
        }
-       t2.MergeCellsInColumn(stealColumn, rr, stealrow);
-       rr = stealrow - 1;
+       measuresTable.MergeCellsInColumn(lastColumn, rr, lastEqualRow);
+       rr = lastEqualRow - 1;
       }
       if(exitloop) break;
      }
-     t2.Alignment = Alignment.center;
-     par.InsertTableBeforeSelf(t2).AutoFit = AutoFit.Window;
+     measuresTable.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(measuresTable).AutoFit = AutoFit.Window;
     }
     else
     {
-     table = document.AddTable(2 + c24hrs, 8);
-     table.Rows[0].TableHeader = true;
-     table.Rows[1].TableHeader = true;
-     table.SetColumnWidth(0, 590);
-     table.SetColumnWidth(1, 700);
-     table.SetColumnWidth(2, 700);
-     table.SetColumnWidth(3, 700);
-     table.SetColumnWidth(4, 700);
-     table.SetColumnWidth(5, 500);
-     table.SetColumnWidth(6, 480);
-     table.SetColumnWidth(7, 590);
-     table.Alignment = Alignment.both;
-     table.Design = TableDesign.TableGrid;
-     table.MergeCellsInColumn(0, 0, 1);
-     table.MergeCellsInColumn(5, 0, 1);
-     table.MergeCellsInColumn(6, 0, 1);
-     table.MergeCellsInColumn(7, 0, 1);
-     MergeAndFormatCells(table.Rows[0], 1, 4);
-     table.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     table.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-     table.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
-     table.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     table.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
-     table.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
-     table.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     table.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
-     table.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
-     table.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     table.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
-     table.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
-     table.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     table.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-     table.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
-     table.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
-     table.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-     table.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
-     table.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
-     table.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-     table.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
-     table.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
-     table.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-     table.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
-     table.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     table.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     table.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
-     table.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
-     table.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
-     table.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable = document.AddTable(2 + twentyFourHourRows, 8);
+     twentyFourHourTable.Rows[0].TableHeader = true;
+     twentyFourHourTable.Rows[1].TableHeader = true;
+     twentyFourHourTable.SetColumnWidth(0, 590);
+     twentyFourHourTable.SetColumnWidth(1, 700);
+     twentyFourHourTable.SetColumnWidth(2, 700);
+     twentyFourHourTable.SetColumnWidth(3, 700);
+     twentyFourHourTable.SetColumnWidth(4, 700);
+     twentyFourHourTable.SetColumnWidth(5, 500);
+     twentyFourHourTable.SetColumnWidth(6, 480);
+     twentyFourHourTable.SetColumnWidth(7, 590);
+     twentyFourHourTable.Alignment = Alignment.both;
+     twentyFourHourTable.Design = TableDesign.TableGrid;
+     twentyFourHourTable.MergeCellsInColumn(0, 0, 1);
+     twentyFourHourTable.MergeCellsInColumn(5, 0, 1);
+     twentyFourHourTable.MergeCellsInColumn(6, 0, 1);
+     twentyFourHourTable.MergeCellsInColumn(7, 0, 1);
+     MergeAndFormatCells(twentyFourHourTable.Rows[0], 1, 4);
+     twentyFourHourTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
+     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
+     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
+     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
+     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
+     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
+     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     twentyFourHourTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
+     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
+     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
-     int tps = 1;
-     int g = 0;
+     int firstPhotoNumber = 1;
+     int photoOffset = 0;
 
-     for(int md = 0; md < mpcoll[mpc].DescList.Count; md++)
+     for(int descIndex = 0; descIndex < mpcoll[mpc].DescList.Count; descIndex++)
      {
-      string desc = mpcoll[mpc].DescList[md].Description;
-      double dist = mpcoll[mpc].DescList[md].Distance;
-      UnitDistanceEnum udist = mpcoll[mpc].DescList[md].UnitDistance;
+      string desc = mpcoll[mpc].DescList[descIndex].Description;
+      double dist = mpcoll[mpc].DescList[descIndex].Distance;
+      UnitDistanceEnum udist = mpcoll[mpc].DescList[descIndex].UnitDistance;
 
-      foreach(MethodCEM me in mpcoll[mpc].DescList[md].MethodsList)
+      foreach(MethodCEM me in mpcoll[mpc].DescList[descIndex].MethodsList)
       {
        foreach(MeasureCEM m in me.MeasuresList)
        {
         if(m.IsUsed && m.ParentMethod == "24 ore")
         {
-         table.Rows[r + 2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+         twentyFourHourTable.Rows[r + 2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
          if(dist >= 0)
          {
-          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc + "\n");
-          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc + "\n");
+          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(dist + " " + udist);
          }
          else
          {
-          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
+          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
          }
-         table.Rows[r + 2].Cells[0].Paragraphs.First().Font(reportFont);
-         table.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
+         twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Font(reportFont);
+         twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
          if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
          {
-          table.MergeCellsInColumn(0, r + 2, r + 4);
-          table.MergeCellsInColumn(7, r + 2, r + 4);
-          table.MergeCellsInColumn(1, r + 2, r + 4);
-          table.MergeCellsInColumn(2, r + 2, r + 4);
-          table.MergeCellsInColumn(3, r + 2, r + 4);
-          table.MergeCellsInColumn(4, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(0, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(7, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(1, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(2, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(3, r + 2, r + 4);
+          twentyFourHourTable.MergeCellsInColumn(4, r + 2, r + 4);
          }
-         if(mpcoll[mpc].DescList[md].GraphsList.Count > 0)
+         if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
          {
-          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
-          table.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
          }
-         g = 0;
-         if(mpcoll[mpc].DescList[md].PhotosList.Count > 0)
+         photoOffset = 0;
+         if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
          {
-          table.Rows[r + 2].Cells[7].InsertParagraph();
-          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].InsertParagraph();
+          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
-         foreach(Photo ph in mpcoll[mpc].DescList[md].PhotosList)
+         foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
          {
-          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append((tps + g++) + " ").Bold();
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
-          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
          if(m.Type == "Magnetico")
          {
           if(!string.IsNullOrEmpty(m.TypeSecondValue))
           {
-           table.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Font(reportFont);
-           table.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Color(darkBlue);
-           table.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+           twentyFourHourTable.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
+           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Font(reportFont);
+           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
+           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Color(darkBlue);
+           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
           }
-          table.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[2].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
+          twentyFourHourTable.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
           if(m.OutComes[0])
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
            {
             populationLimitApplied = true;
            }
-           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkBlue);
+           twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkBlue);
           }
           else
           {
@@ -1150,25 +1145,25 @@ namespace PelnoDor.Models
            {
             populationLimitRespected = false;
            }
-           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkRed);
+           twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkRed);
           }
-          table.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
          }
          else
          {
           if(!string.IsNullOrEmpty(m.TypeSecondValue))
           {
-           table.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Font(reportFont);
-           table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Color(darkBlue);
-           table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+           twentyFourHourTable.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Font(reportFont);
+           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
+           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Color(darkBlue);
+           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
           }
-          table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[4].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
+          twentyFourHourTable.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
 
           if(m.OutComes[0])
           {
@@ -1176,7 +1171,7 @@ namespace PelnoDor.Models
            {
             populationLimitApplied = true;
            }
-           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkBlue);
+           twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkBlue);
           }
           else
           {
@@ -1189,66 +1184,66 @@ namespace PelnoDor.Models
            {
             populationLimitRespected = false;
            }
-           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkRed);
+           twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkRed);
           }
-          table.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
          }
-         table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-         table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-         if(m.LawLimits[0] != "Single") table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
-         table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-         table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-         table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-         table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-         table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-         table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-         table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+         twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+         if(m.LawLimits[0] != "Single") twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
+         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
+         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+         twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
+         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          if(m.LawLimits.Count > 1)
          {
           r++;
-          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          if(m.LawLimits.Count > 2)
          {
           r++;
-          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          r++;
         }
        }
       }
-      tps += g;
+      firstPhotoNumber += photoOffset;
      }
 
-     table.Alignment = Alignment.center;
-     par.InsertTableBeforeSelf(table).AutoFit = AutoFit.Window;
+     twentyFourHourTable.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(twentyFourHourTable).AutoFit = AutoFit.Window;
     }
     pdc.SetProgress(0.5);
 
@@ -1273,16 +1268,16 @@ namespace PelnoDor.Models
     {
      par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
 
-     int test1 = numberOfGraphs % 3;
-     int test2 = 0;
+     int graphsInLastTable = numberOfGraphs % 3;
+     int partialTable = 0;
 
-     if(test1 > 0)
-      test2 = 1;
+     if(graphsInLastTable > 0)
+      partialTable = 1;
 
-     int numberOfTables = numberOfGraphs / 3 + test2;
+     int numberOfTables = numberOfGraphs / 3 + partialTable;
      int countGraphs = 0;
 
-     for(int tables = 0; tables < numberOfTables; tables++)
+     for(int tableIndex = 0; tableIndex < numberOfTables; tableIndex++)
      {
       Table grTable = document.AddTable(3, 1);
 
@@ -1297,19 +1292,19 @@ namespace PelnoDor.Models
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().FontSize(10);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(darkBlue);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-       Picture gr1;
+       Picture graphPicture;
 
        try
        {
-        gr1 = PicFromFile2(graphs[countGraphs].Location, document, 12);
+        graphPicture = PicFromFile2(graphs[countGraphs].Location, document, 12);
        }
        catch(Exception)
        {
         throw new Exception($"Si è verificato un problema con l'inserimento del grafico a livello del punto di misura {mpc + 1}; controllare la lista dei grafici e verificare che i file associati siano aggiornati.");
        }
-       gr1.Height = 230;
-       gr1.Width = 610;
-       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().AppendPicture(gr1);
+       graphPicture.Height = 230;
+       graphPicture.Width = 610;
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().AppendPicture(graphPicture);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
        foreach(Novacode.Row rw in grTable.Rows)
         ReformatBorders(rw, blank);
@@ -1318,7 +1313,7 @@ namespace PelnoDor.Models
       while(countGraphs % 3 != 0 && countGraphs < numberOfGraphs);
       grTable.Alignment = Alignment.center;
       par.InsertTableBeforeSelf(grTable).AutoFit = AutoFit.Window;
-      if(tables != numberOfTables - 1) par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
+      if(tableIndex != numberOfTables - 1) par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
       GC.Collect();
       GC.WaitForPendingFinalizers();
      }
@@ -1333,137 +1328,137 @@ namespace PelnoDor.Models
     if(numberOfPhotos > 0)
     {
      par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
-     int test4 = numberOfPhotos / 2;
-     int test3 = numberOfPhotos % 2;
-     numberOfPhotos = test4 + test3;
+     int fullPhotoRows = numberOfPhotos / 2;
+     int halfPhotoRow = numberOfPhotos % 2;
+     numberOfPhotos = fullPhotoRows + halfPhotoRow;
 
-     Table grTable = document.AddTable(numberOfPhotos, 2);
+     Table photoTable = document.AddTable(numberOfPhotos, 2);
 
-     grTable.SetColumnWidth(0, 2660);
-     grTable.SetColumnWidth(1, 2660);
-     grTable.Alignment = Alignment.both;
-     grTable.Design = TableDesign.TableGrid;
-     foreach(Novacode.Row rw in grTable.Rows)
+     photoTable.SetColumnWidth(0, 2660);
+     photoTable.SetColumnWidth(1, 2660);
+     photoTable.Alignment = Alignment.both;
+     photoTable.Design = TableDesign.TableGrid;
+     foreach(Novacode.Row rw in photoTable.Rows)
       ReformatBorders(rw, blank);
 
-     int it1 = 0;
+     int photoIndex = 0;
 
      foreach(MeasureDescriptorCEM md in mpcoll[mpc].DescList)
      {
       foreach(Photo ph in md.PhotosList)
       {
-       int row = it1 / 2;
-       int column = it1 % 2;
+       int row = photoIndex / 2;
+       int column = photoIndex % 2;
 
-       grTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (it1 + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Font(reportFont);
-       grTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Color(darkBlue);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
-       Picture gr1;
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (photoIndex + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Font(reportFont);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Color(darkBlue);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
+       Picture photoPicture;
 
        try
        {
-        gr1 = PicFromFile2(ph.Location, document, 2);
+        photoPicture = PicFromFile2(ph.Location, document, 2);
        }
        catch(Exception)
        {
         throw new Exception($"Si è verificato un problema con l'inserimento di una foto a livello del punto di misura {mpc + 1}; controllare la lista delle foto e verificare che i file associati siano inseriti e aggiornati.");
        }
-       grTable.Rows[row].Cells[column].Paragraphs.First().AppendPicture(gr1);
-       grTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
-       it1++;
+       photoTable.Rows[row].Cells[column].Paragraphs.First().AppendPicture(photoPicture);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
+       photoIndex++;
        GC.Collect();
        GC.WaitForPendingFinalizers();
       }
      }
-     grTable.Alignment = Alignment.center;
-     par.InsertTableBeforeSelf(grTable).AutoFit = AutoFit.Window;
+     photoTable.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(photoTable).AutoFit = AutoFit.Window;
     }
     par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
     pdc.SetProgress(0.7);
 
-    Paragraph mp1mr3;
+    Paragraph actionTitle;
 
-    mp1mr3 = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
-    mp1mr3.Bold().UnderlineStyle(UnderlineStyle.singleLine);
-    mp1mr3.Font(reportFont);
-    mp1mr3.FontSize(12);
+    actionTitle = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
+    actionTitle.Bold().UnderlineStyle(UnderlineStyle.singleLine);
+    actionTitle.Font(reportFont);
+    actionTitle.FontSize(12);
 
-    Table t3;
+    Table actionTable;
 
-    t3 = document.AddTable(6, 2);
-    t3.SetColumnWidth(0, 1330);
-    t3.SetColumnWidth(1, 3990);
-    t3.Alignment = Alignment.both;
-    t3.Design = TableDesign.TableGrid;
-    t3.Rows[0].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[0].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[1].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[1].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[2].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[2].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[3].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[3].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[4].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[4].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[5].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    t3.Rows[5].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    t3.Rows[0].Cells[0].MarginTop = 10;
-    t3.Rows[0].Cells[0].MarginBottom = 10;
-    t3.Rows[0].Cells[1].MarginTop = 10;
-    t3.Rows[0].Cells[1].MarginBottom = 10;
-    t3.Rows[1].Cells[0].MarginTop = 10;
-    t3.Rows[1].Cells[0].MarginBottom = 10;
-    t3.Rows[1].Cells[1].MarginTop = 10;
-    t3.Rows[1].Cells[1].MarginBottom = 10;
-    t3.Rows[2].Cells[0].MarginTop = 10;
-    t3.Rows[2].Cells[0].MarginBottom = 10;
-    t3.Rows[2].Cells[1].MarginTop = 10;
-    t3.Rows[2].Cells[1].MarginBottom = 10;
-    t3.Rows[3].Cells[0].MarginTop = 10;
-    t3.Rows[3].Cells[0].MarginBottom = 10;
-    t3.Rows[3].Cells[1].MarginTop = 10;
-    t3.Rows[3].Cells[1].MarginBottom = 10;
-    t3.Rows[4].Cells[0].MarginTop = 10;
-    t3.Rows[4].Cells[0].MarginBottom = 10;
-    t3.Rows[4].Cells[1].MarginTop = 10;
-    t3.Rows[4].Cells[1].MarginBottom = 10;
-    t3.Rows[5].Cells[0].MarginTop = 10;
-    t3.Rows[5].Cells[0].MarginBottom = 10;
-    t3.Rows[5].Cells[1].MarginTop = 10;
-    t3.Rows[5].Cells[1].MarginBottom = 10;
-    t3.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
-    t3.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    t3.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
-    t3.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    t3.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
-    t3.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    t3.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
-    t3.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    t3.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
-    t3.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    t3.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
-    t3.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
-    t3.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
-    t3.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    bool skipMeasureDivieti = false;
+    actionTable = document.AddTable(6, 2);
+    actionTable.SetColumnWidth(0, 1330);
+    actionTable.SetColumnWidth(1, 3990);
+    actionTable.Alignment = Alignment.both;
+    actionTable.Design = TableDesign.TableGrid;
+    actionTable.Rows[0].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[0].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[1].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[1].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[2].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[2].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[3].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[3].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[4].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[4].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[5].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    actionTable.Rows[5].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    actionTable.Rows[0].Cells[0].MarginTop = 10;
+    actionTable.Rows[0].Cells[0].MarginBottom = 10;
+    actionTable.Rows[0].Cells[1].MarginTop = 10;
+    actionTable.Rows[0].Cells[1].MarginBottom = 10;
+    actionTable.Rows[1].Cells[0].MarginTop = 10;
+    actionTable.Rows[1].Cells[0].MarginBottom = 10;
+    actionTable.Rows[1].Cells[1].MarginTop = 10;
+    actionTable.Rows[1].Cells[1].MarginBottom = 10;
+    actionTable.Rows[2].Cells[0].MarginTop = 10;
+    actionTable.Rows[2].Cells[0].MarginBottom = 10;
+    actionTable.Rows[2].Cells[1].MarginTop = 10;
+    actionTable.Rows[2].Cells[1].MarginBottom = 10;
+    actionTable.Rows[3].Cells[0].MarginTop = 10;
+    actionTable.Rows[3].Cells[0].MarginBottom = 10;
+    actionTable.Rows[3].Cells[1].MarginTop = 10;
+    actionTable.Rows[3].Cells[1].MarginBottom = 10;
+    actionTable.Rows[4].Cells[0].MarginTop = 10;
+    actionTable.Rows[4].Cells[0].MarginBottom = 10;
+    actionTable.Rows[4].Cells[1].MarginTop = 10;
+    actionTable.Rows[4].Cells[1].MarginBottom = 10;
+    actionTable.Rows[5].Cells[0].MarginTop = 10;
+    actionTable.Rows[5].Cells[0].MarginBottom = 10;
+    actionTable.Rows[5].Cells[1].MarginTop = 10;
+    actionTable.Rows[5].Cells[1].MarginBottom = 10;
+    actionTable.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
+    actionTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
+    actionTable.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
+    actionTable.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
+    actionTable.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
+    actionTable.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
+    actionTable.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
+    actionTable.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    bool bansListed = false;
 
     if(populationLimitApplied && !populationLimitRespected)
     {
@@ -1471,113 +1466,113 @@ namespace PelnoDor.Models
      {
       if(!upperActionLevelRespected)
       {
-       skipMeasureDivieti = true;
-       List L02N12;
+       bansListed = true;
+       List bans;
 
-       L02N12 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
-       document.AddListItem(L02N12, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-       document.AddListItem(L02N12, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-       foreach(Paragraph l in L02N12.Items)
+       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+       document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       foreach(Paragraph l in bans.Items)
        { 
         l.Font(reportFont);
         l.FontSize(11);
        }
-       t3.Rows[0].Cells[1].InsertList(L02N12);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].InsertList(bans);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       skipMeasureDivieti = true;
-       List L11N06;
+       bansListed = true;
+       List bans;
 
-       L11N06 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
-       document.AddListItem(L11N06, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-       document.AddListItem(L11N06, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-       foreach(Paragraph l in L11N06.Items)
+       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+       document.AddListItem(bans, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       foreach(Paragraph l in bans.Items)
        { 
         l.Font(reportFont);
         l.FontSize(11);
        }
-       t3.Rows[0].Cells[1].InsertList(L11N06);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].InsertList(bans);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      skipMeasureDivieti = true;
-      List L97N74;
+      bansListed = true;
+      List bans;
 
-      L97N74 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
-      document.AddListItem(L97N74, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-      document.AddListItem(L97N74, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-      foreach(Paragraph l in L97N74.Items)
+      bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+      foreach(Paragraph l in bans.Items)
       { 
        l.Font(reportFont);
        l.FontSize(11);
       }
-      t3.Rows[0].Cells[1].InsertList(L97N74);
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].InsertList(bans);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
-     else if(skipMeasureDivieti)
+     else if(bansListed)
      {
-      List L97N74_2;
+      List bans;
 
-      L97N74_2 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
-      document.AddListItem(L97N74_2, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-      foreach(Paragraph l in L97N74_2.Items)
+      bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      foreach(Paragraph l in bans.Items)
       { 
        l.Font(reportFont);
        l.FontSize(11);
       }
-      t3.Rows[0].Cells[1].InsertList(L97N74_2);
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].InsertList(bans);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else
      {
-      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!staticFieldLimitsRespected)
      {
-      if(skipMeasureDivieti)
+      if(bansListed)
       {
-       List L10N87;
+       List bans;
 
-       L10N87 = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
-       document.AddListItem(L10N87, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
-       foreach(Paragraph l in L10N87.Items)
+       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       document.AddListItem(bans, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
+       foreach(Paragraph l in bans.Items)
        {
         l.Font(reportFont);
         l.FontSize(11);
        }
-       t3.Rows[0].Cells[1].InsertList(L10N87);
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].InsertList(bans);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
     }
@@ -1585,46 +1580,46 @@ namespace PelnoDor.Models
     {
      if(!staticFieldLimitsRespected)
      {
-      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!lowerActionLevelRespected)
      {
       if(!upperActionLevelRespected)
       {
-       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
-       t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else if(staticFieldLimitsRespected)
      {
-      t3.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
-      t3.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     if(populationLimitApplied && !populationLimitRespected)
@@ -1633,207 +1628,207 @@ namespace PelnoDor.Models
      {
       if(!upperActionLevelRespected)
       {
-       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!staticFieldLimitsRespected)
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     else
     {
      if(!staticFieldLimitsRespected)
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!lowerActionLevelRespected)
      {
       if(!upperActionLevelRespected)
       {
-       t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else if(staticFieldLimitsRespected)
      {
-      t3.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
-      t3.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     if(!populationLimitRespected || !lowerActionLevelRespected || !upperActionLevelRespected)
     {
-     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-     Picture imgF;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     Picture pacemakerSign;
 
-     imgF = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
-     imgF.Width = imgF.Width * 52 / 100;
-     imgF.Height = imgF.Height * 52 / 100;
-     Picture imgG;
+     pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
+     pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
+     Picture prosthesisSign;
 
-     imgG = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
-     imgG.Width = imgG.Width * 52 / 100;
-     imgG.Height = imgG.Height * 52 / 100;
-     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
-     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
+     prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
+     prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
-      Picture imgH;
+      Picture electromagneticFieldsSign;
 
-      imgH = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
-      imgH.Width = imgH.Width * 52 / 100;
-      imgH.Height = imgH.Height * 52 / 100;
-      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
+      electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
+      electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
+      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
      }
      if(!staticFieldLimitsRespected)
      {
-      Picture img4;
+      Picture strongMagneticFieldsSign;
 
-      img4 = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
-      img4.Width = img4.Width * 52 / 100;
-      img4.Height = img4.Height * 52 / 100;
-      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(img4);
+      strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
+      strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
+      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
      }
-     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     }
     else if(!highFrequencyLimitsRespected || !staticFieldLimitsRespected)
     {
-     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-     Picture imgF;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     Picture pacemakerSign;
 
-     imgF = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
-     imgF.Width = imgF.Width * 52 / 100;
-     imgF.Height = imgF.Height * 52 / 100;
-     Picture imgG;
+     pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
+     pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
+     Picture prosthesisSign;
 
-     imgG = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
-     imgG.Width = imgG.Width * 52 / 100;
-     imgG.Height = imgG.Height * 52 / 100;
-     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgF);
-     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgG);
+     prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
+     prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
-      Picture imgH;
+      Picture electromagneticFieldsSign;
 
-      imgH = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
-      imgH.Width = imgH.Width * 52 / 100;
-      imgH.Height = imgH.Height * 52 / 100;
-      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(imgH);
-      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
+      electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
+      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
+      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      }
      if(!staticFieldLimitsRespected)
      {
-      Picture img4;
+      Picture strongMagneticFieldsSign;
 
-      img4 = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
-      img4.Width = img4.Width * 52 / 100;
-      img4.Height = img4.Height * 52 / 100;
-      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(img4);
-      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
+      strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
+      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
+      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      }
     }
     else
     {
-     t3.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
-     t3.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
-    t3.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
-    t3.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
-    t3.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
-    t3.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
+    actionTable.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
+    actionTable.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     if(!propulsionActionLevelRespected)
     {
-     t3.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
-     t3.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
-     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
+     actionTable.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
     else
     {
-     t3.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
-     t3.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
-     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
+     actionTable.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     actionTable.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     actionTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
-    t3.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
-    t3.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
-    t3.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
-    t3.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-    t3.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-    t3.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(t3).AutoFit = AutoFit.Window;
+    actionTable.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
+    actionTable.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
+    actionTable.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
+    actionTable.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    actionTable.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    actionTable.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(actionTable).AutoFit = AutoFit.Window;
     if(mpc < mpcoll.Count - 1)
     {
      par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
