@@ -16,9 +16,7 @@ namespace PelnoDor.Models
   {
    Color darkRed = Color.FromArgb(192, 0, 0);
    Color darkBlue = Color.FromArgb(0, 32, 96);
-   Paragraph paragraph;
-
-   paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
+   Paragraph paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
    paragraph.Bold();
    paragraph.Font(reportFont);
    paragraph.FontSize(16);
@@ -47,9 +45,7 @@ namespace PelnoDor.Models
     titleParagraph.Font(reportFont);
     titleParagraph.FontSize(12);
 
-    Table machineryTable;
-
-    machineryTable = document.AddTable(7, 12);
+    Table machineryTable = document.AddTable(7, 12);
     machineryTable.SetColumnWidth(0, 400);
     machineryTable.SetColumnWidth(1, 400);
     machineryTable.SetColumnWidth(2, 400);
@@ -108,9 +104,7 @@ namespace PelnoDor.Models
     machineryTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     if(useDistance)
     {
-     List<string> distances;
-
-     distances = new List<string>();
+     List<string> distances = new List<string>();
      foreach(MeasureDescriptorCEM descriptor in mpcoll[mpc].DescList)
      {
       if(descriptor.Distance >= 0)
@@ -225,9 +219,7 @@ namespace PelnoDor.Models
      }
     }
     par.InsertParagraphBeforeSelf("").FontSize(1);
-    Table noteTable;
-
-    noteTable = document.AddTable(1, 10);
+    Table noteTable = document.AddTable(1, 10);
     noteTable.SetColumnWidth(0, 388);
     noteTable.SetColumnWidth(1, 508);
     noteTable.SetColumnWidth(2, 508);
@@ -1378,16 +1370,12 @@ namespace PelnoDor.Models
     par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();
     pdc.SetProgress(0.7);
 
-    Paragraph actionTitle;
-
-    actionTitle = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
+    Paragraph actionTitle = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
     actionTitle.Bold().UnderlineStyle(UnderlineStyle.singleLine);
     actionTitle.Font(reportFont);
     actionTitle.FontSize(12);
 
-    Table actionTable;
-
-    actionTable = document.AddTable(6, 2);
+    Table actionTable = document.AddTable(6, 2);
     actionTable.SetColumnWidth(0, 1330);
     actionTable.SetColumnWidth(1, 3990);
     actionTable.Alignment = Alignment.both;
@@ -1467,9 +1455,7 @@ namespace PelnoDor.Models
       if(!upperActionLevelRespected)
       {
        bansListed = true;
-       List bans;
-
-       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       List bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
        document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
        document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in bans.Items)
@@ -1486,9 +1472,7 @@ namespace PelnoDor.Models
       else
       {
        bansListed = true;
-       List bans;
-
-       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       List bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
        document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
        document.AddListItem(bans, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in bans.Items)
@@ -1506,9 +1490,7 @@ namespace PelnoDor.Models
      else if(!upperActionLevelRespected)
      {
       bansListed = true;
-      List bans;
-
-      bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      List bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
       document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, SI VIETA la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
       document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
       foreach(Paragraph l in bans.Items)
@@ -1524,9 +1506,7 @@ namespace PelnoDor.Models
      }
      else if(bansListed)
      {
-      List bans;
-
-      bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+      List bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
       document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
       foreach(Paragraph l in bans.Items)
       { 
@@ -1551,9 +1531,7 @@ namespace PelnoDor.Models
      {
       if(bansListed)
       {
-       List bans;
-
-       bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
+       List bans = document.AddList(null, 0, Novacode.ListItemType.Bulleted);
        document.AddListItem(bans, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
        foreach(Paragraph l in bans.Items)
        {
@@ -1721,32 +1699,24 @@ namespace PelnoDor.Models
      actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-     Picture pacemakerSign;
-
-     pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     Picture pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
      pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
      pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
-     Picture prosthesisSign;
-
-     prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     Picture prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
      prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
      prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
-      Picture electromagneticFieldsSign;
-
-      electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      Picture electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
       electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
       electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
       actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
      }
      if(!staticFieldLimitsRespected)
      {
-      Picture strongMagneticFieldsSign;
-
-      strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      Picture strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
       strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
       strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
       actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
@@ -1760,23 +1730,17 @@ namespace PelnoDor.Models
      actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-     Picture pacemakerSign;
-
-     pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
+     Picture pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
      pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
      pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
-     Picture prosthesisSign;
-
-     prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
+     Picture prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
      prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
      prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
-      Picture electromagneticFieldsSign;
-
-      electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
+      Picture electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
       electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
       electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
       actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
@@ -1784,9 +1748,7 @@ namespace PelnoDor.Models
      }
      if(!staticFieldLimitsRespected)
      {
-      Picture strongMagneticFieldsSign;
-
-      strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
+      Picture strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
       strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
       strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
       actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
