@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using Novacode;
+using PelnoDor.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -71,29 +72,29 @@ namespace PelnoDor.Models
             int rowIndex = 0;
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "PIANO DI MIGLIORAMENTO", 16, "", "#A6A6A6", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "PIANO DI MIGLIORAMENTO", 16, "", GlobalConstants.LightGrey166, true, margins, "center");
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettrico e magnetico variabili in bassa frequenza (1 Hz – 10 MHz)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettrico e magnetico variabili in bassa frequenza (1 Hz – 10 MHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: stimolazione del sistema nervoso. (Vedi cap. 4.1)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: stimolazione del sistema nervoso. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (lowFrequencyPointsOverLimit.Any())
             {
                 MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
                 planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
                 foreach (MeasurePointCEM m in lowFrequencyPointsOverLimit)
                 {
@@ -136,27 +137,27 @@ namespace PelnoDor.Models
             }
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo magnetico statico e corrente continua (0-1 Hz)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo magnetico statico e corrente continua (0-1 Hz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: vertigini e nausea. (Vedi cap. 4.1)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: vertigini e nausea. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (staticFieldPointsOverLimit.Any())
             {
 
                 MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
                 planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
 
                 foreach (MeasurePointCEM m in staticFieldPointsOverLimit)
@@ -201,26 +202,26 @@ namespace PelnoDor.Models
             }
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettromagnetico in alta frequenza (10 MHz – 7 GHz)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettromagnetico in alta frequenza (10 MHz – 7 GHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: riscaldamento dei tessuti. (Vedi cap. 4.1)", 11, "", "#D9D9D9", true, margins, "center");
+            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: riscaldamento dei tessuti. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (highFrequencyPointsOverLimit.Any())
             {
                 MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
                 planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", "#D9D9D9", true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", "#D9D9D9", true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
                 foreach (MeasurePointCEM m in highFrequencyPointsOverLimit)
                 {

@@ -141,77 +141,77 @@ namespace PelnoDor.Models
                 contentTable.MergeCellsInColumn(0, 0, 2);
                 contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
                 contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
                 contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
                 contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
                 contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
                 contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
                 contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
                 contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].InsertParagraph();
                 contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
 
                 contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].InsertParagraph();
                 contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
                 contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].InsertParagraph();
                 contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
                 contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].InsertParagraph();
                 contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column10)
-                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[10].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
                 #region Cell'1'
                 // == (column3)
                 contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
 
                 int rIndx = 3;
@@ -488,8 +488,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -500,8 +500,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -512,8 +512,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -524,8 +524,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -537,7 +537,7 @@ namespace PelnoDor.Models
                                                     "**",
                                                     11,
                                                     "",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -672,54 +672,54 @@ namespace PelnoDor.Models
                 contentTable.MergeCellsInColumn(0, 0, 2);
                 contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
                 contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
                 contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.MergeCellsInColumn(3, 1, 2);
                 contentTable.MergeCellsInColumn(4, 1, 2);
                 contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
                 contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
                 contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
                 contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(reportFont).FontSize(10).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
                 contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml("#FFFFFF")).Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml(GlobalConstants.White)).Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 // == (column5)
                 contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
                 contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
                 int rIndx = 3;
                 for (int i = 0; i < mpcoll.Count; i++)
@@ -806,13 +806,13 @@ namespace PelnoDor.Models
                                         {
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                         }
                                         else
                                         {
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                         }
                                     }
                                     if (populationLimitRespected != null)
@@ -821,13 +821,13 @@ namespace PelnoDor.Models
                                         {
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
-                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                         }
                                         else
                                         {
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Non Rispettato");
-                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                         }
                                     }
                                     contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
@@ -857,8 +857,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -869,8 +869,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -881,8 +881,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -893,8 +893,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1021,44 +1021,44 @@ namespace PelnoDor.Models
                 contentTable.MergeCellsInColumn(0, 0, 1);
                 contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
                 contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[2].InsertParagraph();
                 contentTable.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
                 contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
                 contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
                 contentTable.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
                 contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
                 int rIndx = 2;
                 for (int i = 0; i < mpcoll.Count; i++)
@@ -1124,7 +1124,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1132,7 +1132,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
@@ -1151,7 +1151,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1159,7 +1159,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                             contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
                                                             contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
@@ -1195,8 +1195,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1207,8 +1207,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1219,8 +1219,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1231,8 +1231,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1332,71 +1332,71 @@ namespace PelnoDor.Models
                 contentTable.MergeCellsInColumn(0, 0, 1);
                 contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
                 contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 1);
                 contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
                 contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
                 contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
                 contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
                 contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
 
-                contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml("#A6A6A6");
+                contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey166);
                 // == (column1)
                 contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
                 contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
                 contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
 
                 int rIndx = 3;
@@ -1455,7 +1455,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1464,7 +1464,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1485,7 +1485,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1494,7 +1494,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1515,7 +1515,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1524,7 +1524,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1545,7 +1545,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1554,7 +1554,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1575,7 +1575,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
@@ -1584,7 +1584,7 @@ namespace PelnoDor.Models
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1600,16 +1600,16 @@ namespace PelnoDor.Models
                                         switch (method.CalculateZonization(zonConfLvl))
                                         {
                                             case Zones.Zone0:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 0", 11, "#4EA72E", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 0", 11, GlobalConstants.GreenZone0, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone1a:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1a", 11, "#FFC000", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1a", 11, GlobalConstants.YellowZone1a, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone1b:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1b", 11, "#C00000", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1b", 11, GlobalConstants.RedZone1b, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone2:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 2", 11, "#7030A0", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 2", 11, GlobalConstants.VioletZone2, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                         }
                                     }

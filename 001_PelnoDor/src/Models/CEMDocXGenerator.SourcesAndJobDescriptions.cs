@@ -1,4 +1,5 @@
 using Novacode;
+using PelnoDor.Shared;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -25,12 +26,12 @@ namespace PelnoDor.Models
             table.SetColumnWidth(5, 900); // mansioni
 
             // Header row formatting
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "NUMERO PUNTO DI MISURA", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "TIPOLOGIA", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "MARCA E MODELLO (SE PRESENTI)", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "COLLOCAZIONE IN AZIENDA", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "FREQUENZE DI FUNZIONAMENTO", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Mansioni", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "NUMERO PUNTO DI MISURA", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "TIPOLOGIA", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "MARCA E MODELLO (SE PRESENTI)", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "COLLOCAZIONE IN AZIENDA", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "FREQUENZE DI FUNZIONAMENTO", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Mansioni", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             int rowIdx = 1;
             foreach (var item in list)
@@ -92,14 +93,14 @@ namespace PelnoDor.Models
             table.SetColumnWidth(6, 800); // motivo mancata misura
             table.SetColumnWidth(7, 800); // possibili interventi
 
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "Collocazione in azienda", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "Mansione", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "Marca modello", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "Numero di serie", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Frequenza segnale emesso", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[6], "Motivo mancata misura", 9, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "Tipologia di sorgente", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "Collocazione in azienda", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "Mansione", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[3], "Marca modello", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[4], "Numero di serie", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[5], "Frequenza segnale emesso", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[6], "Motivo mancata misura", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[7], "Possibili interventi o interventi consigliati", 9, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             // Fill rows or show fallback message
             if (virtualPointsCount == 0)
@@ -188,9 +189,9 @@ namespace PelnoDor.Models
             table.SetColumnWidth(1, 1200); // descrizione
             table.SetColumnWidth(2, 1650); // esposizione
 
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "MANSIONE", 11, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "DESCRIZIONE", 11, "", "#D9D9D9", true, margins, "center");
-            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "POTENZIALE ESPOSIZIONE AL RISCHIO", 11, "", "#D9D9D9", true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[0], "MANSIONE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[1], "DESCRIZIONE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            CEMDocXGenerator.SetCellProperties(table.Rows[0].Cells[2], "POTENZIALE ESPOSIZIONE AL RISCHIO", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
             int rowIdx = 1;
             foreach (var jd in this.jobDescriptionList)

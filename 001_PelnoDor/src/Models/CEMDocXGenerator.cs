@@ -11,6 +11,7 @@ using System.Threading;
 using MahApps.Metro.Controls.Dialogs;
 using Novacode;
 using PelnoDor.Models;
+using PelnoDor.Shared;
 using PelnoDor.ViewModels;
 using Color = System.Drawing.Color;
 using Path = System.IO.Path;
@@ -27,8 +28,8 @@ namespace PelnoDor.Models
 
         private FontFamily reportFont = new FontFamily("Arial");
         private Border blank = new Border(BorderStyle.Tcbs_none, BorderSize.one, 1, Color.Transparent);
-        private Formatting optLegendOverviewTableGreen = new Formatting {FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml("#70AD47"), Bold = true};
-        private Formatting optLegendOverviewTableRed = new Formatting { FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml("#C00000"), Bold = true };
+        private Formatting optLegendOverviewTableGreen = new Formatting {FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend), Bold = true};
+        private Formatting optLegendOverviewTableRed = new Formatting { FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend), Bold = true };
 
         private string implicitPercentage = "";
         private ObservableCollection<Device> _devicesList = new ObservableCollection<Device>();
