@@ -14,7 +14,7 @@ namespace PelnoDor.Models
  {
   private void InsertMeasures(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, ProgressDialogController pdc, Paragraph par, List<string> warningMessages)
   {
-   Color darkRed = Color.FromArgb(192, 0, 0);
+   Color darkRed = ColorTranslator.FromHtml(GlobalConstants.Danger);
    Color darkBlue = Color.FromArgb(0, 32, 96);
    Paragraph paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
    paragraph.Bold();

@@ -17,9 +17,9 @@ namespace PelnoDor.Models
     {
         private void InsertOverviewTables(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, Paragraph mainPar, Paragraph widebandTablePar, Paragraph staticFieldTablePar, Paragraph HFTablePar)
         {
-            Color cellGreen = Color.FromArgb(112, 173, 71);
+            Color cellGreen = ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend);
             Color cellOrange = Color.FromArgb(255, 192, 000);
-            Color cellRed = Color.FromArgb(192, 0, 0);
+            Color cellRed = ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend);
 
             int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.CemZonizationThresholdLevel);
             #region ZonizationConfidenceLevel
