@@ -941,7 +941,7 @@ namespace PelnoDor.Models
                 }
                 #endregion
 
-                #region Cell'11' q: 1_1
+                #region Cell'11'
                 contentTable.Rows[0].TableHeader = true;
                 contentTable.Rows[1].TableHeader = true;
                 contentTable.Rows[2].TableHeader = true;
@@ -1251,7 +1251,7 @@ namespace PelnoDor.Models
                 }
                 contentTable.Rows[0].TableHeader = true;
                 contentTable.Rows[1].TableHeader = true;
-                #region Cell'12' q: 1_1
+                #region Cell'12'
 
                 bool breakLoop = false;
                 for (int r = 0; r < contentTable.Rows.Count; r++)
@@ -1619,7 +1619,7 @@ namespace PelnoDor.Models
                         }
                     }
                 }
-                #region Cell'9' q:1_1
+                #region Cell'9'
 
                 contentTable.Rows[0].TableHeader = true;
                 contentTable.Rows[1].TableHeader = true;
