@@ -269,8 +269,7 @@ namespace PelnoDor.Models
             planTable.Rows[3].TableHeader = true;
             planTable.Rows[4].TableHeader = true;
 
-            Table table = placeholder.InsertTableBeforeSelf(planTable);
-            table.AutoFit = AutoFit.Window;
+            placeholder.InsertTableBeforeSelf(planTable).AutoFit = AutoFit.Window;
 
             placeholder.InsertParagraphBeforeSelf(string.Empty);
             document.ReplaceText("improvementPlanTable", "");

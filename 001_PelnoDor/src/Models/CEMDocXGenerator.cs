@@ -84,9 +84,7 @@ namespace PelnoDor.Models
                     var dateList = new List<DateTime>(vm.Date.Split(new[] { ", " }, StringSplitOptions.None)
                         .Select(s1 => DateTime.ParseExact(s1, "dd/MM/yyyy", null)).ToList());
 
-                    DateTime dateTime = dateList[0];
-
-                    string weekDay = dateTime.ToString("dddd", new CultureInfo("it-IT"));
+                    string weekDay = dateList[0].ToString("dddd", new CultureInfo("it-IT"));
 
                     weekDay = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(weekDay.ToLower());
 
