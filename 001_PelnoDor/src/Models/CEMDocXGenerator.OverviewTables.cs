@@ -17,9 +17,9 @@ namespace PelnoDor.Models
     {
         private void InsertOverviewTables(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, Paragraph mainPar, Paragraph widebandTablePar, Paragraph staticFieldTablePar, Paragraph HFTablePar)
         {
-            Color cell_green = Color.FromArgb(112, 173, 71);
-            Color cell_orange = Color.FromArgb(255, 192, 000);
-            Color cell_red = Color.FromArgb(192, 0, 0);
+            Color cellGreen = ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend);
+            Color cellOrange = Color.FromArgb(255, 192, 000);
+            Color cellRed = ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend);
 
             int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.CemZonizationThresholdLevel);
             #region ZonizationConfidenceLevel
@@ -38,16 +38,16 @@ namespace PelnoDor.Models
             }
             else
             {
-                document.ReplaceText("zonizationconfidencelevelfirst", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelsecond", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelthird", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelfourth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelfifth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelsixth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelseventh", $"{50} %");
-                document.ReplaceText("zonizationconfidenceleveleighth", $"{50} %");
-                document.ReplaceText("zonizationconfidencelevelninth", $"{50} %");
-                document.ReplaceText("zonizationconfidenceleveltenth", $"{50} %");
+                document.ReplaceText("zonizationconfidencelevelfirst", "50 %");
+                document.ReplaceText("zonizationconfidencelevelsecond", "50 %");
+                document.ReplaceText("zonizationconfidencelevelthird", "50 %");
+                document.ReplaceText("zonizationconfidencelevelfourth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelfifth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelsixth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelseventh", "50 %");
+                document.ReplaceText("zonizationconfidenceleveleighth", "50 %");
+                document.ReplaceText("zonizationconfidencelevelninth", "50 %");
+                document.ReplaceText("zonizationconfidenceleveltenth", "50 %");
             }
             #endregion
             int wbMeasureQty = 0;
@@ -139,79 +139,79 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 4, 5);
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
-                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].InsertParagraph();
-                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
 
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].InsertParagraph();
-                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].InsertParagraph();
-                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].InsertParagraph();
-                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column10)
-                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[10].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
                 #region Cell'1'
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
 
                 int rIndx = 3;
@@ -229,27 +229,27 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 6);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
+                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
-                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'3'
                                     if (method.MeasuresList.Any(m => m.IsResultOfAverageMeasure))
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     else if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -266,28 +266,28 @@ namespace PelnoDor.Models
                                                         // == (column4)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellGreen;
 
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
 
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -296,26 +296,26 @@ namespace PelnoDor.Models
                                                         // == (column7)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -326,27 +326,27 @@ namespace PelnoDor.Models
                                                         // == (column5)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellGreen;
 
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -355,26 +355,26 @@ namespace PelnoDor.Models
                                                         // == (column8)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -383,26 +383,26 @@ namespace PelnoDor.Models
                                                     // == (column6)
                                                     if (m.OutComes[0])
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_green;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellGreen;
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
                                                     else
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_red;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellRed;
                                                         if (string.IsNullOrEmpty(implicitPercentage))
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
                                                         else
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
                                                     // == Give 75 - 100 color
                                                     if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_orange;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellOrange;
                                                     #endregion
                                                     break;
                                                 case "GENERAL PUBLIC '98":
@@ -412,26 +412,26 @@ namespace PelnoDor.Models
                                                         // == (column9)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -440,26 +440,26 @@ namespace PelnoDor.Models
                                                         // == (column10)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_green;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellGreen;
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_red;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellRed;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_orange;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellOrange;
                                                         #endregion
                                                     }
                                                     break;
@@ -488,8 +488,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -500,8 +500,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -512,8 +512,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -524,8 +524,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[11],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -537,7 +537,7 @@ namespace PelnoDor.Models
                                                     "**",
                                                     11,
                                                     "",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -558,37 +558,37 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[10].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[9].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[8].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
@@ -623,7 +623,7 @@ namespace PelnoDor.Models
                         break;
                 }
                 contentTable.Alignment = Alignment.center;
-                _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -670,56 +670,56 @@ namespace PelnoDor.Models
 
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.MergeCellsInColumn(3, 1, 2);
                 contentTable.MergeCellsInColumn(4, 1, 2);
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(ff).FontSize(10).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(reportFont).FontSize(10).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml("#FFFFFF")).Font(ff).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml(GlobalConstants.White)).Font(reportFont).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
                 int rIndx = 3;
                 for (int i = 0; i < mpcoll.Count; i++)
@@ -736,25 +736,25 @@ namespace PelnoDor.Models
                                     #region Measure Setup
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 8);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append(desc.Description).Font(ff).FontSize(9);
+                                        .Append(desc.Description).Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
-                                    bool? LV = null;
-                                    bool? RCC = null;
+                                    bool? workersLimitRespected = null;
+                                    bool? populationLimitRespected = null;
                                     foreach (MeasureCEM m in method.MeasuresList)
                                     {
                                         if (m.IsUsed)
@@ -764,14 +764,14 @@ namespace PelnoDor.Models
                                                 if (m.Type == "Magnetico" && contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{m.Value}");
-                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                 }
                                                 if (m.Type == "Elettrico" && contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter)}");
-                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                 }
@@ -779,60 +779,60 @@ namespace PelnoDor.Models
                                                 {
                                                     case "Lavoratori 2013/35":
                                                         if (m.OutComes.Count > 1)
-                                                            LV = (LV ?? true) && m.OutComes[1];
+                                                            workersLimitRespected = (workersLimitRespected ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            LV = (LV ?? true) && m.OutComes[0];
+                                                            workersLimitRespected = (workersLimitRespected ?? true) && m.OutComes[0];
                                                         break;
                                                     case "Popolazione Racc. '99/519":
                                                         if (m.OutComes.Count > 1)
-                                                            RCC = (RCC ?? true) && m.OutComes[1];
+                                                            populationLimitRespected = (populationLimitRespected ?? true) && m.OutComes[1];
                                                         else if (m.OutComes.Count > 0)
-                                                            RCC = (RCC ?? true) && m.OutComes[0];
+                                                            populationLimitRespected = (populationLimitRespected ?? true) && m.OutComes[0];
                                                         break;
                                                 }
                                             }
                                             if (!string.IsNullOrEmpty(m.HzStr) && String.IsNullOrEmpty(contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Text))
                                             {
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText(m.HzStr);
-                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                             }
                                         }
                                     }
-                                    if (LV != null)
+                                    if (workersLimitRespected != null)
                                     {
-                                        if (LV == true)
+                                        if (workersLimitRespected == true)
                                         {
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                         }
                                         else
                                         {
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                         }
                                     }
-                                    if (RCC != null)
+                                    if (populationLimitRespected != null)
                                     {
-                                        if (RCC == true)
+                                        if (populationLimitRespected == true)
                                         {
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
-                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                         }
                                         else
                                         {
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Non Rispettato");
-                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                            contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                         }
                                     }
-                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
 
                                     if (zonConfLvl > 0)
@@ -857,8 +857,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -869,8 +869,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -881,8 +881,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -893,8 +893,8 @@ namespace PelnoDor.Models
                                                 SetCellProperties(contentTable.Rows[rIndx].Cells[8],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -915,33 +915,33 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[3].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
                 #endregion
 
-                #region Cell'11' q: 1_1
+                #region Cell'11'
                 contentTable.Rows[0].TableHeader = true;
                 contentTable.Rows[1].TableHeader = true;
                 contentTable.Rows[2].TableHeader = true;
@@ -981,7 +981,7 @@ namespace PelnoDor.Models
                     document.ReplaceText("widebandOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -993,72 +993,72 @@ namespace PelnoDor.Models
             if (hfEMeasureQty > 0)
             {
                 #region GUI
-                Table content_table_Anteprima_6 = document.AddTable(2 + (hfEMeasureQty * 2), 13);
+                Table contentTable = document.AddTable(2 + (hfEMeasureQty * 2), 13);
                 #region Set width
-                content_table_Anteprima_6.SetColumnWidth(0, 400);
-                content_table_Anteprima_6.SetColumnWidth(1, 180);
-                content_table_Anteprima_6.SetColumnWidth(2, 180);
-                content_table_Anteprima_6.SetColumnWidth(3, 180);
-                content_table_Anteprima_6.SetColumnWidth(4, 180);
-                content_table_Anteprima_6.SetColumnWidth(5, 180);
-                content_table_Anteprima_6.SetColumnWidth(6, 180);
-                content_table_Anteprima_6.SetColumnWidth(7, 180);
-                content_table_Anteprima_6.SetColumnWidth(8, 720);
-                content_table_Anteprima_6.SetColumnWidth(9, 720);
-                content_table_Anteprima_6.SetColumnWidth(10, 720);
-                content_table_Anteprima_6.SetColumnWidth(11, 720);
-                content_table_Anteprima_6.SetColumnWidth(12, 900);
+                contentTable.SetColumnWidth(0, 400);
+                contentTable.SetColumnWidth(1, 180);
+                contentTable.SetColumnWidth(2, 180);
+                contentTable.SetColumnWidth(3, 180);
+                contentTable.SetColumnWidth(4, 180);
+                contentTable.SetColumnWidth(5, 180);
+                contentTable.SetColumnWidth(6, 180);
+                contentTable.SetColumnWidth(7, 180);
+                contentTable.SetColumnWidth(8, 720);
+                contentTable.SetColumnWidth(9, 720);
+                contentTable.SetColumnWidth(10, 720);
+                contentTable.SetColumnWidth(11, 720);
+                contentTable.SetColumnWidth(12, 900);
                 #endregion
                 #region Cell'0'
-                content_table_Anteprima_6.Alignment = Alignment.both;
-                content_table_Anteprima_6.Design = TableDesign.TableGrid;
+                contentTable.Alignment = Alignment.both;
+                contentTable.Design = TableDesign.TableGrid;
 
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[0], 1, 7);
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[0], 2, 6);
+                MergeAndFormatCells(contentTable.Rows[0], 1, 7);
+                MergeAndFormatCells(contentTable.Rows[0], 2, 6);
 
-                MergeAndFormatCells(content_table_Anteprima_6.Rows[1], 1, 7);
+                MergeAndFormatCells(contentTable.Rows[1], 1, 7);
                 // == (column0)
-                content_table_Anteprima_6.MergeCellsInColumn(0, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.MergeCellsInColumn(0, 0, 1);
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
-                content_table_Anteprima_6.MergeCellsInColumn(1, 0, 1);
-                content_table_Anteprima_6.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.MergeCellsInColumn(1, 0, 1);
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                content_table_Anteprima_6.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[2].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].InsertParagraph();
+                contentTable.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[3].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].InsertParagraph();
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[4].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].InsertParagraph();
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[5].InsertParagraph();
-                content_table_Anteprima_6.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].InsertParagraph();
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                content_table_Anteprima_6.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
-                content_table_Anteprima_6.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                content_table_Anteprima_6.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
                 int rIndx = 2;
                 for (int i = 0; i < mpcoll.Count; i++)
@@ -1073,17 +1073,17 @@ namespace PelnoDor.Models
                                 if (method.MeasuresList.Any(item => item.IsUsed && item.Type == "Elettrico"))
                                 {
                                     #region Setup table
-                                    content_table_Anteprima_6.MergeCellsInColumn(0, rIndx, rIndx + 1);
-                                    MergeAndFormatCells(content_table_Anteprima_6.Rows[rIndx], 1, 7);
-                                    MergeAndFormatCells(content_table_Anteprima_6.Rows[rIndx + 1], 1, 7);
-                                    content_table_Anteprima_6.MergeCellsInColumn(1, rIndx, rIndx + 1);
+                                    contentTable.MergeCellsInColumn(0, rIndx, rIndx + 1);
+                                    MergeAndFormatCells(contentTable.Rows[rIndx], 1, 7);
+                                    MergeAndFormatCells(contentTable.Rows[rIndx + 1], 1, 7);
+                                    contentTable.MergeCellsInColumn(1, rIndx, rIndx + 1);
                                     // == (column0)
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     if (desc.Distance >= 0)
                                     {
-                                        content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First()
+                                        contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                             .Append($"{mp.Place}\n").Bold()
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}\n")
@@ -1091,13 +1091,13 @@ namespace PelnoDor.Models
                                     }
                                     else
                                     {
-                                        content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First()
+                                        contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                             .Append($"{mp.Place}\n").Bold()
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}");
                                     }
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].Paragraphs.First().Font(ff).FontSize(9);
-                                    content_table_Anteprima_6.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                                    contentTable.Rows[rIndx].Cells[1].Paragraphs.First().Font(reportFont).FontSize(9);
+                                    contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'2'
                                     foreach (MeasureCEM m in method.MeasuresList)
@@ -1111,33 +1111,33 @@ namespace PelnoDor.Models
                                                     case "Lavoratori 2013/35":
                                                         if (m.Type == "Elettrico")
                                                         {
-                                                            if (content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
+                                                            if (contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                                             }
                                                             if (m.OutComes[0])
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
-                                                            content_table_Anteprima_6.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
+                                                            contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
                                                             continue;
                                                         }
@@ -1147,24 +1147,24 @@ namespace PelnoDor.Models
                                                         {
                                                             if (m.OutComes[0])
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-                                                                content_table_Anteprima_6.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
-                                                            content_table_Anteprima_6.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                                                            contentTable.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                             continue;
                                                         }
                                                         break;
@@ -1172,7 +1172,7 @@ namespace PelnoDor.Models
                                             }
                                         }
                                     }
-                                    content_table_Anteprima_6.MergeCellsInColumn(6, rIndx, rIndx + 1);
+                                    contentTable.MergeCellsInColumn(6, rIndx, rIndx + 1);
                                     if (zonConfLvl > 0)
                                     {
                                         int[] margins = new int[] { 5, 5 };
@@ -1180,7 +1180,7 @@ namespace PelnoDor.Models
                                         switch (zone)
                                         {
                                             case Zones.NoZone:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "",
                                                     11,
                                                     "",
@@ -1192,11 +1192,11 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone0:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 0",
                                                     11,
-                                                    "#4EA72E",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.GreenZone0,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1204,11 +1204,11 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone1a:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1a",
                                                     11,
-                                                    "#FFC000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.YellowZone1a,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1216,11 +1216,11 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone1b:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 1b",
                                                     11,
-                                                    "#C00000",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.RedZone1b,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1228,11 +1228,11 @@ namespace PelnoDor.Models
                                                     false);
                                                 break;
                                             case Zones.Zone2:
-                                                SetCellProperties(content_table_Anteprima_6.Rows[rIndx].Cells[6],
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[6],
                                                     "ZONA 2",
                                                     11,
-                                                    "#7030A0",
-                                                    "#F2F2F2",
+                                                    GlobalConstants.VioletZone2,
+                                                    GlobalConstants.LightGrey242,
                                                     true,
                                                     margins,
                                                     "center",
@@ -1249,44 +1249,44 @@ namespace PelnoDor.Models
                         }
                     }
                 }
-                content_table_Anteprima_6.Rows[0].TableHeader = true;
-                content_table_Anteprima_6.Rows[1].TableHeader = true;
-                #region Cell'12' q: 1_1
+                contentTable.Rows[0].TableHeader = true;
+                contentTable.Rows[1].TableHeader = true;
+                #region Cell'12'
 
                 bool breakLoop = false;
-                for (int r = 0; r < content_table_Anteprima_6.Rows.Count; r++)
+                for (int r = 0; r < contentTable.Rows.Count; r++)
                 {
-                    if (r + 1 >= content_table_Anteprima_6.Rows.Count)
+                    if (r + 1 >= contentTable.Rows.Count)
                         break;
-                    if (content_table_Anteprima_6.Rows[r].Cells[0].Paragraphs.First().Text == content_table_Anteprima_6.Rows[r + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(content_table_Anteprima_6.Rows[r].Cells[0].Paragraphs.First().Text))
+                    if (contentTable.Rows[r].Cells[0].Paragraphs.First().Text == contentTable.Rows[r + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(contentTable.Rows[r].Cells[0].Paragraphs.First().Text))
                     {
                         int i = r;
-                        while (content_table_Anteprima_6.Rows[i].Cells[0].Paragraphs.First().Text == content_table_Anteprima_6.Rows[i + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(content_table_Anteprima_6.Rows[i].Cells[0].Paragraphs.First().Text))
+                        while (contentTable.Rows[i].Cells[0].Paragraphs.First().Text == contentTable.Rows[i + 1].Cells[0].Paragraphs.First().Text && !String.IsNullOrEmpty(contentTable.Rows[i].Cells[0].Paragraphs.First().Text))
                         {
                             i++;
-                            if (i + 1 >= content_table_Anteprima_6.Rows.Count)
+                            if (i + 1 >= contentTable.Rows.Count)
                             {
                                 breakLoop = true;
                                 break;
                             }
                         }
-                        content_table_Anteprima_6.MergeCellsInColumn(0, r, i);
+                        contentTable.MergeCellsInColumn(0, r, i);
                         r = i - 1;
                     }
                     if (breakLoop)
                         break;
                 }
                 #endregion
-                content_table_Anteprima_6.Alignment = Alignment.center;
+                contentTable.Alignment = Alignment.center;
                 if (HFTablePar != null)
                 {
                     HFTablePar.InsertText("✔ Valore Limite Rispettato \t\t", false, optLegendOverviewTableGreen);
                     HFTablePar.InsertText("✘ Valore Limite non Rispettato", false, optLegendOverviewTableRed);
-                    HFTablePar.InsertTableAfterSelf(content_table_Anteprima_6).AutoFit = AutoFit.Window;
+                    HFTablePar.InsertTableAfterSelf(contentTable).AutoFit = AutoFit.Window;
                     document.ReplaceText("HFOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(content_table_Anteprima_6).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
                 #endregion
             }
@@ -1330,73 +1330,73 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 0, 9);
 
                 contentTable.MergeCellsInColumn(0, 0, 1);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 1);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml("#FFFFFF")).Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml("#44546A");
+                contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
 
-                contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml("#A6A6A6");
+                contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey166);
                 // == (column1)
-                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml("#D9D9D9");
+                contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
 
                 int rIndx = 3;
@@ -1414,18 +1414,18 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 7);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
+                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -1444,7 +1444,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1452,19 +1452,19 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1474,7 +1474,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1482,19 +1482,19 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1504,7 +1504,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1512,19 +1512,19 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1534,7 +1534,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1542,19 +1542,19 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1564,7 +1564,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1572,19 +1572,19 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#70AD47"));
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
                                                             else
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml("#C00000"));
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                         }
                                                         break;
@@ -1600,16 +1600,16 @@ namespace PelnoDor.Models
                                         switch (method.CalculateZonization(zonConfLvl))
                                         {
                                             case Zones.Zone0:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 0", 11, "#4EA72E", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 0", 11, GlobalConstants.GreenZone0, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone1a:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1a", 11, "#FFC000", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1a", 11, GlobalConstants.YellowZone1a, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone1b:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1b", 11, "#C00000", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 1b", 11, GlobalConstants.RedZone1b, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                             case Zones.Zone2:
-                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 2", 11, "#7030A0", "#F2F2F2", true, margins, "center", false, false);
+                                                SetCellProperties(contentTable.Rows[rIndx].Cells[9], "ZONA 2", 11, GlobalConstants.VioletZone2, GlobalConstants.LightGrey242, true, margins, "center", false, false);
                                                 break;
                                         }
                                     }
@@ -1619,7 +1619,7 @@ namespace PelnoDor.Models
                         }
                     }
                 }
-                #region Cell'9' q:1_1
+                #region Cell'9'
 
                 contentTable.Rows[0].TableHeader = true;
                 contentTable.Rows[1].TableHeader = true;
@@ -1661,7 +1661,7 @@ namespace PelnoDor.Models
                     document.ReplaceText("staticFieldOverviewTable", "");
                 }
                 else
-                    _ = mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
+                    mainPar.InsertTableBeforeSelf(contentTable).AutoFit = AutoFit.Window;
 
             }
             else if (staticFieldTablePar != null)
@@ -1670,7 +1670,7 @@ namespace PelnoDor.Models
             #endregion
             if (twfMeasureQty > 0)
             {
-                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(ff).FontSize(14);
+                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(reportFont).FontSize(14);
             }
         }
     }
