@@ -453,37 +453,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var roa = (ROAViewModel)CurrentPageViewModel;
+                            var rorp = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = roa.PlanImageStr,
-                                FinalPlanImageStr = roa.FinalPlanImageStr,
-                                IsPlanImageActive = roa.IsPlanImageActive,
-                                Customer = roa.Customer,
-                                CustomerAddress = roa.CustomerAddress,
-                                CustomerAddress1 = roa.CustomerAddress1,
-                                Responsible = roa.Responsible,
-                                DocumentNumber = roa.DocumentNumber,
-                                Place = roa.Place,
-                                PlaceAddress = roa.PlaceAddress,
-                                PlaceAddress1 = roa.PlaceAddress1,
-                                Date = roa.Date,
-                                DocList = roa.List,
-                                DocVirtualPointsList = roa.VirtualPointsList,
-                                MeasuresResponsible = roa.MeasuresResponsible,
-                                Name = roa.Name,
-                                Headquarter = roa.Headquarter,
-                                Boss = roa.Boss,
-                                SafetyDelegate = roa.SafetyDelegate,
-                                RSPP = roa.RSPP,
-                                RLS = roa.RLS,
-                                Doctor = roa.Doctor,
-                                GeneralField = roa.GeneralField,
-                                ProductiveField = roa.ProductiveField,
-                                CompanySelected = roa.CompanySelected
+                                PlanImageStr = rorp.PlanImageStr,
+                                FinalPlanImageStr = rorp.FinalPlanImageStr,
+                                IsPlanImageActive = rorp.IsPlanImageActive,
+                                Customer = rorp.Customer,
+                                CustomerAddress = rorp.CustomerAddress,
+                                CustomerAddress1 = rorp.CustomerAddress1,
+                                Responsible = rorp.Responsible,
+                                DocumentNumber = rorp.DocumentNumber,
+                                Place = rorp.Place,
+                                PlaceAddress = rorp.PlaceAddress,
+                                PlaceAddress1 = rorp.PlaceAddress1,
+                                Date = rorp.Date,
+                                DocList = rorp.List,
+                                DocVirtualPointsList = rorp.VirtualPointsList,
+                                MeasuresResponsible = rorp.MeasuresResponsible,
+                                Name = rorp.Name,
+                                Headquarter = rorp.Headquarter,
+                                Boss = rorp.Boss,
+                                SafetyDelegate = rorp.SafetyDelegate,
+                                RSPP = rorp.RSPP,
+                                RLS = rorp.RLS,
+                                Doctor = rorp.Doctor,
+                                GeneralField = rorp.GeneralField,
+                                ProductiveField = rorp.ProductiveField,
+                                CompanySelected = rorp.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -563,37 +563,37 @@ namespace PelnoDor.ViewModels
                     {
                         if (CurrentPageViewModel.GetType() == typeof(ROAViewModel))
                         {
-                            var roa = (ROAViewModel)CurrentPageViewModel;
+                            var rorp = (ROAViewModel)CurrentPageViewModel;
 
                             var serializer = new XmlSerializer(typeof(DocROA));
 
                             var dr = new DocROA()
                             {
-                                PlanImageStr = roa.PlanImageStr,
-                                FinalPlanImageStr = roa.FinalPlanImageStr,
-                                IsPlanImageActive = roa.IsPlanImageActive,
-                                Customer = roa.Customer,
-                                CustomerAddress = roa.CustomerAddress,
-                                CustomerAddress1 = roa.CustomerAddress1,
-                                Responsible = roa.Responsible,
-                                DocumentNumber = roa.DocumentNumber,
-                                Place = roa.Place,
-                                PlaceAddress = roa.PlaceAddress,
-                                PlaceAddress1 = roa.PlaceAddress1,
-                                Date = roa.Date,
-                                DocList = roa.List,
-                                DocVirtualPointsList = roa.VirtualPointsList,
-                                MeasuresResponsible = roa.MeasuresResponsible,
-                                Name = roa.Name,
-                                Headquarter = roa.Headquarter,
-                                Boss = roa.Boss,
-                                SafetyDelegate = roa.SafetyDelegate,
-                                RSPP = roa.RSPP,
-                                RLS = roa.RLS,
-                                Doctor = roa.Doctor,
-                                GeneralField = roa.GeneralField,
-                                ProductiveField = roa.ProductiveField,
-                                CompanySelected = roa.CompanySelected
+                                PlanImageStr = rorp.PlanImageStr,
+                                FinalPlanImageStr = rorp.FinalPlanImageStr,
+                                IsPlanImageActive = rorp.IsPlanImageActive,
+                                Customer = rorp.Customer,
+                                CustomerAddress = rorp.CustomerAddress,
+                                CustomerAddress1 = rorp.CustomerAddress1,
+                                Responsible = rorp.Responsible,
+                                DocumentNumber = rorp.DocumentNumber,
+                                Place = rorp.Place,
+                                PlaceAddress = rorp.PlaceAddress,
+                                PlaceAddress1 = rorp.PlaceAddress1,
+                                Date = rorp.Date,
+                                DocList = rorp.List,
+                                DocVirtualPointsList = rorp.VirtualPointsList,
+                                MeasuresResponsible = rorp.MeasuresResponsible,
+                                Name = rorp.Name,
+                                Headquarter = rorp.Headquarter,
+                                Boss = rorp.Boss,
+                                SafetyDelegate = rorp.SafetyDelegate,
+                                RSPP = rorp.RSPP,
+                                RLS = rorp.RLS,
+                                Doctor = rorp.Doctor,
+                                GeneralField = rorp.GeneralField,
+                                ProductiveField = rorp.ProductiveField,
+                                CompanySelected = rorp.CompanySelected
                             };
 
                             serializer.Serialize(sw, dr);
@@ -685,64 +685,64 @@ namespace PelnoDor.ViewModels
                             {
                                 if(Modules[0])
                                 {
-                                    var roa = new ROAViewModel();
+                                    var rorp = new ROAViewModel();
 
-                                    roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
+                                    rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
                                     var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                    roa.PlanImageStr = docRoa.PlanImageStr;
+                                    rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                    roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                    rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                    roa.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                    rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                    roa.Customer = docRoa.Customer;
-                                    roa.CustomerAddress = docRoa.CustomerAddress;
-                                    roa.CustomerAddress1 = docRoa.CustomerAddress1;
+                                    rorp.Customer = docRoa.Customer;
+                                    rorp.CustomerAddress = docRoa.CustomerAddress;
+                                    rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                    roa.Responsible = docRoa.Responsible;
+                                    rorp.Responsible = docRoa.Responsible;
 
-                                    roa.DocumentNumber = docRoa.DocumentNumber;
+                                    rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                    roa.Place = docRoa.Place;
-                                    roa.PlaceAddress = docRoa.PlaceAddress;
-                                    roa.PlaceAddress1 = docRoa.PlaceAddress1;
+                                    rorp.Place = docRoa.Place;
+                                    rorp.PlaceAddress = docRoa.PlaceAddress;
+                                    rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                    roa.Date = docRoa.Date;
+                                    rorp.Date = docRoa.Date;
 
-                                    roa.List = docRoa.DocList;
+                                    rorp.List = docRoa.DocList;
 
-                                    roa.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                    rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                    roa.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                    rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                    roa.Name = docRoa.Name;
-                                    roa.Headquarter = docRoa.Headquarter;
+                                    rorp.Name = docRoa.Name;
+                                    rorp.Headquarter = docRoa.Headquarter;
 
-                                    roa.Boss = docRoa.Boss;
-                                    roa.SafetyDelegate = docRoa.SafetyDelegate;
+                                    rorp.Boss = docRoa.Boss;
+                                    rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                    roa.RSPP = docRoa.RSPP;
+                                    rorp.RSPP = docRoa.RSPP;
 
-                                    roa.RLS = docRoa.RLS;
+                                    rorp.RLS = docRoa.RLS;
 
-                                    roa.Doctor = docRoa.Doctor;
+                                    rorp.Doctor = docRoa.Doctor;
 
-                                    roa.GeneralField = docRoa.GeneralField;
+                                    rorp.GeneralField = docRoa.GeneralField;
 
-                                    roa.ProductiveField = docRoa.ProductiveField;
+                                    rorp.ProductiveField = docRoa.ProductiveField;
 
                                     if(docRoa.CompanySelected != null)
                                     {
-                                        roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                        rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                     }
 
-                                    if (!roa.CheckIfGraphsAndPhotoAreOk())
+                                    if (!rorp.CheckIfGraphsAndPhotoAreOk())
                                     {
                                         await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                        CurrentPageViewModel = roa;
+                                        CurrentPageViewModel = rorp;
 
                                         IsMain = false;
 
@@ -755,7 +755,7 @@ namespace PelnoDor.ViewModels
                                     }
                                     else
                                     {
-                                        CurrentPageViewModel = roa;
+                                        CurrentPageViewModel = rorp;
 
                                         IsMain = false;
 
@@ -763,7 +763,7 @@ namespace PelnoDor.ViewModels
                                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                     }
 
-                                    roa.SetupCalendar();
+                                    rorp.SetupCalendar();
                                 }
                                 else
                                 {
@@ -904,69 +904,69 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var roa = new ROAViewModel();
+                                var rorp = new ROAViewModel();
 
-                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
+                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
                                 var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                roa.PlanImageStr = docRoa.PlanImageStr;
+                                rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                roa.Customer = docRoa.Customer;
-                                roa.CustomerAddress = docRoa.CustomerAddress;
-                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
+                                rorp.Customer = docRoa.Customer;
+                                rorp.CustomerAddress = docRoa.CustomerAddress;
+                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                roa.Responsible = docRoa.Responsible;
+                                rorp.Responsible = docRoa.Responsible;
 
-                                roa.DocumentNumber = docRoa.DocumentNumber;
+                                rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                roa.Place = docRoa.Place;
-                                roa.PlaceAddress = docRoa.PlaceAddress;
-                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
+                                rorp.Place = docRoa.Place;
+                                rorp.PlaceAddress = docRoa.PlaceAddress;
+                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                roa.Date = docRoa.Date;
+                                rorp.Date = docRoa.Date;
 
-                                roa.List = docRoa.DocList;
+                                rorp.List = docRoa.DocList;
 
-                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                roa.Name = docRoa.Name;
-                                roa.Headquarter = docRoa.Headquarter;
+                                rorp.Name = docRoa.Name;
+                                rorp.Headquarter = docRoa.Headquarter;
 
-                                roa.Boss = docRoa.Boss;
-                                roa.SafetyDelegate = docRoa.SafetyDelegate;
+                                rorp.Boss = docRoa.Boss;
+                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                roa.RSPP = docRoa.RSPP;
+                                rorp.RSPP = docRoa.RSPP;
 
-                                roa.RLS = docRoa.RLS;
+                                rorp.RLS = docRoa.RLS;
 
-                                roa.Doctor = docRoa.Doctor;
+                                rorp.Doctor = docRoa.Doctor;
 
-                                roa.GeneralField = docRoa.GeneralField;
+                                rorp.GeneralField = docRoa.GeneralField;
 
-                                roa.ProductiveField = docRoa.ProductiveField;
+                                rorp.ProductiveField = docRoa.ProductiveField;
 
                                 if (docRoa.CompanySelected != null)
                                 {
                                     // se la companyselezionata è nullo faccio il default, altrimenti
                                     //imposto quella del file
-                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                CurrentPageViewModel = roa;
+                                CurrentPageViewModel = rorp;
 
                                 IsMain = false;
 
                                 _filePath = fullPath;
                                 Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                                if (!roa.CheckIfGraphsAndPhotoAreOk())
+                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -975,7 +975,7 @@ namespace PelnoDor.ViewModels
                                     Messenger.Default.Send(msg);
                                 }
 
-                                roa.SetupCalendar();
+                                rorp.SetupCalendar();
                             }
                             else
                             {
@@ -1273,67 +1273,67 @@ namespace PelnoDor.ViewModels
                 {
                     if(Modules[0])
                     {
-                        var roa = new ROAViewModel();
+                        var rorp = new ROAViewModel();
 
-                        roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
+                        rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
                         var docRoa = (DocROA)ser.Deserialize(reader);
 
-                        roa.PlanImageStr = docRoa.PlanImageStr;
+                        rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                        roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                        rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                        roa.IsPlanImageActive = docRoa.IsPlanImageActive;
+                        rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                        roa.Customer = docRoa.Customer;
-                        roa.CustomerAddress = docRoa.CustomerAddress;
-                        roa.CustomerAddress1 = docRoa.CustomerAddress1;
+                        rorp.Customer = docRoa.Customer;
+                        rorp.CustomerAddress = docRoa.CustomerAddress;
+                        rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                        roa.Responsible = docRoa.Responsible;
+                        rorp.Responsible = docRoa.Responsible;
 
-                        roa.DocumentNumber = docRoa.DocumentNumber;
+                        rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                        roa.Place = docRoa.Place;
-                        roa.PlaceAddress = docRoa.PlaceAddress;
-                        roa.PlaceAddress1 = docRoa.PlaceAddress1;
+                        rorp.Place = docRoa.Place;
+                        rorp.PlaceAddress = docRoa.PlaceAddress;
+                        rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                        roa.Date = docRoa.Date;
+                        rorp.Date = docRoa.Date;
 
-                        roa.List = docRoa.DocList;
+                        rorp.List = docRoa.DocList;
 
-                        roa.VirtualPointsList = docRoa.DocVirtualPointsList;
+                        rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                        roa.MeasuresResponsible = docRoa.MeasuresResponsible;
+                        rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                        roa.Name = docRoa.Name;
-                        roa.Headquarter = docRoa.Headquarter;
+                        rorp.Name = docRoa.Name;
+                        rorp.Headquarter = docRoa.Headquarter;
 
-                        roa.Boss = docRoa.Boss;
-                        roa.SafetyDelegate = docRoa.SafetyDelegate;
+                        rorp.Boss = docRoa.Boss;
+                        rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                        roa.RSPP = docRoa.RSPP;
+                        rorp.RSPP = docRoa.RSPP;
 
-                        roa.RLS = docRoa.RLS;
+                        rorp.RLS = docRoa.RLS;
 
-                        roa.Doctor = docRoa.Doctor;
+                        rorp.Doctor = docRoa.Doctor;
 
-                        roa.GeneralField = docRoa.GeneralField;
+                        rorp.GeneralField = docRoa.GeneralField;
 
-                        roa.ProductiveField = docRoa.ProductiveField;
+                        rorp.ProductiveField = docRoa.ProductiveField;
 
                         if (docRoa.CompanySelected != null)
                         {
-                            roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                            rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = roa;
+                        CurrentPageViewModel = rorp;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!roa.CheckIfGraphsAndPhotoAreOk())
+                        if (!rorp.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1342,7 +1342,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        roa.SetupCalendar();
+                        rorp.SetupCalendar();
                     }
                     else
                     {
@@ -1355,67 +1355,67 @@ namespace PelnoDor.ViewModels
                     {
                         var ser1 = new XmlSerializer(typeof(DocCEM));
 
-                        var cem = new CEMViewModel();
+                        var cem1 = new CEMViewModel();
 
-                        cem.CompanySelected = cem.CompanyTemplateList.FirstOrDefault();       // default
+                        cem1.CompanySelected = cem1.CompanyTemplateList.FirstOrDefault();       // default
 
                         var docCem = (DocCEM)ser1.Deserialize(reader);
 
-                        cem.PlanImageStr = docCem.PlanImageStr;
+                        cem1.PlanImageStr = docCem.PlanImageStr;
 
-                        cem.FinalPlanImageStr = docCem.FinalPlanImageStr;
+                        cem1.FinalPlanImageStr = docCem.FinalPlanImageStr;
 
-                        cem.IsPlanImageActive = docCem.IsPlanImageActive;
+                        cem1.IsPlanImageActive = docCem.IsPlanImageActive;
 
-                        cem.Customer = docCem.Customer;
-                        cem.CustomerAddress = docCem.CustomerAddress;
-                        cem.CustomerAddress1 = docCem.CustomerAddress1;
+                        cem1.Customer = docCem.Customer;
+                        cem1.CustomerAddress = docCem.CustomerAddress;
+                        cem1.CustomerAddress1 = docCem.CustomerAddress1;
 
-                        cem.Responsible = docCem.Responsible;
+                        cem1.Responsible = docCem.Responsible;
 
-                        cem.DocumentNumber = docCem.DocumentNumber;
+                        cem1.DocumentNumber = docCem.DocumentNumber;
 
-                        cem.Place = docCem.Place;
-                        cem.PlaceAddress = docCem.PlaceAddress;
-                        cem.PlaceAddress1 = docCem.PlaceAddress1;
+                        cem1.Place = docCem.Place;
+                        cem1.PlaceAddress = docCem.PlaceAddress;
+                        cem1.PlaceAddress1 = docCem.PlaceAddress1;
 
-                        cem.Date = docCem.Date;
+                        cem1.Date = docCem.Date;
 
-                        cem.MeasuresResponsible = docCem.MeasuresResponsible;
+                        cem1.MeasuresResponsible = docCem.MeasuresResponsible;
 
-                        cem.Name = docCem.Name;
-                        cem.Headquarter = docCem.Headquarter;
+                        cem1.Name = docCem.Name;
+                        cem1.Headquarter = docCem.Headquarter;
 
-                        cem.Boss = docCem.Boss;
-                        cem.SafetyDelegate = docCem.SafetyDelegate;
+                        cem1.Boss = docCem.Boss;
+                        cem1.SafetyDelegate = docCem.SafetyDelegate;
 
-                        cem.RSPP = docCem.RSPP;
+                        cem1.RSPP = docCem.RSPP;
 
-                        cem.RLS = docCem.RLS;
+                        cem1.RLS = docCem.RLS;
 
-                        cem.Doctor = docCem.Doctor;
+                        cem1.Doctor = docCem.Doctor;
 
-                        cem.GeneralField = docCem.GeneralField;
+                        cem1.GeneralField = docCem.GeneralField;
 
-                        cem.ProductiveField = docCem.ProductiveField;
+                        cem1.ProductiveField = docCem.ProductiveField;
 
-                        cem.List = docCem.DocList;
+                        cem1.List = docCem.DocList;
 
-                        cem.VirtualPointsList = docCem.DocVirtualPointsList;
+                        cem1.VirtualPointsList = docCem.DocVirtualPointsList;
 
                         if(docCem.CompanySelected != null)
                         {
-                            cem.CompanySelected = cem.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
+                            cem1.CompanySelected = cem1.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docCem.CompanySelected.ID).FirstOrDefault();
                         }
 
-                        CurrentPageViewModel = cem;
+                        CurrentPageViewModel = cem1;
 
                         IsMain = false;
 
                         _filePath = path;
                         Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                        if (!cem.CheckIfGraphsAndPhotoAreOk())
+                        if (!cem1.CheckIfGraphsAndPhotoAreOk())
                         {
                             await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1424,7 +1424,7 @@ namespace PelnoDor.ViewModels
                             Messenger.Default.Send(msg);
                         }
 
-                        cem.SetupCalendar();
+                        cem1.SetupCalendar();
                     }
                     else
                     {
@@ -1466,64 +1466,64 @@ namespace PelnoDor.ViewModels
                         {
                             if(Modules[0])
                             {
-                                var roa = new ROAViewModel();
+                                var rorp = new ROAViewModel();
 
-                                roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
+                                rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
                                 var docRoa = (DocROA)ser.Deserialize(reader);
 
-                                roa.PlanImageStr = docRoa.PlanImageStr;
+                                rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                                roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                                rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                                roa.IsPlanImageActive = docRoa.IsPlanImageActive;
+                                rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                                roa.Customer = docRoa.Customer;
-                                roa.CustomerAddress = docRoa.CustomerAddress;
-                                roa.CustomerAddress1 = docRoa.CustomerAddress1;
+                                rorp.Customer = docRoa.Customer;
+                                rorp.CustomerAddress = docRoa.CustomerAddress;
+                                rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                                roa.Responsible = docRoa.Responsible;
+                                rorp.Responsible = docRoa.Responsible;
 
-                                roa.DocumentNumber = docRoa.DocumentNumber;
+                                rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                                roa.Place = docRoa.Place;
-                                roa.PlaceAddress = docRoa.PlaceAddress;
-                                roa.PlaceAddress1 = docRoa.PlaceAddress1;
+                                rorp.Place = docRoa.Place;
+                                rorp.PlaceAddress = docRoa.PlaceAddress;
+                                rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                                roa.Date = docRoa.Date;
+                                rorp.Date = docRoa.Date;
 
-                                roa.List = docRoa.DocList;
+                                rorp.List = docRoa.DocList;
 
-                                roa.VirtualPointsList = docRoa.DocVirtualPointsList;
+                                rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                                roa.MeasuresResponsible = docRoa.MeasuresResponsible;
+                                rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                                roa.Name = docRoa.Name;
-                                roa.Headquarter = docRoa.Headquarter;
+                                rorp.Name = docRoa.Name;
+                                rorp.Headquarter = docRoa.Headquarter;
 
-                                roa.Boss = docRoa.Boss;
-                                roa.SafetyDelegate = docRoa.SafetyDelegate;
+                                rorp.Boss = docRoa.Boss;
+                                rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                                roa.RSPP = docRoa.RSPP;
+                                rorp.RSPP = docRoa.RSPP;
 
-                                roa.RLS = docRoa.RLS;
+                                rorp.RLS = docRoa.RLS;
 
-                                roa.Doctor = docRoa.Doctor;
+                                rorp.Doctor = docRoa.Doctor;
 
-                                roa.GeneralField = docRoa.GeneralField;
+                                rorp.GeneralField = docRoa.GeneralField;
 
-                                roa.ProductiveField = docRoa.ProductiveField;
+                                rorp.ProductiveField = docRoa.ProductiveField;
 
                                 if (docRoa.CompanySelected != null)
                                 {
-                                    roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                    rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                                 }
 
-                                if (!roa.CheckIfGraphsAndPhotoAreOk())
+                                if (!rorp.CheckIfGraphsAndPhotoAreOk())
                                 {
                                     await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
-                                    CurrentPageViewModel = roa;
+                                    CurrentPageViewModel = rorp;
 
                                     IsMain = false;
 
@@ -1536,7 +1536,7 @@ namespace PelnoDor.ViewModels
                                 }
                                 else
                                 {
-                                    CurrentPageViewModel = roa;
+                                    CurrentPageViewModel = rorp;
 
                                     IsMain = false;
 
@@ -1544,7 +1544,7 @@ namespace PelnoDor.ViewModels
                                     Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
                                 }
 
-                                roa.SetupCalendar();
+                                rorp.SetupCalendar();
                             }
                             else
                             {
@@ -1675,67 +1675,67 @@ namespace PelnoDor.ViewModels
                     {
                         if(Modules[0])
                         {
-                            var roa = new ROAViewModel();
+                            var rorp = new ROAViewModel();
 
-                            roa.CompanySelected = roa.CompanyTemplateList.FirstOrDefault();   // default
+                            rorp.CompanySelected = rorp.CompanyTemplateList.FirstOrDefault();   // default
 
                             var docRoa = (DocROA)ser.Deserialize(reader);
 
-                            roa.PlanImageStr = docRoa.PlanImageStr;
+                            rorp.PlanImageStr = docRoa.PlanImageStr;
 
-                            roa.FinalPlanImageStr = docRoa.FinalPlanImageStr;
+                            rorp.FinalPlanImageStr = docRoa.FinalPlanImageStr;
 
-                            roa.IsPlanImageActive = docRoa.IsPlanImageActive;
+                            rorp.IsPlanImageActive = docRoa.IsPlanImageActive;
 
-                            roa.Customer = docRoa.Customer;
-                            roa.CustomerAddress = docRoa.CustomerAddress;
-                            roa.CustomerAddress1 = docRoa.CustomerAddress1;
+                            rorp.Customer = docRoa.Customer;
+                            rorp.CustomerAddress = docRoa.CustomerAddress;
+                            rorp.CustomerAddress1 = docRoa.CustomerAddress1;
 
-                            roa.Responsible = docRoa.Responsible;
+                            rorp.Responsible = docRoa.Responsible;
 
-                            roa.DocumentNumber = docRoa.DocumentNumber;
+                            rorp.DocumentNumber = docRoa.DocumentNumber;
 
-                            roa.Place = docRoa.Place;
-                            roa.PlaceAddress = docRoa.PlaceAddress;
-                            roa.PlaceAddress1 = docRoa.PlaceAddress1;
+                            rorp.Place = docRoa.Place;
+                            rorp.PlaceAddress = docRoa.PlaceAddress;
+                            rorp.PlaceAddress1 = docRoa.PlaceAddress1;
 
-                            roa.Date = docRoa.Date;
+                            rorp.Date = docRoa.Date;
 
-                            roa.List = docRoa.DocList;
+                            rorp.List = docRoa.DocList;
 
-                            roa.VirtualPointsList = docRoa.DocVirtualPointsList;
+                            rorp.VirtualPointsList = docRoa.DocVirtualPointsList;
 
-                            roa.MeasuresResponsible = docRoa.MeasuresResponsible;
+                            rorp.MeasuresResponsible = docRoa.MeasuresResponsible;
 
-                            roa.Name = docRoa.Name;
-                            roa.Headquarter = docRoa.Headquarter;
+                            rorp.Name = docRoa.Name;
+                            rorp.Headquarter = docRoa.Headquarter;
 
-                            roa.Boss = docRoa.Boss;
-                            roa.SafetyDelegate = docRoa.SafetyDelegate;
+                            rorp.Boss = docRoa.Boss;
+                            rorp.SafetyDelegate = docRoa.SafetyDelegate;
 
-                            roa.RSPP = docRoa.RSPP;
+                            rorp.RSPP = docRoa.RSPP;
 
-                            roa.RLS = docRoa.RLS;
+                            rorp.RLS = docRoa.RLS;
 
-                            roa.Doctor = docRoa.Doctor;
+                            rorp.Doctor = docRoa.Doctor;
 
-                            roa.GeneralField = docRoa.GeneralField;
+                            rorp.GeneralField = docRoa.GeneralField;
 
-                            roa.ProductiveField = docRoa.ProductiveField;
+                            rorp.ProductiveField = docRoa.ProductiveField;
 
                             if (docRoa.CompanySelected != null)
                             {
-                                roa.CompanySelected = roa.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
+                                rorp.CompanySelected = rorp.JobDescriptionViewModel.CompanyList.Where(com => com.ID == docRoa.CompanySelected.ID).FirstOrDefault();
                             }
 
-                            CurrentPageViewModel = roa;
+                            CurrentPageViewModel = rorp;
 
                             IsMain = false;
 
                             _filePath = path;
                             Title = "PelnoDor " + _version.ToString() + " - " + _filePath;
 
-                            if (!roa.CheckIfGraphsAndPhotoAreOk())
+                            if (!rorp.CheckIfGraphsAndPhotoAreOk())
                             {
                                 await _dialCoord.ShowMessageAsync(this, "Attenzione", "Nel file che si desidera aprire è stato rilevato che non tutti i grafici e le immagini sono presenti o aggiornati. E' possibile risolvere tramite la funzione \"percorsi\" che verrà ora aperta automaticamente.");
 
@@ -1744,7 +1744,7 @@ namespace PelnoDor.ViewModels
                                 Messenger.Default.Send(msg);
                             }
 
-                            roa.SetupCalendar();
+                            rorp.SetupCalendar();
                         }
                         else
                         {
