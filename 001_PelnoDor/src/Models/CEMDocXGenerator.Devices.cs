@@ -48,27 +48,27 @@ namespace PelnoDor.Models
                     t.Rows[0].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
                     t.Rows[0].Cells[0].Paragraphs.First().Append("Descrizione").Bold();
-                    t.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[0].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
                     t.Rows[0].Cells[1].Paragraphs.First().Append("Costruttore").Bold();
-                    t.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[1].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
                     t.Rows[0].Cells[2].Paragraphs.First().Append("Modello").Bold();
-                    t.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[2].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[2].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                     t.Rows[0].Cells[3].Paragraphs.First().Append("Numero di serie").Bold();
-                    t.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[3].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[3].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
                     t.Rows[0].Cells[4].Paragraphs.First().Append("Data taratura").Bold();
-                    t.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[4].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[4].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                     t.Rows[0].Cells[5].Paragraphs.First().Append("Prossima taratura").Bold();
-                    t.Rows[0].Cells[5].Paragraphs.First().Font(reportFont);
+                    t.Rows[0].Cells[5].Paragraphs.First().Font(ff);
                     t.Rows[0].Cells[5].Paragraphs.First().FontSize(9);
                     t.Rows[0].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
@@ -86,31 +86,31 @@ namespace PelnoDor.Models
                     {
                         t.Rows[r].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[0].Paragraphs.First().Append(device.Description);
-                        t.Rows[r].Cells[0].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[0].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[0].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[1].Paragraphs.First().Append(device.Manufacturer);
-                        t.Rows[r].Cells[1].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[1].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[1].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[1].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[r].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[2].Paragraphs.First().Append(device.Model);
-                        t.Rows[r].Cells[2].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[2].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[2].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[r].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[3].Paragraphs.First().Append(device.SerialNumber);
-                        t.Rows[r].Cells[3].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[3].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[3].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[3].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[4].Paragraphs.First().Append(device.DateOfCalibration.ToString("dd/MM/yyyy"));
-                        t.Rows[r].Cells[4].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[4].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[4].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[5].Paragraphs.First().Append(device.DateOfNextCalibration.ToString("dd/MM/yyyy"));
-                        t.Rows[r].Cells[5].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[5].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[5].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
@@ -120,11 +120,11 @@ namespace PelnoDor.Models
                         t.Rows[r].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
                         t.Rows[r].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[1].Paragraphs.First().Append("Range di misura " + device.Model);
-                        t.Rows[r].Cells[1].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[1].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[1].Paragraphs.First().FontSize(9);
                         t.Rows[r].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                         t.Rows[r].Cells[2].Paragraphs.First().Append("Campo elettrico: " + device.MeasureRangeFirst + "\nCampo magnetico: " + device.MeasureRangeSecond);
-                        t.Rows[r].Cells[2].Paragraphs.First().Font(reportFont);
+                        t.Rows[r].Cells[2].Paragraphs.First().Font(ff);
                         t.Rows[r].Cells[2].Paragraphs.First().FontSize(9);
                         r = r + 1;
                     }
@@ -159,27 +159,27 @@ namespace PelnoDor.Models
                         t.Rows[0].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
                         t.Rows[0].Cells[0].Paragraphs.First().Append("Descrizione").Bold();
-                        t.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[0].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[0].Cells[1].Paragraphs.First().Append("Costruttore").Bold();
-                        t.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[1].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[0].Cells[2].Paragraphs.First().Append("Modello").Bold();
-                        t.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[2].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[2].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[0].Cells[3].Paragraphs.First().Append("Tipo di campo misurato").Bold();
-                        t.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[3].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[3].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[0].Cells[4].Paragraphs.First().Append("Frequenza").Bold();
-                        t.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[4].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[4].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                         t.Rows[0].Cells[5].Paragraphs.First().Append("Incertezza").Bold();
-                        t.Rows[0].Cells[5].Paragraphs.First().Font(reportFont);
+                        t.Rows[0].Cells[5].Paragraphs.First().Font(ff);
                         t.Rows[0].Cells[5].Paragraphs.First().FontSize(9);
                         t.Rows[0].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
@@ -196,31 +196,31 @@ namespace PelnoDor.Models
                         {
                             t.Rows[toleranceRow].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[0].Paragraphs.First().Append(device.Description);
-                            t.Rows[toleranceRow].Cells[0].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[0].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[0].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().Append(device.Manufacturer);
-                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append(device.Model);
-                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append("E-Field");
-                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[4].Paragraphs.First().Append("Main Freq.");
-                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[4].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[4].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[5].Paragraphs.First().Append(device.ToleranceFirst);
-                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[5].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[5].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[5].Paragraphs.First().Alignment = Alignment.center;
 
@@ -230,12 +230,12 @@ namespace PelnoDor.Models
                             t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
                             t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Other Freq.");
-                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceThird);
-                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 
@@ -246,17 +246,17 @@ namespace PelnoDor.Models
                             t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
                             t.Rows[toleranceRow].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().Append("H-Field");
-                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[1].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[1].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Main Freq.");
-                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceSecond);
-                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 
@@ -267,12 +267,12 @@ namespace PelnoDor.Models
                             t.Rows[toleranceRow].Cells[0].SetBorder(TableCellBorderType.Bottom, blank);
                             t.Rows[toleranceRow].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Append("Other Freq.");
-                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[2].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[2].Paragraphs.First().Alignment = Alignment.center;
                             t.Rows[toleranceRow].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Append(device.ToleranceFourth);
-                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(reportFont);
+                            t.Rows[toleranceRow].Cells[3].Paragraphs.First().Font(ff);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().FontSize(9);
                             t.Rows[toleranceRow].Cells[3].Paragraphs.First().Alignment = Alignment.center;
 

@@ -56,220 +56,220 @@ namespace PelnoDor.Models
             else
                 spaceTaken += 1;
 
-            Table planTable = document.AddTable(1 + 6 + spaceTaken + lowFrequencyPointsOverLimit.Count + staticFieldPointsOverLimit.Count + highFrequencyPointsOverLimit.Count, 7);
+            Table tableA = document.AddTable(1 + 6 + spaceTaken + lowFrequencyPointsOverLimit.Count + staticFieldPointsOverLimit.Count + highFrequencyPointsOverLimit.Count, 7);
             int[] margins = { 5, 5 };
 
-            planTable.Alignment = Alignment.center;
-            planTable.SetColumnWidth(0, 400);
-            planTable.SetColumnWidth(1, 750);
-            planTable.SetColumnWidth(2, 750);
-            planTable.SetColumnWidth(3, 750);
-            planTable.SetColumnWidth(4, 750);
-            planTable.SetColumnWidth(5, 750);
-            planTable.SetColumnWidth(6, 750);
+            tableA.Alignment = Alignment.center;
+            tableA.SetColumnWidth(0, 400);
+            tableA.SetColumnWidth(1, 750);
+            tableA.SetColumnWidth(2, 750);
+            tableA.SetColumnWidth(3, 750);
+            tableA.SetColumnWidth(4, 750);
+            tableA.SetColumnWidth(5, 750);
+            tableA.SetColumnWidth(6, 750);
 
 
             int rowIndex = 0;
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "PIANO DI MIGLIORAMENTO", 16, "", GlobalConstants.LightGrey166, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "PIANO DI MIGLIORAMENTO", 16, "", GlobalConstants.LightGrey166, true, margins, "center");
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettrico e magnetico variabili in bassa frequenza (1 Hz – 10 MHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettrico e magnetico variabili in bassa frequenza (1 Hz – 10 MHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: stimolazione del sistema nervoso. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: stimolazione del sistema nervoso. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (lowFrequencyPointsOverLimit.Any())
             {
-                MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
-                planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                MergeAndFormatCells(tableA.Rows[rowIndex], 5, 6);
+                tableA.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
                 foreach (MeasurePointCEM m in lowFrequencyPointsOverLimit)
                 {
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
                     var strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/strongmagneticfields.png", document);
                     strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 18 / 100;
                     strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
 
                     var electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/electromagneticfields.png", document);
                     electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 18 / 100;
                     electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
 
                     var pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/pacemaker.png", document);
                     pacemakerSign.Width = pacemakerSign.Width * 18 / 100;
                     pacemakerSign.Height = pacemakerSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
 
                     var prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/protesi.png", document);
                     prosthesisSign.Width = prosthesisSign.Width * 18 / 100;
                     prosthesisSign.Height = prosthesisSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
 
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                     rowIndex++;
                 }
             }
             else
             {
-                MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
+                MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
                 if (lowFrequencyPoints.Any())
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in bassa frequenza per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in bassa frequenza per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
                 else
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in bassa frequenza per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in bassa frequenza per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
             }
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo magnetico statico e corrente continua (0-1 Hz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Sorgenti di campo magnetico statico e corrente continua (0-1 Hz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: vertigini e nausea. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: vertigini e nausea. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (staticFieldPointsOverLimit.Any())
             {
 
-                MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
-                planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                MergeAndFormatCells(tableA.Rows[rowIndex], 5, 6);
+                tableA.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
 
                 foreach (MeasurePointCEM m in staticFieldPointsOverLimit)
                 {
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
 
                     var strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/strongmagneticfields.png", document);
                     strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 18 / 100;
                     strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
 
                     var electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/electromagneticfields.png", document);
                     electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 18 / 100;
                     electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
 
                     var pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/pacemaker.png", document);
                     pacemakerSign.Width = pacemakerSign.Width * 18 / 100;
                     pacemakerSign.Height = pacemakerSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
 
                     var prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/protesi.png", document);
                     prosthesisSign.Width = prosthesisSign.Width * 18 / 100;
                     prosthesisSign.Height = prosthesisSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
 
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                     rowIndex++;
                 }
             }
             else
             {
-                MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
+                MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
                 if (staticFieldPoints.Any())
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo magnetico statico e corrente continua per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo magnetico statico e corrente continua per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
                 else
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo magnetico statico e corrente continua per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo magnetico statico e corrente continua per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
             }
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettromagnetico in alta frequenza (10 MHz – 7 GHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Sorgenti di campo elettromagnetico in alta frequenza (10 MHz – 7 GHz)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
-            MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
-            SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: riscaldamento dei tessuti. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+            MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
+            SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Effetti diretti sulla salute: riscaldamento dei tessuti. (Vedi cap. 4.1)", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
             if (highFrequencyPointsOverLimit.Any())
             {
-                MergeAndFormatCells(planTable.Rows[rowIndex], 5, 6);
-                planTable.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                planTable.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
-                SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                SetCellProperties(planTable.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                MergeAndFormatCells(tableA.Rows[rowIndex], 5, 6);
+                tableA.MergeCellsInColumn(0, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[0], "ID punto di misura", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(1, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[1], "Sorgente", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(2, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[2], "Marca / Modello", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(3, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[3], "Reparto", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                tableA.MergeCellsInColumn(4, rowIndex, rowIndex + 1);
+                SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Segnaletica", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex].Cells[5], "Misure di miglioramento", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[5], "Lavoratori", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                SetCellProperties(tableA.Rows[rowIndex + 1].Cells[6], "Popolazione", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
                 rowIndex += 2;
                 foreach (MeasurePointCEM m in highFrequencyPointsOverLimit)
                 {
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
-                    SetCellProperties(planTable.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[0], (list.IndexOf(m) + 1).ToString(), 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[1], m.Type, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[2], m.BrandModel, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[3], m.Place, 10, "", "", true, margins, "center");
+                    SetCellProperties(tableA.Rows[rowIndex].Cells[4], "Applicare la seguente segnaletica in prossimità della sorgente e/o all’ingresso del locale\n", 10, "", "", true, margins, "center");
                     var strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/strongmagneticfields.png", document);
                     strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 18 / 100;
                     strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(strongMagneticFieldsSign);
 
                     var electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/electromagneticfields.png", document);
                     electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 18 / 100;
                     electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(electromagneticFieldsSign);
 
                     var pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/pacemaker.png", document);
                     pacemakerSign.Width = pacemakerSign.Width * 18 / 100;
                     pacemakerSign.Height = pacemakerSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(pacemakerSign);
 
                     var prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + @"/Helpers/protesi.png", document);
                     prosthesisSign.Width = prosthesisSign.Width * 18 / 100;
                     prosthesisSign.Height = prosthesisSign.Height * 18 / 100;
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().AppendPicture(prosthesisSign);
 
-                    planTable.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
+                    tableA.Rows[rowIndex].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                     rowIndex++;
                 }
             }
             else
             {
-                MergeAndFormatCells(planTable.Rows[rowIndex], 0, 6);
+                MergeAndFormatCells(tableA.Rows[rowIndex], 0, 6);
                 if (highFrequencyPoints.Any())
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in alta frequenza per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in alta frequenza per cui è necessario un piano di miglioramento.", 11, "", "", false, margins, "center", false, true);
                 else
-                    SetCellProperties(planTable.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in alta frequenza per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
+                    SetCellProperties(tableA.Rows[rowIndex++].Cells[0], "Non sono presenti sorgenti di campo elettromagnetico in alta frequenza per cui è necessaria la misurazione.", 11, "", "", false, margins, "center", false, true);
             }
 
-            planTable.Rows[0].TableHeader = true;
-            planTable.Rows[1].TableHeader = true;
-            planTable.Rows[2].TableHeader = true;
-            planTable.Rows[3].TableHeader = true;
-            planTable.Rows[4].TableHeader = true;
+            tableA.Rows[0].TableHeader = true;
+            tableA.Rows[1].TableHeader = true;
+            tableA.Rows[2].TableHeader = true;
+            tableA.Rows[3].TableHeader = true;
+            tableA.Rows[4].TableHeader = true;
 
-            placeholder.InsertTableBeforeSelf(planTable).AutoFit = AutoFit.Window;
+            placeholder.InsertTableBeforeSelf(tableA).AutoFit = AutoFit.Window;
 
             placeholder.InsertParagraphBeforeSelf(string.Empty);
             document.ReplaceText("improvementPlanTable", "");

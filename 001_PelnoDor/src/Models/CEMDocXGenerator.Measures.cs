@@ -18,7 +18,7 @@ namespace PelnoDor.Models
    Color darkBlue = Color.FromArgb(0, 32, 96);
    Paragraph paragraph = par.InsertParagraphBeforeSelf("Dettaglio delle misure eseguite\n");
    paragraph.Bold();
-   paragraph.Font(reportFont);
+   paragraph.Font(ff);
    paragraph.FontSize(16);
    for(int mpc = 0; mpc < mpcoll.Count; mpc++)
    {
@@ -42,66 +42,66 @@ namespace PelnoDor.Models
     title[6] = "\n";
     titleParagraph = par.InsertParagraphBeforeSelf(String.Concat(title));
     titleParagraph.Bold();
-    titleParagraph.Font(reportFont);
+    titleParagraph.Font(ff);
     titleParagraph.FontSize(12);
 
-    Table machineryTable = document.AddTable(7, 12);
-    machineryTable.SetColumnWidth(0, 400);
-    machineryTable.SetColumnWidth(1, 400);
-    machineryTable.SetColumnWidth(2, 400);
-    machineryTable.SetColumnWidth(3, 420);
-    machineryTable.SetColumnWidth(4, 410);
-    machineryTable.SetColumnWidth(5, 410);
-    machineryTable.SetColumnWidth(6, 430);
-    machineryTable.SetColumnWidth(7, 430);
-    machineryTable.SetColumnWidth(8, 430);
-    machineryTable.SetColumnWidth(9, 410);
-    machineryTable.SetColumnWidth(10, 410);
-    machineryTable.SetColumnWidth(11, 410);
-    machineryTable.Alignment = Alignment.both;
-    machineryTable.Design = TableDesign.TableGrid;
-    MergeAndFormatCells(machineryTable.Rows[0], 0, 11);
-    MergeAndFormatCells(machineryTable.Rows[1], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[1], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[1], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[1], 3, 5);
-    MergeAndFormatCells(machineryTable.Rows[2], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[2], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[2], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[2], 3, 5);
-    MergeAndFormatCells(machineryTable.Rows[3], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[3], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[3], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[3], 3, 5);
-    MergeAndFormatCells(machineryTable.Rows[4], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[4], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[4], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[4], 3, 5);
-    MergeAndFormatCells(machineryTable.Rows[5], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[5], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[5], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[5], 3, 5);
-    MergeAndFormatCells(machineryTable.Rows[6], 0, 2);
-    MergeAndFormatCells(machineryTable.Rows[6], 1, 3);
-    MergeAndFormatCells(machineryTable.Rows[6], 2, 4);
-    MergeAndFormatCells(machineryTable.Rows[6], 3, 5);
-    machineryTable.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
-    machineryTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-    machineryTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
-    machineryTable.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
-    machineryTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
-    machineryTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    Table t0 = document.AddTable(7, 12);
+    t0.SetColumnWidth(0, 400);
+    t0.SetColumnWidth(1, 400);
+    t0.SetColumnWidth(2, 400);
+    t0.SetColumnWidth(3, 420);
+    t0.SetColumnWidth(4, 410);
+    t0.SetColumnWidth(5, 410);
+    t0.SetColumnWidth(6, 430);
+    t0.SetColumnWidth(7, 430);
+    t0.SetColumnWidth(8, 430);
+    t0.SetColumnWidth(9, 410);
+    t0.SetColumnWidth(10, 410);
+    t0.SetColumnWidth(11, 410);
+    t0.Alignment = Alignment.both;
+    t0.Design = TableDesign.TableGrid;
+    MergeAndFormatCells(t0.Rows[0], 0, 11);
+    MergeAndFormatCells(t0.Rows[1], 0, 2);
+    MergeAndFormatCells(t0.Rows[1], 1, 3);
+    MergeAndFormatCells(t0.Rows[1], 2, 4);
+    MergeAndFormatCells(t0.Rows[1], 3, 5);
+    MergeAndFormatCells(t0.Rows[2], 0, 2);
+    MergeAndFormatCells(t0.Rows[2], 1, 3);
+    MergeAndFormatCells(t0.Rows[2], 2, 4);
+    MergeAndFormatCells(t0.Rows[2], 3, 5);
+    MergeAndFormatCells(t0.Rows[3], 0, 2);
+    MergeAndFormatCells(t0.Rows[3], 1, 3);
+    MergeAndFormatCells(t0.Rows[3], 2, 4);
+    MergeAndFormatCells(t0.Rows[3], 3, 5);
+    MergeAndFormatCells(t0.Rows[4], 0, 2);
+    MergeAndFormatCells(t0.Rows[4], 1, 3);
+    MergeAndFormatCells(t0.Rows[4], 2, 4);
+    MergeAndFormatCells(t0.Rows[4], 3, 5);
+    MergeAndFormatCells(t0.Rows[5], 0, 2);
+    MergeAndFormatCells(t0.Rows[5], 1, 3);
+    MergeAndFormatCells(t0.Rows[5], 2, 4);
+    MergeAndFormatCells(t0.Rows[5], 3, 5);
+    MergeAndFormatCells(t0.Rows[6], 0, 2);
+    MergeAndFormatCells(t0.Rows[6], 1, 3);
+    MergeAndFormatCells(t0.Rows[6], 2, 4);
+    MergeAndFormatCells(t0.Rows[6], 3, 5);
+    t0.Rows[0].Cells[0].Paragraphs.First().Append("CARATTERISTICHE DEL MACCHINARIO - IMPIANTO - LINEA").Bold();
+    t0.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+    t0.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[0].Paragraphs.First().Append("Tipologia");
+    t0.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Type).Bold();
+    t0.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[1].Cells[2].Paragraphs.First().Append("Distanza/e dell'analizzatore");
+    t0.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
     if(useDistance)
     {
      List<string> distances = new List<string>();
@@ -114,97 +114,97 @@ namespace PelnoDor.Models
      }
      distances = distances.Distinct().ToList();
      foreach(string str in distances)
-      machineryTable.Rows[1].Cells[3].Paragraphs.First().Append(str).Bold();
+      t0.Rows[1].Cells[3].Paragraphs.First().Append(str).Bold();
     }
     else
     {
-     machineryTable.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
+     t0.Rows[1].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Distance).Bold();
     }
-    machineryTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
-    machineryTable.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
-    machineryTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
-    machineryTable.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
-    machineryTable.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
-    machineryTable.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
-    machineryTable.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
-    machineryTable.Rows[3].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
-    machineryTable.Rows[3].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
-    machineryTable.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
-    machineryTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
-    machineryTable.Rows[4].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
-    machineryTable.Rows[4].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
-    machineryTable.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
-    machineryTable.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
-    machineryTable.Rows[5].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
-    machineryTable.Rows[5].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
-    machineryTable.Rows[6].Cells[0].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
-    machineryTable.Rows[6].Cells[1].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
-    machineryTable.Rows[6].Cells[2].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
-    machineryTable.Rows[6].Cells[3].Paragraphs.First().Font(reportFont);
-    machineryTable.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
-    machineryTable.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-    machineryTable.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(machineryTable).AutoFit = AutoFit.Window;
+    t0.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[1].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[0].Paragraphs.First().Append("Mansione");
+    t0.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Role).Bold();
+    t0.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[2].Paragraphs.First().Append("Altezza da terra");
+    t0.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[2].Cells[3].Paragraphs.First().Append(mpcoll[mpc].High).Bold();
+    t0.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[2].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[0].Paragraphs.First().Append("Costruttore - Modello");
+    t0.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[1].Paragraphs.First().Append(mpcoll[mpc].BrandModel).Bold();
+    t0.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[2].Paragraphs.First().Append("S/n");
+    t0.Rows[3].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[3].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Sn).Bold();
+    t0.Rows[3].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[3].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[0].Paragraphs.First().Append("Matricola");
+    t0.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Matricola).Bold();
+    t0.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[2].Paragraphs.First().Append("Frequenze di funzionamento");
+    t0.Rows[4].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[4].Cells[3].Paragraphs.First().Append(mpcoll[mpc].WorkingFrequence).Bold();
+    t0.Rows[4].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[4].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[4].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[0].Paragraphs.First().Append("Potenza Max - Media");
+    t0.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[1].Paragraphs.First().Append(mpcoll[mpc].PowerMaxMean).Bold();
+    t0.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[2].Paragraphs.First().Append("Corrente Max funzionamento");
+    t0.Rows[5].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[5].Cells[3].Paragraphs.First().Append(mpcoll[mpc].CurrentMax).Bold();
+    t0.Rows[5].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[5].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[5].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[0].Paragraphs.First().Append("Anno di costruzione");
+    t0.Rows[6].Cells[0].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[0].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[1].Paragraphs.First().Append(mpcoll[mpc].Year).Bold();
+    t0.Rows[6].Cells[1].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[1].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[2].Paragraphs.First().Append("Tensione");
+    t0.Rows[6].Cells[2].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[2].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+    t0.Rows[6].Cells[3].Paragraphs.First().Append(mpcoll[mpc].Tension).Bold();
+    t0.Rows[6].Cells[3].Paragraphs.First().Font(ff);
+    t0.Rows[6].Cells[3].Paragraphs.First().FontSize(9);
+    t0.Rows[6].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+    t0.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t0).AutoFit = AutoFit.Window;
     String note = mpcoll[mpc].Note;
 
     if(mpcoll[mpc].DescList.Any(md => md.MethodsList.Where(me => me.Name == "Picco ponderato").Any(me => me.MeasuresList.Any(m => m.IsUsed && m.IsResultOfAverageMeasure))))
@@ -219,30 +219,30 @@ namespace PelnoDor.Models
      }
     }
     par.InsertParagraphBeforeSelf("").FontSize(1);
-    Table noteTable = document.AddTable(1, 10);
-    noteTable.SetColumnWidth(0, 388);
-    noteTable.SetColumnWidth(1, 508);
-    noteTable.SetColumnWidth(2, 508);
-    noteTable.SetColumnWidth(3, 508);
-    noteTable.SetColumnWidth(4, 508);
-    noteTable.SetColumnWidth(5, 508);
-    noteTable.SetColumnWidth(6, 508);
-    noteTable.SetColumnWidth(7, 508);
-    noteTable.SetColumnWidth(8, 508);
-    noteTable.SetColumnWidth(9, 508);
-    MergeAndFormatCells(noteTable.Rows[0], 1, 9);
-    noteTable.Alignment = Alignment.both;
-    noteTable.Design = TableDesign.TableGrid;
-    noteTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-    noteTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-    noteTable.Rows[0].Cells[0].Paragraphs.First().Append("Note");
-    noteTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    noteTable.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
-    noteTable.Rows[0].Cells[1].Paragraphs.First().Append(note).Bold();
-    noteTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-    noteTable.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
-    noteTable.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(noteTable).AutoFit = AutoFit.Window;
+    Table t1 = document.AddTable(1, 10);
+    t1.SetColumnWidth(0, 388);
+    t1.SetColumnWidth(1, 508);
+    t1.SetColumnWidth(2, 508);
+    t1.SetColumnWidth(3, 508);
+    t1.SetColumnWidth(4, 508);
+    t1.SetColumnWidth(5, 508);
+    t1.SetColumnWidth(6, 508);
+    t1.SetColumnWidth(7, 508);
+    t1.SetColumnWidth(8, 508);
+    t1.SetColumnWidth(9, 508);
+    MergeAndFormatCells(t1.Rows[0], 1, 9);
+    t1.Alignment = Alignment.both;
+    t1.Design = TableDesign.TableGrid;
+    t1.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+    t1.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+    t1.Rows[0].Cells[0].Paragraphs.First().Append("Note");
+    t1.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[0].Paragraphs.First().FontSize(9);
+    t1.Rows[0].Cells[1].Paragraphs.First().Append(note).Bold();
+    t1.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+    t1.Rows[0].Cells[1].Paragraphs.First().FontSize(9);
+    t1.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t1).AutoFit = AutoFit.Window;
     par.InsertParagraphBeforeSelf("").FontSize(1);
 
     int weightedPeakRows = 0;
@@ -304,116 +304,116 @@ namespace PelnoDor.Models
      }
     }
 
-    Table measuresTable, twentyFourHourTable;
+    Table t2, table;
 
     if(twentyFourHourRows == 0)
     {
-     measuresTable = document.AddTable(3 + weightedPeakRows + widebandRows + staticFieldRows + highFrequencyRows, 10);
-     measuresTable.Rows[0].TableHeader = true;
-     measuresTable.Rows[1].TableHeader = true;
-     measuresTable.Rows[2].TableHeader = true;
-     measuresTable.SetColumnWidth(0, 590);
-     measuresTable.SetColumnWidth(1, 465);
-     measuresTable.SetColumnWidth(2, 465);
-     measuresTable.SetColumnWidth(3, 465);
-     measuresTable.SetColumnWidth(4, 465);
-     measuresTable.SetColumnWidth(5, 465);
-     measuresTable.SetColumnWidth(6, 485);
-     measuresTable.SetColumnWidth(7, 550);
-     measuresTable.SetColumnWidth(8, 510);
-     measuresTable.SetColumnWidth(9, 500);
-     measuresTable.Alignment = Alignment.both;
-     measuresTable.Design = TableDesign.TableGrid;
-     measuresTable.MergeCellsInColumn(0, 0, 2);
-     measuresTable.MergeCellsInColumn(7, 0, 2);
-     measuresTable.MergeCellsInColumn(8, 0, 2);
-     measuresTable.MergeCellsInColumn(9, 0, 2);
-     measuresTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     measuresTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
-     measuresTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     measuresTable.Rows[0].Cells[7].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
-     measuresTable.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     measuresTable.Rows[0].Cells[8].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
-     measuresTable.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     measuresTable.Rows[0].Cells[9].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
-     measuresTable.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
-     MergeAndFormatCells(measuresTable.Rows[0], 1, 6);
-     measuresTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     measuresTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
-     measuresTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
-     measuresTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
-     measuresTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     measuresTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
-     measuresTable.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
-     measuresTable.Rows[1].Cells[5].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
-     measuresTable.Rows[1].Cells[6].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
-     measuresTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     measuresTable.Rows[2].Cells[2].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
-     measuresTable.Rows[2].Cells[3].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
-     measuresTable.Rows[2].Cells[4].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
-     measuresTable.Rows[2].Cells[5].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-     measuresTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-     measuresTable.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
-     measuresTable.Rows[2].Cells[6].Paragraphs.First().Font(reportFont);
-     measuresTable.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
-     measuresTable.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     t2 = document.AddTable(3 + weightedPeakRows + widebandRows + staticFieldRows + highFrequencyRows, 10);
+     t2.Rows[0].TableHeader = true;
+     t2.Rows[1].TableHeader = true;
+     t2.Rows[2].TableHeader = true;
+     t2.SetColumnWidth(0, 590);
+     t2.SetColumnWidth(1, 465);
+     t2.SetColumnWidth(2, 465);
+     t2.SetColumnWidth(3, 465);
+     t2.SetColumnWidth(4, 465);
+     t2.SetColumnWidth(5, 465);
+     t2.SetColumnWidth(6, 485);
+     t2.SetColumnWidth(7, 550);
+     t2.SetColumnWidth(8, 510);
+     t2.SetColumnWidth(9, 500);
+     t2.Alignment = Alignment.both;
+     t2.Design = TableDesign.TableGrid;
+     t2.MergeCellsInColumn(0, 0, 2);
+     t2.MergeCellsInColumn(7, 0, 2);
+     t2.MergeCellsInColumn(8, 0, 2);
+     t2.MergeCellsInColumn(9, 0, 2);
+     t2.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     t2.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[7].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     t2.Rows[0].Cells[7].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[7].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[8].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     t2.Rows[0].Cells[8].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[8].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[0].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[9].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     t2.Rows[0].Cells[9].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[9].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+     MergeAndFormatCells(t2.Rows[0], 1, 6);
+     t2.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     t2.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     t2.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[1].Paragraphs.First().Append("Induzione Magnetica Valore Assoluto").Bold();
+     t2.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[2].Paragraphs.First().Append("Induzione Magnetica Picco Ponderato").Bold();
+     t2.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[3].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[4].Paragraphs.First().Append("Campo Elettrico Picco Ponderato").Bold();
+     t2.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[5].Paragraphs.First().Append("Campo Magnetico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[5].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[1].Cells[6].Paragraphs.First().Append("Campo Elettrico Valore Assoluto").Bold();
+     t2.Rows[1].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[1].Cells[6].Paragraphs.First().FontSize(7);
+     t2.Rows[1].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[1].Paragraphs.First().Append("Picco massimo\n(µT)").Bold();
+     t2.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[1].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[2].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     t2.Rows[2].Cells[2].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[2].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[3].Paragraphs.First().Append("Picco massimo\n(V/m)").Bold();
+     t2.Rows[2].Cells[3].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[3].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[4].Paragraphs.First().Append("Picco massimo\n(%)").Bold();
+     t2.Rows[2].Cells[4].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[4].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[5].Paragraphs.First().Append("Picco massimo\n(mT) o (T)").Bold();
+     t2.Rows[2].Cells[5].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[5].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+     t2.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+     t2.Rows[2].Cells[6].Paragraphs.First().Append("Media RMS 6 minuti\n(V/m)").Bold();
+     t2.Rows[2].Cells[6].Paragraphs.First().Font(ff);
+     t2.Rows[2].Cells[6].Paragraphs.First().FontSize(7);
+     t2.Rows[2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
      int firstPhotoNumber = 1;
      int photoOffset =  0;
@@ -432,69 +432,69 @@ namespace PelnoDor.Models
         {
          if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
          {
-          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
          }
          photoOffset = 0;
          if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
          {
-          measuresTable.Rows[r + 3].Cells[9].InsertParagraph();
-          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+          t2.Rows[r + 3].Cells[9].InsertParagraph();
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
          foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
          {
-          measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-          measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+          t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+          t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
          }
          if(m.ParentMethod == "Picco ponderato")
          {
-          measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
           if(dist >= 0)
           {
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
           }
           else
           {
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
-           measuresTable.Rows[r + 3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[2].VerticalAlignment = VerticalAlignment.Center;
            if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
            {
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append(implicitPercentage).Bold();
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(implicitPercentage).Bold();
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Append("*");
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Append("*");
            }
            if(m.OutComes[0])
            {
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkBlue);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-             measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+             t2.Rows[r + 3].Cells[2].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
              populationLimitApplied = true;
@@ -515,39 +515,39 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkRed);
+            t2.Rows[r + 3].Cells[2].Paragraphs.First().Color(darkRed);
            }
-           measuresTable.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           else if(m.Type == "Elettrico")
           {
-           measuresTable.Rows[r + 3].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[4].VerticalAlignment = VerticalAlignment.Center;
            if(!m.OutComes[0] && !string.IsNullOrEmpty(implicitPercentage))
            {
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append(m.Value.ToString()).Bold();
            }
-           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().FontSize(10);
            if(m.IsResultOfAverageMeasure)
            {
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Append("*");
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Append("*");
            }
            if(m.OutComes[0])
            {
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkBlue);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkBlue);
             if(m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-             measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+             t2.Rows[r + 3].Cells[4].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
             if(m.Limit == "GENERAL PUBLIC '98" || m.Limit == "GENERAL PUBLIC '10")
             {
              populationLimitApplied = true;
@@ -568,48 +568,48 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkRed);
+            t2.Rows[r + 3].Cells[4].Paragraphs.First().Color(darkRed);
            }
-           measuresTable.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
-          measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
          }
          else if(m.ParentMethod == "Analisi in frequenza o Wideband")
          {
-          measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
           if(dist >= 0)
           {
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
           }
           else
           {
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
           }
-          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
           if(m.Type == "Magnetico")
           {
-           measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
              populationLimitApplied = true;
@@ -626,33 +626,33 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
            }
-           measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
 
            if(m.Limit == "Lavoratori 2013/35")
            {
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
           else if(m.Type == "Elettrico")
           {
-           measuresTable.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
            if(m.OutComes[0])
            {
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
             {
              populationLimitApplied = true;
@@ -669,55 +669,55 @@ namespace PelnoDor.Models
              populationLimitApplied = true;
              populationLimitRespected = false;
             }
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
            }
-           measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-           measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
            if(m.Limit == "Lavoratori 2013/35")
            {
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[0]).Bold();
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
            }
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-           measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
           }
-          measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-          measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+          t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+          t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           if(m.OutComes.Count > 1)
           {
            r++;
-           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
            if(dist >= 0)
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
@@ -725,25 +725,25 @@ namespace PelnoDor.Models
              {
               upperActionLevelRespected = false;
              }
-             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            else if(m.Type == "Elettrico")
            {
-            measuresTable.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
+            t2.Rows[r + 3].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().FontSize(10);
             if(m.OutComes[1])
             {
-             measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkBlue);
             }
             else
             {
@@ -751,47 +751,47 @@ namespace PelnoDor.Models
              {
               upperActionLevelRespected = false;
              }
-             measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
+             t2.Rows[r + 3].Cells[3].Paragraphs.First().Color(darkRed);
             }
-            measuresTable.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit + "\n" + m.LawLimits[1]).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
            if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
            {
-            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Append("G. pag. seguenti").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.First().Alignment = Alignment.center;
            }
            photoOffset = 0;
            if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
            {
-            measuresTable.Rows[r + 3].Cells[9].InsertParagraph();
-            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[9].InsertParagraph();
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append("F. ").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
            foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
            {
-            measuresTable.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[9].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Font(ff);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().FontSize(8);
+            t2.Rows[r + 3].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
            }
           }
          }
@@ -799,125 +799,125 @@ namespace PelnoDor.Models
          {
           if(m.IsUsed)
           {
-           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
            if(dist >= 0)
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            measuresTable.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
+            t2.Rows[r + 3].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              highFrequencyLimitsRespected = false;
-             measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
+             t2.Rows[r + 3].Cells[1].Paragraphs.First().Color(darkRed);
             }
-            measuresTable.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
            else if(m.Type == "Elettrico")
            {
-            measuresTable.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
+            t2.Rows[r + 3].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().FontSize(10);
 
             if(m.OutComes[0])
             {
-             measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkBlue);
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              highFrequencyLimitsRespected = false;
-             measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkRed);
+             t2.Rows[r + 3].Cells[6].Paragraphs.First().Color(darkRed);
             }
-            measuresTable.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
-            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( E )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
          else if(m.ParentMethod == "Campo statico")
          {
           if(m.IsUsed)
           {
-           measuresTable.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[0].VerticalAlignment = VerticalAlignment.Center;
 
            if(dist >= 0)
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc + "\n");
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(dist + " " + udist);
            }
            else
            {
-            measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
+            t2.Rows[r + 3].Cells[0].Paragraphs.First().Append(desc);
            }
 
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[0].Paragraphs.First().FontSize(8);
            if(m.Type == "Magnetico")
            {
-            measuresTable.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
-            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
+            t2.Rows[r + 3].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Append(m.Value.ToString()).Bold();
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().FontSize(10);
             if(m.OutComes[0])
             {
-             measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkBlue);
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkBlue);
             }
             else
             {
              staticFieldLimitsRespected = false;
-             measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkRed);
+             t2.Rows[r + 3].Cells[5].Paragraphs.First().Color(darkRed);
              if(m.Limit == "2013/35 LA AP (3 mT)") propulsionActionLevelRespected = false;
             }
-            measuresTable.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-            measuresTable.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Font(reportFont);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
-            measuresTable.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+            t2.Rows[r + 3].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append(m.Limit).Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Append("\n( B/H )").Bold();
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Font(ff);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().FontSize(8);
+            t2.Rows[r + 3].Cells[7].Paragraphs.First().Alignment = Alignment.center;
            }
-           measuresTable.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Font(reportFont);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
-           measuresTable.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
+           t2.Rows[r + 3].Cells[8].VerticalAlignment = VerticalAlignment.Center;
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Font(ff);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().FontSize(10);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Color(darkBlue);
+           t2.Rows[r + 3].Cells[8].Paragraphs.First().Alignment = Alignment.center;
           }
          }
          r++;
@@ -926,118 +926,118 @@ namespace PelnoDor.Models
       }
       firstPhotoNumber += photoOffset;
      }
-     for(int rr = 0; rr < measuresTable.Rows.Count; rr++)
+     for(int rr = 0; rr < t2.Rows.Count; rr++)
      {
       bool exitloop = false;
-      if(rr + 1 >= measuresTable.Rows.Count) break;
-      if(measuresTable.Rows[rr].Cells[0].Paragraphs.First().Text == measuresTable.Rows[rr + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells[0].Paragraphs.First().Text))
+      if(rr + 1 >= t2.Rows.Count) break;
+      if(t2.Rows[rr].Cells[0].Paragraphs.First().Text == t2.Rows[rr + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells[0].Paragraphs.First().Text))
       {
        int lastEqualRow = rr;
 
-        while(measuresTable.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text == measuresTable.Rows[lastEqualRow + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text))
+        while(t2.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text == t2.Rows[lastEqualRow + 1].Cells[0].Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[lastEqualRow].Cells[0].Paragraphs.First().Text))
         {
          lastEqualRow++;
-         if(lastEqualRow + 1 >= measuresTable.Rows.Count)
+         if(lastEqualRow + 1 >= t2.Rows.Count)
          {
           exitloop = true;
           break;
          }
         }
-        measuresTable.MergeCellsInColumn(0, rr, lastEqualRow);
+        t2.MergeCellsInColumn(0, rr, lastEqualRow);
         rr = lastEqualRow - 1;
       }
       if(exitloop) break;
      }
-     for(int rr = 0; rr < measuresTable.Rows.Count; rr++)
+     for(int rr = 0; rr < t2.Rows.Count; rr++)
      {
       bool exitloop = false;
-      if(rr + 1 >= measuresTable.Rows.Count) break;
-      if(measuresTable.Rows[rr].Cells.Last().Paragraphs.First().Text == measuresTable.Rows[rr + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells.Last().Paragraphs.First().Text) && measuresTable.Rows[rr].Cells.Last().Paragraphs.Last().Text == measuresTable.Rows[rr + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(measuresTable.Rows[rr].Cells.Last().Paragraphs.Last().Text))
+      if(rr + 1 >= t2.Rows.Count) break;
+      if(t2.Rows[rr].Cells.Last().Paragraphs.First().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.First().Text) && t2.Rows[rr].Cells.Last().Paragraphs.Last().Text == t2.Rows[rr + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[rr].Cells.Last().Paragraphs.Last().Text))
       {
        int lastEqualRow = rr;
-       int lastColumn = measuresTable.Rows[lastEqualRow].Cells.Count - 1;
-       while(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text == measuresTable.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text) && measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text == measuresTable.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(measuresTable.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text))
+       int lastColumn = t2.Rows[lastEqualRow].Cells.Count - 1;
+       while(t2.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text == t2.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.First().Text && !string.IsNullOrEmpty(t2.Rows[lastEqualRow].Cells.Last().Paragraphs.First().Text) && t2.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text == t2.Rows[lastEqualRow + 1].Cells.Last().Paragraphs.Last().Text && !string.IsNullOrEmpty(t2.Rows[lastEqualRow].Cells.Last().Paragraphs.Last().Text))
        {
         lastEqualRow++;
-        if(lastEqualRow + 1 >= measuresTable.Rows.Count)
+        if(lastEqualRow + 1 >= t2.Rows.Count)
         {
          exitloop = true;
          break;
         }
        }
-       measuresTable.MergeCellsInColumn(lastColumn, rr, lastEqualRow);
+       t2.MergeCellsInColumn(lastColumn, rr, lastEqualRow);
        rr = lastEqualRow - 1;
       }
       if(exitloop) break;
      }
-     measuresTable.Alignment = Alignment.center;
-     par.InsertTableBeforeSelf(measuresTable).AutoFit = AutoFit.Window;
+     t2.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(t2).AutoFit = AutoFit.Window;
     }
     else
     {
-     twentyFourHourTable = document.AddTable(2 + twentyFourHourRows, 8);
-     twentyFourHourTable.Rows[0].TableHeader = true;
-     twentyFourHourTable.Rows[1].TableHeader = true;
-     twentyFourHourTable.SetColumnWidth(0, 590);
-     twentyFourHourTable.SetColumnWidth(1, 700);
-     twentyFourHourTable.SetColumnWidth(2, 700);
-     twentyFourHourTable.SetColumnWidth(3, 700);
-     twentyFourHourTable.SetColumnWidth(4, 700);
-     twentyFourHourTable.SetColumnWidth(5, 500);
-     twentyFourHourTable.SetColumnWidth(6, 480);
-     twentyFourHourTable.SetColumnWidth(7, 590);
-     twentyFourHourTable.Alignment = Alignment.both;
-     twentyFourHourTable.Design = TableDesign.TableGrid;
-     twentyFourHourTable.MergeCellsInColumn(0, 0, 1);
-     twentyFourHourTable.MergeCellsInColumn(5, 0, 1);
-     twentyFourHourTable.MergeCellsInColumn(6, 0, 1);
-     twentyFourHourTable.MergeCellsInColumn(7, 0, 1);
-     MergeAndFormatCells(twentyFourHourTable.Rows[0], 1, 4);
-     twentyFourHourTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
-     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
-     twentyFourHourTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
-     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
-     twentyFourHourTable.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
-     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
-     twentyFourHourTable.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
-     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
-     twentyFourHourTable.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
-     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
-     twentyFourHourTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
-     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
-     twentyFourHourTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
-     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
-     twentyFourHourTable.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
-     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
-     twentyFourHourTable.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
-     twentyFourHourTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
-     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Font(reportFont);
-     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
-     twentyFourHourTable.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     table = document.AddTable(2 + twentyFourHourRows, 8);
+     table.Rows[0].TableHeader = true;
+     table.Rows[1].TableHeader = true;
+     table.SetColumnWidth(0, 590);
+     table.SetColumnWidth(1, 700);
+     table.SetColumnWidth(2, 700);
+     table.SetColumnWidth(3, 700);
+     table.SetColumnWidth(4, 700);
+     table.SetColumnWidth(5, 500);
+     table.SetColumnWidth(6, 480);
+     table.SetColumnWidth(7, 590);
+     table.Alignment = Alignment.both;
+     table.Design = TableDesign.TableGrid;
+     table.MergeCellsInColumn(0, 0, 1);
+     table.MergeCellsInColumn(5, 0, 1);
+     table.MergeCellsInColumn(6, 0, 1);
+     table.MergeCellsInColumn(7, 0, 1);
+     MergeAndFormatCells(table.Rows[0], 1, 4);
+     table.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[0].Paragraphs.First().Append("Posizione di misura nel dettaglio").Bold();
+     table.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[0].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[2].Paragraphs.First().Append("NORMA DI RIFERIM. APPLICATA").Bold();
+     table.Rows[0].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[2].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[3].Paragraphs.First().Append("VALORE LIMITE\no\nINDICE % MASSIMO").Bold();
+     table.Rows[0].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[3].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[4].Paragraphs.First().Append("GRAFICI\ne\nFOTO\n(se esistenti)").Bold();
+     table.Rows[0].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[4].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[0].Cells[1].Paragraphs.First().Append("Valori misurati");
+     table.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[0].Cells[1].Paragraphs.First().FontSize(8);
+     table.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[1].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nWIDEBAND\n(µT)").Bold();
+     table.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[1].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[2].Paragraphs.First().Append("Campo\nMagnetico\nValore Assoluto\nMediana\nMAX\n(µT)").Bold();
+     table.Rows[1].Cells[2].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[2].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[3].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nWIDEBAND\n(V/m)").Bold();
+     table.Rows[1].Cells[3].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[3].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+     table.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+     table.Rows[1].Cells[4].Paragraphs.First().Append("Campo\nElettrico\nValore Assoluto\nMediana\nMAX\n(V/m)").Bold();
+     table.Rows[1].Cells[4].Paragraphs.First().Font(ff);
+     table.Rows[1].Cells[4].Paragraphs.First().FontSize(7);
+     table.Rows[1].Cells[4].Paragraphs.First().Alignment = Alignment.center;
      int r = 0;
      int firstPhotoNumber = 1;
      int photoOffset = 0;
@@ -1054,77 +1054,77 @@ namespace PelnoDor.Models
        {
         if(m.IsUsed && m.ParentMethod == "24 ore")
         {
-         twentyFourHourTable.Rows[r + 2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
+         table.Rows[r + 2].Cells[0].VerticalAlignment = VerticalAlignment.Center;
          if(dist >= 0)
          {
-          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc + "\n");
-          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(dist + " " + udist);
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Descrizione:\n").Bold();
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc + "\n");
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append("Distanza:\n").Bold();
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(dist + " " + udist);
          }
          else
          {
-          twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
+          table.Rows[r + 2].Cells[0].Paragraphs.First().Append(desc);
          }
-         twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().Font(reportFont);
-         twentyFourHourTable.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
+         table.Rows[r + 2].Cells[0].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[0].Paragraphs.First().FontSize(8);
          if(m.Limit == "DPCM 08/07/03 n. 200" && m.Type == "Magnetico")
          {
-          twentyFourHourTable.MergeCellsInColumn(0, r + 2, r + 4);
-          twentyFourHourTable.MergeCellsInColumn(7, r + 2, r + 4);
-          twentyFourHourTable.MergeCellsInColumn(1, r + 2, r + 4);
-          twentyFourHourTable.MergeCellsInColumn(2, r + 2, r + 4);
-          twentyFourHourTable.MergeCellsInColumn(3, r + 2, r + 4);
-          twentyFourHourTable.MergeCellsInColumn(4, r + 2, r + 4);
+          table.MergeCellsInColumn(0, r + 2, r + 4);
+          table.MergeCellsInColumn(7, r + 2, r + 4);
+          table.MergeCellsInColumn(1, r + 2, r + 4);
+          table.MergeCellsInColumn(2, r + 2, r + 4);
+          table.MergeCellsInColumn(3, r + 2, r + 4);
+          table.MergeCellsInColumn(4, r + 2, r + 4);
          }
          if(mpcoll[mpc].DescList[descIndex].GraphsList.Count > 0)
          {
-          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Append("G. pag. seguenti").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.First().Alignment = Alignment.center;
          }
          photoOffset = 0;
          if(mpcoll[mpc].DescList[descIndex].PhotosList.Count > 0)
          {
-          twentyFourHourTable.Rows[r + 2].Cells[7].InsertParagraph();
-          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[7].InsertParagraph();
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append("F. ").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
          foreach(Photo ph in mpcoll[mpc].DescList[descIndex].PhotosList)
          {
-          twentyFourHourTable.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
-          twentyFourHourTable.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[7].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Append((firstPhotoNumber + photoOffset++) + " ").Bold();
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Font(ff);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().FontSize(8);
+          table.Rows[r + 2].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
          }
          if(m.Type == "Magnetico")
          {
           if(!string.IsNullOrEmpty(m.TypeSecondValue))
           {
-           twentyFourHourTable.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
-           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
-           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Font(reportFont);
-           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
-           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Color(darkBlue);
-           twentyFourHourTable.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
+           table.Rows[r + 2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Append(m.SecondValue.ToString()).Bold();
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().FontSize(11);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Color(darkBlue);
+           table.Rows[r + 2].Cells[1].Paragraphs.First().Alignment = Alignment.center;
           }
-          twentyFourHourTable.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
+          table.Rows[r + 2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Append(m.Value.ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[2].Paragraphs.First().FontSize(11);
           if(m.OutComes[0])
           {
            if(m.Limit == "Popolazione Racc. '99/519" || m.Limit == "DPCM 08/07/03 n. 200")
            {
             populationLimitApplied = true;
            }
-           twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkBlue);
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkBlue);
           }
           else
           {
@@ -1137,25 +1137,25 @@ namespace PelnoDor.Models
            {
             populationLimitRespected = false;
            }
-           twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkRed);
+           table.Rows[r + 2].Cells[2].Paragraphs.First().Color(darkRed);
           }
-          twentyFourHourTable.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[2].Paragraphs.First().Alignment = Alignment.center;
          }
          else
          {
           if(!string.IsNullOrEmpty(m.TypeSecondValue))
           {
-           twentyFourHourTable.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
-           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
-           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Font(reportFont);
-           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
-           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Color(darkBlue);
-           twentyFourHourTable.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
+           table.Rows[r + 2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.SecondValue, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold();
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Font(ff);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().FontSize(11);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Color(darkBlue);
+           table.Rows[r + 2].Cells[3].Paragraphs.First().Alignment = Alignment.center;
           }
-          twentyFourHourTable.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
+          table.Rows[r + 2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Append(CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter).ToString()).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[4].Paragraphs.First().FontSize(11);
 
           if(m.OutComes[0])
           {
@@ -1163,7 +1163,7 @@ namespace PelnoDor.Models
            {
             populationLimitApplied = true;
            }
-           twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkBlue);
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkBlue);
           }
           else
           {
@@ -1176,56 +1176,56 @@ namespace PelnoDor.Models
            {
             populationLimitRespected = false;
            }
-           twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkRed);
+           table.Rows[r + 2].Cells[4].Paragraphs.First().Color(darkRed);
           }
-          twentyFourHourTable.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[4].Paragraphs.First().Alignment = Alignment.center;
          }
-         twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
-         if(m.LawLimits[0] != "Single") twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
-         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-         twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-         twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
-         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-         twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+         table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit).Bold().UnderlineStyle(UnderlineStyle.singleLine);
+         if(m.LawLimits[0] != "Single") table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n" + m.LawLimits[0]).Bold();
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+         table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+         table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[0]) + " " + m.LawLimitsUM[0].EnumDescription()).Bold();
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+         table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          if(m.LawLimits.Count > 1)
          {
           r++;
-          twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-          twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[1]).Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[1]) + " " + m.LawLimitsUM[1].EnumDescription()).Bold();
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          if(m.LawLimits.Count > 2)
          {
           r++;
-          twentyFourHourTable.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
-          twentyFourHourTable.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
-          twentyFourHourTable.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Font(reportFont);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
-          twentyFourHourTable.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.Limit + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append(m.LawLimits[2]).Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Append("\n( H )").Bold();
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().FontSize(8);
+          table.Rows[r + 2].Cells[5].Paragraphs.First().Alignment = Alignment.center;
+          table.Rows[r + 2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Append(FormatNotDecimalValues(m.LawLimitsValues[2]) + " " + m.LawLimitsUM[2].EnumDescription()).Bold();
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Font(ff);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().FontSize(10);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Color(darkBlue);
+          table.Rows[r + 2].Cells[6].Paragraphs.First().Alignment = Alignment.center;
          }
          r++;
         }
@@ -1234,8 +1234,8 @@ namespace PelnoDor.Models
       firstPhotoNumber += photoOffset;
      }
 
-     twentyFourHourTable.Alignment = Alignment.center;
-     par.InsertTableBeforeSelf(twentyFourHourTable).AutoFit = AutoFit.Window;
+     table.Alignment = Alignment.center;
+     par.InsertTableBeforeSelf(table).AutoFit = AutoFit.Window;
     }
     pdc.SetProgress(0.5);
 
@@ -1280,7 +1280,7 @@ namespace PelnoDor.Models
       do
       {
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Append(graphs[countGraphs].Parent + " - " + graphs[countGraphs].GraphType + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(reportFont);
+       grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Font(ff);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().FontSize(10);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Color(darkBlue);
        grTable.Rows[countGraphs % 3].Cells[0].Paragraphs.First().Alignment = Alignment.center;
@@ -1343,7 +1343,7 @@ namespace PelnoDor.Models
        int column = photoIndex % 2;
 
        photoTable.Rows[row].Cells[column].Paragraphs.First().Append("FOTO " + (photoIndex + 1) + "\n").Bold().UnderlineStyle(UnderlineStyle.singleLine);
-       photoTable.Rows[row].Cells[column].Paragraphs.First().Font(reportFont);
+       photoTable.Rows[row].Cells[column].Paragraphs.First().Font(ff);
        photoTable.Rows[row].Cells[column].Paragraphs.First().FontSize(10);
        photoTable.Rows[row].Cells[column].Paragraphs.First().Color(darkBlue);
        photoTable.Rows[row].Cells[column].Paragraphs.First().Alignment = Alignment.center;
@@ -1372,80 +1372,80 @@ namespace PelnoDor.Models
 
     Paragraph actionTitle = par.InsertParagraphBeforeSelf("Programma di azione per il punto " + (mpc + 1) + "\n");
     actionTitle.Bold().UnderlineStyle(UnderlineStyle.singleLine);
-    actionTitle.Font(reportFont);
+    actionTitle.Font(ff);
     actionTitle.FontSize(12);
 
-    Table actionTable = document.AddTable(6, 2);
-    actionTable.SetColumnWidth(0, 1330);
-    actionTable.SetColumnWidth(1, 3990);
-    actionTable.Alignment = Alignment.both;
-    actionTable.Design = TableDesign.TableGrid;
-    actionTable.Rows[0].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[0].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[1].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[1].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[2].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[2].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[3].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[3].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[4].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[4].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[5].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
-    actionTable.Rows[5].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
-    actionTable.Rows[0].Cells[0].MarginTop = 10;
-    actionTable.Rows[0].Cells[0].MarginBottom = 10;
-    actionTable.Rows[0].Cells[1].MarginTop = 10;
-    actionTable.Rows[0].Cells[1].MarginBottom = 10;
-    actionTable.Rows[1].Cells[0].MarginTop = 10;
-    actionTable.Rows[1].Cells[0].MarginBottom = 10;
-    actionTable.Rows[1].Cells[1].MarginTop = 10;
-    actionTable.Rows[1].Cells[1].MarginBottom = 10;
-    actionTable.Rows[2].Cells[0].MarginTop = 10;
-    actionTable.Rows[2].Cells[0].MarginBottom = 10;
-    actionTable.Rows[2].Cells[1].MarginTop = 10;
-    actionTable.Rows[2].Cells[1].MarginBottom = 10;
-    actionTable.Rows[3].Cells[0].MarginTop = 10;
-    actionTable.Rows[3].Cells[0].MarginBottom = 10;
-    actionTable.Rows[3].Cells[1].MarginTop = 10;
-    actionTable.Rows[3].Cells[1].MarginBottom = 10;
-    actionTable.Rows[4].Cells[0].MarginTop = 10;
-    actionTable.Rows[4].Cells[0].MarginBottom = 10;
-    actionTable.Rows[4].Cells[1].MarginTop = 10;
-    actionTable.Rows[4].Cells[1].MarginBottom = 10;
-    actionTable.Rows[5].Cells[0].MarginTop = 10;
-    actionTable.Rows[5].Cells[0].MarginBottom = 10;
-    actionTable.Rows[5].Cells[1].MarginTop = 10;
-    actionTable.Rows[5].Cells[1].MarginBottom = 10;
-    actionTable.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
-    actionTable.Rows[0].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
-    actionTable.Rows[1].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
-    actionTable.Rows[2].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
-    actionTable.Rows[3].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
-    actionTable.Rows[4].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
-    actionTable.Rows[5].Cells[0].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
-    actionTable.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    Table t3 = document.AddTable(6, 2);
+    t3.SetColumnWidth(0, 1330);
+    t3.SetColumnWidth(1, 3990);
+    t3.Alignment = Alignment.both;
+    t3.Design = TableDesign.TableGrid;
+    t3.Rows[0].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[0].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[1].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[1].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[2].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[2].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[3].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[3].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[4].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[4].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[5].Cells[0].SetBorder(Novacode.TableCellBorderType.Left, blank);
+    t3.Rows[5].Cells[1].SetBorder(Novacode.TableCellBorderType.Right, blank);
+    t3.Rows[0].Cells[0].MarginTop = 10;
+    t3.Rows[0].Cells[0].MarginBottom = 10;
+    t3.Rows[0].Cells[1].MarginTop = 10;
+    t3.Rows[0].Cells[1].MarginBottom = 10;
+    t3.Rows[1].Cells[0].MarginTop = 10;
+    t3.Rows[1].Cells[0].MarginBottom = 10;
+    t3.Rows[1].Cells[1].MarginTop = 10;
+    t3.Rows[1].Cells[1].MarginBottom = 10;
+    t3.Rows[2].Cells[0].MarginTop = 10;
+    t3.Rows[2].Cells[0].MarginBottom = 10;
+    t3.Rows[2].Cells[1].MarginTop = 10;
+    t3.Rows[2].Cells[1].MarginBottom = 10;
+    t3.Rows[3].Cells[0].MarginTop = 10;
+    t3.Rows[3].Cells[0].MarginBottom = 10;
+    t3.Rows[3].Cells[1].MarginTop = 10;
+    t3.Rows[3].Cells[1].MarginBottom = 10;
+    t3.Rows[4].Cells[0].MarginTop = 10;
+    t3.Rows[4].Cells[0].MarginBottom = 10;
+    t3.Rows[4].Cells[1].MarginTop = 10;
+    t3.Rows[4].Cells[1].MarginBottom = 10;
+    t3.Rows[5].Cells[0].MarginTop = 10;
+    t3.Rows[5].Cells[0].MarginBottom = 10;
+    t3.Rows[5].Cells[1].MarginTop = 10;
+    t3.Rows[5].Cells[1].MarginBottom = 10;
+    t3.Rows[0].Cells[0].Paragraphs.First().Append("Divieti").Bold();
+    t3.Rows[0].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[0].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[0].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[1].Cells[0].Paragraphs.First().Append("Suggerimenti migliorativi").Bold();
+    t3.Rows[1].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[1].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[1].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[1].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[2].Cells[0].Paragraphs.First().Append("Segnaletica").Bold();
+    t3.Rows[2].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[2].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[2].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[2].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[3].Cells[0].Paragraphs.First().Append("Ulteriori misure volte alla riduzione del rischio").Bold();
+    t3.Rows[3].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[3].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[3].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[4].Cells[0].Paragraphs.First().Append("Rischio propulsivo di oggetti ferromagnetici in campi magnetici statici con induzione magnetica superiore a 3 mT").Bold();
+    t3.Rows[4].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[4].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[4].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[4].Cells[0].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[5].Cells[0].Paragraphs.First().Append("Esistono attrezzature di lavoro alternative progettate per ridurre i livelli di esposizione a campi elettromagnetici?").Bold();
+    t3.Rows[5].Cells[0].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[0].Paragraphs.First().FontSize(11);
+    t3.Rows[5].Cells[0].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[5].Cells[0].VerticalAlignment = VerticalAlignment.Top;
     bool bansListed = false;
 
     if(populationLimitApplied && !populationLimitRespected)
@@ -1460,14 +1460,14 @@ namespace PelnoDor.Models
        document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in bans.Items)
        { 
-        l.Font(reportFont);
+        l.Font(ff);
         l.FontSize(11);
        }
-       actionTable.Rows[0].Cells[1].InsertList(bans);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].InsertList(bans);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
@@ -1477,14 +1477,14 @@ namespace PelnoDor.Models
        document.AddListItem(bans, "Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge. È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
        foreach(Paragraph l in bans.Items)
        { 
-        l.Font(reportFont);
+        l.Font(ff);
         l.FontSize(11);
        }
-       actionTable.Rows[0].Cells[1].InsertList(bans);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].InsertList(bans);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
@@ -1495,14 +1495,14 @@ namespace PelnoDor.Models
       document.AddListItem(bans, "Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
       foreach(Paragraph l in bans.Items)
       { 
-       l.Font(reportFont);
+       l.Font(ff);
        l.FontSize(11);
       }
-      actionTable.Rows[0].Cells[1].InsertList(bans);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].InsertList(bans);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else if(bansListed)
      {
@@ -1510,22 +1510,22 @@ namespace PelnoDor.Models
       document.AddListItem(bans, "Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
       foreach(Paragraph l in bans.Items)
       { 
-       l.Font(reportFont);
+       l.Font(ff);
        l.FontSize(11);
       }
-      actionTable.Rows[0].Cells[1].InsertList(bans);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].InsertList(bans);
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else
      {
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite per la popolazione, limite valido anche per i lavoratori non addetti alla mansione specifica e per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla raccomandazione del consiglio europeo 519/1999 che riporta i valori limite prescritti dalla guida ICNIRP 1998, si vieta la permanenza o l’eventuale transito del personale sopra citato.\nVIETARE inoltre l’utilizzo della sorgente al personale sopracitato.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!staticFieldLimitsRespected)
      {
@@ -1535,22 +1535,22 @@ namespace PelnoDor.Models
        document.AddListItem(bans, "Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.");
        foreach(Paragraph l in bans.Items)
        {
-        l.Font(reportFont);
+        l.Font(ff);
         l.FontSize(11);
        }
-       actionTable.Rows[0].Cells[1].InsertList(bans);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].InsertList(bans);
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
     }
@@ -1558,46 +1558,46 @@ namespace PelnoDor.Models
     {
      if(!staticFieldLimitsRespected)
      {
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il limite dei campi statici per i \"soggetti particolarmente a rischio\" come riportato negli specifici paragrafi di questo report, previsto dalla direttiva europea 2013/35, recepita nel D.Lgs 81/08 tramite il D.Lgs 159/2016 SI VIETA la permanenza o l'eventuale transito del personale sopra citato.\n");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!lowerActionLevelRespected)
      {
       if(!upperActionLevelRespected)
       {
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Inferiore, ma non il Livello di Azione Superiore, il lavoratore rientra nei limiti di legge.È comunque fortemente consigliato che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i LA inferiori in modo da garantire le migliori condizioni di lavoro possibili.Se presenti, seguire i suggerimenti riportati di seguito.");
+       t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Essendo superato il Livello di Azione Superiore, non è più garantita la conformità ai Valori Limite di Esposizione, di conseguenza l’operatore e la postazione non risultano a norma ai sensi di quanto riportanto nel D.Lgs 81/08 Titolo VIII capo IV. Risulta pertanto obbligatorio che il datore di lavoro provveda, valutando in maniera opportuna la situazione, ad apportare interventi migliorativi per riportare il livello di campo entro i limiti in modo da garantire le migliori condizioni di lavoro possibili. Se presenti, seguire i suggerimenti riportati di seguito.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else if(staticFieldLimitsRespected)
      {
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[0].Cells[1].Paragraphs.First().Append("Nessun divieto da applicare.");
+      t3.Rows[0].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[0].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[0].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     if(populationLimitApplied && !populationLimitRespected)
@@ -1606,191 +1606,191 @@ namespace PelnoDor.Models
      {
       if(!upperActionLevelRespected)
       {
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Popolazione: se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.\nLavoratori: come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto, e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!staticFieldLimitsRespected)
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("\nVietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     else
     {
      if(!staticFieldLimitsRespected)
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Vietare la presenza e/o il lavoro sulla sorgente oggetto del punto di misura da parte dei soggetti portatori di dispositivi medici impiantati attivi.\nMantenere da parte degli stessi soggetti una distanza minima come riportato nella tabella dettagliata.\n");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      if(!lowerActionLevelRespected)
      {
       if(!upperActionLevelRespected)
       {
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
       else
       {
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-       actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-       actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+       t3.Rows[1].Cells[1].Paragraphs.First().Append("Se previsto e riportato nella tabella dettagliata, si raccomanda di tenere la distanza prescritta dalla suddetta sorgente mentre è in funzione.");
+       t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+       t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+       t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+       t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
       }
      }
      else if(!upperActionLevelRespected)
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Come riportato nella tabella dettagliata, è necessario mantenere la distanza sopra prescritta dalla suddetta sorgente mentre è in funzione.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
      else if(staticFieldLimitsRespected)
      {
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Font(reportFont);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
-      actionTable.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-      actionTable.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+      t3.Rows[1].Cells[1].Paragraphs.First().Append("Nessun suggerimento applicabile.");
+      t3.Rows[1].Cells[1].Paragraphs.First().Font(ff);
+      t3.Rows[1].Cells[1].Paragraphs.First().FontSize(11);
+      t3.Rows[1].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[1].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      }
     }
     if(!populationLimitRespected || !lowerActionLevelRespected || !upperActionLevelRespected)
     {
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      Picture pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
      pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
      pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
      Picture prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
      prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
      prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
-     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
       Picture electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
       electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
       electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
-      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
      }
      if(!staticFieldLimitsRespected)
      {
       Picture strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
       strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
       strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
-      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
      }
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
     }
     else if(!highFrequencyLimitsRespected || !staticFieldLimitsRespected)
     {
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Applicare la seguente segnaletica:\n\n");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
      Picture pacemakerSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/pacemaker.png", document);
      pacemakerSign.Width = pacemakerSign.Width * 52 / 100;
      pacemakerSign.Height = pacemakerSign.Height * 52 / 100;
      Picture prosthesisSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/protesi.png", document);
      prosthesisSign.Width = prosthesisSign.Width * 52 / 100;
      prosthesisSign.Height = prosthesisSign.Height * 52 / 100;
-     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(pacemakerSign);
+     t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(prosthesisSign);
      if(!highFrequencyLimitsRespected)
      {
       Picture electromagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/electromagneticfields.png", document);
       electromagneticFieldsSign.Width = electromagneticFieldsSign.Width * 52 / 100;
       electromagneticFieldsSign.Height = electromagneticFieldsSign.Height * 52 / 100;
-      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
-      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(electromagneticFieldsSign);
+      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      }
      if(!staticFieldLimitsRespected)
      {
       Picture strongMagneticFieldsSign = PicFromFile(AppDomain.CurrentDomain.BaseDirectory + "/Helpers/strongmagneticfields.png", document);
       strongMagneticFieldsSign.Width = strongMagneticFieldsSign.Width * 52 / 100;
       strongMagneticFieldsSign.Height = strongMagneticFieldsSign.Height * 52 / 100;
-      actionTable.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
-      actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+      t3.Rows[2].Cells[1].Paragraphs.First().AppendPicture(strongMagneticFieldsSign);
+      t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
      }
     }
     else
     {
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Font(reportFont);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
-     actionTable.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     actionTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     t3.Rows[2].Cells[1].Paragraphs.First().Append("Nessuna segnaletica da applicare.");
+     t3.Rows[2].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[2].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[2].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
-    actionTable.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
-    actionTable.Rows[3].Cells[1].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
-    actionTable.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    t3.Rows[3].Cells[1].Paragraphs.First().Append("Da definire a cura del Datore di Lavoro in collaborazione con il Medico Competente.");
+    t3.Rows[3].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[3].Cells[1].Paragraphs.First().FontSize(11);
+    t3.Rows[3].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[3].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     if(!propulsionActionLevelRespected)
     {
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-     actionTable.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     actionTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     t3.Rows[4].Cells[1].Paragraphs.First().Append("Si, fino alla distanza indicata nella tabella dettagliata e nel sommario conclusivo.");
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
     else
     {
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Font(reportFont);
-     actionTable.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
-     actionTable.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-     actionTable.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+     t3.Rows[4].Cells[1].Paragraphs.First().Append("Non applicabile.");
+     t3.Rows[4].Cells[1].Paragraphs.First().Font(ff);
+     t3.Rows[4].Cells[1].Paragraphs.First().FontSize(11);
+     t3.Rows[4].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+     t3.Rows[4].Cells[1].VerticalAlignment = VerticalAlignment.Top;
     }
-    actionTable.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
-    actionTable.Rows[5].Cells[1].Paragraphs.First().Font(reportFont);
-    actionTable.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
-    actionTable.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
-    actionTable.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;
-    actionTable.Alignment = Alignment.center;
-    par.InsertTableBeforeSelf(actionTable).AutoFit = AutoFit.Window;
+    t3.Rows[5].Cells[1].Paragraphs.First().Append("Questo aspetto sarà valutato preventivamente in caso di acquisto - sostituzione di macchine, impianti, attrezzature, nell’ambito degli interventi migliorativi delle condizioni di lavoro.");
+    t3.Rows[5].Cells[1].Paragraphs.First().Font(ff);
+    t3.Rows[5].Cells[1].Paragraphs.First().FontSize(11);
+    t3.Rows[5].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+    t3.Rows[5].Cells[1].VerticalAlignment = VerticalAlignment.Top;
+    t3.Alignment = Alignment.center;
+    par.InsertTableBeforeSelf(t3).AutoFit = AutoFit.Window;
     if(mpc < mpcoll.Count - 1)
     {
      par.InsertParagraphBeforeSelf("").InsertPageBreakAfterSelf();

@@ -17,9 +17,9 @@ namespace PelnoDor.Models
     {
         private void InsertOverviewTables(DocX document, ObservableCollection<MeasurePointCEM> mpcoll, Paragraph mainPar, Paragraph widebandTablePar, Paragraph staticFieldTablePar, Paragraph HFTablePar)
         {
-            Color cellGreen = ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend);
-            Color cellOrange = Color.FromArgb(255, 192, 000);
-            Color cellRed = ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend);
+            Color cell_green = ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend);
+            Color cell_orange = Color.FromArgb(255, 192, 000);
+            Color cell_red = ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend);
 
             int zonConfLvl = Cache.GetInstance().GetConstant<int>(Constant.CemZonizationThresholdLevel);
             #region ZonizationConfidenceLevel
@@ -139,77 +139,77 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 4, 5);
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE DI PICCO PONDERATO IN BASSA FREQUENZA indice %").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("VA Arti").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
-                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("VA Inf.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].InsertParagraph();
-                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
 
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("VA Sup.").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].InsertParagraph();
-                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].InsertParagraph();
-                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.Last().Append("Campo\nMagnetico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ICNIRP '98 GP").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].InsertParagraph();
-                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(reportFont).FontSize(6).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.Last().Append("Campo\nElettrico").Font(ff).FontSize(6).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column10)
-                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[10].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[10].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
                 #region Cell'1'
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("LAVORATORI").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(reportFont).FontSize(9).Bold().Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("POPOLAZIONE").Font(ff).FontSize(9).Bold().Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
@@ -229,27 +229,27 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 6);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
+                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
-                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'3'
                                     if (method.MeasuresList.Any(m => m.IsResultOfAverageMeasure))
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append("Vedi nota").Bold().Italic().Font(ff).FontSize(8).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     else if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -266,28 +266,28 @@ namespace PelnoDor.Models
                                                         // == (column4)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_green;
 
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append(implicitPercentage).Bold();
 
-                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[4].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -296,26 +296,26 @@ namespace PelnoDor.Models
                                                         // == (column7)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[7].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     break;
@@ -326,27 +326,27 @@ namespace PelnoDor.Models
                                                         // == (column5)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_green;
 
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[5].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -355,26 +355,26 @@ namespace PelnoDor.Models
                                                         // == (column8)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[8].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[8].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     break;
@@ -383,26 +383,26 @@ namespace PelnoDor.Models
                                                     // == (column6)
                                                     if (m.OutComes[0])
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellGreen;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_green;
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
                                                     else
                                                     {
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellRed;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_red;
                                                         if (string.IsNullOrEmpty(implicitPercentage))
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append($"{m.Value}");
                                                         else
                                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                        contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                         contentTable.Rows[rIndx].Cells[6].Paragraphs.Last().Alignment = Alignment.center;
                                                         contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                     }
                                                     // == Give 75 - 100 color
                                                     if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cellOrange;
+                                                        contentTable.Rows[rIndx].Cells[6].FillColor = cell_orange;
                                                     #endregion
                                                     break;
                                                 case "GENERAL PUBLIC '98":
@@ -412,26 +412,26 @@ namespace PelnoDor.Models
                                                         // == (column9)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[9].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[9].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[9].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     else if (m.Type == "Elettrico")
@@ -440,26 +440,26 @@ namespace PelnoDor.Models
                                                         // == (column10)
                                                         if (m.OutComes[0])
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellGreen;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_green;
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         else
                                                         {
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellRed;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_red;
                                                             if (string.IsNullOrEmpty(implicitPercentage))
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append($"{m.Value}");
                                                             else
                                                                 contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Append(implicitPercentage).Bold();
-                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(reportFont).FontSize(10).Color(System.Drawing.Color.White);
+                                                            contentTable.Rows[rIndx].Cells[10].Paragraphs.First().Font(ff).FontSize(10).Color(System.Drawing.Color.White);
                                                             contentTable.Rows[rIndx].Cells[10].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                                                         }
                                                         // == Give 75 - 100 color
                                                         if (m.Value >= 75 && m.Value <= 100 && warningThresholdHighlight)
-                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cellOrange;
+                                                            contentTable.Rows[rIndx].Cells[10].FillColor = cell_orange;
                                                         #endregion
                                                     }
                                                     break;
@@ -558,37 +558,37 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[10].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[10].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[10].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[9].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[9].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[8].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[8].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
@@ -670,54 +670,54 @@ namespace PelnoDor.Models
 
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 2);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 2);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 2);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
                 contentTable.MergeCellsInColumn(3, 1, 2);
                 contentTable.MergeCellsInColumn(4, 1, 2);
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE IN FREQUENZA/WIDEBAND valori assoluti").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Campo Magnetico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(µT)").Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("Valore Campo Elettrico").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("(V/m)").Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(reportFont).FontSize(10).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("CONFRONTO LIMITI NORMATIVI").Bold().Font(ff).FontSize(10).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Frequenza Fondamentale").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml(GlobalConstants.White)).Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("ZONIZZAZIONE").Bold().Color(ColorTranslator.FromHtml(GlobalConstants.White)).Font(ff).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
@@ -736,20 +736,20 @@ namespace PelnoDor.Models
                                     #region Measure Setup
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 8);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append(desc.Description).Font(reportFont).FontSize(9);
+                                        .Append(desc.Description).Font(ff).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -764,14 +764,14 @@ namespace PelnoDor.Models
                                                 if (m.Type == "Magnetico" && contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append($"{m.Value}");
-                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                 }
                                                 if (m.Type == "Elettrico" && contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Text == "")
                                                 {
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append($"{CalculatorCEM.ConvertUMValue(m.Value, m.UnitValue, UnitValueEnumCEM.VoltPerMeter)}");
-                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                    contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                     contentTable.Rows[rIndx].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                     contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                 }
@@ -794,7 +794,7 @@ namespace PelnoDor.Models
                                             if (!string.IsNullOrEmpty(m.HzStr) && String.IsNullOrEmpty(contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Text))
                                             {
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText(m.HzStr);
-                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.Last().Alignment = Alignment.center;
                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                             }
@@ -830,9 +830,9 @@ namespace PelnoDor.Models
                                             contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                         }
                                     }
-                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
-                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
 
                                     if (zonConfLvl > 0)
@@ -915,27 +915,27 @@ namespace PelnoDor.Models
                 {
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[7].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[7].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[6].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[6].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[5].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[5].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[4].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[4].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                     }
                     if (String.IsNullOrEmpty(contentTable.Rows[r].Cells[3].Paragraphs.First().Text))
                     {
-                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                        contentTable.Rows[r].Cells[3].Paragraphs.First().Append($"n.a.").Italic().Font(ff).FontSize(9).Alignment = Alignment.center;
                         contentTable.Rows[r].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                     }
                 }
@@ -1019,44 +1019,44 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[1], 1, 7);
                 // == (column0)
                 contentTable.MergeCellsInColumn(0, 0, 1);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("MISURE DI CAMPO ELETTRICO IN ALTA FREQUENZA").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                contentTable.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[2].InsertParagraph();
-                contentTable.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[2].Paragraphs.Last().Append("(media RMS 6 minuti)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].InsertParagraph();
-                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.Last().Append("(picco massimo)").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].InsertParagraph();
-                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.Last().Append("Lavoratori").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("Racc 1999/519").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].InsertParagraph();
-                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(reportFont).FontSize(7).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.Last().Append("Popolazione").Bold().Font(ff).FontSize(7).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
                 #endregion
@@ -1078,7 +1078,7 @@ namespace PelnoDor.Models
                                     MergeAndFormatCells(contentTable.Rows[rIndx + 1], 1, 7);
                                     contentTable.MergeCellsInColumn(1, rIndx, rIndx + 1);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     if (desc.Distance >= 0)
@@ -1096,7 +1096,7 @@ namespace PelnoDor.Models
                                             .Append($"{mp.Type}\n")
                                             .Append($"{desc.Description}");
                                     }
-                                    contentTable.Rows[rIndx].Cells[1].Paragraphs.First().Font(reportFont).FontSize(9);
+                                    contentTable.Rows[rIndx].Cells[1].Paragraphs.First().Font(ff).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     #endregion
                                     #region Cell'2'
@@ -1114,7 +1114,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append(m.Value.ToString() + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[2].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1122,7 +1122,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
@@ -1130,12 +1130,12 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Non applicabile");
-                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx].Cells[5].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
 
@@ -1149,7 +1149,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
                                                             }
@@ -1157,12 +1157,12 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx + 1].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
                                                             }
                                                             contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Append("Non applicabile");
-                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                            contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                             contentTable.Rows[rIndx + 1].Cells[4].Paragraphs.Last().Alignment = Alignment.center;
                                                             contentTable.Rows[rIndx + 1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                             continue;
@@ -1330,71 +1330,71 @@ namespace PelnoDor.Models
                 MergeAndFormatCells(contentTable.Rows[2], 0, 9);
 
                 contentTable.MergeCellsInColumn(0, 0, 1);
-                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[0].Paragraphs.First().Append("Punto").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column1)
                 contentTable.MergeCellsInColumn(1, 0, 1);
-                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[1].Paragraphs.First().Append("DESCRIZIONE").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
                 contentTable.MergeCellsInColumn(2, 0, 1);
-                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[2].Paragraphs.First().Append("Distanza").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(reportFont).FontSize(11).Alignment = Alignment.center;
+                contentTable.Rows[0].Cells[3].Paragraphs.First().Append("MISURE CAMPO MAGNETICO STATICO 0 - 1 HZ").Bold().Font(ff).FontSize(11).Alignment = Alignment.center;
                 contentTable.Rows[0].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[0].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[3].Paragraphs.First().Append("Valore Misurato").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[4].Paragraphs.First().Append("2013/35 Lavoratori Arti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[5].Paragraphs.First().Append("2013/35 Lavoratori Condizioni di lavoro controllate").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column6)
-                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[6].Paragraphs.First().Append("Racc 1999/519 Popolazione").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[6].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column7)
-                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[7].Paragraphs.First().Append("2013/35 Lavoratori Rischio di attrazione propulsiva di oggetti").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[7].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column8)
-                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[8].Paragraphs.First().Append("2013/35 Lavoratori Portatori di D.M.I.A.").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[8].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column9)
-                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[1].Cells[9].Paragraphs.First().Append("ZONIZZAZIONE").Color(ColorTranslator.FromHtml(GlobalConstants.White)).Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[1].Cells[9].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[1].Cells[9].FillColor = ColorTranslator.FromHtml(GlobalConstants.DarkGrey);
 
                 contentTable.Rows[2].Cells[0].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey166);
                 // == (column1)
-                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[1].Paragraphs.First().Append("8* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[1].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column2)
-                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[2].Paragraphs.First().Append("2* T").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[2].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column3)
-                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[3].Paragraphs.First().Append("40* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[3].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column4)
-                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[4].Paragraphs.First().Append("3* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[4].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 // == (column5)
-                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(reportFont).FontSize(8).Alignment = Alignment.center;
+                contentTable.Rows[2].Cells[5].Paragraphs.First().Append("0,500* mT").Bold().Font(ff).FontSize(8).Alignment = Alignment.center;
                 contentTable.Rows[2].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                 contentTable.Rows[2].Cells[5].FillColor = ColorTranslator.FromHtml(GlobalConstants.LightGrey217);
                 #endregion
@@ -1414,18 +1414,18 @@ namespace PelnoDor.Models
                                     #region Setup table
                                     MergeAndFormatCells(contentTable.Rows[rIndx], 1, 7);
                                     // == (column0)
-                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                    contentTable.Rows[rIndx].Cells[0].Paragraphs.First().Append($"{i + 1}").Font(ff).FontSize(9).Alignment = Alignment.center;
                                     contentTable.Rows[rIndx].Cells[0].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column1)
                                     contentTable.Rows[rIndx].Cells[1].Paragraphs.First()
                                         .Append($"{mp.Place}\n").Bold()
                                         .Append($"{mp.Type}\n")
-                                        .Append($"{desc.Description}").Font(reportFont).FontSize(9);
+                                        .Append($"{desc.Description}").Font(ff).FontSize(9);
                                     contentTable.Rows[rIndx].Cells[1].VerticalAlignment = VerticalAlignment.Center;
                                     // == (column2)
                                     if (desc.Distance >= 0)
                                     {
-                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(reportFont).FontSize(9).Alignment = Alignment.center;
+                                        contentTable.Rows[rIndx].Cells[2].Paragraphs.First().Append($"{desc.Distance} {desc.UnitDistance}").Bold().Font(ff).FontSize(9).Alignment = Alignment.center;
                                         contentTable.Rows[rIndx].Cells[2].VerticalAlignment = VerticalAlignment.Center;
                                     }
                                     #endregion
@@ -1444,7 +1444,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1452,7 +1452,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
@@ -1461,7 +1461,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[5].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[5].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
@@ -1474,7 +1474,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1482,7 +1482,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
@@ -1491,7 +1491,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[4].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[4].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
@@ -1504,7 +1504,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1512,7 +1512,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
@@ -1521,7 +1521,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[7].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[7].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
@@ -1534,7 +1534,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1542,7 +1542,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
@@ -1551,7 +1551,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[8].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[8].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
@@ -1564,7 +1564,7 @@ namespace PelnoDor.Models
                                                             if (contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Text == "")
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Append(m.Value + " " + m.UnitValue.EnumDescription());
-                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[3].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[3].Paragraphs.Last().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[3].VerticalAlignment = VerticalAlignment.Center;
                                                             }
@@ -1572,7 +1572,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✔\n", false, optLegendOverviewTableGreen);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend));
@@ -1581,7 +1581,7 @@ namespace PelnoDor.Models
                                                             {
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().InsertText("✘\n", false, optLegendOverviewTableRed);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Append("Limite Non Rispettato");
-                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(reportFont).FontSize(10);
+                                                                contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Font(ff).FontSize(10);
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Alignment = Alignment.center;
                                                                 contentTable.Rows[rIndx].Cells[6].VerticalAlignment = VerticalAlignment.Center;
                                                                 contentTable.Rows[rIndx].Cells[6].Paragraphs.First().Color(ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend));
@@ -1670,7 +1670,7 @@ namespace PelnoDor.Models
             #endregion
             if (twfMeasureQty > 0)
             {
-                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(reportFont).FontSize(14);
+                mainPar.Append("\nPer i valori inerenti a misure di 24 ore o più riferirsi alla tabella dettagliata.\n").Bold().Font(ff).FontSize(14);
             }
         }
     }

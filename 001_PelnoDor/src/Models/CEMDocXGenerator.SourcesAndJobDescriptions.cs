@@ -173,11 +173,11 @@ namespace PelnoDor.Models
             Paragraph introParagraph = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
             string intro = "\nPer effettuare la valutazione rischi, verranno considerate le mansioni elencate nella tabella di seguito riportata. Nel dettaglio di ciascun punto di misura, vi sono riportate tali mansioni, in modo da associarle all’eventuale rischio riscontrato per il superamento dei valori limite presi in considerazione nel presente documento.\n";
             introParagraph.Append(intro);
-            introParagraph.Font(reportFont);
+            introParagraph.Font(ff);
             introParagraph.FontSize(10);
 
             Paragraph blankBeforeTable = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
-            blankBeforeTable.Font(reportFont);
+            blankBeforeTable.Font(ff);
             blankBeforeTable.FontSize(10);
 
             // Build job descriptions table
@@ -211,7 +211,7 @@ namespace PelnoDor.Models
             placeholder.InsertTableBeforeSelf(table).AutoFit = AutoFit.ColumnWidth;
 
             Paragraph blankAfterTable = placeholder.InsertParagraphBeforeSelf(string.Empty, false);
-            blankAfterTable.Font(reportFont);
+            blankAfterTable.Font(ff);
             blankAfterTable.FontSize(10);
 
             document.ReplaceText("JobDescriptionChapter", "");

@@ -26,7 +26,7 @@ namespace PelnoDor.Models
     {
         #region field
 
-        private FontFamily reportFont = new FontFamily("Arial");
+        private FontFamily ff = new FontFamily("Arial");
         private Border blank = new Border(BorderStyle.Tcbs_none, BorderSize.one, 1, Color.Transparent);
         private Formatting optLegendOverviewTableGreen = new Formatting {FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml(GlobalConstants.GreenOverviewLegend), Bold = true};
         private Formatting optLegendOverviewTableRed = new Formatting { FontFamily = new System.Drawing.FontFamily("Segoe UI Symbol"), Size = 10, FontColor = System.Drawing.ColorTranslator.FromHtml(GlobalConstants.RedOverviewLegend), Bold = true };

@@ -283,17 +283,17 @@ namespace PelnoDor.Models
                     int photoCol = 2;
                     int photoRow = (int)Math.Ceiling(photosListCount / (double)photoCol);
 
-                    var photosTable = document.AddTable(photoRow * 2 + 3, 2);
-                    photosTable.Alignment = Novacode.Alignment.center;
-                    photosTable.SetColumnWidth(0, 2600);
-                    photosTable.SetColumnWidth(1, 2600);
+                    var t10 = document.AddTable(photoRow * 2 + 3, 2);
+                    t10.Alignment = Novacode.Alignment.center;
+                    t10.SetColumnWidth(0, 2600);
+                    t10.SetColumnWidth(1, 2600);
 
-                    MergeAndFormatCells(photosTable.Rows[0], 0, 1);
-                    MergeAndFormatCells(photosTable.Rows[photoRow * 2 + 1], 0, 1);
-                    MergeAndFormatCells(photosTable.Rows[photoRow * 2 + 2], 0, 1);
+                    MergeAndFormatCells(t10.Rows[0], 0, 1);
+                    MergeAndFormatCells(t10.Rows[photoRow * 2 + 1], 0, 1);
+                    MergeAndFormatCells(t10.Rows[photoRow * 2 + 2], 0, 1);
 
 
-                    SetCellProperties(photosTable.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                    SetCellProperties(t10.Rows[0].Cells[0], "FOTO ILLUSTRATIVE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                     var photoList = new ObservableCollection<Photo>();
 
@@ -340,7 +340,7 @@ namespace PelnoDor.Models
                             photoTitle += ((char)('a' + arcIndex)).ToString() + " - " + mp.DescList[arcIndex].Description;
                         }
 
-                        SetCellProperties(photosTable.Rows[rowIndex].Cells[colIndex], photoTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
+                        SetCellProperties(t10.Rows[rowIndex].Cells[colIndex], photoTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
                         if (loc != null & loc != "")
                         {
@@ -348,12 +348,12 @@ namespace PelnoDor.Models
                             {
                                 var photo = PicFromFile2(loc, document, 1.5);
 
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
-                                photosTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
+                                t10.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                t10.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                t10.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
+                                t10.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                t10.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                t10.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
                             }
                             catch (Exception)
                             {
@@ -362,7 +362,7 @@ namespace PelnoDor.Models
                         }
                         else
                         {
-                            photosTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Append("-------------------------------------------------").Color(System.Drawing.Color.Transparent);
+                            t10.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Append("-------------------------------------------------").Color(System.Drawing.Color.Transparent);
                         }
 
                         colIndex += 1;
@@ -374,10 +374,10 @@ namespace PelnoDor.Models
                         titleIndex += 1;
                     }
 
-                    SetCellProperties(photosTable.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", GlobalConstants.LightGrey217, true, margins, "left");
-                    SetCellProperties(photosTable.Rows[photoRow * 2 + 2].Cells[0], mp.Note, 11, "", "", false, margins, "left");
+                    SetCellProperties(t10.Rows[photoRow * 2 + 1].Cells[0], "NOTE", 11, "", GlobalConstants.LightGrey217, true, margins, "left");
+                    SetCellProperties(t10.Rows[photoRow * 2 + 2].Cells[0], mp.Note, 11, "", "", false, margins, "left");
 
-                    lastMP.InsertTableBeforeSelf(photosTable).AutoFit = Novacode.AutoFit.Window;
+                    lastMP.InsertTableBeforeSelf(t10).AutoFit = Novacode.AutoFit.Window;
 
                     pdc.SetProgress(0.6);
                 }
@@ -412,71 +412,71 @@ namespace PelnoDor.Models
                         lastMP.InsertTableBeforeSelf(posPlace).AutoFit = Novacode.AutoFit.Window;
 
 
-                        var limitRow = 4;
+                        var lastRow1Table = 4;
                         
                         var infraredMeasures = mp.DescList[k].List.Where(item => new List<string>() { "m", "n", "o" }.Contains(item.LawLimit.ToString())).ToList();
                         if (infraredMeasures.Count > 0)
                         {
 
-                            var infraredTable = document.AddTable(infraredMeasures.Count * 2 + 4, 8);
-                            infraredTable.Alignment = Novacode.Alignment.center;
-                            infraredTable.SetColumnWidth(0, (800));
-                            infraredTable.SetColumnWidth(1, (600));
-                            infraredTable.SetColumnWidth(2, (400));
-                            infraredTable.SetColumnWidth(3, (1100));
-                            infraredTable.SetColumnWidth(4, (1100));
-                            infraredTable.SetColumnWidth(5, (600));
-                            infraredTable.SetColumnWidth(6, (500));
-                            infraredTable.SetColumnWidth(7, (400));
+                            var t4 = document.AddTable(infraredMeasures.Count * 2 + 4, 8);
+                            t4.Alignment = Novacode.Alignment.center;
+                            t4.SetColumnWidth(0, (800));
+                            t4.SetColumnWidth(1, (600));
+                            t4.SetColumnWidth(2, (400));
+                            t4.SetColumnWidth(3, (1100));
+                            t4.SetColumnWidth(4, (1100));
+                            t4.SetColumnWidth(5, (600));
+                            t4.SetColumnWidth(6, (500));
+                            t4.SetColumnWidth(7, (400));
 
 
-                            MergeAndFormatCells(infraredTable.Rows[0], 0, 7);
-                            MergeAndFormatCells(infraredTable.Rows[1], 0, 7);
-                            MergeAndFormatCells(infraredTable.Rows[3], 0, 7);
+                            MergeAndFormatCells(t4.Rows[0], 0, 7);
+                            MergeAndFormatCells(t4.Rows[1], 0, 7);
+                            MergeAndFormatCells(t4.Rows[3], 0, 7);
 
-                            SetCellProperties(infraredTable.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
-                            SetCellProperties(infraredTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(infraredTable.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(t4.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[1], "Δt di riferimento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t4.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                        
-                            SetCellProperties(infraredTable.Rows[3].Cells[0], "INFRAROSSO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t4.Rows[3].Cells[0], "INFRAROSSO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < infraredMeasures.Count; j++)
                             {
                                 var lawLimit = infraredMeasures[j].LawLimit.ToString();
                                 var pointFields = GetPointFields(infraredMeasures[j].LawLimit);
 
-                                infraredTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
-                                infraredTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
-                                infraredTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
+                                t4.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
+                                t4.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
+                                t4.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
                                 if (lawLimit != "o")
                                 {
-                                    infraredTable.MergeCellsInColumn(4, limitRow, limitRow + 1);
+                                    t4.MergeCellsInColumn(4, lastRow1Table, lastRow1Table + 1);
                                 }
-                                infraredTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
-                                infraredTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
-                                infraredTable.MergeCellsInColumn(7, limitRow, limitRow + 1);
+                                t4.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
+                                t4.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
+                                t4.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
 
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{infraredMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[1], infraredMeasures[j].Time + " " + infraredMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[3], infraredMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                                
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{infraredMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[1], infraredMeasures[j].Time + " " + infraredMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], infraredMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                                
                                 if (lawLimit == "o")
                                 {
-                                    SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[4], infraredMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", infraredMeasures[j].CountsValue);
-                                    SetCellProperties(infraredTable.Rows[limitRow + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
+                                    SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], infraredMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", infraredMeasures[j].CountsValue);
+                                    SetCellProperties(t4.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
                                 }
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[5], infraredMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[5], (lawLimit == "m" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], infraredMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[5], (lawLimit == "m" || lawLimit == "n" ? " W/m^2" : " J/m^2"), 8, "", "", false, margins, "center");
                                 
                                 string outcome;
                                 string outcomeColor;
@@ -494,7 +494,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
 
                                     if (infraredMeasures[j].TimeLimit == null)
                                     {
@@ -506,22 +506,22 @@ namespace PelnoDor.Models
                                     }
 
                                 }
-                                SetCellProperties(infraredTable.Rows[limitRow].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
+                                SetCellProperties(t4.Rows[lastRow1Table].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
                                 if (!infraredMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(infraredTable.Rows[limitRow].Cells[7], infraredMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(t4.Rows[lastRow1Table].Cells[7], infraredMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
                                 
-                                limitRow = limitRow + 2;
+                                lastRow1Table = lastRow1Table + 2;
                             }
 
 
-                            lastMP.InsertTableBeforeSelf(infraredTable).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(t4).AutoFit = Novacode.AutoFit.Window;
                             lastMP.InsertParagraphBeforeSelf(string.Empty).InsertPageBreakAfterSelf();
                         }
 
 
-                        limitRow = 4;
+                        lastRow1Table = 4;
                         var ultravioletMeasures = mp.DescList[k].List.Where(item => new List<string>() { "a", "b" }.Contains(item.LawLimit.ToString())).ToList();
                         // lista dei punti di misura che hanno come grandezza specifica a (altera la visione dei colori: rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.7) e b analisi del rischio del Blue Light Hazard (rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.8; normativa CEI EN 62471-5 del settembre 2015).
                         if (ultravioletMeasures.Count > 0)
@@ -529,58 +529,58 @@ namespace PelnoDor.Models
                             var irradianceGraphs = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Irradianza", "Spettro Pesato - Sλ", "Conteggi" }.Contains(item.GraphType.ToString())).ToList();
 
 
-                            var ultravioletTable = document.AddTable(ultravioletMeasures.Count * 2 + 4, 8);
+                            var t5 = document.AddTable(ultravioletMeasures.Count * 2 + 4, 8);
 
-                            ultravioletTable.Alignment = Novacode.Alignment.center;
-                            ultravioletTable.SetColumnWidth(0, (800));
-                            ultravioletTable.SetColumnWidth(1, (600));
-                            ultravioletTable.SetColumnWidth(2, (400));
-                            ultravioletTable.SetColumnWidth(3, (1100));
-                            ultravioletTable.SetColumnWidth(4, (1100));
-                            ultravioletTable.SetColumnWidth(5, (600));
-                            ultravioletTable.SetColumnWidth(6, (500));
-                            ultravioletTable.SetColumnWidth(7, (400));
+                            t5.Alignment = Novacode.Alignment.center;
+                            t5.SetColumnWidth(0, (800));
+                            t5.SetColumnWidth(1, (600));
+                            t5.SetColumnWidth(2, (400));
+                            t5.SetColumnWidth(3, (1100));
+                            t5.SetColumnWidth(4, (1100));
+                            t5.SetColumnWidth(5, (600));
+                            t5.SetColumnWidth(6, (500));
+                            t5.SetColumnWidth(7, (400));
 
-                            MergeAndFormatCells(ultravioletTable.Rows[0], 0, 7);
-                            MergeAndFormatCells(ultravioletTable.Rows[1], 0, 7);
-                            MergeAndFormatCells(ultravioletTable.Rows[3], 0, 7);
+                            MergeAndFormatCells(t5.Rows[0], 0, 7);
+                            MergeAndFormatCells(t5.Rows[1], 0, 7);
+                            MergeAndFormatCells(t5.Rows[3], 0, 7);
 
-                            SetCellProperties(ultravioletTable.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(ultravioletTable.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[0].Cells[0], "IRRADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(t5.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[3], "Irradianza Totale o Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[4], "Esposizione radiante o efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[5], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[6], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t5.Rows[2].Cells[7], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                     
-                            SetCellProperties(ultravioletTable.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t5.Rows[3].Cells[0], "ULTRAVIOLETTO", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < ultravioletMeasures.Count; j++)
                             {
                                 var lawLimit = ultravioletMeasures[j].LawLimit.ToString();
                                 var pointFields = GetPointFields(ultravioletMeasures[j].LawLimit);
 
-                                ultravioletTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
-                                ultravioletTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
-                                ultravioletTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
-                                ultravioletTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
-                                ultravioletTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
-                                ultravioletTable.MergeCellsInColumn(7, limitRow, limitRow + 1);
+                                t5.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
+                                t5.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
+                                t5.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
+                                t5.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
+                                t5.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
+                                t5.MergeCellsInColumn(7, lastRow1Table, lastRow1Table + 1);
 
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{ultravioletMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[1], ultravioletMeasures[j].Time + " " + ultravioletMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[3], ultravioletMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                            
-                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[4], ultravioletMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", ultravioletMeasures[j].CountsValue);
-                                SetCellProperties(ultravioletTable.Rows[limitRow + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[5], ultravioletMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[5], " J/m^2", 8, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{ultravioletMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[1], ultravioletMeasures[j].Time + " " + ultravioletMeasures[j].UnitTime, 9, "", "", true, margins, "center");                                
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[3], pointFields.Irradiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], ultravioletMeasures[j].Value.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[3], " W/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[4], pointFields.Radiance, 8, "", "", false, margins, "center");                            
+                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], ultravioletMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center", ultravioletMeasures[j].CountsValue);
+                                SetCellProperties(t5.Rows[lastRow1Table + 1].Cells[4], " J/m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[5], ultravioletMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[5], " J/m^2", 8, "", "", false, margins, "center");
 
                                 string outcome;
                                 string outcomeColor;
@@ -598,7 +598,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
 
                                     if (ultravioletMeasures[j].TimeLimit == null)
                                     {
@@ -610,16 +610,16 @@ namespace PelnoDor.Models
                                     }
 
                                 }
-                                SetCellProperties(ultravioletTable.Rows[limitRow].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
+                                SetCellProperties(t5.Rows[lastRow1Table].Cells[6], outcome, 8, outcomeColor, "", true, margins, "center");
                                 if (!ultravioletMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(ultravioletTable.Rows[limitRow].Cells[7], ultravioletMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(t5.Rows[lastRow1Table].Cells[7], ultravioletMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
 
                               
-                                limitRow = limitRow + 2;
+                                lastRow1Table = lastRow1Table + 2;
                             }
-                            lastMP.InsertTableBeforeSelf(ultravioletTable).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(t5).AutoFit = Novacode.AutoFit.Window;
 
                             if (irradianceGraphs.Count > 0)
                             {
@@ -630,13 +630,13 @@ namespace PelnoDor.Models
                                     graphRows = (int)Math.Ceiling(graphCount / 2d) * 2 + 1;
                                 }
 
-                                var irradianceGraphsTable = document.AddTable(graphRows, 2);
-                                irradianceGraphsTable.Alignment = Novacode.Alignment.center;
-                                irradianceGraphsTable.SetColumnWidth(0, (2750));
-                                irradianceGraphsTable.SetColumnWidth(1, (2750));
-                                MergeAndFormatCells(irradianceGraphsTable.Rows[0], 0, 1);
+                                var t50 = document.AddTable(graphRows, 2);
+                                t50.Alignment = Novacode.Alignment.center;
+                                t50.SetColumnWidth(0, (2750));
+                                t50.SetColumnWidth(1, (2750));
+                                MergeAndFormatCells(t50.Rows[0], 0, 1);
 
-                                SetCellProperties(irradianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                                SetCellProperties(t50.Rows[0].Cells[0], "SPETTRI DI IRRADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                                 int rowIndex = 1;
                                 int colIndex = 0;
@@ -645,7 +645,7 @@ namespace PelnoDor.Models
                                 {
                                     var loc = irradianceGraphs[graphIndex].Location;
                                     var graphTitle = irradianceGraphs[graphIndex].GraphType == "Irradianza" ? "IRRADIANZA SPETTRALE MISURATA" : irradianceGraphs[graphIndex].GraphType.ToUpper();
-                                    SetCellProperties(irradianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
+                                    SetCellProperties(t50.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
                                     Novacode.Picture photo;
                                     
@@ -660,14 +660,14 @@ namespace PelnoDor.Models
                                     
                                     photo.Width = photo.Width * 200 / photo.Height;
                                     photo.Height = 200;
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
 
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
-                                    irradianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                    t50.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
                                     GC.Collect();
                                     GC.WaitForPendingFinalizers();
 
@@ -679,7 +679,7 @@ namespace PelnoDor.Models
                                     }
                                 }
 
-                                lastMP.InsertTableBeforeSelf(irradianceGraphsTable).AutoFit = Novacode.AutoFit.Window;
+                                lastMP.InsertTableBeforeSelf(t50).AutoFit = Novacode.AutoFit.Window;
 
                             }
 
@@ -687,7 +687,7 @@ namespace PelnoDor.Models
                             lastMP.InsertParagraphBeforeSelf(string.Empty).InsertPageBreakAfterSelf();
                         }
 
-                        limitRow = 4;
+                        lastRow1Table = 4;
                         var radianceMeasures = mp.DescList[k].List.Where(item => new List<string>() { "c", "d", "g", "j" }.Contains(item.LawLimit.ToString())).ToList();
                         // lista dei punti di misura che hanno come grandezza specifica c (rischio per l’occhio: UV-A 315÷400 nm A, lunghezza d’onda 315÷400 nm, 300÷3000 s; rischio per l’occhio: infrarosso non focalizzato 780÷3000 nm C), d (rischio per l’occhio: infrarosso focalizzato 770÷1400 nm D; rischio per l’occhio e la cute: da 180 a 3000 nm B), g (analisi del rischio Blue Light Hazard rif. D.Lgs 81/08 Titolo VIII Capo V Allegato XXXVII Pag.8; normativa CEI EN 62471-5 del settembre 2015) e j (rischio per l’occhio ELI).    
                         if (radianceMeasures.Count > 0)
@@ -695,55 +695,55 @@ namespace PelnoDor.Models
 
                             var radianceGraphs = mp.DescList[k].GraphsList.ToList().Where(item => new List<string>() { "Radianza", "Spettro Pesato - Bλ", "Spettro Pesato - Rλ 'g'", "Spettro Pesato - Rλ 'j'" }.Contains(item.GraphType.ToString())).ToList();
 
-                            var radianceTable = document.AddTable(4 + radianceMeasures.Count * 2, 7);
+                            var t6 = document.AddTable(4 + radianceMeasures.Count * 2, 7);
 
-                            radianceTable.Alignment = Novacode.Alignment.center;
-                            radianceTable.SetColumnWidth(0, (800));
-                            radianceTable.SetColumnWidth(1, (800));
-                            radianceTable.SetColumnWidth(2, (500));
-                            radianceTable.SetColumnWidth(3, (1600));
-                            radianceTable.SetColumnWidth(4, (700));
-                            radianceTable.SetColumnWidth(5, (700));
-                            radianceTable.SetColumnWidth(6, (400));
+                            t6.Alignment = Novacode.Alignment.center;
+                            t6.SetColumnWidth(0, (800));
+                            t6.SetColumnWidth(1, (800));
+                            t6.SetColumnWidth(2, (500));
+                            t6.SetColumnWidth(3, (1600));
+                            t6.SetColumnWidth(4, (700));
+                            t6.SetColumnWidth(5, (700));
+                            t6.SetColumnWidth(6, (400));
 
-                            MergeAndFormatCells(radianceTable.Rows[0], 0, 6);
-                            MergeAndFormatCells(radianceTable.Rows[1], 0, 6);
-                            MergeAndFormatCells(radianceTable.Rows[3], 0, 6);
+                            MergeAndFormatCells(t6.Rows[0], 0, 6);
+                            MergeAndFormatCells(t6.Rows[1], 0, 6);
+                            MergeAndFormatCells(t6.Rows[3], 0, 6);
 
-                            SetCellProperties(radianceTable.Rows[0].Cells[0], "RADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
-                            SetCellProperties(radianceTable.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[5], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
-                            SetCellProperties(radianceTable.Rows[2].Cells[6], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[0].Cells[0], "RADIANZA", 11, GlobalConstants.White, GlobalConstants.DarkGrey127, true, margins, "center");
+                            SetCellProperties(t6.Rows[1].Cells[0], "VALORI MISURATI - RISULTATI - VERIFICHE", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[0], "Limiti di esposizione\n(Tab 1.1)", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[1], "Δt di riferi-mento e/o di calcolo", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[2], "Curva Applicata", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[3], "Radianza Efficace nell’intervallo di riferimento", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[4], "Valore Limite di esposizione", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[5], "Esito", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
+                            SetCellProperties(t6.Rows[2].Cells[6], "Δt Limite", 8, "", GlobalConstants.LightGrey217, false, margins, "center");
                             
-                            SetCellProperties(radianceTable.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
+                            SetCellProperties(t6.Rows[3].Cells[0], "VISIBILE + INFRAROSSO(A)", 10, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                             for (var j = 0; j < radianceMeasures.Count; j++)
                             {
                                 var lawLimit = radianceMeasures[j].LawLimit.ToString();
                                 var pointFields = GetPointFields(radianceMeasures[j].LawLimit);
 
-                                radianceTable.MergeCellsInColumn(0, limitRow, limitRow + 1);
-                                radianceTable.MergeCellsInColumn(1, limitRow, limitRow + 1);
-                                radianceTable.MergeCellsInColumn(2, limitRow, limitRow + 1);
-                                radianceTable.MergeCellsInColumn(4, limitRow, limitRow + 1);
-                                radianceTable.MergeCellsInColumn(5, limitRow, limitRow + 1);
-                                radianceTable.MergeCellsInColumn(6, limitRow, limitRow + 1);
+                                t6.MergeCellsInColumn(0, lastRow1Table, lastRow1Table + 1);
+                                t6.MergeCellsInColumn(1, lastRow1Table, lastRow1Table + 1);
+                                t6.MergeCellsInColumn(2, lastRow1Table, lastRow1Table + 1);
+                                t6.MergeCellsInColumn(4, lastRow1Table, lastRow1Table + 1);
+                                t6.MergeCellsInColumn(5, lastRow1Table, lastRow1Table + 1);
+                                t6.MergeCellsInColumn(6, lastRow1Table, lastRow1Table + 1);
 
 
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{radianceMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[1], radianceMeasures[j].Time + " " + radianceMeasures[j].UnitTime, 9, "", "", true, margins, "center");
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[3], pointFields.Radiance, 8, "", "", false, margins, "center");
-                                SetCellProperties(radianceTable.Rows[limitRow + 1].Cells[3], radianceMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center");
-                                SetCellProperties(radianceTable.Rows[limitRow + 1].Cells[3], " W/sr·m^2", 9, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[0], $"Punto '{lawLimit}'\n{pointFields.PointDescription}\n{radianceMeasures[j].WaveLenght}", 8, "", "", true, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[1], radianceMeasures[j].Time + " " + radianceMeasures[j].UnitTime, 9, "", "", true, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[2], pointFields.AppliedCurve, 11, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[3], pointFields.Radiance, 8, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], radianceMeasures[j].FinalValue.ToString("0.00E+00"), 9, "", "", true, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table + 1].Cells[3], " W/sr·m^2", 9, "", "", false, margins, "center");
 
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[4], radianceMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center", radianceMeasures[j].CountsValue);
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[4], " W/sr·m^2", 8, "", "", false, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[4], radianceMeasures[j].LimitValue.ToString(), 8, "", "", true, margins, "center", radianceMeasures[j].CountsValue);
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[4], " W/sr·m^2", 8, "", "", false, margins, "center");
                                 string outcome;
                                 string outcomeColor;
                                 if (radianceMeasures[j].Outcome || radianceMeasures[j].CountsValue)
@@ -760,7 +760,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {limitRow};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
 
                                     if (radianceMeasures[j].TimeLimit == null)
                                     {
@@ -773,17 +773,17 @@ namespace PelnoDor.Models
 
 
                                 }
-                                SetCellProperties(radianceTable.Rows[limitRow].Cells[5], outcome, 8, outcomeColor, "", true, margins, "center");
+                                SetCellProperties(t6.Rows[lastRow1Table].Cells[5], outcome, 8, outcomeColor, "", true, margins, "center");
                                 if (!radianceMeasures[j].CountsValue)
                                 {
-                                    SetCellProperties(radianceTable.Rows[limitRow].Cells[6], radianceMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
+                                    SetCellProperties(t6.Rows[lastRow1Table].Cells[6], radianceMeasures[j].TimeLimit, 8, outcomeColor, "", true, margins, "center");
                                 }
                                 
-                                limitRow = limitRow + 2;
+                                lastRow1Table = lastRow1Table + 2;
                             }
 
 
-                            lastMP.InsertTableBeforeSelf(radianceTable).AutoFit = Novacode.AutoFit.Window;
+                            lastMP.InsertTableBeforeSelf(t6).AutoFit = Novacode.AutoFit.Window;
 
                             if (radianceGraphs.Count > 0)
                             {
@@ -794,13 +794,13 @@ namespace PelnoDor.Models
                                     graphRows = (int)Math.Ceiling(graphCount / 2d) * 2 + 1;
                                 }
 
-                                var radianceGraphsTable = document.AddTable(graphRows, 2);
-                                radianceGraphsTable.Alignment = Novacode.Alignment.center;
-                                radianceGraphsTable.SetColumnWidth(0, (2750));
-                                radianceGraphsTable.SetColumnWidth(1, (2750));
-                                MergeAndFormatCells(radianceGraphsTable.Rows[0], 0, 1);
+                                var t60 = document.AddTable(graphRows, 2);
+                                t60.Alignment = Novacode.Alignment.center;
+                                t60.SetColumnWidth(0, (2750));
+                                t60.SetColumnWidth(1, (2750));
+                                MergeAndFormatCells(t60.Rows[0], 0, 1);
 
-                                SetCellProperties(radianceGraphsTable.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
+                                SetCellProperties(t60.Rows[0].Cells[0], "SPETTRI DI RADIANZA", 11, "", GlobalConstants.LightGrey217, true, margins, "center");
 
                                 int rowIndex = 1;
                                 int colIndex = 0;
@@ -809,7 +809,7 @@ namespace PelnoDor.Models
                                 {
                                     var loc = radianceGraphs[graphIndex].Location;
                                     var graphTitle = radianceGraphs[graphIndex].GraphType == "Radianza" ? "RADIANZA SPETTRALE MISURATA" : radianceGraphs[graphIndex].GraphType.ToUpper();
-                                    SetCellProperties(radianceGraphsTable.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
+                                    SetCellProperties(t60.Rows[rowIndex].Cells[colIndex], graphTitle, 10, "", GlobalConstants.LightGrey242, true, margins, "center");
 
 
                                     Novacode.Picture photo;
@@ -825,14 +825,14 @@ namespace PelnoDor.Models
 
                                     photo.Width = photo.Width * 200 / photo.Height;
                                     photo.Height = 200;
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().AppendPicture(photo);
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].Paragraphs.First().Alignment = Novacode.Alignment.center;
 
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
-                                    radianceGraphsTable.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].VerticalAlignment = Novacode.VerticalAlignment.Center;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].MarginTop = 5;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].MarginLeft = 5;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].MarginRight = 5;
+                                    t60.Rows[rowIndex + 1].Cells[colIndex].MarginBottom = 5;
                                     GC.Collect();
                                     GC.WaitForPendingFinalizers();
 
@@ -844,7 +844,7 @@ namespace PelnoDor.Models
                                     }
                                 }
 
-                                lastMP.InsertTableBeforeSelf(radianceGraphsTable).AutoFit = Novacode.AutoFit.Window;
+                                lastMP.InsertTableBeforeSelf(t60).AutoFit = Novacode.AutoFit.Window;
 
                             }
 
@@ -863,7 +863,7 @@ namespace PelnoDor.Models
 
                 lastMP.InsertParagraphBeforeSelf(string.Empty);
 
-                var riskTable = document.AddTable(5, 4);
+                var t7 = document.AddTable(5, 4);
 
                 int[] riskTableMargins = new int[]
                 {
@@ -871,29 +871,29 @@ namespace PelnoDor.Models
                 5
                 };
 
-                riskTable.Alignment = Novacode.Alignment.center;
-                riskTable.SetColumnWidth(0, (1700));
-                riskTable.SetColumnWidth(1, (1000));
-                riskTable.SetColumnWidth(2, (1400));
-                riskTable.SetColumnWidth(3, (1400));
-                MergeAndFormatCells(riskTable.Rows[0], 0, 3);
-                riskTable.MergeCellsInColumn(0, 2, 4);
+                t7.Alignment = Novacode.Alignment.center;
+                t7.SetColumnWidth(0, (1700));
+                t7.SetColumnWidth(1, (1000));
+                t7.SetColumnWidth(2, (1400));
+                t7.SetColumnWidth(3, (1400));
+                MergeAndFormatCells(t7.Rows[0], 0, 3);
+                t7.MergeCellsInColumn(0, 2, 4);
 
                 lastMP.InsertParagraphBeforeSelf("Indice di rischio per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
 
-                SetCellProperties(riskTable.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", GlobalConstants.LightGrey217, true, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[1], "RANGE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[0].Cells[0], "VALUTAZIONE DEL RISCHIO", 11, "", GlobalConstants.LightGrey217, true, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[1].Cells[0], "MANSIONI COINVOLTE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[1].Cells[1], "RANGE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[1].Cells[2], "RISCHIO SENZA\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[1].Cells[3], "RISCHIO CON\nAZIONI MIGLIORATIVE", 10, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
                 
-                SetCellProperties(riskTable.Rows[2].Cells[0], string.Join("\n", list[i].SelectedJobDescription.Values.Select(v => v.Name)), 10, "", "", true, riskTableMargins, "left");
-                SetCellProperties(riskTable.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[3].Cells[1], "VISIBILE", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
-                SetCellProperties(riskTable.Rows[4].Cells[1], "INFRAROSSO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[2].Cells[0], string.Join("\n", list[i].SelectedJobDescription.Values.Select(v => v.Name)), 10, "", "", true, riskTableMargins, "left");
+                SetCellProperties(t7.Rows[2].Cells[1], "ULTRAVIOLETTO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[3].Cells[1], "VISIBILE", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
+                SetCellProperties(t7.Rows[4].Cells[1], "INFRAROSSO", 9, "", GlobalConstants.LightGrey242, false, riskTableMargins, "center");
                
-                lastMP.InsertTableBeforeSelf(riskTable).AutoFit = Novacode.AutoFit.Window;
+                lastMP.InsertTableBeforeSelf(t7).AutoFit = Novacode.AutoFit.Window;
                 lastMP.InsertParagraphBeforeSelf(string.Empty);
 
                 // ----------------------------------------------------------------------------------
@@ -902,7 +902,7 @@ namespace PelnoDor.Models
 
                 lastMP.InsertParagraphBeforeSelf("Misure programmate per il punto " + (i + 1).ToString() + "\n").Font(arialFont).FontSize(12).Bold();
 
-            var actionPlanTable = document.AddTable(12, 2);
+            var t8 = document.AddTable(12, 2);
 
             int[] actionPlanMargins = new int[]
             {
@@ -910,45 +910,45 @@ namespace PelnoDor.Models
             5
             };
 
-            actionPlanTable.Alignment = Novacode.Alignment.center;
-            actionPlanTable.SetColumnWidth(0, (2000));
-            actionPlanTable.SetColumnWidth(1, (3500));
+            t8.Alignment = Novacode.Alignment.center;
+            t8.SetColumnWidth(0, (2000));
+            t8.SetColumnWidth(1, (3500));
 
-            MergeAndFormatCells(actionPlanTable.Rows[0], 0, 1);
-            MergeAndFormatCells(actionPlanTable.Rows[1], 0, 1);
+            MergeAndFormatCells(t8.Rows[0], 0, 1);
+            MergeAndFormatCells(t8.Rows[1], 0, 1);
 
-            actionPlanTable.MergeCellsInColumn(0, 5, 8);
+            t8.MergeCellsInColumn(0, 5, 8);
 
 
 
-            SetCellProperties(actionPlanTable.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", GlobalConstants.LightGrey217, true, actionPlanMargins, "center");
-            SetCellProperties(actionPlanTable.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[0].Cells[0], "PROGRAMMA DI AZIONE E PIANO DI MIGLIORAMENTO", 11, "", GlobalConstants.LightGrey217, true, actionPlanMargins, "center");
+            SetCellProperties(t8.Rows[1].Cells[0], "Nella presente tabella sono riportate le misure attuate o da attuare in funzione dei risultati strumentali riscontrati per il presente punto e dei tempi di esposizione dichiarati dai referenti aziendali.", 9, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[2].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[2].Cells[0], "SORVEGLIANZA SANITARIA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[2].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[3].Cells[0], "SEGNALETICA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[3].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[3].Cells[0], "SEGNALETICA", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[3].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[4].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[4].Cells[0], "INFORMAZIONE E FORMAZIONE", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[4].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[5].Cells[1], "OCCHI", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[6].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[7].Cells[1], "CUTE", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[8].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[5].Cells[0], "DISPOSITIVI DI PROTEZIONE INDIVIDUALE (DPI)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[5].Cells[1], "OCCHI", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[6].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[7].Cells[1], "CUTE", 10, "", GlobalConstants.LightGrey242, false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[8].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[9].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[9].Cells[0], "DISPOSITIVI DI PROTEZIONE COLLETTIVA (DPC)", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[9].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[10].Cells[0], "DIVIETI", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[10].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[10].Cells[0], "DIVIETI", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[10].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            SetCellProperties(actionPlanTable.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
-            SetCellProperties(actionPlanTable.Rows[11].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[11].Cells[0], "INTERVENTI MIGLIORATIVI CONSIGLIATI PER IL CONTROLLO E LA RIDUZIONE DEL RISCHIO", 10, "", GlobalConstants.LightGrey242, true, actionPlanMargins, "left");
+            SetCellProperties(t8.Rows[11].Cells[1], "", 10, "", "", false, actionPlanMargins, "left");
 
-            lastMP.InsertTableBeforeSelf(actionPlanTable).AutoFit = Novacode.AutoFit.Window;
+            lastMP.InsertTableBeforeSelf(t8).AutoFit = Novacode.AutoFit.Window;
 
             lastMP.InsertParagraphBeforeSelf(string.Empty);
 

@@ -28,31 +28,31 @@ namespace PelnoDor.Models
                 }
             }
 
-            Table legendTable = document.AddTable(1, 8);
-            legendTable.Alignment = Alignment.center;
-            legendTable.Design = TableDesign.TableGrid;
-            legendTable.SetTableCellMargin(TableCellMarginType.top, 1500);
-            legendTable.SetTableCellMargin(TableCellMarginType.bottom, 150);
-            legendTable.SetColumnWidth(0, 150);
-            legendTable.SetColumnWidth(1, 900);
-            legendTable.SetColumnWidth(2, 150);
-            legendTable.SetColumnWidth(3, 1100);
-            legendTable.SetColumnWidth(4, 150);
-            legendTable.SetColumnWidth(5, 850);
-            legendTable.SetColumnWidth(6, 315);
-            legendTable.SetColumnWidth(7, 1736);
+            Table table = document.AddTable(1, 8);
+            table.Alignment = Alignment.center;
+            table.Design = TableDesign.TableGrid;
+            table.SetTableCellMargin(TableCellMarginType.top, 1500);
+            table.SetTableCellMargin(TableCellMarginType.bottom, 150);
+            table.SetColumnWidth(0, 150);
+            table.SetColumnWidth(1, 900);
+            table.SetColumnWidth(2, 150);
+            table.SetColumnWidth(3, 1100);
+            table.SetColumnWidth(4, 150);
+            table.SetColumnWidth(5, 850);
+            table.SetColumnWidth(6, 315);
+            table.SetColumnWidth(7, 1736);
             int[] margin = { 5, 0 };
-            SetCellProperties(legendTable.Rows[0].Cells[0], "", 7, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[1], "Valore limite rispettato", 7, "", "", false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[0], "", 7, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[1], "Valore limite rispettato", 7, "", "", false, margin, "left");
 
-            SetCellProperties(legendTable.Rows[0].Cells[2], "", 7, "", GlobalConstants.LegendTableCellWarningBackgroundColor, false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[3], "Possibile superamento data l’incertezza di misura", 7, "", "", false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[4], "", 7, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[5], "Valore limite superato", 7, "", "", false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[6], "n.a.", 7, "", "#afafaf", false, margin, "left");
-            SetCellProperties(legendTable.Rows[0].Cells[7], "Limite non applicabile in funzione del tempo di esposizione o del tipo di radiazione ottica valutata", 7, "", "", false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[2], "", 7, "", GlobalConstants.LegendTableCellWarningBackgroundColor, false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[3], "Possibile superamento data l’incertezza di misura", 7, "", "", false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[4], "", 7, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[5], "Valore limite superato", 7, "", "", false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[6], "n.a.", 7, "", "#afafaf", false, margin, "left");
+            SetCellProperties(table.Rows[0].Cells[7], "Limite non applicabile in funzione del tempo di esposizione o del tipo di radiazione ottica valutata", 7, "", "", false, margin, "left");
 
-            p.InsertTableBeforeSelf(legendTable).AutoFit = AutoFit.Window;
+            p.InsertTableBeforeSelf(table).AutoFit = AutoFit.Window;
 
 
             p.InsertParagraphBeforeSelf(string.Empty);
@@ -71,60 +71,60 @@ namespace PelnoDor.Models
 
             if (count > 0)
             {
-                Table overviewTable = document.AddTable(3 + count, 12);
-                overviewTable.SetColumnWidth(0, 315);
-                overviewTable.SetColumnWidth(1, 890);
-                overviewTable.SetColumnWidth(2, 450);
-                overviewTable.SetColumnWidth(3, 410);
-                overviewTable.SetColumnWidth(4, 410);
-                overviewTable.SetColumnWidth(5, 410);
-                overviewTable.SetColumnWidth(6, 410);
-                overviewTable.SetColumnWidth(7, 410);
-                overviewTable.SetColumnWidth(8, 410);
-                overviewTable.SetColumnWidth(9, 410);
-                overviewTable.SetColumnWidth(10, 410);
-                overviewTable.SetColumnWidth(11, 410);
-                overviewTable.SetTableCellMargin(TableCellMarginType.left, 0);
-                overviewTable.SetTableCellMargin(TableCellMarginType.right, 0);
-                overviewTable.Alignment = Alignment.both;
-                overviewTable.Design = TableDesign.TableGrid;
-                MergeAndFormatCells(overviewTable.Rows[0], 3, 11);
-                overviewTable.MergeCellsInColumn(0, 0, 2);
-                overviewTable.MergeCellsInColumn(1, 0, 2);
-                overviewTable.MergeCellsInColumn(2, 0, 2);
+                Table table2 = document.AddTable(3 + count, 12);
+                table2.SetColumnWidth(0, 315);
+                table2.SetColumnWidth(1, 890);
+                table2.SetColumnWidth(2, 450);
+                table2.SetColumnWidth(3, 410);
+                table2.SetColumnWidth(4, 410);
+                table2.SetColumnWidth(5, 410);
+                table2.SetColumnWidth(6, 410);
+                table2.SetColumnWidth(7, 410);
+                table2.SetColumnWidth(8, 410);
+                table2.SetColumnWidth(9, 410);
+                table2.SetColumnWidth(10, 410);
+                table2.SetColumnWidth(11, 410);
+                table2.SetTableCellMargin(TableCellMarginType.left, 0);
+                table2.SetTableCellMargin(TableCellMarginType.right, 0);
+                table2.Alignment = Alignment.both;
+                table2.Design = TableDesign.TableGrid;
+                MergeAndFormatCells(table2.Rows[0], 3, 11);
+                table2.MergeCellsInColumn(0, 0, 2);
+                table2.MergeCellsInColumn(1, 0, 2);
+                table2.MergeCellsInColumn(2, 0, 2);
 
 
-                SetCellProperties(overviewTable.Rows[0].Cells[0], "Punto", 7, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[1], "DESCRIZIONE", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[2], "Distanza", 8, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[0].Cells[0], "Punto", 7, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[0].Cells[1], "DESCRIZIONE", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[0].Cells[2], "Distanza", 8, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[0].Cells[3], "D.Lgs 81/08 - ALLEGATO XXXVII - Limiti (Tab. 1.1)", 11, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
 
-                overviewTable.Rows[1].Cells[3].MarginTop = 5;
-                overviewTable.Rows[1].Cells[3].MarginBottom = 5;
+                table2.Rows[1].Cells[3].MarginTop = 5;
+                table2.Rows[1].Cells[3].MarginBottom = 5;
 
 
-                SetCellProperties(overviewTable.Rows[1].Cells[3], "a", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[4], "b", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[5], "c", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[6], "d", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[7], "g", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[8], "j", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[9], "m", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[10], "n", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
-                SetCellProperties(overviewTable.Rows[1].Cells[11], "o", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[3], "a", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[4], "b", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[5], "c", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[6], "d", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[7], "g", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[8], "j", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[9], "m", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[10], "n", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
+                SetCellProperties(table2.Rows[1].Cells[11], "o", 9, "", GlobalConstants.LegendTableCellHeaderBackgroundColor, true, margin, "center");
 
-                overviewTable.Rows[2].Cells[3].MarginTop = 5;
-                overviewTable.Rows[2].Cells[3].MarginBottom = 5;
+                table2.Rows[2].Cells[3].MarginTop = 5;
+                table2.Rows[2].Cells[3].MarginBottom = 5;
 
-                SetCellProperties(overviewTable.Rows[2].Cells[3], "UV\n180-400", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[4], "UV-A\n315-400", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[5], "VIS\n300-700", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[6], "VIS\n300-700", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[7], "VIS-IR(A)\n380-1400", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[8], "IR(A)\n780-1400", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[9], "IR\n780-3000", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[10], "IR\n780-3000", 7, "", "", true, margin, "center");
-                SetCellProperties(overviewTable.Rows[2].Cells[11], "IR\n380-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[3], "UV\n180-400", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[4], "UV-A\n315-400", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[5], "VIS\n300-700", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[6], "VIS\n300-700", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[7], "VIS-IR(A)\n380-1400", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[8], "IR(A)\n780-1400", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[9], "IR\n780-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[10], "IR\n780-3000", 7, "", "", true, margin, "center");
+                SetCellProperties(table2.Rows[2].Cells[11], "IR\n380-3000", 7, "", "", true, margin, "center");
 
                 int rowCount = 3;
 
@@ -139,25 +139,25 @@ namespace PelnoDor.Models
                         {
                             //sequenzalettere
                             char letter = (char)('a' + letterIndex);
-                            SetCellProperties(overviewTable.Rows[rowCount].Cells[0], $"{i + 1}{letter}", 10, "", "", true, margin, "center");
-                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Append($"{point.Place}\n").Bold();
+                            SetCellProperties(table2.Rows[rowCount].Cells[0], $"{i + 1}{letter}", 10, "", "", true, margin, "center");
+                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Append($"{point.Place}\n").Bold();
                             letterIndex += 1;
-                            SetCellProperties(overviewTable.Rows[rowCount].Cells[1], $"{point.Type}\n{descriptor.Description}", 9, "", "", false, margin, "center");
+                            SetCellProperties(table2.Rows[rowCount].Cells[1], $"{point.Type}\n{descriptor.Description}", 9, "", "", false, margin, "center");
 
-                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Alignment = Alignment.left;
+                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Alignment = Alignment.left;
 
 
                             if (descriptor.Distance >= 0)
-                                SetCellProperties(overviewTable.Rows[rowCount].Cells[2], $"{descriptor.Distance} {descriptor.UnitDistance}", 10, "", "", true, margin, "center");
+                                SetCellProperties(table2.Rows[rowCount].Cells[2], $"{descriptor.Distance} {descriptor.UnitDistance}", 10, "", "", true, margin, "center");
                             else
                             {
-                                SetCellProperties(overviewTable.Rows[rowCount].Cells[2], $"n.a.", 10, "#afafaf", "", false, margin, "center");
-                                overviewTable.Rows[rowCount].Cells[2].Paragraphs.First().Italic();
+                                SetCellProperties(table2.Rows[rowCount].Cells[2], $"n.a.", 10, "#afafaf", "", false, margin, "center");
+                                table2.Rows[rowCount].Cells[2].Paragraphs.First().Italic();
                             }
 
-                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().Font(arialFont);
-                            overviewTable.Rows[rowCount].Cells[1].Paragraphs.First().FontSize(9);
-                            overviewTable.Rows[rowCount].Cells[1].VerticalAlignment = VerticalAlignment.Center;
+                            table2.Rows[rowCount].Cells[1].Paragraphs.First().Font(arialFont);
+                            table2.Rows[rowCount].Cells[1].Paragraphs.First().FontSize(9);
+                            table2.Rows[rowCount].Cells[1].VerticalAlignment = VerticalAlignment.Center;
 
 
                             List<int> indexes = new List<int>();
@@ -200,21 +200,21 @@ namespace PelnoDor.Models
                                 string valueWithNewline = measure.FinalValueString.IndexOf('E') != -1 ? measure.FinalValueString.Insert(measure.FinalValueString.IndexOf('E'), "\n") : measure.FinalValueString;
                                 if (measure.Outcome || measure.CountsValue)
                                 {
-                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "center");
-                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
+                                    SetCellProperties(table2.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellSuccessBackgroundColor, false, margin, "center");
+                                    table2.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
 
 
 
                                     if ((index == 3 || index == 4) && (measure.CountsValue && (measure.FinalValue / measure.LimitValue) > 0.7))
                                     {
-                                        overviewTable.Rows[rowCount].Cells[index].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
+                                        table2.Rows[rowCount].Cells[index].Paragraphs.First().UnderlineStyle(UnderlineStyle.singleLine);
                                     }
                                 }
                                 else
                                 {
-                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
-                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.First().Color(Color.White);
-                                    overviewTable.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
+                                    SetCellProperties(table2.Rows[rowCount].Cells[index], $"{valueWithNewline}", 10, "", GlobalConstants.LegendTableCellDangerBackgroundColor, false, margin, "center");                                    // cambio il font di solo questa cella per renderla bianca
+                                    table2.Rows[rowCount].Cells[index].Paragraphs.First().Color(Color.White);
+                                    table2.Rows[rowCount].Cells[index].Paragraphs.Last().Alignment = Alignment.center;
                                 }
 
 
@@ -223,7 +223,7 @@ namespace PelnoDor.Models
                             for (int i1 = 3; i1 < 12; i1++)
                             {
                                 if (!indexes.Contains(i1))
-                                    SetCellProperties(overviewTable.Rows[rowCount].Cells[i1], $"n.a.", 10, "#afafaf", "", false, margin, "center");
+                                    SetCellProperties(table2.Rows[rowCount].Cells[i1], $"n.a.", 10, "#afafaf", "", false, margin, "center");
                             }
 
                             rowCount++;
@@ -231,12 +231,12 @@ namespace PelnoDor.Models
                     }
                 }
 
-                overviewTable.Rows[0].TableHeader = true;
-                overviewTable.Rows[1].TableHeader = true;
-                overviewTable.Rows[2].TableHeader = true;
-                overviewTable.Alignment = Alignment.center;
+                table2.Rows[0].TableHeader = true;
+                table2.Rows[1].TableHeader = true;
+                table2.Rows[2].TableHeader = true;
+                table2.Alignment = Alignment.center;
 
-                p.InsertTableBeforeSelf(overviewTable).AutoFit = AutoFit.Window;
+                p.InsertTableBeforeSelf(table2).AutoFit = AutoFit.Window;
             }
 
             document.ReplaceText("OverviewTable", "");

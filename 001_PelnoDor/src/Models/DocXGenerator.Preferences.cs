@@ -246,15 +246,15 @@ namespace PelnoDor.Models
 
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
                      
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc); 
+                            image = PicFromFile2(LogoStr, doc); 
                         }
                         catch (Exception)
                         {
@@ -265,15 +265,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -285,15 +285,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -305,15 +305,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -325,15 +325,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -360,15 +360,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -380,15 +380,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -400,15 +400,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -420,15 +420,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -440,15 +440,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -476,15 +476,15 @@ namespace PelnoDor.Models
                    
                     if (p.Text.Contains("Logoimagefirst"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -496,15 +496,15 @@ namespace PelnoDor.Models
                     else
                     if (p.Text.Contains("Logoimagesecond"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -516,15 +516,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagethird"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -536,15 +536,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefourth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -556,15 +556,15 @@ namespace PelnoDor.Models
                     else
                         if (p.Text.Contains("Logoimagefifth"))
                     {
-                        String logoPath;
+                        String LogoStr;
                         if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                            logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                            LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                        else logoPath = preferenceManager.LogoImageStr;
+                        else LogoStr = preferenceManager.LogoImageStr;
                         Picture image;
                         try
                         {
-                            image = PicFromFile2(logoPath, doc);
+                            image = PicFromFile2(LogoStr, doc);
                         }
                         catch (Exception)
                         {
@@ -587,15 +587,15 @@ namespace PelnoDor.Models
               
                 if (p.Text.Contains("Logoimagefirst"))
                 {
-                    String logoPath;
+                    String LogoStr;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else logoPath = preferenceManager.LogoImageStr;
+                    else LogoStr = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(logoPath, doc);
+                        image = PicFromFile2(LogoStr, doc);
                     }
                     catch (Exception)
                     {
@@ -608,15 +608,15 @@ namespace PelnoDor.Models
                 else
                     if (p.Text.Contains("Logoimagesecond"))
                 {
-                    String logoPath;
+                    String LogoStr;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else logoPath = preferenceManager.LogoImageStr;
+                    else LogoStr = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(logoPath, doc);
+                        image = PicFromFile2(LogoStr, doc);
                     }
                     catch (Exception)
                     {
@@ -630,15 +630,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagethird"))
                 {
-                    String logoPath;
+                    String LogoStr;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else logoPath = preferenceManager.LogoImageStr;
+                    else LogoStr = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(logoPath, doc);
+                        image = PicFromFile2(LogoStr, doc);
                     }
                     catch (Exception)
                     {
@@ -649,15 +649,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefourth"))
                 {
-                    String logoPath;
+                    String LogoStr;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else logoPath = preferenceManager.LogoImageStr;
+                    else LogoStr = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(logoPath, doc);
+                        image = PicFromFile2(LogoStr, doc);
                     }
                     catch (Exception)
                     {
@@ -668,15 +668,15 @@ namespace PelnoDor.Models
                 else
                         if (p.Text.Contains("Logoimagefifth"))
                 {
-                    String logoPath;
+                    String LogoStr;
                     if (String.IsNullOrEmpty(preferenceManager.LogoImageStr) || preferenceManager.LogoImageStr == "pack://application:,,,/logo.png")
-                        logoPath = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
+                        LogoStr = AppDomain.CurrentDomain.BaseDirectory + "/PelnoDor.png";
 
-                    else logoPath = preferenceManager.LogoImageStr;
+                    else LogoStr = preferenceManager.LogoImageStr;
                     Picture image;
                     try
                     {
-                        image = PicFromFile2(logoPath, doc);
+                        image = PicFromFile2(LogoStr, doc);
                     }
                     catch (Exception)
                     {
