@@ -62,6 +62,28 @@ namespace PelnoDor.Tests
             {
                 SqliteManager.ExecuteCommand("ALTER TABLE TaskPlaceDescriptionsAside RENAME TO TaskPlaceDescriptions;");
             }
+
+            // a constant that is not written is reported; constants that cannot be read are no cache of defaults
+            Cache cache = Cache.GetInstance();
+            Assert.True(SqliteManager.ExecuteCommand("CREATE TRIGGER ConstantsReadOnly BEFORE UPDATE ON Constants BEGIN SELECT RAISE(ABORT, 'sola lettura'); END;"));
+            try
+            {
+                Assert.False(cache.UpdateConstant(Constant.CemAutoGraph, true));
+            }
+            finally
+            {
+                SqliteManager.ExecuteCommand("DROP TRIGGER ConstantsReadOnly;");
+            }
+            Assert.True(SqliteManager.ExecuteCommand("ALTER TABLE Constants RENAME TO ConstantsAside;"));
+            try
+            {
+                cache.Dispose();
+                Assert.ThrowsAny<Exception>(() => Cache.GetInstance());
+            }
+            finally
+            {
+                SqliteManager.ExecuteCommand("ALTER TABLE ConstantsAside RENAME TO Constants;");
+            }
         }
     }
 }

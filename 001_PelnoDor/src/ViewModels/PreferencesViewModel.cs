@@ -548,19 +548,24 @@ namespace PelnoDor.ViewModels
         /// </summary>
         private void SaveAndExitCommandAction()
         {
-            this._cache.UpdateConstant(Constant.LogoImageStr, LogoImageStr);
-            this._cache.UpdateConstant(Constant.Header, Header);
-            this._cache.UpdateConstant(Constant.Footer, Footer);
-            this._cache.UpdateConstant(Constant.RoaUseDistance, RoaUseDistance);
-            this._cache.UpdateConstant(Constant.CemImplicitPercentage, CemImplicitPercentage);
-            this._cache.UpdateConstant(Constant.CemAutoGraph, CemAutoGraph);
-            this._cache.UpdateConstant(Constant.CemUseDistance, CemUseDistance);
-            this._cache.UpdateConstant(Constant.CemDoubleClickOnLimitToSelectFile, CemDoubleClickOnLimitToSelectFile);
-            this._cache.UpdateConstant(Constant.CemGraphWithoutZoom, CemGraphWithoutZoom);
-            this._cache.UpdateConstant(Constant.CemUseNew2023ELaw, CemNewLawE2023);
-            this._cache.UpdateConstant(Constant.CemAverageFeature, CemAverageFeature);
-            this._cache.UpdateConstant(Constant.CemZonizationThresholdLevel, CemZonizationThresholdLevel);
-            this._cache.UpdateConstant(Constant.CemWarningThresholdHighlight, CemWarningThresholdHighlight);
+            bool saved = this._cache.UpdateConstant(Constant.LogoImageStr, LogoImageStr);
+            saved &= this._cache.UpdateConstant(Constant.Header, Header);
+            saved &= this._cache.UpdateConstant(Constant.Footer, Footer);
+            saved &= this._cache.UpdateConstant(Constant.RoaUseDistance, RoaUseDistance);
+            saved &= this._cache.UpdateConstant(Constant.CemImplicitPercentage, CemImplicitPercentage);
+            saved &= this._cache.UpdateConstant(Constant.CemAutoGraph, CemAutoGraph);
+            saved &= this._cache.UpdateConstant(Constant.CemUseDistance, CemUseDistance);
+            saved &= this._cache.UpdateConstant(Constant.CemDoubleClickOnLimitToSelectFile, CemDoubleClickOnLimitToSelectFile);
+            saved &= this._cache.UpdateConstant(Constant.CemGraphWithoutZoom, CemGraphWithoutZoom);
+            saved &= this._cache.UpdateConstant(Constant.CemUseNew2023ELaw, CemNewLawE2023);
+            saved &= this._cache.UpdateConstant(Constant.CemAverageFeature, CemAverageFeature);
+            saved &= this._cache.UpdateConstant(Constant.CemZonizationThresholdLevel, CemZonizationThresholdLevel);
+            saved &= this._cache.UpdateConstant(Constant.CemWarningThresholdHighlight, CemWarningThresholdHighlight);
+            if (!saved)
+            {
+                this._dialCoord.ShowMessageAsync(this, "Errore", "Non è stato possibile salvare le preferenze.");
+                return;
+            }
 
             NotificationMessage message = new NotificationMessage(this, "ClosePreferenceWindow");
             Messenger.Default.Send(message);

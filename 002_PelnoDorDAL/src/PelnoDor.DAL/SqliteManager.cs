@@ -68,7 +68,7 @@ namespace PelnoDor.DAL
             string queryText = GetQuery(query.ToString());
             try
             {
-                SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
+                using SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
                 cnn.Open();
                 using (SQLiteCommand cmd = new SQLiteCommand(queryText, cnn))
                 using (SQLiteDataReader reader = cmd.ExecuteReader())
@@ -82,6 +82,8 @@ namespace PelnoDor.DAL
             }
             catch (Exception)
             {
+                // un dizionario vuoto o parziale non sono le costanti: l'errore arriva al chiamante
+                throw;
             }
             return keyValuePairs;
         }
@@ -95,11 +97,11 @@ namespace PelnoDor.DAL
             queryText = string.Format(queryText, paramArray);
             try
             {
-                SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
+                using SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
                 cnn.Open();
-                SQLiteCommand command = new SQLiteCommand(queryText, cnn);
+                using SQLiteCommand command = new SQLiteCommand(queryText, cnn);
                 var dt = new DataTable();
-                SQLiteDataAdapter adapter = new SQLiteDataAdapter(command);
+                using SQLiteDataAdapter adapter = new SQLiteDataAdapter(command);
                 adapter.Fill(dt);
 
                 dt.AsEnumerable().ToList().ForEach(tuple =>
@@ -146,9 +148,9 @@ namespace PelnoDor.DAL
             sql = string.Format(sql, paramArray);
             try
             {
-                SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
+                using SQLiteConnection cnn = new SQLiteConnection(GetConnectionString());
                 cnn.Open();
-                SQLiteCommand mycommand = new SQLiteCommand(sql, cnn);
+                using SQLiteCommand mycommand = new SQLiteCommand(sql, cnn);
                 mycommand.ExecuteNonQuery();
                 cnn.Close();
             }

@@ -23,6 +23,7 @@ namespace PelnoDor.Shared
                 catch (Exception)
                 {
                     _cache = null;
+                    throw;
                 }
             }
 
@@ -56,9 +57,9 @@ namespace PelnoDor.Shared
             return (T)Convert.ChangeType(retVal, typeof(T));
         }
 
-        public void UpdateConstant<T>(Constant key, T value)
+        public bool UpdateConstant<T>(Constant key, T value)
         {
-            SqliteManager.ExecuteCommand(
+            bool saved = SqliteManager.ExecuteCommand(
                 SqliteCommands.UpdateConstant,
                 new string[] {
                     key.ToString(),
@@ -66,6 +67,7 @@ namespace PelnoDor.Shared
                 }
             );
             SetupConstants();
+            return saved;
         }
     }
 }
