@@ -97,6 +97,7 @@ namespace PelnoDor.Tests
         [InlineData("Picco ponderato", "2013/35 LOW", "Magnetico", "85,5", "", "Percentage", 85.5, true)]
         [InlineData("Analisi in frequenza o Wideband", "Lavoratori 2013/35", "Magnetico", "1200", "50", "MicroTesla", 1200, false)]
         [InlineData("Campo statico", "2013/35 LA DMIA (0.5 mT)", "Magnetico", "0,7", "0", "MilliTesla", 0.7, false)]
+        [InlineData("Campo statico", "2013/35 LA DMIA (0.5 mT)", "Magnetico", "5E-2", "0", "MilliTesla", 0.05, true)]
         [InlineData("Alta frequenza", "Lavoratori 2013/35", "Elettrico", "70", "", "VoltPerMeter", 70, false)]
         [InlineData("24 ore", "DPCM 08/07/03 n. 200", "Magnetico", "12", "50", "MicroTesla", 12, false)]
         public void ManualEntryStoresTheValueAndJudgesIt(string method, string limit, string type, string valueStr, string hzStr, string unit, double value, bool outcome)
@@ -182,6 +183,18 @@ namespace PelnoDor.Tests
         }
 
         [Fact]
+        public void HeightValueWithNegativeExponentKeepsItsExponent()
+        {
+            MeasureDescriptorCEM md = Descriptor();
+            RMSThreeHighsCalculationViewModel vm = new RMSThreeHighsCalculationViewModel(Slot(md, "Alta frequenza", "Lavoratori 2013/35", "Elettrico"), md);
+            vm.UnitValueSelected = UnitValueEnumCEM.VoltPerMeter;
+            vm.ValueStr = "2E-1";
+            vm.AddValues.Execute();
+
+            Assert.Equal(0.2, vm.Values.Single());
+        }
+
+        [Fact]
         public void AverageOfSeveralWeightedPeakFilesIsTheMeanOfTheirValues()
         {
             MeasureDescriptorCEM md = Descriptor();
@@ -245,6 +258,26 @@ namespace PelnoDor.Tests
             Assert.Same(m.Graph, md.GraphsList.Single());
             Assert.True(m.Graph.Status);
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, File.ReadAllBytes(png).Take(4));
+            File.Delete(png);
+        }
+
+        [Fact]
+        public void ListedGraphOfAThreeHeightsResultIsDroppedAndTheNextMeasureGetsItsGraph()
+        {
+            MeasureDescriptorCEM md = Descriptor();
+            MeasureCEM rms = Slot(md, "Alta frequenza", "Lavoratori 2013/35", "Elettrico");
+            rms.IsUsed = rms.IsResultOfRMSThreeHighgCalculation = true;
+            md.GraphsList.Add(new Graph { GraphType = "Alta frequenza - Elettrico" });
+            MeasureCEM m = Slot(md, "24 ore", "DPCM 08/07/03 n. 200", "Magnetico");
+            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            m.FileLoc = Data("cem_24h.txt");
+            new FileHandlerCEM(m);
+            m.IsWantedAutoGraph = true;
+            m.Graph.Location = png;
+
+            md.UpdateGraphsAfterAdding();
+
+            Assert.Same(m.Graph, md.GraphsList.Single());
             File.Delete(png);
         }
 

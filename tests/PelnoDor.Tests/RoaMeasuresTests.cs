@@ -90,6 +90,24 @@ namespace PelnoDor.Tests
         }
 
         [Fact]
+        public void SolidAngleThatIsNotANumberKeepsTheLastAngleForTheRadiances()
+        {
+            var vm = new MeasuresROAViewModel(new MeasureDescriptor { Description = "Saldatrice" }) { CdValue = 2 };
+            vm.ExternalCalculate();
+            double radiance = vm.CdCalculatedValue;
+            try
+            {
+                vm.SolidAngleStr = "x";
+            }
+            catch (InvalidOperationException e) when (e.Message.StartsWith("Context is not registered"))
+            {
+            }
+            vm.ExternalCalculate();
+
+            Assert.Equal(radiance, vm.CdCalculatedValue);
+        }
+
+        [Fact]
         public void ImportWithExposureTimeNotAWholeNumberAddsNoMeasure()
         {
             MeasureDescriptor md = Import("1,5", UnitTimeEnum.min, 0.002, 1.0, 50);

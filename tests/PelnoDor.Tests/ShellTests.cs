@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Xml.Serialization;
 using PelnoDor.Helpers;
 using PelnoDor.Models;
@@ -54,6 +56,40 @@ namespace PelnoDor.Tests
             Assert.True(reread.MessageAlarm);
         }
 
+        // Keeps what the program's async handlers let escape: here the dialogs, which have no view.
+        private sealed class EscapeRecorder : SynchronizationContext
+        {
+            public readonly List<Exception> Escaped = new List<Exception>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try
+                {
+                    d(state);
+                }
+                catch (Exception e)
+                {
+                    Escaped.Add(e);
+                }
+            }
+        }
+
+        private static EscapeRecorder OpenFromStart(AllViewModels shell, string path)
+        {
+            SynchronizationContext old = SynchronizationContext.Current;
+            var recorder = new EscapeRecorder();
+            SynchronizationContext.SetSynchronizationContext(recorder);
+            try
+            {
+                shell.OpenFromStart(path);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(old);
+            }
+            return recorder;
+        }
+
         [Fact]
         public void DocumentOpenedAtStartStaysClosedBehindTheLicence()
         {
@@ -67,10 +103,24 @@ namespace PelnoDor.Tests
             // another program has the document open for reading
             using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                shell.OpenFromStart(path);
+                OpenFromStart(shell, path);
             }
 
             Assert.Same(shell, shell.CurrentPageViewModel);
+            Assert.True(shell.IsMain);
+        }
+
+        [Fact]
+        public void FileThatIsNotADocumentOpenedAtStartIsReportedAsAnError()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "pelnodor-corrupt.rsf");
+            File.WriteAllText(path, "non è un documento");
+            var shell = new AllViewModels();
+
+            EscapeRecorder recorder = OpenFromStart(shell, path);
+
+            // the error dialog was asked for (it has no view here)
+            Assert.StartsWith("Context is not registered", Assert.Single(recorder.Escaped).Message);
             Assert.True(shell.IsMain);
         }
 

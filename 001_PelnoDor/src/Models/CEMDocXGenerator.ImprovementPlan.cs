@@ -266,8 +266,8 @@ namespace PelnoDor.Models
             tableA.Rows[0].TableHeader = true;
             tableA.Rows[1].TableHeader = true;
             tableA.Rows[2].TableHeader = true;
-            tableA.Rows[3].TableHeader = true;
-            tableA.Rows[4].TableHeader = true;
+            tableA.Rows[3].TableHeader = lowFrequencyPointsOverLimit.Any();
+            tableA.Rows[4].TableHeader = lowFrequencyPointsOverLimit.Any();
 
             placeholder.InsertTableBeforeSelf(tableA).AutoFit = AutoFit.Window;
 

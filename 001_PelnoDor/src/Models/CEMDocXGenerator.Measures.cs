@@ -1807,10 +1807,9 @@ namespace PelnoDor.Models
      {
       if(mdg.Any(item => item.MethodsList.Where(me => me.Name == "Picco ponderato" && me.MeasuresList.Where(m => m.IsUsed).Any() || me.Name == "Analisi in frequenza o Wideband" && me.MeasuresList.Where(m => m.IsUsed).Any()).Any()))
       {
-       isThereAreaZeroWarning = true;
-       if(mdg.Any(item => item.MethodsList.Where(me => me.MeasuresList.Where(m => m.Limit == "GENERAL PUBLIC '98" && m.IsUsed && m.OutCome || m.Limit == "Popolazione Racc. '99/519" && m.IsUsed && m.OutCome).Any()).Any()))
+       if(!mdg.Any(item => item.MethodsList.Where(me => me.MeasuresList.Where(m => m.Limit == "GENERAL PUBLIC '98" && m.IsUsed && m.OutCome || m.Limit == "Popolazione Racc. '99/519" && m.IsUsed && m.OutCome).Any()).Any()))
        {
-        isThereAreaZeroWarning = false;
+        isThereAreaZeroWarning = true;
        }
       }
      }

@@ -237,7 +237,7 @@ namespace PelnoDor.Models
                     }
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }
@@ -368,7 +368,7 @@ namespace PelnoDor.Models
                     }
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }
@@ -499,7 +499,7 @@ namespace PelnoDor.Models
                     }
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }

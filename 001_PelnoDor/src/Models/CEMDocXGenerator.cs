@@ -392,9 +392,9 @@ namespace PelnoDor.Models
                         document.ReplaceText("placesstring", vm.Headquarter + " e " + vm.PlaceAddress + " - " + vm.PlaceAddress1, false, RegexOptions.None);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    throw new Exception("Il formato di un campo non è valido (prestare attenzione alla data rilevazioni - gg/mm/aaaa).");
+                    throw new Exception("Il formato di un campo non è valido (prestare attenzione alla data rilevazioni - gg/mm/aaaa).", ex);
                 }
         
             pdc.SetProgress(0.2);

@@ -72,7 +72,7 @@ namespace PelnoDor.Models
 
                 t.Alignment = Alignment.center;
                 pStart.InsertTableBeforeSelf(t).AutoFit = AutoFit.Window;
-                pStart.InsertParagraphBeforeSelf(string.Empty);
+                par = pStart.InsertParagraphBeforeSelf(string.Empty);
                 par.Font(arialFont);
                 par.FontSize(11);
 

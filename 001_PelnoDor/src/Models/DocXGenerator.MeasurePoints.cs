@@ -494,7 +494,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lawLimit};");
 
                                     if (infraredMeasures[j].TimeLimit == null)
                                     {
@@ -598,7 +598,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lawLimit};");
 
                                     if (ultravioletMeasures[j].TimeLimit == null)
                                     {
@@ -760,7 +760,7 @@ namespace PelnoDor.Models
                                     outcome = "NEGATIVO";
                                     outcomeColor = GlobalConstants.Danger;
 
-                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lastRow1Table};");
+                                    _conclusions.Add($"Punto di misura {titleText} - Pt {lawLimit};");
 
                                     if (radianceMeasures[j].TimeLimit == null)
                                     {

@@ -64,7 +64,7 @@ namespace PelnoDor.Models
             {
                 foreach (var d in point.DescList)
                 {
-                    if (d.List.Any())
+                    if (d.List.Any(m => !string.IsNullOrEmpty(m.FinalValueString)))
                         count++;
                 }
             }

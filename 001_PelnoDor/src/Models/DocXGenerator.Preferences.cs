@@ -344,7 +344,7 @@ namespace PelnoDor.Models
                     }
                 }
             }
-            catch( Exception )
+            catch( NullReferenceException )
             {
                    
             }
@@ -460,7 +460,7 @@ namespace PelnoDor.Models
                     
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }
@@ -576,7 +576,7 @@ namespace PelnoDor.Models
                     
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }

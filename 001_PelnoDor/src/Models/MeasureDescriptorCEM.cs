@@ -318,7 +318,7 @@ namespace PelnoDor.Models
                                     if (mea.IsResultOfRMSThreeHighgCalculation)
                                     {
                                         GraphsList.Remove(graph);
-                                        return;
+                                        break;
                                     }
 
                                     if(mea.IsPossibleGraph && mea.IsWantedAutoGraph && graph.Status == false && mea.Graph.Location != "")

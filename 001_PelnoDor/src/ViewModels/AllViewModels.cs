@@ -1438,6 +1438,10 @@ namespace PelnoDor.ViewModels
             }
             catch(Exception e)
             {
+                if (CurrentPageViewModel is CEMViewModel || CurrentPageViewModel is ROAViewModel)
+                    await _dialCoord.ShowMessageAsync(CurrentPageViewModel, "Errore", "File corrotto o formato non supportato.");
+                else
+                    await _dialCoord.ShowMessageAsync(this, "Errore", "File corrotto o formato non supportato.");
                 reader.Close();
                 fs.Close();
             }

@@ -483,6 +483,7 @@ namespace PelnoDor.ViewModels
                     Note = this.SelectedMeasurePoint.Note,
                     VirtualReason = this.SelectedMeasurePoint.VirtualReason,
                     VirtualSuggestedActions = this.SelectedMeasurePoint.VirtualSuggestedActions,
+                    SelectedJobDescription = this.SelectedMeasurePoint.SelectedJobDescription,
                 };
                 LastModifiedMeasurePoint = lastModifiedMeasurePoint;
                 LastSelectedMeasurePoint = SelectedMeasurePoint;
@@ -558,6 +559,7 @@ namespace PelnoDor.ViewModels
                 LastSelectedMeasurePoint.Note = LastModifiedMeasurePoint.Note;
                 LastSelectedMeasurePoint.VirtualReason = LastModifiedMeasurePoint.VirtualReason;
                 LastSelectedMeasurePoint.VirtualSuggestedActions = LastModifiedMeasurePoint.VirtualSuggestedActions;
+                LastSelectedMeasurePoint.SelectedJobDescription = LastModifiedMeasurePoint.SelectedJobDescription;
 
                 SyncFieldsCommandAction();
             }

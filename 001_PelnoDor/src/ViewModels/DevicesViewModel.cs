@@ -806,7 +806,7 @@ namespace PelnoDor.ViewModels
                         int copyError = 0;
                         try
                         {
-                            Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                            using (Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                             using (FileStream destinationStream = File.OpenWrite(destination))
                             {
                                 byte[] buffer = new byte[1024];
@@ -816,7 +816,6 @@ namespace PelnoDor.ViewModels
                                     destinationStream.Write(buffer, 0, bytesRead);
                                 }
                             }
-                            sourceStream.Close();
                         }
                         catch (Exception ex)
                         {
@@ -930,7 +929,7 @@ namespace PelnoDor.ViewModels
                         int copyError = 0;
                         try
                         {
-                            Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                            using (Stream sourceStream = new FileStream(formPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                             using (FileStream destinationStream = File.OpenWrite(destination))
                             {
                                 byte[] buffer = new byte[1024];
@@ -940,7 +939,6 @@ namespace PelnoDor.ViewModels
                                     destinationStream.Write(buffer, 0, bytesRead);
                                 }
                             }
-                            sourceStream.Close();
                         }
                         catch (Exception ex)
                         {

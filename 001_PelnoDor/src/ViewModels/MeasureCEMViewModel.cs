@@ -405,11 +405,11 @@ namespace PelnoDor.ViewModels
             {
 
                 // Negative values - correct for all methods
-                if (ValueStr.Contains("-"))
+                if (ValueStr.TrimStart().StartsWith("-"))
                 {
 
                     // Sanitize value
-                    this.ValueStr = ValueStr.Replace("-", "");
+                    this.ValueStr = ValueStr.TrimStart().Substring(1);
 
                     // Mesage dialog
                     // Check forceActions due to these being forced actions.

@@ -266,8 +266,9 @@ namespace PelnoDor.ViewModels
                 if (string.IsNullOrEmpty(value))
                     value = "0";
 
-                if (double.TryParse(value, out _angle))
+                if (double.TryParse(value, out double parsed))
                 {
+                    _angle = parsed;
                     _angleStr = value;
                     OnPropertyChanged("AngleStr");
                     _angleRad = GetAngleRadFromAngle(double.Parse(value));
@@ -299,8 +300,9 @@ namespace PelnoDor.ViewModels
                 if (string.IsNullOrEmpty(value))
                     value = "0";
 
-                if (double.TryParse(value, out _angleRad))
+                if (double.TryParse(value, out double parsed))
                 {
+                    _angleRad = parsed;
                     _angleRadStr = value;
                     OnPropertyChanged("AngleRadStr");
                     _angle = GetAngleFromAngleRad(double.Parse(value));
@@ -332,8 +334,9 @@ namespace PelnoDor.ViewModels
                 if (string.IsNullOrEmpty(value))
                     value = "0";
 
-                if (double.TryParse(value, out _solidAngle))
+                if (double.TryParse(value, out double parsed))
                 {
+                    _solidAngle = parsed;
                     _solidAngleStr = value;
                     OnPropertyChanged("SolidAngleStr");
                     _angle = GetAngleFromSolidAngle(double.Parse(value));

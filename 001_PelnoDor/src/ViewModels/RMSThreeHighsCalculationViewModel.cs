@@ -284,9 +284,9 @@ namespace PelnoDor.ViewModels
                     {
                         ValueStr = ValueStr.Replace(",", ".");
                     }
-                    if (ValueStr.Contains("-"))
+                    if (ValueStr.StartsWith("-"))
                     {
-                        ValueStr = ValueStr.Replace("-", "");
+                        ValueStr = ValueStr.Substring(1);
                         await _dialCoord.ShowMessageAsync(this, "Attenzione", "Non sono accettati valori negativi; il valore è stato automaticamente reso positivo.");
                     }
                     double d;

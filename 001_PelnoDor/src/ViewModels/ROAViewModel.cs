@@ -659,7 +659,8 @@ namespace PelnoDor.ViewModels
                     Distance = SelectedMeasurePoint.Distance,
                     Note = SelectedMeasurePoint.Note,
                     VirtualReason = SelectedMeasurePoint.VirtualReason,
-                    VirtualSuggestedActions = SelectedMeasurePoint.VirtualSuggestedActions
+                    VirtualSuggestedActions = SelectedMeasurePoint.VirtualSuggestedActions,
+                    SelectedJobDescription = SelectedMeasurePoint.SelectedJobDescription
                 };
 
                 LastModifiedMeasurePoint = lastModifiedMeasurePoint;
@@ -853,6 +854,7 @@ namespace PelnoDor.ViewModels
                 LastSelectedMeasurePoint.Note = LastModifiedMeasurePoint.Note;
                 LastSelectedMeasurePoint.VirtualReason = LastModifiedMeasurePoint.VirtualReason;
                 LastSelectedMeasurePoint.VirtualSuggestedActions = LastModifiedMeasurePoint.VirtualSuggestedActions;
+                LastSelectedMeasurePoint.SelectedJobDescription = LastModifiedMeasurePoint.SelectedJobDescription;
 
                 SyncFieldsCommandAction();
             }
