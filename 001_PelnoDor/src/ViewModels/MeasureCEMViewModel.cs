@@ -451,11 +451,11 @@ namespace PelnoDor.ViewModels
             {
 
                 // Negative values - correct for all methods
-                if (HzStr.Contains("-"))
+                if (HzStr.TrimStart().StartsWith("-"))
                 {
 
                     // Sanitize value
-                    this.HzStr = HzStr.Replace("-", "");
+                    this.HzStr = HzStr.TrimStart().Substring(1);
 
                     // Mesage dialog
                     // Check forceActions due to these being forced actions.
