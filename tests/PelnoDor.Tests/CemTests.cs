@@ -242,16 +242,23 @@ namespace PelnoDor.Tests
             Assert.Equal(zone, method.CalculateZonization(confidence));
         }
 
+        // Imports the file into the slot with the automatic graph wanted, drawn to a new temporary PNG.
+        private static string ImportWithAutomaticGraph(MeasureCEM m, string file)
+        {
+            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            m.FileLoc = Data(file);
+            new FileHandlerCEM(m);
+            m.IsWantedAutoGraph = true;
+            m.Graph.Location = png;
+            return png;
+        }
+
         [Fact]
         public void ImportedFileWithAutomaticGraphIsDrawnAsPng()
         {
             MeasureDescriptorCEM md = Descriptor();
             MeasureCEM m = Slot(md, "Picco ponderato", "2013/35 LOW", "Magnetico");
-            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-            m.FileLoc = Data("cem_wp.txt");
-            new FileHandlerCEM(m);
-            m.IsWantedAutoGraph = true;
-            m.Graph.Location = png;
+            string png = ImportWithAutomaticGraph(m, "cem_wp.txt");
 
             md.UpdateGraphsAfterAdding();
 
@@ -269,11 +276,7 @@ namespace PelnoDor.Tests
             rms.IsUsed = rms.IsResultOfRMSThreeHighgCalculation = true;
             md.GraphsList.Add(new Graph { GraphType = "Alta frequenza - Elettrico" });
             MeasureCEM m = Slot(md, "24 ore", "DPCM 08/07/03 n. 200", "Magnetico");
-            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-            m.FileLoc = Data("cem_24h.txt");
-            new FileHandlerCEM(m);
-            m.IsWantedAutoGraph = true;
-            m.Graph.Location = png;
+            string png = ImportWithAutomaticGraph(m, "cem_24h.txt");
 
             md.UpdateGraphsAfterAdding();
 
